@@ -462,7 +462,7 @@ namespace RalvoNor
             {
                 case 0:
                     return AngleUnit.Decimal;
-                case 3:
+                case 2:
                     return AngleUnit.Grad;
                 // 判別できないもの
                 case 4:

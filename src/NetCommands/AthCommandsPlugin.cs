@@ -67,6 +67,9 @@ namespace NetCommands {
 			}
 			return null;
 		}
+		void Autodesk.AutoCAD.Runtime.IExtensionApplication.Initialize() {
+			_App = new RalvoNor.ATHENAApp(new Autodesk.AutoCAD.ApplicationServices.Core.Application());
+		}
 		void Autodesk.AutoCAD.Runtime.IExtensionApplication.Terminate() {
 			// Terminate assumes the app was created; if it is null this call throws.
 			_App.Dispose();

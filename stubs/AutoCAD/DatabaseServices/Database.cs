@@ -1,0 +1,178 @@
+// Stands in for the host's drawing database: objects with ids in memory, transactions over them.
+using System;
+using System.Collections.Generic;
+using Autodesk.AutoCAD.ApplicationServices;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public enum OpenMode
+    {
+        ForRead = 0,
+        ForWrite = 1,
+        ForNotify = 2,
+    }
+
+    public partial struct ObjectId : IEquatable<ObjectId>
+    {
+        private readonly long _Id;
+
+        public ObjectId(IntPtr oldId)
+        {
+            _Id = oldId.ToInt64();
+        }
+
+        public static ObjectId Null => new ObjectId(IntPtr.Zero);
+
+        public IntPtr OldIdPtr => new IntPtr(_Id);
+
+        public long OldId => _Id;
+
+        public bool IsNull => _Id == 0;
+
+        public bool IsValid => Database.Lookup(this) != null;
+
+        public bool IsErased => Database.Lookup(this)?.IsErased ?? false;
+
+        public Database Database => Database.Lookup(this)?.Database;
+
+        public bool Equals(ObjectId other) => _Id == other._Id;
+
+        public override bool Equals(object obj) => obj is ObjectId other && Equals(other);
+
+        public override int GetHashCode() => _Id.GetHashCode();
+
+        public static bool operator ==(ObjectId a, ObjectId b) => a._Id == b._Id;
+
+        public static bool operator !=(ObjectId a, ObjectId b) => a._Id != b._Id;
+
+        public override string ToString() => "(" + _Id + ")";
+    }
+
+    public partial class DBObject : IDisposable
+    {
+        public ObjectId ObjectId { get; internal set; }
+        public Database Database { get; internal set; }
+        public bool IsErased { get; private set; }
+        public ObjectId OwnerId { get; set; }
+
+        public void Erase()
+        {
+            IsErased = true;
+        }
+
+        public void Erase(bool erasing)
+        {
+            IsErased = erasing;
+        }
+
+        public void UpgradeOpen()
+        {
+        }
+
+        public void DowngradeOpen()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public partial class Database : IDisposable
+    {
+        private static long _NextId = 0x100;
+        private static readonly Dictionary<long, DBObject> _Objects = new Dictionary<long, DBObject>();
+
+        public Database(Document document)
+        {
+            Document = document;
+            TransactionManager = new TransactionManager(this);
+        }
+
+        public Document Document { get; }
+
+        public TransactionManager TransactionManager { get; }
+
+        /// <summary>Gives the object an id in this database.</summary>
+        public ObjectId AddDBObject(DBObject obj)
+        {
+            if (!obj.ObjectId.IsNull)
+            {
+                return obj.ObjectId;
+            }
+            var id = new ObjectId(new IntPtr(++_NextId));
+            obj.ObjectId = id;
+            obj.Database = this;
+            _Objects[id.OldId] = obj;
+            return id;
+        }
+
+        internal static DBObject Lookup(ObjectId id)
+        {
+            DBObject obj;
+            return _Objects.TryGetValue(id.OldId, out obj) ? obj : null;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public partial class TransactionManager
+    {
+        private readonly Database _Database;
+
+        internal TransactionManager(Database database)
+        {
+            _Database = database;
+        }
+
+        public Transaction StartTransaction() => new Transaction(_Database);
+
+        public Transaction StartOpenCloseTransaction() => new Transaction(_Database);
+
+        public DBObject GetObject(ObjectId id, OpenMode mode) => new Transaction(_Database).GetObject(id, mode);
+    }
+
+    public partial class Transaction : IDisposable
+    {
+        private readonly Database _Database;
+
+        internal Transaction(Database database)
+        {
+            _Database = database;
+        }
+
+        public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
+
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
+        {
+            DBObject obj = Database.Lookup(id);
+            if (obj == null || (obj.IsErased && !openErased))
+            {
+                throw new InvalidOperationException("eWasErased or invalid id " + id);
+            }
+            return obj;
+        }
+
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add)
+        {
+            if (add)
+            {
+                _Database.AddDBObject(obj);
+            }
+        }
+
+        public void Commit()
+        {
+        }
+
+        public void Abort()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Cpl_Net;
+using PLATIUM.Model.Application;
+using RalvoNor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The plug-in's start: its description read from the configuration.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void DescriptionTakesAliasAndRegistryKeyFromTheConfiguration()
+        {
+            Main.cfgSet(Main._DKCFG_ANWPFAD, "ATH");
+            var description = new ATHDescription();
+
+            Assert.Equal("ATH", description.AppAlias);
+            Assert.Equal(@"SOFTWARE\NORSADEX\ATH\" + description.Version.Major, description.RegKey);
+            Assert.EndsWith("\\", description.AppFolder);
+        }
+
+        [Fact]
+        public void LanguageFollowsTheCountryAndAMissingCountryKeepsTheDefault()
+        {
+            Main.cfgSet(new DataKey(Ath_CSharp.Main._DKCFG_COUNTRY), null);
+            Assert.Equal(Language.German, new ATHDescription().InitialLanguage);
+
+            Main.cfgSet(new object[] { Ath_CSharp.Main._DKCFG_COUNTRY }, "33");
+            Assert.Equal(Language.French, new ATHDescription().InitialLanguage);
+            Main.cfgSet(Ath_CSharp.Main._DKCFG_COUNTRY, null);
+        }
+    }
+}
