@@ -137,6 +137,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class Transaction : IDisposable
     {
         private readonly Database _Database;
+        private readonly Dictionary<long, DBObject> _Before = new Dictionary<long, DBObject>();
+        private readonly List<ObjectId> _Added = new List<ObjectId>();
+        private bool _Ended;
 
         internal Transaction(Database database)
         {
@@ -145,12 +148,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
 
+        /// <summary>The object under the id; its state is kept so that an abort can restore it.</summary>
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
         {
             DBObject obj = Database.Lookup(id);
             if (obj == null || (obj.IsErased && !openErased))
             {
                 throw new InvalidOperationException("eWasErased or invalid id " + id);
+            }
+            if (!_Ended && !_Before.ContainsKey(id.OldId) && !_Added.Contains(id))
+            {
+                _Before[id.OldId] = obj.CopyState();
             }
             return obj;
         }
@@ -159,20 +167,41 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (add)
             {
-                _Database.AddDBObject(obj);
+                _Added.Add(_Database.AddDBObject(obj));
             }
         }
 
         public void Commit()
         {
+            _Ended = true;
+            _Before.Clear();
+            _Added.Clear();
         }
 
+        /// <summary>Undoes what was done through this transaction: objects it added go, objects it opened get their state back.</summary>
         public void Abort()
         {
+            if (_Ended)
+            {
+                return;
+            }
+            _Ended = true;
+            foreach (ObjectId id in _Added)
+            {
+                Database.Forget(id);
+            }
+            foreach (DBObject state in _Before.Values)
+            {
+                Database.Restore(state);
+            }
+            _Before.Clear();
+            _Added.Clear();
         }
 
+        /// <summary>A transaction ended without Commit is aborted.</summary>
         public void Dispose()
         {
+            Abort();
         }
     }
 }

@@ -1,0 +1,28 @@
+// Stands in for the host's options of a distance prompt.
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.AutoCAD.EditorInput
+{
+    public partial class PromptDistanceOptions : PromptOptions
+    {
+        public PromptDistanceOptions(string message) : base(message)
+        {
+        }
+
+        public double DefaultValue { get; set; }
+
+        public bool UseDefaultValue { get; set; }
+
+        public bool AllowNegative { get; set; }
+
+        public bool AllowZero { get; set; } = true;
+
+        public Point3d BasePoint { get; set; }
+
+        public bool UseBasePoint { get; set; }
+
+        public bool UseDashedLine { get; set; }
+
+        public bool Only2d { get; set; }
+    }
+}
