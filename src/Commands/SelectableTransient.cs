@@ -10,8 +10,6 @@ using Cursor = System.Windows.Forms.Cursor;
 
 namespace RalvoNor.Commands
 {
-	internal delegate void TransientSelectedEventHandler(SelectableTransient sender, EventArgs e);
-
 	/// <summary>
 	/// Overlay graphic built from entities that toggles its selection on left click and highlights
 	/// on mouse move. Additional entities are drawn as child transients only while it is selected.
