@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using CPL;
 using Cpl_Net;
 using PLATIUM.ViewModels.Core;
-using PLATIUM.ViewModels.GdxFolder;
 using NetCommands;
 using System;
 using RalvoNor.Extensions;

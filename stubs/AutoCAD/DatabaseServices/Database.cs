@@ -127,9 +127,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _Database = database;
         }
 
-        public Transaction StartTransaction() => new Transaction(_Database);
+        public Transaction StartTransaction() => Open(new Transaction(_Database));
 
-        public Transaction StartOpenCloseTransaction() => new Transaction(_Database);
+        public Transaction StartOpenCloseTransaction() => Open(new Transaction(_Database));
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => new Transaction(_Database).GetObject(id, mode);
     }
@@ -173,6 +173,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Commit()
         {
+            _Database.TransactionManager.Close(this);
             _Ended = true;
             _Before.Clear();
             _Added.Clear();
@@ -185,6 +186,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 return;
             }
+            _Database.TransactionManager.Close(this);
             _Ended = true;
             foreach (ObjectId id in _Added)
             {

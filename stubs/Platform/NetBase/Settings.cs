@@ -98,8 +98,12 @@ namespace NetBase.VMs
         }
     }
 
+}
+
+namespace PLATIUM.ViewModels.Core
+{
     /// <summary>The active document's settings, refreshed by the application on activation and idle.</summary>
-    public partial class DocumentSettingsVM : ViewModelBase
+    public partial class DocumentSettingsVM : NetBase.VMs.ViewModelBase
     {
         public static DocumentSettingsVM Instance { get; } = new DocumentSettingsVM();
 

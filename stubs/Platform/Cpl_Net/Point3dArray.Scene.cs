@@ -1,0 +1,19 @@
+// Stands in for the platform's list of points.
+using System.Collections.Generic;
+
+namespace Cpl_Net
+{
+    public partial class Point3dArray
+    {
+        private readonly List<Point3d> _Points = new List<Point3d>();
+
+        public void append(Point3d point)
+        {
+            _Points.Add(new Point3d(point));
+        }
+
+        public int len() => _Points.Count;
+
+        public Point3d get(int index) => _Points[index];
+    }
+}

@@ -1,0 +1,39 @@
+// Stands in for the platform's options of an interactive transformation, set fluently.
+namespace Cpl_Net
+{
+    public partial class TransformationOptions
+    {
+        public bool HasInitialFocus { get; private set; }
+
+        public bool Allows3dCoordinates { get; private set; }
+
+        public bool HighlightsDraggedEntity { get; private set; } = true;
+
+        /// <summary>The category an empty answer is taken as; null when an empty answer cancels.</summary>
+        public Category? NullResponse { get; private set; }
+
+        public TransformationOptions InitialFocus(bool value = true)
+        {
+            HasInitialFocus = value;
+            return this;
+        }
+
+        public TransformationOptions Allow3dCoordinates(bool value = true)
+        {
+            Allows3dCoordinates = value;
+            return this;
+        }
+
+        public TransformationOptions HighlightDraggedEntity(bool value)
+        {
+            HighlightsDraggedEntity = value;
+            return this;
+        }
+
+        public TransformationOptions AllowNullResponse(Category category, bool value = true)
+        {
+            NullResponse = value ? category : (Category?)null;
+            return this;
+        }
+    }
+}
