@@ -1,6 +1,5 @@
 using System.Windows;
 
-using Cpl_CSharp;
 using Ath_CSharp.VMs.BuildAudit;
 using Ath_CSharp.Models.BuildAudit;
 using Cpl_Net;

@@ -1,18 +1,13 @@
 using Ath_CSharp;
 using Ath_CSharp.CPL.Views;
 using Ath_CSharp.Data;
-using Ath_CSharp.Resources.Styles;
 using Ath_CSharp.VMs;
 using Ath_CSharp.Views;
 using CPL;
-using NetBase.Utilities;
 using NetBase.VMs;
 using PLATIUM.Model;
 using PLATIUM.Model.Application;
-using PLATIUM.Model.Data.Objects;
 using PLATIUM.Views.CommandViews;
-using PLATIUM.Views.FloorPlanViews;
-using PLATIUM.Views.GraphView;
 using static PLATIUM.Model.Application.ApplicationSettings;
 
 namespace RalvoNor.Commands

@@ -43,6 +43,8 @@ namespace Cpl_Net
 
         public bool get(DataKey key, ref string value) => _Data.get(key, ref value);
 
+        public bool get(DataKey key, ref int value) => _Data.get(key, ref value);
+
         /// <summary>An object reference stored under the key (as its id number).</summary>
         public bool get(DataKey key, ref Ename value)
         {
