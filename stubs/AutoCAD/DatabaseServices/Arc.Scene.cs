@@ -97,6 +97,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        internal override void WriteGeometry(List<double> numbers, List<string> texts)
+        {
+            Write(numbers, Center);
+            Write(numbers, _Normal);
+            numbers.Add(Radius);
+            numbers.Add(StartAngle);
+            numbers.Add(EndAngle);
+        }
+
+        internal override void ReadGeometry(Queue<double> numbers, Queue<string> texts)
+        {
+            Center = ReadPoint(numbers);
+            _Normal = ReadVector(numbers);
+            Radius = numbers.Dequeue();
+            StartAngle = numbers.Dequeue();
+            EndAngle = numbers.Dequeue();
+        }
+
         /// <summary>Transforms centre, start and end and reads the angles back in the new plane.</summary>
         public override void TransformBy(Matrix3d transform)
         {

@@ -15,6 +15,25 @@ namespace Autodesk.AutoCAD.DatabaseServices
             BlockTableRecord = blockTableRecord;
         }
 
+        internal BlockReference()
+        {
+        }
+
+        /// <summary>The block by name (ids differ between drawings), then the transformation.</summary>
+        internal override void WriteGeometry(List<double> numbers, List<string> texts)
+        {
+            texts.Add(Name);
+            numbers.AddRange(_Transform.ToArray());
+        }
+
+        internal override void ReadGeometry(Queue<double> numbers, Queue<string> texts)
+        {
+            string name = texts.Dequeue();
+            _Transform = new Matrix3d(Take(numbers, 16));
+            var blocks = (BlockTable)Database.Lookup(Database.BlockTableId);
+            BlockTableRecord = blocks[name];
+        }
+
         protected override string DefaultDxfName => "INSERT";
 
         public ObjectId BlockTableRecord { get; set; }

@@ -65,6 +65,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             yield return new Point3d(Center.X + ex, Center.Y + ey, Center.Z + ez);
         }
 
+        internal override void WriteGeometry(List<double> numbers, List<string> texts)
+        {
+            Write(numbers, Center);
+            Write(numbers, _Normal);
+            numbers.Add(Radius);
+        }
+
+        internal override void ReadGeometry(Queue<double> numbers, Queue<string> texts)
+        {
+            Center = ReadPoint(numbers);
+            _Normal = ReadVector(numbers);
+            Radius = numbers.Dequeue();
+        }
+
         public override void TransformBy(Matrix3d transform)
         {
             Vector3d inPlane = _Normal.GetPerpendicularVector().GetNormal();

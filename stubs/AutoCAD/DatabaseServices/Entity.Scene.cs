@@ -111,6 +111,45 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return copy;
         }
 
+        /// <summary>Writes the geometry for a drawing file (numbers and texts, read back in the same order).</summary>
+        internal virtual void WriteGeometry(List<double> numbers, List<string> texts)
+        {
+            numbers.AddRange(_Placement.ToArray());
+        }
+
+        internal virtual void ReadGeometry(Queue<double> numbers, Queue<string> texts)
+        {
+            _Placement = new Matrix3d(Take(numbers, 16));
+        }
+
+        protected static double[] Take(Queue<double> numbers, int count)
+        {
+            var values = new double[count];
+            for (int i = 0; i < count; i++)
+            {
+                values[i] = numbers.Dequeue();
+            }
+            return values;
+        }
+
+        protected static void Write(List<double> numbers, Point3d p)
+        {
+            numbers.Add(p.X);
+            numbers.Add(p.Y);
+            numbers.Add(p.Z);
+        }
+
+        protected static void Write(List<double> numbers, Vector3d v)
+        {
+            numbers.Add(v.X);
+            numbers.Add(v.Y);
+            numbers.Add(v.Z);
+        }
+
+        protected static Point3d ReadPoint(Queue<double> numbers) => new Point3d(Take(numbers, 3));
+
+        protected static Vector3d ReadVector(Queue<double> numbers) => new Vector3d(Take(numbers, 3));
+
         /// <summary>Marks the entity highlighted unless a highlight overrule takes the call.</summary>
         public void Highlight()
         {

@@ -53,6 +53,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
             yield return _End;
         }
 
+        internal override void WriteGeometry(List<double> numbers, List<string> texts)
+        {
+            Write(numbers, _Start);
+            Write(numbers, _End);
+        }
+
+        internal override void ReadGeometry(Queue<double> numbers, Queue<string> texts)
+        {
+            _Start = ReadPoint(numbers);
+            _End = ReadPoint(numbers);
+        }
+
         public override void TransformBy(Matrix3d transform)
         {
             _Start = _Start.TransformBy(transform);

@@ -149,6 +149,32 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        internal override void WriteGeometry(List<double> numbers, List<string> texts)
+        {
+            Write(numbers, _Normal);
+            numbers.Add(Elevation);
+            numbers.Add(_Closed ? 1 : 0);
+            numbers.Add(_Vertices.Count);
+            foreach (PolylineVertex v in _Vertices)
+            {
+                numbers.AddRange(new[] { v.Point.X, v.Point.Y, v.Bulge, v.StartWidth, v.EndWidth });
+            }
+        }
+
+        internal override void ReadGeometry(Queue<double> numbers, Queue<string> texts)
+        {
+            _Normal = ReadVector(numbers);
+            Elevation = numbers.Dequeue();
+            _Closed = numbers.Dequeue() != 0;
+            int n = (int)numbers.Dequeue();
+            _Vertices = new List<PolylineVertex>();
+            for (int i = 0; i < n; i++)
+            {
+                double[] v = Take(numbers, 5);
+                _Vertices.Add(new PolylineVertex { Point = new Point2d(v[0], v[1]), Bulge = v[2], StartWidth = v[3], EndWidth = v[4] });
+            }
+        }
+
         protected override void CopyCollections()
         {
             var copy = new List<PolylineVertex>();
