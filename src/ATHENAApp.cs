@@ -23,6 +23,7 @@ using static Cpl_Net.Main;
 using RalvoNor.Commands;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Exception = System.Exception;
 
 namespace RalvoNor
 {

@@ -36,8 +36,8 @@ namespace RalvoNor.Model.Libs
             Tree.Init(libType);
             _LibType = libType;
             var root = Main.cfgGet("*ATE_XREF*");
-            _XRefData = LObjTreeExt.CreateXRefMap(root);
-            _RefData = LObjTreeExt.CreateRefMap(root);
+            _XRefData = LObjTreeExt.CreateXRefMap<string>(root);
+            _RefData = LObjTreeExt.CreateRefMap<string>(root);
         }
 
         public string[] Leaves(string node)

@@ -93,7 +93,7 @@ namespace RalvoNor.Model.Libs
         private static FileInfo GetCatalogueFile(LibraryType typeFilter)
         {
             var libName = string.Empty;
-            Main.cfgGet("*APPL*", out libName);
+            Main.cfgGet("*APPL*", ref libName);
             var dataGroupDirectory = Main.regRead(libName, "DataGroup");
             dataGroupDirectory = Environment.ExpandEnvironmentVariables(dataGroupDirectory);
 

@@ -351,7 +351,7 @@ namespace RalvoNor.Model.Libs {
       string[] parts = (target.Path + name).Split('\\');
       string newPath = Main.ateRef("FOLDER", parts);
       string[] path = { };
-      Main.atePath(newPath, ref path, false);
+      Main.atePath(newPath, out path, false);
       // A path with fewer than two elements has no folder part below the root, so nothing is
       // created.
       if (path.Length < 2) {

@@ -77,6 +77,9 @@ namespace Cpl_Net
                 case string s:
                     parts.Add(s);
                     return;
+                case Ename e:
+                    parts.Add(e);
+                    return;
                 case System.Collections.IEnumerable list:
                     foreach (object o in list)
                     {

@@ -9,10 +9,10 @@ namespace Cpl_Net
     {
         private static readonly ConditionalWeakTable<Database, DataItem> _Dictionaries = new ConditionalWeakTable<Database, DataItem>();
 
-        /// <summary>The named dictionaries of the active drawing, as a tree.</summary>
+        /// <summary>The named dictionaries of the working drawing, as a tree.</summary>
         internal static DataItem DrawingDictionaries()
         {
-            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
+            Database db = HostApplicationServices.WorkingDatabase;
             return db == null ? new DataItem() : _Dictionaries.GetValue(db, _ => new DataItem());
         }
 

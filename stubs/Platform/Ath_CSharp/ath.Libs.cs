@@ -1,0 +1,13 @@
+// Stands in for the platform's bar functions: whether a bar definition is plain (has no parameters of its own).
+using Cpl_Net;
+
+namespace Ath_CSharp
+{
+    public static partial class ath
+    {
+        public static bool bar_parmp(DtaFilePointer definition)
+        {
+            return definition != null && definition.get("PARM") == null;
+        }
+    }
+}
