@@ -118,9 +118,10 @@ namespace RalvoNor.Commands
                     using (Surface internalBaseSurface = ((ExternalBoundedSurface)face.Surface).BaseSurface)
                     {
                         List<StepId> boundIds = new List<StepId>();
-                        // sameSense is overwritten by every loop, so the face sense below takes
-                        // the value of the last loop that was visited.
+                        // sameSense is overwritten by every loop; the face sense below takes the
+                        // value of the exterior loop.
                         bool sameSense = true;
+                        bool faceSense = true;
                         BaseGeometryKind baseGeometryKind = BaseGeometryKind.Undefined;
                         Vector3d surfaceNormal = new Vector3d(0.0, 0.0, 1.0);
                         Vector3d referenceAxis = new Vector3d(0.0, 0.0, 1.0);
@@ -206,13 +207,14 @@ namespace RalvoNor.Commands
                                     edgeIds.Add(stepId);
                                 }
                             }
+                            if (boundaryLoop.LoopType == LoopType.LoopExterior)
+                                faceSense = sameSense;
                             // A loop that produced no edge ids writes no bound.
                             if (edgeIds.Count > 0)
                                 boundIds.Add(stepExporter.WriteLoopAndFace(face, edgeIds, boundaryLoop.LoopType, sameSense));
                         }
                         ExternalBoundedSurface boundedSurface;
                         Surface surface = (boundedSurface = face.Surface as ExternalBoundedSurface) != null ? boundedSurface.BaseSurface : face.Surface;
-                        bool faceSense = false;
                         StepId basis = (StepId)null;
                         switch (baseGeometryKind)
                         {
@@ -229,7 +231,6 @@ namespace RalvoNor.Commands
                                 basis = stepExporter.WriteTorus(surface as Torus);
                                 break;
                         }
-                        faceSense = sameSense;
                         // Faces on any other surface kind leave basis null and are left out of the
                         // closed shell entirely.
                         if (basis != null)

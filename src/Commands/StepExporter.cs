@@ -1130,7 +1130,7 @@ namespace RalvoNor.Commands
             Write80(sw, productLine);
             productLine = $"{formId}=PRODUCT_DEFINITION_FORMATION('','',{productId});";
             Write80(sw, productLine);
-            productLine = $"{productId}=PRODUCT('xxx','xxx',{mechId});";
+            productLine = $"{productId}=PRODUCT('xxx','xxx','',({mechId}));";
             Write80(sw, productLine);
             productLine = $"{mechId}=MECHANICAL_CONTEXT('',{appContextId},'mechanical');";
             Write80(sw, productLine);

@@ -129,7 +129,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Transaction StartTransaction() => new Transaction(_Database);
 
-        public Transaction StartOpenCloseTransaction() => new Transaction(_Database);
+        public OpenCloseTransaction StartOpenCloseTransaction() => new OpenCloseTransaction(_Database);
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => new Transaction(_Database).GetObject(id, mode);
     }
