@@ -84,7 +84,7 @@ namespace RalvoNor.Model.Ifc
             ifcColor.Green = cplColor.Green / 255.0f;
             ifcColor.Blue = cplColor.Blue / 255.0f;
 
-            return false;
+            return true;
         }
     }
 }

@@ -1,0 +1,26 @@
+// Stands in for the IFC toolkit's IfcBuilding: the building.
+using System.Collections.Generic;
+using Xbim.XbimExtensions;
+using Xbim.Ifc.GeometryResource;
+using Xbim.Ifc.PresentationResource;
+
+namespace Xbim.Ifc
+{
+    public partial class IfcBuilding : IfcSpatialStructureElement
+    {
+        public double? ElevationOfRefHeight { get; set; }
+        public double? ElevationOfTerrain { get; set; }
+        public PersistIfcEntity BuildingAddress { get; set; }
+
+        public override IEnumerable<object> StepAttributes()
+        {
+            foreach (object value in base.StepAttributes())
+            {
+                yield return value;
+            }
+            yield return ElevationOfRefHeight;
+            yield return ElevationOfTerrain;
+            yield return BuildingAddress;
+        }
+    }
+}

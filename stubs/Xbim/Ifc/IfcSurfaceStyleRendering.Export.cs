@@ -1,0 +1,34 @@
+// Stands in for the IFC toolkit's IfcSurfaceStyleRendering: colour and transparency of a surface.
+using System.Collections.Generic;
+using Xbim.XbimExtensions;
+using Xbim.Ifc.GeometryResource;
+using Xbim.Ifc.PresentationResource;
+
+namespace Xbim.Ifc
+{
+    public partial class IfcSurfaceStyleRendering : PersistIfcEntity
+    {
+        public IfcColourRgb SurfaceColour { get; set; }
+        public double? Transparency { get; set; }
+        public PersistIfcEntity DiffuseColour { get; set; }
+        public PersistIfcEntity TransmissionColour { get; set; }
+        public PersistIfcEntity DiffuseTransmissionColour { get; set; }
+        public PersistIfcEntity ReflectionColour { get; set; }
+        public PersistIfcEntity SpecularColour { get; set; }
+        public PersistIfcEntity SpecularHighlight { get; set; }
+        public string ReflectanceMethod { get; set; }
+
+        public override IEnumerable<object> StepAttributes()
+        {
+            yield return SurfaceColour;
+            yield return Transparency;
+            yield return DiffuseColour;
+            yield return TransmissionColour;
+            yield return DiffuseTransmissionColour;
+            yield return ReflectionColour;
+            yield return SpecularColour;
+            yield return SpecularHighlight;
+            yield return ReflectanceMethod == null ? null : new StepEnum(ReflectanceMethod);
+        }
+    }
+}
