@@ -13,7 +13,7 @@ namespace RalvoNor.Commands
     /// Writes one XML file for each valid building project, named prefix_projectname.xml, into
     /// ExportPath.
     /// </summary>
-    internal class ProjectExportCmd : ICommand
+    internal class ProjectExportCmd : CPL.ICommand
     {
         private bool _Active;
 
@@ -73,9 +73,9 @@ namespace RalvoNor.Commands
             foreach (var dict in dictionary)
             {
                 var keyPath = new[] { "BUILD_PROJECT", dict };
-                Ename id;
+                Ename id = null;
                 // Only dictionary entries that resolve to an object id are taken as projects.
-                if (Cpl_Net.Main.dictXRec(out id, keyPath, false))
+                if (Cpl_Net.Main.dictXRec(ref id, keyPath, false))
                 {
                     projects.Add(id);
                 }
