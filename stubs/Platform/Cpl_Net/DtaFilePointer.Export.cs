@@ -1,56 +1,25 @@
-// Stands in for the platform's data pointer: the data tree of a drawing record or object, read and written by keys.
+// Stands in for the platform's data records: lists of texts by key, and sub-trees of a record.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Cpl_Net
 {
-    public partial class DtaFilePointer : IDisposable
+    public partial class DtaFilePointer
     {
-        public const int kRead = 0;
-        public const int kReadWrite = 1;
-
-        private readonly DataItem _Data;
-
-        private DtaFilePointer(DataItem data)
-        {
-            _Data = data;
-        }
-
-        /// <summary>Opens the data of a drawing record or object (by its name) or a data tree.</summary>
-        public static DtaFilePointer open(DtaType type, int mode, object source)
-        {
-            switch (source)
-            {
-                case Ename en:
-                    return new DtaFilePointer(Main.RecordData(en));
-                case DataItem data:
-                    return new DtaFilePointer(data);
-                default:
-                    return new DtaFilePointer(new DataItem());
-            }
-        }
-
-        /// <summary>Opens the data of the object; the last argument names a part of it (none: the whole).</summary>
+        /// <summary>Opens the record of the object; the last argument names a part of it (none: the whole record).</summary>
         public static DtaFilePointer open(DtaType type, int mode, Ename id, object subKey)
         {
-            DtaFilePointer fp = open(type, mode, (object)id);
-            return subKey == null ? fp : new DtaFilePointer(fp._Data.Find(subKey) ?? new DataItem());
+            DtaFilePointer fp = open(type, mode, id);
+            return subKey == null ? fp : new DtaFilePointer(fp._Data.Find(subKey) ?? new DataItem(), mode);
         }
 
-        public static void close(ref DtaFilePointer pointer)
-        {
-            pointer?.Dispose();
-            pointer = null;
-        }
-
+        /// <summary>A copy of the data under the key, or null.</summary>
         public DataItem get(object key) => _Data.get(key);
 
-        public bool get<T>(object key, ref T value) => _Data.get(key, ref value);
-
-        public void set(object key, object value)
+        public void set(object[] key, object value)
         {
-            _Data.set(key, value);
+            set(new DataKey(key), value);
         }
 
         /// <summary>The keys of the entries under the key.</summary>
@@ -70,16 +39,7 @@ namespace Cpl_Net
                 values = (string[])list.Clone();
                 return true;
             }
-            if (node?.Value is IEnumerable<object> objects)
-            {
-                values = objects.Select(o => Convert.ToString(o)).ToArray();
-                return true;
-            }
             return false;
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Ath_CSharp.Models.AthProject
             _Items.Clear();
             DtaFilePointer fp = DtaFilePointer.open(DtaType.NODE, DtaFilePointer.kRead, _Id);
             string name = "";
-            fp.get("NAME", ref name);
+            fp.get(new DataKey("NAME"), ref name);
             Name = name;
             DataItem items = fp.get("ITEMS");
             if (items != null)

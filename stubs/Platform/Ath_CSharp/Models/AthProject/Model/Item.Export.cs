@@ -20,7 +20,8 @@ namespace Ath_CSharp.Models.AthProject.Model
             data.get("TYPE", ref type);
             Name = name;
             Type = type;
-            Entity = data.Find("ENAME")?.Value as Ename;
+            object entity = data.Find("ENAME")?.Value;
+            Entity = entity is Ename e ? e : entity is long l ? new Ename(l) : null;
             Attributes = data.get("ATTR");
             Color = data.get("COLOR");
             DataItem subItems = data.Find("ITEMS");
