@@ -81,8 +81,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private const string _FileHeader = "RALVONOR-DRAWING 1";
 
-        public string Filename { get; private set; } = string.Empty;
-
         /// <summary>Writes the layers and every block with its entities (class, DXF name, layer, colour, geometry), one per line.</summary>
         public void SaveAs(string fileName, DwgVersion version)
         {

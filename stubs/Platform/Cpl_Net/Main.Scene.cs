@@ -1,4 +1,4 @@
-// Stands in for the platform's reading of a record from the drawing's dictionaries and its writing of audited item numbers.
+// Stands in for the platform's writing of audited item numbers to the parts of the drawing.
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
 
@@ -6,18 +6,6 @@ namespace Cpl_Net
 {
     public static partial class Main
     {
-        /// <summary>The object stored at the dictionary path; false when there is none.</summary>
-        public static bool dictXRec(ref Ename ename, string[] path, bool create)
-        {
-            DataItem entry = DrawingDictionaries().Find(path);
-            if (entry == null || entry.Value == null)
-            {
-                return false;
-            }
-            ename = entry.Value is Ename e ? new Ename(e.e0) : new Ename(System.Convert.ToInt64(entry.Value));
-            return true;
-        }
-
         /// <summary>Gives every part of the class and key in the active drawing the item number (POS in its data record).</summary>
         public static void buildAuditOrderSet(string objectClass, string objKey, int itemNumber)
         {

@@ -1,16 +1,12 @@
-// Stands in for the platform's contour vertex: its point and the bulge of the segment that starts there.
+// Stands in for the platform's vertex of a straight segment, and its point by the short name.
 namespace Cpl_Net
 {
     public partial class Vertex
     {
-        public Vertex(Point3d point, double bulge = 0.0)
+        public Vertex(Point3d point) : this(point, null)
         {
-            p1 = point;
-            this.bulge = bulge;
         }
 
-        public Point3d p1;
-
-        public double bulge;
+        public Point3d p1 => Point;
     }
 }

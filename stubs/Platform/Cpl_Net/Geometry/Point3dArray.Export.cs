@@ -1,4 +1,4 @@
-// Stands in for the platform's list of points.
+// Stands in for the platform's growable list of points.
 using System.Collections.Generic;
 
 namespace Cpl_Net
@@ -9,11 +9,16 @@ namespace Cpl_Net
 
         public void append(Point3d point)
         {
-            _Points.Add(new Point3d(point));
+            _Points.Add(point);
         }
 
         public int len() => _Points.Count;
 
-        public Point3d get(int index) => _Points[index];
+        public Point3d getPt(int index) => _Points[index];
+
+        public void setPtAt(int index, Point3d point)
+        {
+            _Points[index] = point;
+        }
     }
 }
