@@ -21,6 +21,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             { "DWGNAME", "Drawing1.dwg" },
             { "CLAYER", "0" },
             { "CMDACTIVE", (short)0 },
+            { "CVPORT", (short)2 },
+            { "DISPLAYVIEWCUBEIN2D", (short)1 },
         };
 
         /// <summary>LISP functions the host knows by name: the plug-in's and the platform's.</summary>
@@ -43,7 +45,11 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static void SetSystemVariable(string name, object value)
         {
             SystemVariableChanging?.Invoke(null, new SystemVariableChangingEventArgs(name));
-            _SystemVariables[name] = value;
+            object current;
+            // A variable keeps its type: a value given as another number type is converted to it.
+            _SystemVariables[name] = _SystemVariables.TryGetValue(name, out current) && current != null && value is IConvertible && !(current is string) && current.GetType() != value.GetType()
+                ? Convert.ChangeType(value, current.GetType(), System.Globalization.CultureInfo.InvariantCulture)
+                : value;
             SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
         }
 

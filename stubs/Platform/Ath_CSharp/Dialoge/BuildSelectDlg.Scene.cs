@@ -1,4 +1,5 @@
-// Stands in for the platform's project selection: the project object is picked in the drawing.
+// Stands in for the platform's project selection: the drawing's projects (BUILD_PROJECT dictionary) are offered by name at the command line.
+using System.Collections.Generic;
 using Autodesk.AutoCAD.EditorInput;
 using Cpl_Net;
 
@@ -7,30 +8,33 @@ namespace Ath_CSharp.Dialoge
     public partial class BuildSelectDlg
     {
         /// <summary>
-        /// The picked project; null on cancel. With projectsOnly, an object whose data record is not of
-        /// TYPE PROJECT is refused (null).
+        /// The chosen project's dictionary entry; null on cancel or when the drawing has no project. With
+        /// defaultFirst, an empty answer takes the first project.
         /// </summary>
-        public static Ename SelectProject(bool projectsOnly)
+        public static Ename SelectProject(bool defaultFirst)
         {
+            List<string> names = Cpl_Net.Main.dictDir(new[] { "BUILD_PROJECT" });
+            if (names.Count == 0)
+            {
+                return null;
+            }
+            var options = new PromptKeywordOptions("\n" + Cpl_Net.Main.msgGet("ATH_BUILD_SELECT", "Projekt wählen") + ": ");
+            foreach (string name in names)
+            {
+                options.Keywords.Add(name);
+            }
+            if (defaultFirst)
+            {
+                options.Keywords.Default = names[0];
+            }
             Editor editor = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
-            PromptEntityResult res = editor.GetEntity(new PromptEntityOptions("\n" + Cpl_Net.Main.msgGet("ATH_BUILD_SELECT", "Projekt wählen") + ": "));
+            PromptResult res = editor.GetKeywords(options);
             if (res.Status != PromptStatus.OK)
             {
                 return null;
             }
-            var project = new Ename(res.ObjectId);
-            if (projectsOnly)
-            {
-                var record = DtaFilePointer.open(DtaType.Entity, DtaFilePointer.kRead, project);
-                string type = null;
-                record.get(new DataKey("TYPE"), ref type);
-                DtaFilePointer.close(ref record);
-                if (type != "PROJECT")
-                {
-                    return null;
-                }
-            }
-            return project;
+            Ename project = null;
+            return Cpl_Net.Main.dictXRec(ref project, new[] { "BUILD_PROJECT", res.StringResult }, false) ? project : null;
         }
     }
 }
