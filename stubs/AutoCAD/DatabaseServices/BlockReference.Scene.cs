@@ -7,11 +7,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public partial class BlockReference : Entity
     {
-        private Matrix3d _Transform = Matrix3d.Identity;
+        private Point3d _Position;
+        private Scale3d _Scale = new Scale3d(1, 1, 1);
+        private double _Rotation;
+        private Vector3d _Normal = Vector3d.ZAxis;
 
         public BlockReference(Point3d position, ObjectId blockTableRecord)
         {
-            _Transform = Matrix3d.Displacement(position.GetAsVector());
+            _Position = position;
             BlockTableRecord = blockTableRecord;
         }
 
@@ -19,17 +22,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
         }
 
-        /// <summary>The block by name (ids differ between drawings), then the transformation.</summary>
+        /// <summary>The block by name (ids differ between drawings), then position, scale, rotation and normal.</summary>
         internal override void WriteGeometry(List<double> numbers, List<string> texts)
         {
             texts.Add(Name);
-            numbers.AddRange(_Transform.ToArray());
+            Write(numbers, _Position);
+            numbers.AddRange(new[] { _Scale.X, _Scale.Y, _Scale.Z, _Rotation });
+            Write(numbers, _Normal);
         }
 
         internal override void ReadGeometry(Queue<double> numbers, Queue<string> texts)
         {
             string name = texts.Dequeue();
-            _Transform = new Matrix3d(Take(numbers, 16));
+            _Position = ReadPoint(numbers);
+            double[] v = Take(numbers, 4);
+            _Scale = new Scale3d(v[0], v[1], v[2]);
+            _Rotation = v[3];
+            _Normal = ReadVector(numbers);
             var blocks = (BlockTable)Database.Lookup(Database.BlockTableId);
             BlockTableRecord = blocks[name];
         }
@@ -40,55 +49,40 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public string Name => (Database.Lookup(BlockTableRecord) as BlockTableRecord)?.Name ?? string.Empty;
 
+        /// <summary>Block coordinates to world: scaled, rotated about the normal, placed at the position.</summary>
         public Matrix3d BlockTransform
         {
-            get { return _Transform; }
-            set { _Transform = value; }
+            get
+            {
+                var scaling = new Matrix3d(new double[] { _Scale.X, 0, 0, 0, 0, _Scale.Y, 0, 0, 0, 0, _Scale.Z, 0, 0, 0, 0, 1 });
+                return Matrix3d.Displacement(_Position.GetAsVector()) * Matrix3d.PlaneToWorld(_Normal) * Matrix3d.Rotation(_Rotation, Vector3d.ZAxis, Point3d.Origin) * scaling;
+            }
         }
 
-        public override Matrix3d Ecs => _Transform;
+        public override Matrix3d Ecs => BlockTransform;
 
         public Point3d Position
         {
-            get { return Point3d.Origin.TransformBy(_Transform); }
-            set { Rebuild(value, ScaleFactors, Rotation); }
+            get { return _Position; }
+            set { _Position = value; }
         }
 
-        /// <summary>The lengths of the transformed axes; a mirroring makes X negative.</summary>
         public Scale3d ScaleFactors
         {
-            get
-            {
-                CoordinateSystem3d cs = _Transform.CoordinateSystem3d;
-                double sx = cs.Xaxis.Length * (_Transform.Determinant() < 0 ? -1 : 1);
-                double sz = new Vector3d(_Transform[0, 2], _Transform[1, 2], _Transform[2, 2]).Length;
-                return new Scale3d(sx, cs.Yaxis.Length, sz);
-            }
-            set { Rebuild(Position, value, Rotation); }
+            get { return _Scale; }
+            set { _Scale = value; }
         }
 
-        /// <summary>The angle of the X axis in the XY plane.</summary>
         public double Rotation
         {
-            get
-            {
-                Vector3d x = _Transform.CoordinateSystem3d.Xaxis;
-                if (_Transform.Determinant() < 0)
-                {
-                    x = -x;
-                }
-                double a = Math.Atan2(x.Y, x.X);
-                return a < 0 ? a + 2 * Math.PI : a;
-            }
-            set { Rebuild(Position, ScaleFactors, value); }
+            get { return _Rotation; }
+            set { _Rotation = value; }
         }
 
-        public Vector3d Normal => _Transform.CoordinateSystem3d.Zaxis.GetNormal();
-
-        private void Rebuild(Point3d position, Scale3d scale, double rotation)
+        public Vector3d Normal
         {
-            var scaling = new Matrix3d(new double[] { scale.X, 0, 0, 0, 0, scale.Y, 0, 0, 0, 0, scale.Z, 0, 0, 0, 0, 1 });
-            _Transform = Matrix3d.Displacement(position.GetAsVector()) * Matrix3d.Rotation(rotation, Vector3d.ZAxis, Point3d.Origin) * scaling;
+            get { return _Normal; }
+            set { _Normal = value.GetNormal(); }
         }
 
         protected override IEnumerable<Point3d> ExtentPoints()
@@ -109,7 +103,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     {
                         continue;
                     }
-                    ext.TransformBy(_Transform);
+                    ext.TransformBy(BlockTransform);
                     any = true;
                     yield return ext.MinPoint;
                     yield return ext.MaxPoint;
@@ -121,9 +115,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        /// <summary>
+        /// Moves, turns and scales the insert with the transformation: the scale grows by its uniform factor and
+        /// a mirroring turns the X scale round; the rotation follows the transformed X axis.
+        /// </summary>
         public override void TransformBy(Matrix3d transform)
         {
-            _Transform = transform * _Transform;
+            Matrix3d after = transform * BlockTransform;
+            double det = transform.Determinant();
+            double f = Math.Pow(Math.Abs(det), 1.0 / 3.0);
+            _Scale = new Scale3d(_Scale.X * f * (det < 0 ? -1 : 1), _Scale.Y * f, _Scale.Z * f);
+            _Position = Point3d.Origin.TransformBy(after);
+            _Normal = _Normal.TransformBy(transform).GetNormal();
+            Vector3d x = after.CoordinateSystem3d.Xaxis / _Scale.X;
+            Vector3d inPlane = x.TransformBy(Matrix3d.WorldToPlane(_Normal));
+            double a = Math.Atan2(inPlane.Y, inPlane.X);
+            _Rotation = a < 0 ? a + 2 * Math.PI : a;
         }
     }
 }
