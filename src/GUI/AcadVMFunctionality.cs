@@ -159,7 +159,7 @@ namespace RalvoNor.GUI
 
             attMgr.att_set(isHatch2 ? "IS_HATCH2" : "IS_HATCH", hatchIndex);
 
-            Main.cfgSet("*ATH_OBJ_HATCH*", hatchIndex);
+            Main.cfgSet(new object[] { "*ATH_OBJ_HATCH*", isHatch2 ? "IS_HATCH2" : "IS_HATCH" }, hatchIndex);
 
             // Straight after EditHatchSettings the hatch data is already initialised, so the init
             // is skipped once and the flag is cleared for the next call.
@@ -289,7 +289,7 @@ namespace RalvoNor.GUI
 
             attMgr.att_set("IS_LAY", layerIndex);
 
-            Main.cfgSet("*ATH_OBJ_LAY*", layerIndex);
+            Main.cfgSet(new object[] { "*ATH_OBJ_LAY*", "IS_LAY" }, layerIndex);
 
             DataItem dd = attMgr.gen_from_cfg();
             if (dd != null)

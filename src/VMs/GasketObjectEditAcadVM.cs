@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using Ath_CSharp;
 using Ath_CSharp.Data;
 using RalvoNor.Model.Libs;
@@ -24,6 +25,20 @@ namespace RalvoNor.VMs
     {
         readonly List<Tuple<FormType, string>> _FormTypes;
         readonly List<Tuple<LayerHatchType, string>> _LayerHatchTypes;
+
+        internal GasketObjectEditAcadVM(AthGasketDefinition definition)
+            : base(definition, new AcadVMFunctionality("DICHT"))
+        {
+            _FormTypes = new List<Tuple<FormType, string>>();
+            foreach (FormType t in Enum.GetValues(typeof(FormType)))
+                _FormTypes.Add(Tuple.Create(t, t.ToString()));
+            _LayerHatchTypes = new List<Tuple<LayerHatchType, string>>
+            {
+                Tuple.Create(LayerHatchType.SYSTEM, LayerHatchType.SYSTEM.ToString()),
+                Tuple.Create(LayerHatchType.MATERIAL, LayerHatchType.MATERIAL.ToString()),
+                Tuple.Create(LayerHatchType.PROJECT, LayerHatchType.PROJECT.ToString())
+            };
+        }
 
         #region BaseVM
         protected override void NotifyAll()

@@ -24,6 +24,23 @@ namespace RalvoNor.VMs
         readonly List<Tuple<LayerHatchType, string>> _LayerHatchTypes;
         readonly List<Tuple<ConstructionType, string>> _ConstructionTypes;
 
+        internal InsulationObjectEditAcadVM(AthInsulationDefinition definition)
+            : base(definition, new AcadVMFunctionality("DM"))
+        {
+            _FormTypes = new List<Tuple<FormType, string>>();
+            foreach (FormType t in Enum.GetValues(typeof(FormType)))
+                _FormTypes.Add(Tuple.Create(t, t.ToString()));
+            _LayerHatchTypes = new List<Tuple<LayerHatchType, string>>
+            {
+                Tuple.Create(LayerHatchType.SYSTEM, LayerHatchType.SYSTEM.ToString()),
+                Tuple.Create(LayerHatchType.MATERIAL, LayerHatchType.MATERIAL.ToString()),
+                Tuple.Create(LayerHatchType.PROJECT, LayerHatchType.PROJECT.ToString())
+            };
+            _ConstructionTypes = new List<Tuple<ConstructionType, string>>();
+            foreach (ConstructionType t in Enum.GetValues(typeof(ConstructionType)))
+                _ConstructionTypes.Add(Tuple.Create(t, t.ToString()));
+        }
+
         #region Insulation
 
         AthInsulationDefinition DataObject

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using Ath_CSharp;
 using Ath_CSharp.Data;
 using RalvoNor.Model.Libs;
@@ -25,6 +26,23 @@ namespace RalvoNor.VMs
         readonly List<Tuple<FormType, string>> _FormTypes;
         readonly List<Tuple<LayerHatchType, string>> _LayerHatchTypes;
         readonly List<Tuple<MembraneType, string>> _MembraneTypes;
+
+        internal MembraneObjectEditAcadVM(AthMembraneDefinition definition)
+            : base(definition, new AcadVMFunctionality("FOLIE"))
+        {
+            _FormTypes = new List<Tuple<FormType, string>>();
+            foreach (FormType t in Enum.GetValues(typeof(FormType)))
+                _FormTypes.Add(Tuple.Create(t, t.ToString()));
+            _LayerHatchTypes = new List<Tuple<LayerHatchType, string>>
+            {
+                Tuple.Create(LayerHatchType.SYSTEM, LayerHatchType.SYSTEM.ToString()),
+                Tuple.Create(LayerHatchType.MATERIAL, LayerHatchType.MATERIAL.ToString()),
+                Tuple.Create(LayerHatchType.PROJECT, LayerHatchType.PROJECT.ToString())
+            };
+            _MembraneTypes = new List<Tuple<MembraneType, string>>();
+            foreach (MembraneType t in Enum.GetValues(typeof(MembraneType)))
+                _MembraneTypes.Add(Tuple.Create(t, t.ToString()));
+        }
 
         #region BaseVM
         protected override void NotifyAll()

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using PText = PLATIUM.ViewModels.Core.Text;
+using Main = Cpl_Net.Main;
 
 namespace RalvoNor.VMs
 {
@@ -17,6 +18,17 @@ namespace RalvoNor.VMs
     /// </summary>
     internal class SealObjectEditAcadVM : SealObjectEditVM
     {
+        internal SealObjectEditAcadVM(AthSealDefinition definition)
+            : base(definition, new RalvoNor.GUI.AcadVMFunctionality(@"SILIKON"))
+        {
+            _LayerHatchTypes = new List<Tuple<LayerHatchType, string>>
+            {
+                Tuple.Create(LayerHatchType.SYSTEM, LayerHatchType.SYSTEM.ToString()),
+                Tuple.Create(LayerHatchType.MATERIAL, LayerHatchType.MATERIAL.ToString()),
+                Tuple.Create(LayerHatchType.PROJECT, LayerHatchType.PROJECT.ToString())
+            };
+        }
+
         #region Overrides of EditObjectVM
 
         protected override void NotifyAll()
@@ -171,7 +183,7 @@ namespace RalvoNor.VMs
                     DataObject.HatchType = value;
                     // Keeps the platform hatch settings in step with the chosen type without
                     // opening the dialog; the second argument marks the second hatch.
-                    PlatformFunctionality.EditHatchSettingsWithoutDlg(value);
+                    PlatformFunctionality.EditHatchSettingsWithoutDlg(value, false);
 
                     UpdatePreview();
                     NotifyPropertyChanged(@"HatchType");

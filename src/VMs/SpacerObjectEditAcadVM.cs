@@ -1,7 +1,6 @@
 using Ath_CSharp.Data;
 using RalvoNor.Model;
 using RalvoNor.Model.Libs;
-using RalvoNor.Moduls;
 using RalvoNor.Properties;
 using Cpl_Net.Automation;
 using PLATIUM.Model.Interfaces;
@@ -33,6 +32,18 @@ namespace RalvoNor.VMs
 		#endregion Member
 
 		#region Methods
+
+		internal SpacerObjectEditAcadVM ( AthSpacerDefinition definition )
+			: base( definition, new GUI.AcadVMFunctionality( "KLOTZ" ) ) {
+			_FormTypes = new List<Tuple<FormType, string>>();
+			foreach ( FormType t in Enum.GetValues( typeof( FormType ) ) )
+				_FormTypes.Add( Tuple.Create( t, t.ToString() ) );
+			_LayerHatchTypes = new List<Tuple<LayerHatchType, string>> {
+				Tuple.Create( LayerHatchType.SYSTEM, LayerHatchType.SYSTEM.ToString() ),
+				Tuple.Create( LayerHatchType.MATERIAL, LayerHatchType.MATERIAL.ToString() ),
+				Tuple.Create( LayerHatchType.PROJECT, LayerHatchType.PROJECT.ToString() )
+			};
+		}
 
 		protected override void NotifyAll () {
 			base.NotifyAll();
