@@ -49,12 +49,25 @@ namespace Ath_CSharp.Data
             return gen;
         }
 
+        /// <summary>The platform's types that load here (the views need WPF, which may be missing).</summary>
+        private static Type[] LoadableTypes()
+        {
+            try
+            {
+                return typeof(DefinitionObject).Assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                return e.Types;
+            }
+        }
+
         private static DefinitionObject CreateDefinition(string objType)
         {
             if (_DefinitionTypes == null)
             {
-                _DefinitionTypes = typeof(DefinitionObject).Assembly.GetTypes()
-                    .Where(t => typeof(DefinitionObject).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+                _DefinitionTypes = LoadableTypes()
+                    .Where(t => t != null && typeof(DefinitionObject).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
                     .Select(t => (DefinitionObject)Activator.CreateInstance(t))
                     .Where(d => d.ObjType != null)
                     .GroupBy(d => d.ObjType)
