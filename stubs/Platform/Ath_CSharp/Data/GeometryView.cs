@@ -1,5 +1,5 @@
-// Stands in for the platform's geometry views.
-namespace PLATIUM.Model.Data.Objects
+// Stands in for the platform's view a definition's geometry is shown from.
+namespace Ath_CSharp.Data
 {
     public enum GeometryView
     {

@@ -1,4 +1,4 @@
-// Stands in for the platform's interface of a preview maker for definition objects.
+// Stands in for the platform's interface of a preview maker for the object editors.
 using Cpl_Net;
 using PLATIUM.Model.Data.Objects;
 using PLATIUM.ViewModels.GdxFolder;
