@@ -1,3 +1,4 @@
+using CPL;
 using Cpl_Net;
 using PLATIUM.ViewModels.Core;
 using PLATIUM.ViewModels.CommandVMs.NormProfileVMs;
@@ -29,7 +30,7 @@ namespace RalvoNor.Commands
             this._Active = true;
 
             string countryCode = "";
-            Main.cfgGet("_COUNTRY", out countryCode);
+            Main.cfgGet("_COUNTRY", ref countryCode);
 
             // The window is cached like in ParametricProfileCmd and rebuilt only when the country
             // code changes.
@@ -51,7 +52,7 @@ namespace RalvoNor.Commands
         private class CreateNormBarAcadVM : CreateNormBarVM
         {
             internal CreateNormBarAcadVM(IApplication app)
-                : base(app, null, app.CurrentObject.Source)
+                : base(app, null, app.CurrentObject?.Source)
             {
 
             }

@@ -1,4 +1,5 @@
 using Ath_CSharp.Models.AthProject;
+using CPL;
 using Cpl_Net;
 using PLATIUM.Model;
 using PLATIUM.Model.Application;
@@ -30,7 +31,7 @@ namespace RalvoNor.Commands
             this._Active = true;
 
             string countryCode = "";
-            Main.cfgGet("_COUNTRY", out countryCode);
+            Main.cfgGet("_COUNTRY", ref countryCode);
 
             var app = new MyApp();
 
