@@ -40,6 +40,15 @@ namespace RalvoNor.VMs
         private static readonly Message _MessageResetDefinition = new Message("ATH_BAR_EDIT_STD_136", "Zurücksetzen");
         private static readonly Message _MessageCancel = new Message("DLG_002", "Abbrechen");
 
+        /// <summary>
+        /// Asks what to do with a definition this editor cannot handle: Yes hands it to the extended dialog, No resets
+        /// the definition, Cancel keeps the current one.
+        /// </summary>
+        internal static MessageBoxResult ExtendedMessageBox()
+        {
+            return PLATIUM.Views.Controls.GeneralMessageBoxHelper.ShowMessageBox(_MessageExtendedDialog, _MessageExtendedDialog, _MessageResetDefinition, _MessageCancel);
+        }
+
         #endregion
 
         #region Fields

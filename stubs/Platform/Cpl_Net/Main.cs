@@ -11,6 +11,7 @@ namespace Cpl_Net
         kInch = 1,
         kFeet = 2,
         kMillimeter = 4,
+        wMillimeter = 4,
         kCentimeter = 5,
         kMeter = 6,
     }
@@ -160,12 +161,9 @@ namespace Cpl_Net
             _Stack.Push(handle);
         }
 
-        public static void stackPop()
+        public static IntPtr stackPop()
         {
-            if (_Stack.Count > 0)
-            {
-                _Stack.Pop();
-            }
+            return _Stack.Count > 0 ? _Stack.Pop() : IntPtr.Zero;
         }
 
         public static IntPtr stackPeek()

@@ -1,0 +1,103 @@
+// Stands in for the platform's engine dialogs of the bar editors (their work on the edit objects and definitions, without the dialog).
+using System;
+using Cpl_Net;
+
+namespace Ath_Net
+{
+    public static partial class LspDlg
+    {
+        private static Ename EditObject(string type)
+        {
+            Ename id = new Ename();
+            Main.editObj(ref id, type, true);
+            return id;
+        }
+
+        /// <summary>Loads the stored definition into the edit object of the type.</summary>
+        public static bool ObjRestoreDirect(string type, Ename definitionId)
+        {
+            if (Ename.isNullOrEmpty(definitionId))
+            {
+                return false;
+            }
+            DataItem data = ObjectStore.Data(definitionId).Clone();
+            data.set(new object[] { "", "OBJ" }, definitionId);
+            data.set(new object[] { "", "EDITED" }, false);
+            ObjectStore.Replace(EditObject(type), data);
+            return true;
+        }
+
+        /// <summary>Saves the edit object into the definition it came from; false when it has none.</summary>
+        public static bool ObjSaveMute(string type, IntPtr parent)
+        {
+            Ename edit = EditObject(type);
+            Ename definitionId = null;
+            if (!ObjectStore.Data(edit).get(new object[] { "", "OBJ" }, ref definitionId) || Ename.isNullOrEmpty(definitionId))
+            {
+                return false;
+            }
+            Store(edit, definitionId);
+            return true;
+        }
+
+        /// <summary>Saves the edit object as a new definition, which it then belongs to.</summary>
+        public static bool ObjSaveAs(string type, long parent)
+        {
+            Ename edit = EditObject(type);
+            Ename definitionId = ObjectStore.Create(new DataItem());
+            Store(edit, definitionId);
+            return true;
+        }
+
+        private static void Store(Ename edit, Ename definitionId)
+        {
+            DataItem data = ObjectStore.Data(edit);
+            data.set(new object[] { "", "OBJ" }, definitionId);
+            data.set(new object[] { "", "EDITED" }, false);
+            DataItem stored = data.Clone();
+            stored.remove("");
+            ObjectStore.Replace(definitionId, stored);
+        }
+
+        /// <summary>The engine's bar editor: edits the BAR edit object (there must be one).</summary>
+        public static bool BarEdit(bool modal, long parent)
+        {
+            Ename edit = new Ename();
+            return Main.editObj(ref edit, "BAR") && ObjectStore.HasData(edit);
+        }
+
+        /// <summary>The parameters of the bar definition (its PARM entries), or null without any.</summary>
+        public static DataItem BarParm(Ename barDefinition, IntPtr parent)
+        {
+            return ObjectStore.Data(barDefinition).get("PARM");
+        }
+
+        /// <summary>Gives the part of the BAR edit object a notch machining; false without the part.</summary>
+        public static bool BarEditNotch(string partKey, IntPtr parent) => SetMachining(partKey, "NOTCH");
+
+        /// <summary>Gives the part of the BAR edit object a cut line machining; false without the part.</summary>
+        public static bool BarEditCutline(string partKey, IntPtr parent) => SetMachining(partKey, "CUTLINE");
+
+        private static bool SetMachining(string partKey, string machining)
+        {
+            DataItem part = ObjectStore.Data(EditObject("BAR")).Find(new object[] { "BT", partKey });
+            if (part == null)
+            {
+                return false;
+            }
+            part.set("LAV", machining);
+            return true;
+        }
+    }
+
+    /// <summary>Bar services of the engine.</summary>
+    public static partial class ath
+    {
+        /// <summary>Whether the bar definition has parameters.</summary>
+        public static bool bar_parmp(DtaFilePointer definition)
+        {
+            DataItem parm = definition.get(new DataKey("PARM"));
+            return parm != null && !parm.isEmpty();
+        }
+    }
+}
