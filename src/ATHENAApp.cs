@@ -88,6 +88,7 @@ namespace RalvoNor
             if (doc != null)
             {
                 doc.CommandEnded += OnCommandEnded;
+                RegisterExecuteCommand();
             }
             RegisterQuiescentStateEventHandler(doc);
         }
@@ -209,6 +210,7 @@ namespace RalvoNor
             {
                 UpdateSettings();
                 e.Document.CommandEnded += OnCommandEnded;
+                RegisterExecuteCommand();
             }
         }
 

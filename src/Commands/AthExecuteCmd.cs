@@ -31,9 +31,8 @@ namespace RalvoNor.Commands
 
             Array.Copy(utf8Bytes, 0, bomBytes, 3, utf8Bytes.Length);
 
-            // When the bytes are decoded again, UTF-8 GetString keeps the BOM, so the result
-            // starts with U+FEFF.
-            return System.Text.Encoding.UTF8.GetString(bomBytes);
+            // UTF-8 GetString keeps a BOM as U+FEFF, so it is trimmed from the decoded text.
+            return System.Text.Encoding.UTF8.GetString(bomBytes).TrimStart('\uFEFF');
         }
 
 

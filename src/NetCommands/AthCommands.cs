@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.LayerManagement;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -16,7 +15,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Cpl_Net;
 using CPL;
 
-using AdUiPalettes;
 
 using PLATIUM.Views.Extensions;
 
@@ -52,6 +50,7 @@ namespace NetCommands {
 		const int RTNORM = 5100;                  /* glob: reset RTERROR */
 
 		ICommand _AthPathsCmd = null;
+		AthExecuteCmd _AthExecuteCmd = null;
 
         readonly BarDefEditorCmd _BarDefEditorCmd;
 
@@ -527,6 +526,28 @@ namespace NetCommands {
             }
 
             return _AthPathsCmd.Run(null);
+        }
+
+        /// <summary>
+        /// The function behind the command ath_execute: the typed string names a LISP file (as given or on
+        /// the search path), whose bytes are run, or else is LISP text itself.
+        /// </summary>
+        [LispFunction("ath_execute")]
+        public int adsAthExecute(ResultBuffer lispArgs)
+        {
+            string text;
+            if (!GetParam(lispArgs, 0, out text)) return 0;
+
+            if (_AthExecuteCmd == null)
+            {
+                _AthExecuteCmd = new AthExecuteCmd();
+            }
+
+            string lispFile = AthExecuteCmd.FindFile(text);
+            _AthExecuteCmd.LispBytes = lispFile != null ? System.IO.File.ReadAllBytes(lispFile) : null;
+            _AthExecuteCmd.LispText = text;
+
+            return _AthExecuteCmd.Run(null);
         }
 
 		[LispFunction("ath_banister_dial")]
