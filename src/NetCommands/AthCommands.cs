@@ -150,13 +150,12 @@ namespace NetCommands {
         }
         private static bool RB_ISNUM(TypedValue arg)
         {
-            // Integers count as numbers here, but RB_NUM unboxes straight to double, so it only
-            // succeeds for RTREAL values.
+            // Integers count as numbers here, so RB_NUM converts rather than unboxes.
             return (arg.TypeCode == RTREAL || RB_ISINT(arg));
         }
         private static double RB_NUM(TypedValue arg)
         {
-            return (double)arg.Value;
+            return Convert.ToDouble(arg.Value);
         }
         private TypedValue acedRetT()
         {

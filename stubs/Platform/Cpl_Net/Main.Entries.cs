@@ -32,8 +32,13 @@ namespace Cpl_Net
             {
                 lines.AddRange(panels.Where(p => p != null && !p.isNull()).Select(p => "PANEL " + p.e0.ToString("x")));
             }
-            folder = folder.Replace('\\', Path.DirectorySeparatorChar);
-            Directory.CreateDirectory(folder.Length == 0 ? "." : folder);
+            // The folder is stored with a trailing backslash; a bare one means the current folder.
+            folder = folder.Replace('\\', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
+            if (folder.Length == 0)
+            {
+                folder = ".";
+            }
+            Directory.CreateDirectory(folder);
             File.WriteAllLines(Path.Combine(folder, PanelOverviewFile), lines);
         }
     }
