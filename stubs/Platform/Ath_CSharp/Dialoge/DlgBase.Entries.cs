@@ -21,6 +21,7 @@ namespace Ath_CSharp.Dialoge
 
         private readonly Button _OkButton;
         private readonly Button _CancelButton;
+        /// <summary>The window the dialog was opened over (0: none).</summary>
         private readonly long _HWndParent;
 
         public DlgBase() : this(null, 0)
@@ -50,9 +51,6 @@ namespace Ath_CSharp.Dialoge
             AcceptButton = _OkButton;
             CancelButton = _CancelButton;
         }
-
-        /// <summary>The window the dialog was opened over (0: none).</summary>
-        public long HWndParent => _HWndParent;
 
         /// <summary>Called when the dialog ends with the given result, before it closes.</summary>
         protected virtual void OnResult(int result)
