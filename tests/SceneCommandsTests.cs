@@ -18,7 +18,7 @@ namespace Tests
     {
         private static AuxiliaryConstrACADVM ShownVM() => new AuxiliaryConstrACADVM { WindowHandle = new IntPtr(1) };
 
-        private static double[] Xyz(Vertex v) => new[] { v.p1.x, v.p1.y, v.p1.z };
+        private static double[] Xyz(Cpl_Net.Point3d p) => new[] { p.x, p.y, p.z };
 
         [Fact]
         public void BaselineStartsAtTheOriginAndItsSideIsAskedAgainWhenOnTheLine()
@@ -31,9 +31,9 @@ namespace Tests
             Tuple<VertexArray, Orientation> baseline = ShownVM().GetBaseline();
 
             Assert.Equal(Orientation.Right, baseline.Item2);
-            Assert.Equal(3, baseline.Item1.len());
-            Assert.Equal(new[] { 0.0, 0.0, 0.0 }, Xyz(baseline.Item1.getVertex(0)));
-            Assert.Equal(new[] { 10.0, 10.0, 0.0 }, Xyz(baseline.Item1.getVertex(2)));
+            Assert.Equal(2, baseline.Item1.len());
+            Assert.Equal(new[] { 0.0, 0.0, 0.0 }, Xyz(baseline.Item1.getVertex(0).p1));
+            Assert.Equal(new[] { 10.0, 10.0, 0.0 }, Xyz(baseline.Item1.getVertex(1).p2));
             Assert.Empty(Editor.Answers);
         }
 

@@ -7,18 +7,16 @@ using System.Collections.Generic;
 namespace RalvoNor.Model.Scene
 {
     /// <summary>
-    /// Draws an auxiliary construction as lines in the model space of the active drawing, one line per
-    /// segment of the contour (closing segment included for a closed contour). The lines are created
-    /// in the open top transaction, so aborting it removes them again.
+    /// Draws an auxiliary construction in the model space of the active drawing, one line (or arc, for a
+    /// bulged segment) per segment of the contour. The entities are created in the open top transaction,
+    /// so aborting it removes them again.
     /// </summary>
     public static class AuxiliaryConstructionBuilder
     {
         public static Ename[] run(VertexArray vertices)
         {
             List<Ename> created = new List<Ename>();
-            int count = vertices.len();
-            int segments = vertices.closed ? count : count - 1;
-            if (count < 2)
+            if (vertices == null || vertices.len() == 0)
                 return created.ToArray();
 
             Database db = Application.DocumentManager.MdiActiveDocument.Database;
@@ -27,14 +25,25 @@ namespace RalvoNor.Model.Scene
             if (own)
                 tr = db.TransactionManager.StartTransaction();
             BlockTableRecord space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
-            for (int i = 0; i < segments; i++)
+            for (int i = 0; i < vertices.len(); i++)
             {
-                Cpl_Net.Point3d a = vertices.getVertex(i).p1;
-                Cpl_Net.Point3d b = vertices.getVertex((i + 1) % count).p1;
-                Line line = new Line(new Autodesk.AutoCAD.Geometry.Point3d(a.x, a.y, a.z), new Autodesk.AutoCAD.Geometry.Point3d(b.x, b.y, b.z));
-                space.AppendEntity(line);
-                tr.AddNewlyCreatedDBObject(line, true);
-                created.Add(ACADScene.ToEname(line.ObjectId));
+                Vertex v = vertices.getVertex(i);
+                Entity segment;
+                if (v.bulg == 0.0)
+                {
+                    segment = new Line(ToPoint(v.p1), ToPoint(v.p2));
+                }
+                else
+                {
+                    // A positive bulge turns counter-clockwise from p1 to p2, a negative one clockwise.
+                    Cpl_Net.Point3d c = v.center();
+                    double a1 = System.Math.Atan2(v.p1.y - c.y, v.p1.x - c.x);
+                    double a2 = System.Math.Atan2(v.p2.y - c.y, v.p2.x - c.x);
+                    segment = v.bulg > 0 ? new Arc(ToPoint(c), v.radius(), a1, a2) : new Arc(ToPoint(c), v.radius(), a2, a1);
+                }
+                space.AppendEntity(segment);
+                tr.AddNewlyCreatedDBObject(segment, true);
+                created.Add(ACADScene.ToEname(segment.ObjectId));
             }
             if (own)
             {
@@ -42,6 +51,11 @@ namespace RalvoNor.Model.Scene
                 tr.Dispose();
             }
             return created.ToArray();
+        }
+
+        static Autodesk.AutoCAD.Geometry.Point3d ToPoint(Cpl_Net.Point3d p)
+        {
+            return new Autodesk.AutoCAD.Geometry.Point3d(p.x, p.y, p.z);
         }
     }
 }

@@ -1,9 +1,11 @@
-// Stands in for the platform's input categories (what an empty answer stands for).
+// Stands in for the platform's kinds of prompt of an interactive transformation (placing is the translating prompt).
 namespace Cpl_Net
 {
     public enum Category
     {
+        Translate = 0,
         Place = 0,
-        Translate = 1,
+        Rotate = 1,
+        Reflect = 2,
     }
 }

@@ -35,9 +35,10 @@ namespace Cpl_Net
         {
             if (node.Value is VertexArray vl)
             {
-                foreach (Vertex v in vl.Vertices)
+                for (int k = 0; k < 2 * vl.len(); k++)
                 {
-                    double[] p = { v.Point.x, v.Point.y, v.Point.z };
+                    Point3d q = k % 2 == 0 ? vl.getVertex(k / 2).p1 : vl.getVertex(k / 2).p2;
+                    double[] p = { q.x, q.y, q.z };
                     if (min == null)
                     {
                         min = (double[])p.Clone();

@@ -1,10 +1,8 @@
-// Stands in for the platform's options of an interactive transformation, set fluently.
+// Stands in for the platform's further options of an interactive transformation (3D input, highlighting, empty answers), set fluently.
 namespace Cpl_Net
 {
     public partial class TransformationOptions
     {
-        public bool HasInitialFocus { get; private set; }
-
         public bool Allows3dCoordinates { get; private set; }
 
         public bool HighlightsDraggedEntity { get; private set; } = true;
@@ -12,11 +10,7 @@ namespace Cpl_Net
         /// <summary>The category an empty answer is taken as; null when an empty answer cancels.</summary>
         public Category? NullResponse { get; private set; }
 
-        public TransformationOptions InitialFocus(bool value = true)
-        {
-            HasInitialFocus = value;
-            return this;
-        }
+        public TransformationOptions InitialFocus() => InitialFocus(true);
 
         public TransformationOptions Allow3dCoordinates(bool value = true)
         {

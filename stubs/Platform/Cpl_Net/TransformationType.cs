@@ -1,16 +1,17 @@
-// Stands in for the platform's kinds of interactive transformation; the spellings of one kind share its value.
+// Stands in for the platform's kinds of interactive transformation (all spellings the callers use name one kind).
 namespace Cpl_Net
 {
     public enum TransformationType
     {
-        kMove = 0,
         translation = 0,
         Translation = 0,
+        kMove = 0,
         Place = 0,
-        kRotation = 1,
         rotation = 1,
         Rotation = 1,
+        kRotation = 1,
         Rotate = 1,
         reflection = 2,
+        Reflection = 2,
     }
 }

@@ -15,34 +15,38 @@ namespace Ath_CSharp.VMs.Ath_K3DForm
         public Radians Slope { get; set; } = new Radians(0.0);
 
         /// <summary>
-        /// The closed outline: the baseline, then the same points moved sideways by the width (to the side
-        /// chosen) and up by width times the slope's tangent, back to the start. Null without a baseline.
+        /// The closed outline as segments: along the baseline, across by the width to the side chosen (rising by
+        /// width times the slope's tangent), back along the offset line and across to the start. Null without a baseline.
         /// </summary>
         public VertexArray GetGeometry()
         {
-            if (Baseline == null || Baseline.len() < 2)
+            if (Baseline == null || Baseline.len() < 1)
             {
                 return null;
             }
-            int n = Baseline.len();
-            var outline = new VertexArray { closed = true };
-            var offsets = new Point3d[n];
-            double sign = Side == Orientation.Left ? -1.0 : 1.0;
-            double rise = Width * Math.Tan(Slope.Value);
-            for (int i = 0; i < n; i++)
+            var points = new System.Collections.Generic.List<Point3d>();
+            for (int i = 0; i < Baseline.len(); i++)
             {
-                Point3d p = Baseline.getVertex(i).p1;
-                Point3d a = Baseline.getVertex(i < n - 1 ? i : i - 1).p1;
-                Point3d b = Baseline.getVertex(i < n - 1 ? i + 1 : i).p1;
-                Vector3d normal = b.subtract(a).multiply(Vector3d.kZAxis).normalize();
-                offsets[i] = p.add(normal.scale(sign * Width)).add(Vector3d.kZAxis.scale(rise));
-                outline.append(new Vertex(new Point3d(p)));
+                points.Add(Baseline.getVertex(i).p1);
             }
+            points.Add(Baseline.getVertex(Baseline.len() - 1).p2);
+            int n = points.Count;
+            double sign = Side == Orientation.Left ? -1.0 : 1.0;
+            Vector3d rise = Vector3d.kZAxis.scale(Width * Math.Tan(Slope.Value));
+            var outline = new System.Collections.Generic.List<Point3d>(points);
             for (int i = n - 1; i >= 0; i--)
             {
-                outline.append(new Vertex(offsets[i]));
+                Point3d a = points[i < n - 1 ? i : i - 1];
+                Point3d b = points[i < n - 1 ? i + 1 : i];
+                Vector3d normal = b.subtract(a).multiply(Vector3d.kZAxis).normalize();
+                outline.Add(points[i].add(normal.scale(sign * Width)).add(rise));
             }
-            return outline;
+            var geometry = new VertexArray();
+            for (int i = 0; i < outline.Count; i++)
+            {
+                geometry.append(new Vertex(outline[i], outline[(i + 1) % outline.Count]));
+            }
+            return geometry;
         }
     }
 }
