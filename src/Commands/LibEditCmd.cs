@@ -35,8 +35,8 @@ namespace RalvoNor.Commands
 
             LibraryFactory libFactory = LibraryFactory.Create(LibraryType.ALL);
 
-            // Reads libraries of every type and source; the edit dialog has no type filter.
-            LibEditVM viewModel = new LibEditVM(libFactory.Create(LibSourceType.ALL), libFactory, 
+            // Opens on the current drawing's library of every type; the edit dialog has no type filter.
+            LibEditVM viewModel = new LibEditVM(libFactory.Create(LibSourceType.CurrentDwg), libFactory, 
                 _LibLoadCmd, new LibObjectPreviewFactory(), new LibObjectTest());
 
             viewModel.HelpTopic = helpTopic;

@@ -60,7 +60,7 @@ namespace RalvoNor.Commands
             // backslash gives no empty trailing segment; a path of "A\B\" is stored as { "A", "B"
             // }.
             var arrPath = fullPath.Substring(0, fullPath.Length - 1).Split('\\');
-            Cpl_Net.Main.cfgSet(new[] { "*SAVE*", "Folder" }, arrPath);
+            Cpl_Net.Main.cfgSet(new[] { "*SAVE*", "FOLDER" }, arrPath);
             // SOURCE_MODE is cleared on every save.
             Cpl_Net.Main.cfgSet(new[] { "*SAVE*", "SOURCE_MODE" }, null);
 
@@ -98,7 +98,7 @@ namespace RalvoNor.Commands
         private ILibObjectPreviewFactory CreatePreviewFactory()
         {
             Cpl_Net.Ename ename = null;
-            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, out ename);
+            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, ref ename);
 
             // Without an object being edited, the preview factory is built without an entity.
             if (Cpl_Net.Ename.isNullOrEmpty(ename))
@@ -110,7 +110,7 @@ namespace RalvoNor.Commands
         private LibraryFolder GetLastSelectedFolder(Library library)
         {
             string[] arrTemp = null;
-            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "FOLDER" }, out arrTemp);
+            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "FOLDER" }, ref arrTemp);
 
             if (arrTemp == null)
                 return null;
@@ -126,7 +126,7 @@ namespace RalvoNor.Commands
         private LibObjectDefinition GetPreSelection(Library library)
         {
             Cpl_Net.Ename originalDefinition = null;
-            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, out originalDefinition);
+            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, ref originalDefinition);
 
             // Preselection only applies when an existing object is being edited and its data links
             // to an "OBJ" entity.
@@ -137,7 +137,7 @@ namespace RalvoNor.Commands
             using (var pointer = Cpl_Net.DtaFilePointer.open(Cpl_Net.DtaType.Ename, Cpl_Net.DtaFilePointer.kReadWrite, originalDefinition))
             {
                 Cpl_Net.Ename fileEname = null;
-                pointer.get(new[] { "", "OBJ" }, out fileEname);
+                pointer.get(new[] { "", "OBJ" }, ref fileEname);
 
                 if (Cpl_Net.Ename.isNullOrEmpty(fileEname))
                     return null;
@@ -158,7 +158,7 @@ namespace RalvoNor.Commands
         {
             var type = ReadObjectType();
             var name = string.Empty;
-            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "NAME" }, out name);
+            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "NAME" }, ref name);
             var label = string.Empty;
             var itemNumber = string.Empty;
 
@@ -167,13 +167,13 @@ namespace RalvoNor.Commands
             // data of the edited object, which for panels is fetched with index 0.
             if (LibraryHelper.IsEditable(type))
             {
-                Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "LABEL" }, out label);
-                Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "ORDER" }, out itemNumber);
+                Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "LABEL" }, ref label);
+                Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "ORDER" }, ref itemNumber);
             }
             else
             {
                 Cpl_Net.Ename ename = null;
-                if (Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, out ename))
+                if (Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, ref ename))
                 {
                     using (var pointer = Cpl_Net.DtaFilePointer.open(Cpl_Net.DtaType.Ename, Cpl_Net.DtaFilePointer.kReadWrite, ename))
                     {
@@ -183,7 +183,7 @@ namespace RalvoNor.Commands
                         if (dataItem != null)
                         {
                             label = Cpl_Net.Main.objLabel(dataItem, "-1");
-                            dataItem.get("ORDER", out itemNumber);
+                            dataItem.get("ORDER", ref itemNumber);
                         }
                     }
                 }
@@ -204,7 +204,7 @@ namespace RalvoNor.Commands
         private LibraryObjectType ReadObjectType()
         {
             string type = string.Empty;
-            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "SUBTYPE" }, out type);
+            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "SUBTYPE" }, ref type);
             return LibraryHelper.ToObjectType(type);
         }
 
@@ -222,7 +222,7 @@ namespace RalvoNor.Commands
 
             Cpl_Net.Ename originalDefinition = null;
 
-            if (Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, out originalDefinition))
+            if (Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "EDIT_OBJ" }, ref originalDefinition))
             {
                 using (var pointer = Cpl_Net.DtaFilePointer.open(Cpl_Net.DtaType.Ename, Cpl_Net.DtaFilePointer.kRead, originalDefinition))
                 {
