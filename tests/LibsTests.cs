@@ -103,5 +103,155 @@ namespace Tests
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), a1.CreationTime);
             Assert.False(lib.IsReadOnly);
         }
+        [Fact]
+        public void DefinitionsAndFoldersMovedRenamedAndDeletedInAFileLibraryAreSavedToTheFile()
+        {
+            FileInfo file;
+            Library lib = SavedFileLibrary(out file);
+            ILibraryReader reader = lib.Reader;
+
+            LibraryFolder wood = reader.CreateFolder(lib.Root, "Holz");
+            reader.Move(lib.FindDefinition("Stahl\\A1"), wood, null);
+            reader.Rename(lib.FindDefinition("Stahl\\A2"), "B2");
+            Assert.True(reader.Save());
+
+            Library again = LibraryFactory.Create(LibraryType.BGR_OBJECT).Create(new FileInfo(file.FullName));
+            again.Load();
+            Assert.Equal(new[] { "Holz", "Stahl" }, again.Folders.Select(f => f.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Holz\\A1", "Stahl\\B2" }, again.CollectDefinitions().Select(d => d.Path).OrderBy(p => p));
+            Assert.Equal("B2", again.FindDefinition("Stahl\\B2").Name);
+
+            Assert.True(again.Reader.Delete(again.FindDefinition("Holz\\A1")));
+            again.Reader.Rename(again.FindFolder("Stahl"), "Eisen");
+            Assert.True(again.Reader.Save());
+            Library third = LibraryFactory.Create(LibraryType.BGR_OBJECT).Create(new FileInfo(file.FullName));
+            third.Load();
+            Assert.Equal(new[] { "Eisen\\B2" }, third.CollectDefinitions().Select(d => d.Path));
+        }
+
+        [Fact]
+        public void DefinitionsAndFoldersMovedRenamedAndDeletedInTheDrawingLibraryChangeTheDrawing()
+        {
+            DrawingFolder("Stahl", "BGR", "A1", "A2", "A3");
+            DrawingFolder("Holz", "BGR");
+            DrawingFolder("Profile", "BAR", "P1");
+            Library lib = CurrentDrawing(LibraryType.BGR_OBJECT);
+            Assert.Equal(new[] { "Stahl\\A1", "Stahl\\A2", "Stahl\\A3" }, lib.CollectDefinitions().Select(d => d.Path).OrderBy(p => p));
+
+            lib.Reader.Move(lib.FindDefinition("Stahl\\A1"), lib.FindFolder("Holz"), "H1");
+            lib.Reader.Rename(lib.FindDefinition("Stahl\\A2"), "B2");
+            lib.Reader.Move(lib.FindFolder("Holz"), lib.FindFolder("Stahl"), null);
+            Assert.True(lib.Reader.Delete(lib.FindDefinition("Stahl\\A3")));
+
+            Library again = CurrentDrawing(LibraryType.BGR_OBJECT);
+            Assert.Equal(new[] { "Stahl\\B2", "Stahl\\Holz\\H1" }, again.CollectDefinitions().Select(d => d.Path).OrderBy(p => p));
+            Assert.Equal("B2", again.FindDefinition("Stahl\\B2").Name);
+            Assert.Empty(CurrentDrawing(LibraryType.BAR).CollectDefinitions().Where(d => d.Path != "Profile\\P1"));
+        }
+
+        [Fact]
+        public void UsedOrReferencedDrawingDefinitionsAreNotDeleted()
+        {
+            Ename[] records = DrawingFolder("Stahl", "BGR", "A1", "A2");
+            Ename usage = null;
+            Main.dictXRec(ref usage, new[] { "CPL_LOBJ", "REF" }, true);
+            using (var fp = DtaFilePointer.open(DtaType.dictionary, DtaFilePointer.kReadWrite, usage))
+            {
+                fp.set(new object[] { records[0] }, new[] { new Ename(77) });
+            }
+            Library lib = CurrentDrawing(LibraryType.BGR_OBJECT);
+
+            Assert.True(lib.FindDefinition("Stahl\\A1").IsUsed);
+            Assert.Throws<InvalidOperationException>(() => lib.Reader.Delete(lib.FindDefinition("Stahl\\A1")));
+            Assert.Throws<InvalidOperationException>(() => lib.Reader.Delete(lib.FindFolder("Stahl")));
+            Assert.True(lib.Reader.Delete(lib.FindDefinition("Stahl\\A2")));
+        }
+
+        [Fact]
+        public void DefinitionImportedFromAFileIntoTheDrawingAndExportedBack()
+        {
+            FileInfo file;
+            Library fileLib = SavedFileLibrary(out file);
+            Document other = Application.DocumentManager.Add("Other.dwg");
+            try
+            {
+                Library drawing = CurrentDrawing(LibraryType.BGR_OBJECT);
+                Assert.Empty(drawing.CollectDefinitions());
+
+                LibObjectDefinition imported = drawing.ImportFrom(fileLib, fileLib.FindDefinition("Stahl\\A2"), IntPtr.Zero);
+                Assert.Equal("Stahl\\A2", imported.Path);
+                Ename record = ((CurrentDwgLibReader)drawing.Reader).GetSourceId(imported);
+                string[] path = null;
+                Assert.True(Main.objDictPath(record, ref path));
+                Assert.Equal(new[] { "CPL_OBJ", "FOLDER:Stahl", "BGR:A2" }, path.Skip(1));
+                Assert.Equal("A2 label", CurrentDrawing(LibraryType.BGR_OBJECT).FindDefinition("Stahl\\A2").Description.ToFormattedLabel());
+
+                drawing.Reader.Rename(imported, "A9");
+                LibObjectDefinition exported = fileLib.ImportFrom(drawing, imported, IntPtr.Zero);
+                Assert.Equal("Stahl\\A9", exported.Path);
+                Assert.True(fileLib.Reader.Save());
+            }
+            finally
+            {
+                Application.DocumentManager.Close(other);
+            }
+            Library again = LibraryFactory.Create(LibraryType.BGR_OBJECT).Create(new FileInfo(file.FullName));
+            again.Load();
+            Assert.Equal(new[] { "Stahl\\A1", "Stahl\\A2", "Stahl\\A9" }, again.CollectDefinitions().Select(d => d.Path).OrderBy(p => p));
+        }
+
+        [Fact]
+        public void ImportOfAnExistingDefinitionOverwritesOnlyWhenTheUserSaysSo()
+        {
+            FileInfo file;
+            Library fileLib = SavedFileLibrary(out file);
+            Ename[] records;
+            Document other = Application.DocumentManager.Add("Other.dwg");
+            try
+            {
+                records = DrawingFolder("Stahl", "BGR", "A1");
+                using (var fp = DtaFilePointer.open(DtaType.LOBJ, DtaFilePointer.kReadWrite, records[0]))
+                {
+                    fp.set(new[] { "", "LABEL" }, "mine");
+                }
+                Library drawing = CurrentDrawing(LibraryType.BGR_OBJECT);
+
+                Main.QuestionAnswers.Enqueue(0);
+                Assert.NotNull(drawing.ImportFrom(fileLib, fileLib.FindDefinition("Stahl\\A1"), IntPtr.Zero));
+                Assert.Contains("A1", Main.LastQuestion);
+                Assert.Equal("mine", CurrentDrawing(LibraryType.BGR_OBJECT).FindDefinition("Stahl\\A1").Description.Label);
+
+                Main.QuestionAnswers.Enqueue(1);
+                drawing.ImportFrom(fileLib, fileLib.FindDefinition("Stahl\\A1"), IntPtr.Zero);
+                Assert.Equal("A1 label", CurrentDrawing(LibraryType.BGR_OBJECT).FindDefinition("Stahl\\A1").Description.Label);
+            }
+            finally
+            {
+                Application.DocumentManager.Close(other);
+            }
+        }
+
+        [Fact]
+        public void LastSelectionIsRememberedPerTypeAndFoundAgainInItsLibrary()
+        {
+            FileInfo file;
+            Library fileLib = SavedFileLibrary(out file);
+            DrawingFolder("Profile", "BAR", "P1");
+            var selection = new LibraryObjectSelection();
+            Libraries libs = LibraryFactory.CreateLibraries(LibraryType.BGR_OBJECT);
+            Library opened = libs.FindLibrary(FolderType.User, file);
+            opened.Load();
+            selection.StoreSelection(libs, opened, opened.FindDefinition("Stahl\\A2"));
+            Libraries barLibs = LibraryFactory.CreateLibraries(LibraryType.BAR);
+            barLibs.CurrentLibrary.Load();
+            selection.StoreSelection(barLibs, barLibs.CurrentLibrary, barLibs.CurrentLibrary.FindDefinition("Profile\\P1"));
+
+            LibObjectDefinition bgr = selection.GetLastSelection(LibraryFactory.CreateLibraries(LibraryType.BGR_OBJECT), LibraryObjectType.BGR);
+            LibObjectDefinition bar = selection.GetLastSelection(LibraryFactory.CreateLibraries(LibraryType.BAR), LibraryObjectType.Bar);
+
+            Assert.Equal("Stahl\\A2", bgr.Path);
+            Assert.Equal("Profile\\P1", bar.Path);
+            Assert.Null(selection.GetLastSelection(libs, LibraryObjectType.Panel));
+        }
     }
 }
