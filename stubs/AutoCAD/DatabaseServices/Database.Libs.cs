@@ -7,10 +7,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private UnitsValue _Insunits = UnitsValue.Millimeters;
 
-        public Database(bool buildDefaultDrawing, bool noDocument) : this((Autodesk.AutoCAD.ApplicationServices.Document)null)
-        {
-        }
-
         /// <summary>The file the drawing was read from.</summary>
         public string Filename { get; private set; } = string.Empty;
 

@@ -1,4 +1,4 @@
-// Stands in for the platform's kinds of data a data pointer opens (configuration, drawing dictionaries, object data, data trees).
+// Stands in for the platform's kinds of data a data pointer opens (configuration, drawing dictionaries, object data, data trees); the two spellings of the entity record share one value.
 namespace Cpl_Net
 {
     public enum DtaType
@@ -13,7 +13,7 @@ namespace Cpl_Net
         DictionaryFolder = 7,
         Ename = 8,
         ENTITY = 9,
-        Entity = 10,
+        Entity = 9,
         ACAD_OBJECT = 11,
         GDXAME = 12,
         BarDef = 13,
