@@ -37,7 +37,7 @@ namespace RalvoNor.Commands
 
                 // On success the result buffer is disposed and the method returns; on failure it
                 // falls through with nothing else done.
-                var rval = LispCaller.InvokeLisp(lispArgsRb, out lispResult);
+                var rval = LispCaller.InvokeLisp(lispArgsRb, ref lispResult);
                 if (lispResult == (int)RTYPE.RTNORM && rval != null)
                 {
                     rval.Dispose();

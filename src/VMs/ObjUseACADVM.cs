@@ -13,6 +13,7 @@ using RalvoNor.Model.Libs;
 using Cpl_Net;
 using NetBase.VMs;
 using NetCommands;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace RalvoNor.VMs
 {
