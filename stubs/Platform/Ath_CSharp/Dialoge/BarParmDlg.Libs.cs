@@ -1,24 +1,14 @@
-// Stands in for the platform's bar parameter dialog with the definition's defaults: it takes them into "*BAR_PARM*/PARM".
+// Stands in for the platform's bar parameter dialog opened with the last parameters used ("*BAR_PARM*/PARM").
 using Cpl_Net;
 
 namespace Ath_CSharp.Dialoge
 {
     public partial class BarParmDlg
     {
-        /// <summary>Takes the definition's PARM as the bar parameters; false when the definition has none.</summary>
+        /// <summary>Whether there are last parameters for the definition to start from; false when none were used yet.</summary>
         public static bool ath_bar_parm_default(Ename definition)
         {
-            DataItem parm;
-            using (DtaFilePointer fp = DtaFilePointer.open(DtaType.BarDef, DtaFilePointer.kRead, definition))
-            {
-                parm = fp.get("PARM");
-            }
-            if (parm == null)
-            {
-                return false;
-            }
-            Cpl_Net.Main.cfgSet(new[] { "*BAR_PARM*", "PARM" }, parm);
-            return true;
+            return !Ename.isNullOrEmpty(definition) && Cpl_Net.Main.cfgGet(new[] { "*BAR_PARM*", "PARM" }) != null;
         }
     }
 }
