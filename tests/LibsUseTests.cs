@@ -97,26 +97,30 @@ namespace Tests
         }
 
         [Fact]
-        public void BarEditParamsInsertsWithTheLastParametersOnlyWhenAPlainDefinitionHasThem()
+        public void BarEditParamsInsertsAParametricDefinitionOnlyWithTheLastParametersUsed()
         {
             var cmd = new Bar();
             cmd.Use(UseModeType.EditParams, _Definition);
-            Assert.Empty(Ath_Net.LspFcn.UseCalls);
+            object[] plain = Assert.Single(Ath_Net.LspFcn.UseCalls);
+            Assert.Equal(new object[] { "BarCsInsert", _Definition }, plain.Take(2));
+            bool noAxis = false;
+            Assert.True(((DataItem)plain[2]).get("NO_AXIS", ref noAxis) && noAxis);
+
+            using (var fp = DtaFilePointer.open(DtaType.BarDef, DtaFilePointer.kReadWrite, _Definition))
+            {
+                fp.set(new[] { "PARM", "LENGTH" }, 1000.0);
+            }
+            cmd.Use(UseModeType.EditParams, _Definition);
+            Assert.Single(Ath_Net.LspFcn.UseCalls);
 
             var last = new DataItem();
             last.set("LENGTH", 2500.0);
             Main.cfgSet(new[] { "*BAR_PARM*", "PARM" }, last);
             cmd.Use(UseModeType.EditParams, _Definition);
-
-            object[] call = Assert.Single(Ath_Net.LspFcn.UseCalls);
-            Assert.Equal("BarCsInsert", call[0]);
-            Assert.Equal(_Definition, call[1]);
-            var parms = (DataItem)call[2];
+            Assert.Equal(2, Ath_Net.LspFcn.UseCalls.Count);
             double length = 0;
-            bool noAxis = false;
-            Assert.True(parms.get("LENGTH", ref length) && parms.get("NO_AXIS", ref noAxis));
+            Assert.True(((DataItem)Ath_Net.LspFcn.UseCalls[1][2]).get("LENGTH", ref length));
             Assert.Equal(2500.0, length);
-            Assert.True(noAxis);
         }
 
         [Fact]

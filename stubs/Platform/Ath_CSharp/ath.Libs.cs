@@ -1,13 +1,16 @@
-// Stands in for the platform's bar functions: whether a bar definition is plain (has no parameters of its own).
+// Stands in for the platform's bar services: whether a bar definition has parameters of its own.
 using Cpl_Net;
 
 namespace Ath_CSharp
 {
+    /// <summary>Bar services of the engine.</summary>
     public static partial class ath
     {
+        /// <summary>Whether the bar definition has parameters.</summary>
         public static bool bar_parmp(DtaFilePointer definition)
         {
-            return definition != null && definition.get("PARM") == null;
+            DataItem parm = definition.get(new DataKey("PARM"));
+            return parm != null && !parm.isEmpty();
         }
     }
 }

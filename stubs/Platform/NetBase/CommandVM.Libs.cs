@@ -1,4 +1,4 @@
-// Stands in for the platform's dialog view-model base: title, help topic and help action, the dialog's result codes.
+// Stands in for the platform's dialog view-model base: the dialog's result codes, closing with one, change notification by name.
 using System;
 
 namespace NetBase.VMs
@@ -10,13 +10,6 @@ namespace NetBase.VMs
             Cancel = 0,
             Accepted = 1,
         }
-
-        public string WindowTitle { get; set; }
-
-        public string HelpTopic { get; set; }
-
-        /// <summary>Opens the help at the dialog's topic.</summary>
-        public Action HelpAction => () => new NetBase.VMs.General.HelpAction(HelpTopic).Execute();
 
         public void NotifyPropertyChanged(string propertyName)
         {

@@ -51,11 +51,11 @@ namespace Ath_CSharp.VMs.Libraries
         /// <summary>After the dialog: the chosen definition as the target library holds it.</summary>
         public LibObjectDefinition SelectedDefinition { get; private set; }
 
-        public ICommand CmdOk => new RelayCommand(o => Accept(), o => CanAccept());
+        public ICommand CmdOk => new Ath_CSharp.RelayCommand(o => Accept(), o => CanAccept());
 
-        public ICommand CmdCancel => new RelayCommand(o => Complete(ResultTypes.Cancel));
+        public ICommand CmdCancel => new Ath_CSharp.RelayCommand(o => Complete(ResultTypes.Cancel));
 
-        public ICommand CmdTest => new RelayCommand(o => Test(), o => CanTest());
+        public ICommand CmdTest => new Ath_CSharp.RelayCommand(o => Test(), o => CanTest());
 
         /// <summary>Whether a definition of the type filter (any type without one) is chosen.</summary>
         public bool CanAccept()

@@ -37,11 +37,11 @@ namespace Ath_CSharp.VMs.Libraries
 
         public string ItemNumber { get; private set; }
 
-        public ICommand CmdSave => new RelayCommand(o => Complete(ResultTypes.Accepted), o => SelectedFolder != null);
+        public ICommand CmdSave => new Ath_CSharp.RelayCommand(o => Complete(ResultTypes.Accepted), o => SelectedFolder != null);
 
-        public ICommand CmdCancel => new RelayCommand(o => Complete(ResultTypes.Cancel));
+        public ICommand CmdCancel => new Ath_CSharp.RelayCommand(o => Complete(ResultTypes.Cancel));
 
-        public ICommand CmdItemNumber => new RelayCommand(o => AskItemNumber());
+        public ICommand CmdItemNumber => new Ath_CSharp.RelayCommand(o => AskItemNumber());
 
         /// <summary>Asks the item-number dialog for the saved definition's number.</summary>
         public bool AskItemNumber()

@@ -60,11 +60,11 @@ namespace Ath_CSharp.VMs.Libraries
             set { LibTreeRoot.ViewMode = value; }
         }
 
-        public ICommand CmdApply => new RelayCommand(o => Apply(), o => CanApply());
+        public ICommand CmdApply => new Ath_CSharp.RelayCommand(o => Apply(), o => CanApply());
 
-        public ICommand CmdCancel => new RelayCommand(o => Complete(ResultTypes.Cancel));
+        public ICommand CmdCancel => new Ath_CSharp.RelayCommand(o => Complete(ResultTypes.Cancel));
 
-        public ICommand CmdPick => new RelayCommand(o => Pick());
+        public ICommand CmdPick => new Ath_CSharp.RelayCommand(o => Pick());
 
         /// <summary>Applies the chosen definition and closes the dialog as accepted.</summary>
         public void Apply()

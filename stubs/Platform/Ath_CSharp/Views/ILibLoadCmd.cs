@@ -1,13 +1,11 @@
-// Stands in for the platform's interface of the library picker the editors call.
+// Stands in for the platform's library selection a view model asks for a definition.
 using Ath_CSharp.Models.Libs;
 using Cpl_Net;
 
 namespace Ath_CSharp.Views.Interfaces
 {
-    public interface ILibLoadCmd
+    public partial interface ILibLoadCmd
     {
-        bool ImportDefinitions(Library targetLibrary);
-
         Ename SelectDefinition(LibraryType libType, LibraryObjectType typeFilter, Ename preSelection);
     }
 }
