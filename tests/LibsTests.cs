@@ -33,6 +33,7 @@ namespace Tests
             Main.cfgSet("*OBJ_LIB*", null);
             Main.cfgSet("*LIB_TREE*", null);
             Main.cfgSet(Main.CatalogueRoot, null);
+            Main.cfgSet("*ATE_XREF*", null);
             Main.QuestionAnswers.Clear();
             Directory.Delete(_Dir, true);
         }
@@ -165,6 +166,35 @@ namespace Tests
             Assert.Throws<InvalidOperationException>(() => lib.Reader.Delete(lib.FindDefinition("Stahl\\A1")));
             Assert.Throws<InvalidOperationException>(() => lib.Reader.Delete(lib.FindFolder("Stahl")));
             Assert.True(lib.Reader.Delete(lib.FindDefinition("Stahl\\A2")));
+
+            DrawingFolder("Stahl", "BGR", "A3");
+            lib.Reader.Purge(lib);
+            Assert.Equal(new[] { "Stahl\\A1" }, lib.CollectDefinitions().Select(d => d.Path));
+        }
+
+        [Fact]
+        public void DefinitionImportedFromTheCatalogueLandsInTheDrawingWithItsReferences()
+        {
+            var catalogue = new DataItem();
+            catalogue.set(new[] { "FOLDER:Norm", "" }, LibraryReader.CreateFolderData(DateTime.UtcNow, DateTime.UtcNow, "Norm label"));
+            DataItem assembly = Record("BGR", "K1", "K1 label");
+            assembly.set(new[] { "", "REF" }, new[] { "ATE@BGR@Norm\\K2" });
+            catalogue.set(new[] { "FOLDER:Norm", "BGR:K1" }, assembly);
+            catalogue.set(new[] { "FOLDER:Norm", "BGR:K2" }, Record("BGR", "K2", "K2 label"));
+            Main.cfgSet(Main.CatalogueRoot, catalogue);
+            Libraries libs = LibraryFactory.CreateLibraries(LibraryType.BGR_OBJECT);
+            libs.Catalogue.Load();
+            LibObjectDefinition k1 = libs.Catalogue.FindDefinition("Norm\\K1");
+            Assert.Single(k1.IsReferencing);
+            Assert.True(libs.Catalogue.IsReadOnly);
+
+            LibObjectDefinition imported = libs.CurrentLibrary.ImportFrom(libs.Catalogue, k1, IntPtr.Zero);
+
+            Assert.Equal("Norm\\K1", imported.Path);
+            LibObjectDefinition k2 = libs.CurrentLibrary.FindDefinition("Norm\\K2");
+            Assert.NotNull(k2);
+            Assert.Equal(new[] { k2.Id }, imported.IsReferencing);
+            Assert.True(k2.IsReferenced);
         }
 
         [Fact]

@@ -9,10 +9,34 @@ namespace Cpl_Net
     {
         private string _Type;
 
-        /// <summary>Reads the catalogue of the type (its content is under the catalogue root of the configuration).</summary>
+        /// <summary>
+        /// Reads the catalogue of the type (its content is under the catalogue root of the configuration) and records
+        /// in "*ATE_XREF*", for each entry an entry references (its ""/REF list), the entries that reference it.
+        /// </summary>
         public void Init(string type)
         {
             _Type = type;
+            AddReferences(RootId);
+        }
+
+        private void AddReferences(string nodeId)
+        {
+            foreach (string leaf in Leaves(nodeId))
+            {
+                string[] path = Main.RefPath(leaf, true);
+                string[] refs = null;
+                if (Main.cfgGet(path.Concat(new[] { "", "REF" }).ToArray(), ref refs))
+                {
+                    foreach (string reference in refs)
+                    {
+                        Main.AddReferrer(Main.cfgNodeAdd("*ATE_XREF*"), reference, leaf);
+                    }
+                }
+            }
+            foreach (string node in Nodes(nodeId))
+            {
+                AddReferences(node);
+            }
         }
 
         private string RootId => "ATE@" + _Type + "@";

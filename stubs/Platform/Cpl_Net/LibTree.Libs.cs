@@ -42,14 +42,17 @@ namespace Cpl_Net
             }
         }
 
-        /// <summary>Records in "*OBJ_LIB*/type/XREF" the entries the leaf's ""/REF list names.</summary>
+        /// <summary>Records in "*OBJ_LIB*/type/XREF" the leaf as a referrer of each entry its ""/REF list names.</summary>
         public static void LibMapAdd(string type, string leafId)
         {
             string[] path = Main.RefPath(leafId, true);
             string[] refs = null;
-            if (path != null && Main.cfgGet(path.Concat(new[] { "", "REF" }).ToArray(), ref refs) && refs.Length > 0)
+            if (path != null && Main.cfgGet(path.Concat(new[] { "", "REF" }).ToArray(), ref refs))
             {
-                Main.cfgSet(new object[] { "*OBJ_LIB*", type, "XREF", leafId }, refs);
+                foreach (string reference in refs)
+                {
+                    Main.AddReferrer(Main.cfgNodeAdd(new object[] { "*OBJ_LIB*", type, "XREF" }), reference, leafId);
+                }
             }
         }
 

@@ -52,10 +52,7 @@ namespace Cpl_Net
             Ename map = null;
             if (Main.dictXRec(ref map, new[] { "CPL_LOBJ", "XREF" }, false))
             {
-                using (DtaFilePointer fp = DtaFilePointer.open(DtaType.LOBJ, DtaFilePointer.kReadWrite, map))
-                {
-                    fp.set(new object[] { en }, null);
-                }
+                Main.RemoveFromXRefMap(Main.EntryOf(map).Node, en);
             }
         }
 

@@ -610,7 +610,7 @@ namespace Cpl_Net
             return record;
         }
 
-        /// <summary>Records in the drawing's xref map (CPL_LOBJ/XREF) the records the entry's ""/REF list names.</summary>
+        /// <summary>Records in the drawing's xref map (CPL_LOBJ/XREF) the entry as a referrer of each record its ""/REF list names.</summary>
         public static bool lobjMapAdd(Ename en)
         {
             DictEntry entry = EntryOf(en);
@@ -621,9 +621,42 @@ namespace Cpl_Net
             Ename map = null;
             dictXRec(ref map, new[] { "CPL_LOBJ", "XREF" }, true);
             Ename[] refs = null;
-            entry.Node.get(new object[] { "", "REF" }, ref refs);
-            EntryOf(map).Node.set(new object[] { en }, refs != null && refs.Length > 0 ? refs : null);
+            if (entry.Node.get(new object[] { "", "REF" }, ref refs))
+            {
+                foreach (Ename reference in refs)
+                {
+                    AddReferrer(EntryOf(map).Node, reference, en);
+                }
+            }
             return true;
+        }
+
+        /// <summary>Adds the referrer to the list of referrers the map holds for the key (an xref map: entry to the entries that reference it).</summary>
+        internal static void AddReferrer<T>(DataItem map, T key, T referrer)
+        {
+            T[] referrers = null;
+            map.get(new object[] { key }, ref referrers);
+            var list = (referrers ?? new T[0]).ToList();
+            if (!list.Contains(referrer))
+            {
+                list.Add(referrer);
+            }
+            map.set(new object[] { key }, list.ToArray());
+        }
+
+        /// <summary>Takes the entry out of the xref map: as a key and as a referrer.</summary>
+        internal static void RemoveFromXRefMap<T>(DataItem map, T entry)
+        {
+            map.set(new object[] { entry }, null);
+            foreach (var child in map.Children.ToList())
+            {
+                T[] referrers = null;
+                if (map.get(new object[] { child.Key }, ref referrers) && referrers.Contains(entry))
+                {
+                    T[] rest = referrers.Where(r => !Equals(r, entry)).ToArray();
+                    map.set(new object[] { child.Key }, rest.Length > 0 ? rest : null);
+                }
+            }
         }
 
         /// <summary>
@@ -671,7 +704,7 @@ namespace Cpl_Net
                     Ename map = null;
                     if (dictXRec(ref map, new[] { "CPL_LOBJ", "XREF" }, false))
                     {
-                        EntryOf(map).Node.set(new object[] { record.Value.Id }, null);
+                        RemoveFromXRefMap(EntryOf(map).Node, record.Value.Id);
                     }
                     removed++;
                     changed = true;
