@@ -11,21 +11,13 @@ namespace Cpl_Net
         public static DtaFilePointer open(DtaType type, int mode, Ename id, object subKey)
         {
             DtaFilePointer fp = open(type, mode, id);
-            return subKey == null ? fp : new DtaFilePointer(fp._Data.Find(subKey) ?? new DataItem(), mode);
-        }
-
-        /// <summary>A copy of the data under the key, or null.</summary>
-        public DataItem get(object key) => _Data.get(key);
-
-        public void set(object[] key, object value)
-        {
-            set(new DataKey(key), value);
+            return subKey == null ? fp : new DtaFilePointer(fp.Target(false)?.Find(subKey) ?? new DataItem(), null, null);
         }
 
         /// <summary>The keys of the entries under the key.</summary>
         public bool lobjDir(object key, ref object[] keys)
         {
-            DataItem node = _Data.Find(key);
+            DataItem node = Target(false)?.Find(key);
             keys = node == null ? new object[0] : node.Children.Select(c => c.Key).ToArray();
             return keys.Length > 0;
         }
@@ -33,7 +25,7 @@ namespace Cpl_Net
         /// <summary>The list of texts stored under the key; false when there is none.</summary>
         public bool lobjGet(object key, ref string[] values)
         {
-            DataItem node = _Data.Find(key);
+            DataItem node = Target(false)?.Find(key);
             if (node?.Value is string[] list)
             {
                 values = (string[])list.Clone();
