@@ -51,6 +51,7 @@ namespace Host
                 else if (line.StartsWith("("))
                 {
                     Run(line, () => Console.WriteLine(ToLisp(CoreApp.Invoke(ToResultBuffer(Lisp.Parse(line))))));
+                    Run("LispEnded", () => CoreApp.DocumentManager.MdiActiveDocument?.RaiseLispEnded());
                 }
                 else
                 {
