@@ -35,6 +35,11 @@ namespace Host
             }
             CoreApp.DocumentManager.Add("Drawing1.dwg");
             Register(assembly);
+            // the platform's LISP programs beside the plug-in are loaded with it
+            foreach (AssemblyName reference in assembly.GetReferencedAssemblies().Where(r => File.Exists(Path.Combine(Path.GetDirectoryName(assembly.Location), r.Name + ".dll"))))
+            {
+                Quietly(() => Register(Assembly.Load(reference)));
+            }
 
             string line;
             while ((line = Console.ReadLine()) != null)
