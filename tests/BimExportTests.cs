@@ -51,8 +51,8 @@ namespace Tests
         {
             var cmd = new BimExportCmd();
 
-            // the project is chosen in the selection dialog by its name; cancelling chooses none
-            Editor.Answers.Enqueue("Hall");
+            // the selection dialog offers the drawing's project; cancelling chooses none
+            Editor.Answers.Enqueue(PromptStatus.OK);
             Assert.Equal(_Project, Call(cmd, "SelectProject"));
             Editor.Answers.Enqueue(PromptStatus.Cancel);
             Assert.True(Ename.isNullOrEmpty((Ename)Call(cmd, "SelectProject")));

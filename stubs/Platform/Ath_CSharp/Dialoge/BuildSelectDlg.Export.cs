@@ -1,22 +1,32 @@
-// Stands in for the platform's build selection dialog: it lists the drawing's building projects; the user's choice is the next queued answer (a project's name).
-using Autodesk.AutoCAD.EditorInput;
+// Stands in for the platform's build selection dialog: it lists the drawing's building projects, the first one selected.
+using System.Collections.Generic;
 using Cpl_Net;
 
 namespace Ath_CSharp.Dialoge
 {
     public partial class BuildSelectDlg
     {
-        /// <summary>The record of the chosen project; an empty name when the user cancels or names no project of the drawing.</summary>
+        /// <summary>The drawing's building projects by name, as the dialog lists them.</summary>
+        public List<string> Projects { get; } = new List<string>(Cpl_Net.Main.dictDir("BUILD_PROJECT"));
+
+        /// <summary>The project selected in the list.</summary>
+        public int SelectedIndex { get; set; }
+
+        /// <summary>Shows the dialog; the record of the selected project, or an empty name when the user cancels or there is none.</summary>
         public static Ename SelectNode(bool production)
         {
-            object answer = Editor.Answers.Count > 0 ? Editor.Answers.Dequeue() : PromptStatus.Cancel;
-            string name = answer as string;
-            Ename id = new Ename();
-            if (name == null || !Cpl_Net.Main.dictDir("BUILD_PROJECT").Contains(name) || !Cpl_Net.Main.dictXRec(ref id, new[] { "BUILD_PROJECT", name }, false))
+            using (var dlg = new BuildSelectDlg())
             {
-                return new Ename();
+                dlg._mode = production ? "production" : "";
+                dlg.ShowDialog();
+                Ename id = new Ename();
+                if (dlg.m_ret != 1 || dlg.SelectedIndex >= dlg.Projects.Count
+                    || !Cpl_Net.Main.dictXRec(ref id, new[] { "BUILD_PROJECT", dlg.Projects[dlg.SelectedIndex] }, false))
+                {
+                    return new Ename();
+                }
+                return id;
             }
-            return id;
         }
     }
 }
