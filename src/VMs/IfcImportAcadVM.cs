@@ -18,6 +18,7 @@ using Autodesk.AutoCAD.Windows;
 
 
 using Cpl_Net;
+using Main = Cpl_Net.Main;
 
 namespace RalvoNor.VMs
 {
@@ -28,6 +29,7 @@ namespace RalvoNor.VMs
     internal class IfcImportAcadVM : IfcImportVM
     {
         int _CurrentProgress = 0;
+        int _MeterValue = 0;
         ACADProgressBar _ProgressMeter = null;
 
 
@@ -105,9 +107,11 @@ namespace RalvoNor.VMs
             {
                 _ProgressMeter = new ACADProgressBar();
                 _ProgressMeter.Start(ProgressState, maximum);
+                _MeterValue = 0;
             }
 
-            _ProgressMeter.Progress((uint)value);
+            _ProgressMeter.Progress((uint)Math.Max(0, value - _MeterValue));
+            _MeterValue = value;
             // Reaching the maximum stops the meter and clears it, so a later update starts a new
             // one.
             if (value >= maximum)
@@ -119,6 +123,7 @@ namespace RalvoNor.VMs
             // started.
             _ProgressMeter.Stop();
             _ProgressMeter = null;
+            _CurrentProgress = 0;
         }
 
         #region Hilfsmethoden
