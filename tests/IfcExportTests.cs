@@ -142,5 +142,44 @@ namespace Tests
             Assert.Equal(2, Of(records, "IFCPROPERTYSET").Count);
             Assert.Contains("'Fire',$,IFCLABEL('F90'),$", Of(records, "IFCPROPERTYSINGLEVALUE"));
         }
+
+        [Fact]
+        public void RoundSolidsAreWrittenAsClosedShellsWithEveryEdgeWalkedBothWays()
+        {
+            var cylinder = new Solid3d();
+            cylinder.CreateFrustum(10, 5, 5, 5);
+            var cone = new Solid3d();
+            cone.CreateFrustum(10, 5, 5, 0);
+            var solids = new List<KeyValuePair<Color, Ename>>
+            {
+                new KeyValuePair<Color, Ename>(null, new Ename(StepExportTests.ActiveDatabase().AddDBObject(cylinder))),
+                new KeyValuePair<Color, Ename>(null, new Ename(StepExportTests.ActiveDatabase().AddDBObject(cone))),
+            };
+            string path = Path.Combine(_Dir, "round.ifc");
+            new Exporter().Write(path, new List<ExportObject> { new ExportObject("Round", ExportObjectType.SOLID, new Dictionary<string, string>(), solids, new List<Matrix3d>()) }, false, false, "P");
+
+            var records = Read(path);
+            // caps of 16 corners and a band of 16 quadrilaterals; a base and a fan of 16 triangles
+            var shells = Of(records, "IFCCLOSEDSHELL");
+            Assert.Equal(new[] { 18, 17 }, shells.Select(s => Regex.Matches(s, "#").Count));
+            Assert.Empty(Of(records, "IFCSTYLEDITEM"));
+            foreach (string shell in shells)
+            {
+                // in a closed shell whose faces all turn the same way, each edge is walked once in each direction
+                var edges = new List<string>();
+                foreach (Match face in Regex.Matches(shell, @"#\d+"))
+                {
+                    string bound = Regex.Match(records[face.Value].Value, @"#\d+").Value;
+                    string loop = Regex.Match(records[bound].Value, @"#\d+").Value;
+                    List<string> points = Regex.Matches(records[loop].Value, @"#\d+").Cast<Match>().Select(m => m.Value).ToList();
+                    for (int i = 0; i < points.Count; i++)
+                    {
+                        edges.Add(points[i] + ">" + points[(i + 1) % points.Count]);
+                    }
+                }
+                Assert.Equal(edges.Count, edges.Distinct().Count());
+                Assert.All(edges, e => Assert.Contains(e.Split('>')[1] + ">" + e.Split('>')[0], edges));
+            }
+        }
     }
 }

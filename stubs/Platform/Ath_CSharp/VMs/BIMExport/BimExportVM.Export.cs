@@ -25,7 +25,7 @@ namespace Ath_CSharp.VMs.BIMExport
 
         public string ExportPath { get; set; }
 
-        /// <summary>The kind of export; the family export proposes the stored folder and XML name.</summary>
+        /// <summary>The kind of export; the family export proposes the stored folder and XML name, and the selected items' attributes as parameters.</summary>
         public BimExportType ExportType
         {
             get
@@ -39,6 +39,10 @@ namespace Ath_CSharp.VMs.BIMExport
                 if (value == BimExportType.REVIT_FAMILY && stored != null && !string.IsNullOrEmpty(stored.Folder))
                 {
                     ExportPath = Path.Combine(stored.Folder, Path.ChangeExtension(stored.XmlFilename ?? "", ".ifc"));
+                }
+                if (value == BimExportType.REVIT_FAMILY)
+                {
+                    _FamilyVM.TakeAttributes(SelectedItems);
                 }
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(ContextVM));

@@ -17,11 +17,23 @@ namespace Ath_CSharp.VMs.BIMExport
 
         public List<RevitDataItem> RevitDataItems { get; } = new List<RevitDataItem>();
 
-        /// <summary>Adds a parameter row, with its entry in the XML data.</summary>
-        public void AddParameter(string name, string parameterType, string unit, string value)
+        /// <summary>One parameter row per attribute of the items (the first item's value), each with its entry in the XML data.</summary>
+        public void TakeAttributes(IEnumerable<BimItem> items)
         {
-            RevitDataItems.Add(new RevitDataItem { Name = name, ParameterType = parameterType, AttributeValueUnit = unit, AttributeValue = value });
-            CurrentXMLParams.parameterRevit.Add(new RevitParameter());
+            RevitDataItems.Clear();
+            CurrentXMLParams.parameterRevit.Clear();
+            foreach (BimItem item in items)
+            {
+                foreach (KeyValuePair<string, string> attribute in item.Attributes)
+                {
+                    if (RevitDataItems.Exists(r => r.Name == attribute.Key))
+                    {
+                        continue;
+                    }
+                    RevitDataItems.Add(new RevitDataItem { Name = attribute.Key, ParameterType = "Text", AttributeValueUnit = "", AttributeValue = attribute.Value });
+                    CurrentXMLParams.parameterRevit.Add(new RevitParameter());
+                }
+            }
         }
     }
 }
