@@ -8,19 +8,15 @@ namespace Xbim.Ifc
 {
     public partial class IfcBuilding : IfcSpatialStructureElement
     {
-        public double? ElevationOfRefHeight { get; set; }
-        public double? ElevationOfTerrain { get; set; }
-        public PersistIfcEntity BuildingAddress { get; set; }
-
         public override IEnumerable<object> StepAttributes()
         {
             foreach (object value in base.StepAttributes())
             {
                 yield return value;
             }
-            yield return ElevationOfRefHeight;
-            yield return ElevationOfTerrain;
-            yield return BuildingAddress;
+            yield return null;
+            yield return null;
+            yield return null;
         }
     }
 }

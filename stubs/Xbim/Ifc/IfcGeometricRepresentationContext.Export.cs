@@ -8,21 +8,19 @@ namespace Xbim.Ifc
 {
     public partial class IfcGeometricRepresentationContext : PersistIfcEntity
     {
-        public string ContextIdentifier { get; set; }
         public string ContextType { get; set; }
         public int CoordinateSpaceDimension { get; set; }
         public double? Precision { get; set; }
         public IfcAxis2Placement3D WorldCoordinateSystem { get; set; }
-        public IfcDirection TrueNorth { get; set; }
 
         public override IEnumerable<object> StepAttributes()
         {
-            yield return ContextIdentifier;
+            yield return null;
             yield return ContextType;
             yield return CoordinateSpaceDimension;
             yield return Precision;
             yield return WorldCoordinateSystem;
-            yield return TrueNorth;
+            yield return null;
         }
     }
 }

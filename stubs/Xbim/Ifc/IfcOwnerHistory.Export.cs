@@ -10,22 +10,18 @@ namespace Xbim.Ifc
     {
         public IfcPersonAndOrganization OwningUser { get; set; }
         public IfcApplication OwningApplication { get; set; }
-        public string State { get; set; }
         public string ChangeAction { get; set; }
-        public long? LastModifiedDate { get; set; }
-        public IfcPersonAndOrganization LastModifyingUser { get; set; }
-        public IfcApplication LastModifyingApplication { get; set; }
         public long CreationDate { get; set; }
 
         public override IEnumerable<object> StepAttributes()
         {
             yield return OwningUser;
             yield return OwningApplication;
-            yield return State == null ? null : new StepEnum(State);
+            yield return null;
             yield return ChangeAction == null ? null : new StepEnum(ChangeAction);
-            yield return LastModifiedDate;
-            yield return LastModifyingUser;
-            yield return LastModifyingApplication;
+            yield return null;
+            yield return null;
+            yield return null;
             yield return CreationDate;
         }
     }

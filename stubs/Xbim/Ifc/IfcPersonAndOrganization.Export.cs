@@ -10,13 +10,12 @@ namespace Xbim.Ifc
     {
         public IfcPerson ThePerson { get; set; }
         public IfcOrganization TheOrganization { get; set; }
-        public List<object> Roles { get; set; } = new List<object>();
 
         public override IEnumerable<object> StepAttributes()
         {
             yield return ThePerson;
             yield return TheOrganization;
-            yield return Roles.Count == 0 ? null : Roles;
+            yield return null;
         }
     }
 }

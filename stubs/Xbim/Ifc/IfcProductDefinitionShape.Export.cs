@@ -8,14 +8,12 @@ namespace Xbim.Ifc
 {
     public partial class IfcProductDefinitionShape : PersistIfcEntity
     {
-        public string Name { get; set; }
-        public string Description { get; set; }
         public List<IfcShapeRepresentation> Representations { get; set; } = new List<IfcShapeRepresentation>();
 
         public override IEnumerable<object> StepAttributes()
         {
-            yield return Name;
-            yield return Description;
+            yield return null;
+            yield return null;
             yield return Representations;
         }
     }

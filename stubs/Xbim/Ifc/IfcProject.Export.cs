@@ -8,8 +8,6 @@ namespace Xbim.Ifc
 {
     public partial class IfcProject : IfcObject
     {
-        public string LongName { get; set; }
-        public string Phase { get; set; }
         public List<IfcGeometricRepresentationContext> RepresentationContexts { get; set; } = new List<IfcGeometricRepresentationContext>();
         public IfcUnitAssignment UnitsInContext { get; set; }
 
@@ -19,8 +17,8 @@ namespace Xbim.Ifc
             {
                 yield return value;
             }
-            yield return LongName;
-            yield return Phase;
+            yield return null;
+            yield return null;
             yield return RepresentationContexts;
             yield return UnitsInContext;
         }

@@ -9,16 +9,14 @@ namespace Xbim.Ifc
     public partial class IfcPropertySingleValue : PersistIfcEntity
     {
         public string Name { get; set; }
-        public string Description { get; set; }
         public StepTypedValue NominalValue { get; set; }
-        public PersistIfcEntity Unit { get; set; }
 
         public override IEnumerable<object> StepAttributes()
         {
             yield return Name;
-            yield return Description;
+            yield return null;
             yield return NominalValue;
-            yield return Unit;
+            yield return null;
         }
     }
 }

@@ -8,7 +8,6 @@ namespace Xbim.Ifc
 {
     public abstract partial class IfcSpatialStructureElement : IfcProduct
     {
-        public string LongName { get; set; }
         public string CompositionType { get; set; }
 
         public override IEnumerable<object> StepAttributes()
@@ -17,7 +16,7 @@ namespace Xbim.Ifc
             {
                 yield return value;
             }
-            yield return LongName;
+            yield return null;
             yield return CompositionType == null ? null : new StepEnum(CompositionType);
         }
     }

@@ -10,13 +10,12 @@ namespace Xbim.Ifc
     {
         public PersistIfcEntity Item { get; set; }
         public List<IfcPresentationStyleAssignment> Styles { get; set; } = new List<IfcPresentationStyleAssignment>();
-        public string Name { get; set; }
 
         public override IEnumerable<object> StepAttributes()
         {
             yield return Item;
             yield return Styles;
-            yield return Name;
+            yield return null;
         }
     }
 }

@@ -8,13 +8,12 @@ namespace Xbim.Ifc
 {
     public partial class IfcSurfaceStyle : PersistIfcEntity
     {
-        public string Name { get; set; }
         public string Side { get; set; }
         public List<PersistIfcEntity> Styles { get; set; } = new List<PersistIfcEntity>();
 
         public override IEnumerable<object> StepAttributes()
         {
-            yield return Name;
+            yield return null;
             yield return Side == null ? null : new StepEnum(Side);
             yield return Styles;
         }

@@ -10,24 +10,18 @@ namespace Xbim.Ifc
     {
         public IfcColourRgb SurfaceColour { get; set; }
         public double? Transparency { get; set; }
-        public PersistIfcEntity DiffuseColour { get; set; }
-        public PersistIfcEntity TransmissionColour { get; set; }
-        public PersistIfcEntity DiffuseTransmissionColour { get; set; }
-        public PersistIfcEntity ReflectionColour { get; set; }
-        public PersistIfcEntity SpecularColour { get; set; }
-        public PersistIfcEntity SpecularHighlight { get; set; }
         public string ReflectanceMethod { get; set; }
 
         public override IEnumerable<object> StepAttributes()
         {
             yield return SurfaceColour;
             yield return Transparency;
-            yield return DiffuseColour;
-            yield return TransmissionColour;
-            yield return DiffuseTransmissionColour;
-            yield return ReflectionColour;
-            yield return SpecularColour;
-            yield return SpecularHighlight;
+            yield return null;
+            yield return null;
+            yield return null;
+            yield return null;
+            yield return null;
+            yield return null;
             yield return ReflectanceMethod == null ? null : new StepEnum(ReflectanceMethod);
         }
     }

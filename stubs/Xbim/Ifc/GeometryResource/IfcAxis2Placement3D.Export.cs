@@ -9,14 +9,12 @@ namespace Xbim.Ifc.GeometryResource
     public partial class IfcAxis2Placement3D : PersistIfcEntity
     {
         public IfcCartesianPoint Location { get; set; }
-        public IfcDirection Axis { get; set; }
-        public IfcDirection RefDirection { get; set; }
 
         public override IEnumerable<object> StepAttributes()
         {
             yield return Location;
-            yield return Axis;
-            yield return RefDirection;
+            yield return null;
+            yield return null;
         }
     }
 }

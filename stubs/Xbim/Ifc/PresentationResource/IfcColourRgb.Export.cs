@@ -8,14 +8,13 @@ namespace Xbim.Ifc.PresentationResource
 {
     public partial class IfcColourRgb : PersistIfcEntity
     {
-        public string Name { get; set; }
         public double Red { get; set; }
         public double Green { get; set; }
         public double Blue { get; set; }
 
         public override IEnumerable<object> StepAttributes()
         {
-            yield return Name;
+            yield return null;
             yield return Red;
             yield return Green;
             yield return Blue;
