@@ -27,7 +27,7 @@ namespace RalvoNor.VMs
         readonly List<Tuple<LayerHatchType, string>> _LayerHatchTypes;
 
         internal GasketObjectEditAcadVM(AthGasketDefinition definition)
-            : base(definition, new AcadVMFunctionality("DICHT"))
+            : base(definition, new AcadVMFunctionality("DICHT"), new LibObjectPreviewFactory())
         {
             _FormTypes = new List<Tuple<FormType, string>>();
             foreach (FormType t in Enum.GetValues(typeof(FormType)))

@@ -25,7 +25,7 @@ namespace RalvoNor.VMs
         readonly List<Tuple<ConstructionType, string>> _ConstructionTypes;
 
         internal InsulationObjectEditAcadVM(AthInsulationDefinition definition)
-            : base(definition, new AcadVMFunctionality("DM"))
+            : base(definition, new AcadVMFunctionality("DM"), new LibObjectPreviewFactory())
         {
             _FormTypes = new List<Tuple<FormType, string>>();
             foreach (FormType t in Enum.GetValues(typeof(FormType)))

@@ -28,7 +28,7 @@ namespace RalvoNor.VMs
         readonly List<Tuple<MembraneType, string>> _MembraneTypes;
 
         internal MembraneObjectEditAcadVM(AthMembraneDefinition definition)
-            : base(definition, new AcadVMFunctionality("FOLIE"))
+            : base(definition, new AcadVMFunctionality("FOLIE"), new LibObjectPreviewFactory())
         {
             _FormTypes = new List<Tuple<FormType, string>>();
             foreach (FormType t in Enum.GetValues(typeof(FormType)))

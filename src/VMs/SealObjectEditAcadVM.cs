@@ -19,7 +19,7 @@ namespace RalvoNor.VMs
     internal class SealObjectEditAcadVM : SealObjectEditVM
     {
         internal SealObjectEditAcadVM(AthSealDefinition definition)
-            : base(definition, new RalvoNor.GUI.AcadVMFunctionality(@"SILIKON"))
+            : base(definition, new RalvoNor.GUI.AcadVMFunctionality(@"SILIKON"), new RalvoNor.Model.Libs.LibObjectPreviewFactory())
         {
             _LayerHatchTypes = new List<Tuple<LayerHatchType, string>>
             {
