@@ -26,11 +26,25 @@ namespace Ath_CSharp.Data
             return definition;
         }
 
+        /// <summary>The definition's data with its type, written to the type's attributes.</summary>
+        public static DataItem WriteDefinition(DefinitionObject definition)
+        {
+            DataItem gen = GetGendata(definition);
+            if (definition?.Type != null)
+            {
+                new AttributeMgr(definition.Type).gen_to_cfg(gen);
+            }
+            return gen;
+        }
+
         /// <summary>The definition's data with its type, without storing it.</summary>
         public static DataItem GetGendata(DefinitionObject definition)
         {
-            DataItem gen = definition.Data?.Clone() ?? new DataItem();
-            gen.set("TYPE", definition.Type);
+            DataItem gen = definition?.Data?.Clone() ?? new DataItem();
+            if (definition?.Type != null)
+            {
+                gen.set("TYPE", definition.Type);
+            }
             return gen;
         }
 
