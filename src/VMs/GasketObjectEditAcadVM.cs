@@ -14,6 +14,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using PLATIUM.ViewModels.Core;
 using PLATIUM.ViewModels.CommandVMs;
 using PLATIUM.ViewModels.GdxFolder;
+using RelayCommand = PLATIUM.ViewModels.CommandVMs.RelayCommand;
 
 namespace RalvoNor.VMs
 {

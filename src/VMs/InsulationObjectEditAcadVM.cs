@@ -12,6 +12,7 @@ using Ath_Net.Model.Libs;
 using PLATIUM.ViewModels.Core;
 using PLATIUM.ViewModels.CommandVMs;
 using PLATIUM.ViewModels.GdxFolder;
+using RelayCommand = PLATIUM.ViewModels.CommandVMs.RelayCommand;
 
 namespace RalvoNor.VMs
 {

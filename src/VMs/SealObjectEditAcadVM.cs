@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using PText = PLATIUM.ViewModels.Core.Text;
 using Main = Cpl_Net.Main;
+using RelayCommand = PLATIUM.ViewModels.CommandVMs.RelayCommand;
 
 namespace RalvoNor.VMs
 {

@@ -61,12 +61,25 @@ namespace Ath_CSharp.Data
             }
         }
 
+        /// <summary>Whether the type is a definition class that can be made (one that cannot load here is none).</summary>
+        private static bool IsDefinition(Type type)
+        {
+            try
+            {
+                return typeof(DefinitionObject).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         private static DefinitionObject CreateDefinition(string objType)
         {
             if (_DefinitionTypes == null)
             {
                 _DefinitionTypes = LoadableTypes()
-                    .Where(t => t != null && typeof(DefinitionObject).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(DefinitionObject) && t.GetConstructor(Type.EmptyTypes) != null)
+                    .Where(t => t != null && t.Namespace == typeof(Factory).Namespace && t.Name.EndsWith("Definition") && IsDefinition(t))
                     .Select(t => (DefinitionObject)Activator.CreateInstance(t))
                     .Where(d => d.Type != null)
                     .GroupBy(d => d.Type)

@@ -2,7 +2,7 @@
 using System;
 using System.Windows.Input;
 
-namespace PLATIUM.ViewModels.Core
+namespace PLATIUM.ViewModels.CommandVMs
 {
     public partial class RelayCommand : ICommand
     {
