@@ -41,16 +41,16 @@ namespace RalvoNor.Commands
         private const string _CmdInsertProjectFull = "CPL_BGR_INSERT_PROJECT_FULL";
         private const string _CmdInsertSolid = "CPL_BGR_INSERT_SOLID";
 
-        private static readonly Message _MessageSelectInsertOption;
-        private static readonly Message _KeywordProjection;
-        private static readonly Message _KeywordSolid;
-        private static readonly Message _Title;
+        private static readonly Message _MessageSelectInsertOption = new Message("ATH_BGR_EDIT_STD_072", "Einfügeoption wählen");
+        private static readonly Message _KeywordProjection = new Message("ATH_BGR_EDIT_STD_073", "Projektion");
+        private static readonly Message _KeywordSolid = new Message("ATH_BGR_EDIT_STD_074", "Solid");
+        private static readonly Message _Title = new Message("ATH_BGR_EDIT_STD_075", "Baugruppeneditor");
 
-        private static readonly List<string> _InsertCommands;
+        private static readonly List<string> _InsertCommands = new List<string> { _CmdInsertProject, _CmdInsertProjectFull, _CmdInsertSolid };
 
-        private static readonly TransformationType[] _TranslateFirstDescriptions;
-        private static readonly TransformationType[] _RotateFirstDescriptions;
-        private static readonly TransformationType[] _ReflectionFirstDescriptions;
+        private static readonly TransformationType[] _TranslateFirstDescriptions = { TransformationType.translation, TransformationType.rotation, TransformationType.reflection };
+        private static readonly TransformationType[] _RotateFirstDescriptions = { TransformationType.rotation, TransformationType.reflection, TransformationType.translation };
+        private static readonly TransformationType[] _ReflectionFirstDescriptions = { TransformationType.reflection, TransformationType.translation, TransformationType.rotation };
 
         private string _HelpTopic = string.Empty;
 
@@ -479,8 +479,8 @@ namespace RalvoNor.Commands
                         }
 
                     case EditState.leave:
-                        // False tells Run to stop. On a later resume the loop yields true again
-                        // with the state still leave.
+                        // False tells Run to stop. The next run starts again at enter.
+                        _editState = EditState.enter;
                         yield return false;
 
                         break;

@@ -1020,6 +1020,14 @@ namespace RalvoNor.VMs
         /// entity name. The record is erased afterward even if that erase fails; the failure is
         /// only logged.
         /// </summary>
+        /// <summary>
+        /// Builds the block of the whole assembly as edited.
+        /// </summary>
+        public ObjectId CreateBlock()
+        {
+            return CreateBlock(Reader.GetData(), CurrentAssemblyVM.Model.DefinitionUnit);
+        }
+
         internal static ObjectId CreateBlock(DataItem asmData, lUnit target_unit)
         {
             var db = Application.DocumentManager.MdiActiveDocument.Database;

@@ -11,6 +11,7 @@ namespace Cpl_Net
         kInch = 1,
         kFeet = 2,
         kMillimeter = 4,
+        mm = 4,
         kCentimeter = 5,
         kMeter = 6,
     }
