@@ -14,6 +14,9 @@ namespace Cpl_Net
         private static readonly Dictionary<string, Ename> _EditObjects = new Dictionary<string, Ename>(StringComparer.OrdinalIgnoreCase);
         private static long _NextEngineId = 1L << 40;
 
+        /// <summary>The platform's LISP programs load with the platform.</summary>
+        private static readonly bool _LispProgramsLoaded = LispPrograms.Load();
+
         /// <summary>A new name for an engine object that is not a drawing entity (edit objects, library records).</summary>
         public static Ename NewEngineObject()
         {

@@ -101,8 +101,19 @@ namespace Ath_CSharp.Models.AsmDefEditor
 
         public bool TryGetLibId(out Ename id)
         {
+            SyncLibId();
             id = LibId(_Data);
             return !Ename.isNullOrEmpty(id);
+        }
+
+        /// <summary>Takes over the library definition the edit object was saved to.</summary>
+        private void SyncLibId()
+        {
+            Ename saved = LibId(ReadRecord(Source));
+            if (saved != null)
+            {
+                _Data.set(new DataKey("", "OBJ"), saved);
+            }
         }
 
         public Ename GetId(IAssemblyDefinition definition)
@@ -113,6 +124,7 @@ namespace Ath_CSharp.Models.AsmDefEditor
         /// <summary>Whether the data differs from the library definition it came from (or, without one, holds components).</summary>
         public bool HasUnsavedChanges()
         {
+            SyncLibId();
             Ename lib = LibId(_Data);
             if (Ename.isNullOrEmpty(lib))
             {
@@ -135,6 +147,7 @@ namespace Ath_CSharp.Models.AsmDefEditor
         /// <summary>Writes the model into the data and the edit object.</summary>
         public void WriteToSource(AssemblyDefinition model)
         {
+            SyncLibId();
             DataItem own = _Data.get("") ?? new DataItem();
             var data = new DataItem();
             data.set("", own);
