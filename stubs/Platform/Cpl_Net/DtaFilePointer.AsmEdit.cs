@@ -1,45 +1,27 @@
-// Stands in for the platform's data records: a data tree per object (by entity name), or over a given data item.
+// Stands in for the platform's data records: opening a given data item or a part of a record, reading and writing by path.
 using System;
-using System.Collections.Generic;
 
 namespace Cpl_Net
 {
-    public partial class DtaFilePointer : IDisposable
+    public partial class DtaFilePointer
     {
-        public const int kRead = 0;
-        public const int kReadWrite = 1;
-
-        private static readonly Dictionary<long, DataItem> _Records = new Dictionary<long, DataItem>();
-
-        private readonly DataItem _Root;
-        private readonly int _Mode;
-
-        private DtaFilePointer(DataItem root, int mode)
+        /// <summary>The record of the object of that kind; null (unless created) when it has none.</summary>
+        internal static DataItem Record(DtaType type, Ename id, bool create)
         {
-            _Root = root;
-            _Mode = mode;
-        }
-
-        /// <summary>The data of the object; a read of an object without data sees an empty tree.</summary>
-        internal static DataItem Record(Ename id, bool create)
-        {
-            if (Ename.isNullOrEmpty(id))
-            {
-                return create ? new DataItem() : null;
-            }
+            string key = (int)type + ":" + (id == null ? 0 : id.e0);
             DataItem data;
-            if (!_Records.TryGetValue(id.e0, out data) && create)
+            if (!_Records.TryGetValue(key, out data) && create)
             {
                 data = new DataItem();
-                _Records[id.e0] = data;
+                _Records[key] = data;
             }
             return data;
         }
 
-        /// <summary>Whether the object has data.</summary>
-        public static bool exists(Ename id)
+        /// <summary>Whether the object has a record of that kind.</summary>
+        public static bool exists(DtaType type, Ename id)
         {
-            return !Ename.isNullOrEmpty(id) && _Records.ContainsKey(id.e0);
+            return !Ename.isNullOrEmpty(id) && Record(type, id, false) != null;
         }
 
         /// <summary>Opens the given data item itself (changes go to it).</summary>
@@ -48,22 +30,15 @@ namespace Cpl_Net
             return new DtaFilePointer(data ?? new DataItem(), mode);
         }
 
-        /// <summary>Opens the data of the object; writing creates it.</summary>
-        public static DtaFilePointer open(DtaType type, int mode, Ename id)
-        {
-            DataItem root = Record(id, mode == kReadWrite) ?? new DataItem();
-            return new DtaFilePointer(root, mode);
-        }
-
-        /// <summary>Opens the part of the object's data under the key.</summary>
+        /// <summary>Opens the part of the object's record under the key.</summary>
         public static DtaFilePointer open(DtaType type, int mode, Ename id, object subKey)
         {
-            DataItem root = Record(id, mode == kReadWrite) ?? new DataItem();
+            DataItem root = Record(type, id, mode != kRead) ?? new DataItem();
             DataItem sub = root.Find(subKey);
             if (sub == null)
             {
                 sub = new DataItem();
-                if (mode == kReadWrite)
+                if (mode != kRead)
                 {
                     root.set(subKey, sub);
                     sub = root.Find(subKey);
@@ -72,27 +47,21 @@ namespace Cpl_Net
             return new DtaFilePointer(sub, mode);
         }
 
-        public static void close(ref DtaFilePointer pointer)
-        {
-            pointer?.Dispose();
-            pointer = null;
-        }
-
         /// <summary>A copy of the data under the key (null: all of it), or null.</summary>
         public DataItem get(object key)
         {
-            return key == null ? _Root.Clone() : _Root.get(key);
+            return key == null ? _Data.Clone() : _Data.get(key);
         }
 
         public bool get<T>(object key, ref T value)
         {
-            return _Root.get(key, ref value);
+            return _Data.get(key, ref value);
         }
 
         /// <summary>The keys under the key.</summary>
         public bool dir(object key, ref object[] keys)
         {
-            DataItem node = key == null ? _Root : _Root.Find(key);
+            DataItem node = key == null ? _Data : _Data.Find(key);
             if (node == null)
             {
                 keys = new object[0];
@@ -101,27 +70,19 @@ namespace Cpl_Net
             return node.getKeyList(ref keys);
         }
 
-        /// <summary>Sets the value under the key (null key: replaces all the data).</summary>
-        public void set(object key, object value)
+        /// <summary>Sets the value under the path (a list of key parts).</summary>
+        public void set(object path, object value)
         {
-            if (_Mode != kReadWrite)
-            {
-                throw new InvalidOperationException("record opened for read");
-            }
-            _Root.set(key, value);
+            set(new DataKey(path), value);
         }
 
         public bool remove(object key)
         {
-            if (_Mode != kReadWrite)
+            if (_Mode == kRead)
             {
-                throw new InvalidOperationException("record opened for read");
+                throw new InvalidOperationException("data record opened for reading");
             }
-            return _Root.remove(key);
-        }
-
-        public void Dispose()
-        {
+            return _Data.remove(key);
         }
     }
 }

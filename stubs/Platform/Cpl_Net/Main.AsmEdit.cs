@@ -59,7 +59,7 @@ namespace Cpl_Net
         private static string Kind(Ename e)
         {
             string kind = null;
-            DataItem data = DtaFilePointer.Record(e, false);
+            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
             return data != null && data.get(_KeyType, ref kind) ? kind : null;
         }
 
@@ -79,7 +79,7 @@ namespace Cpl_Net
                 return false;
             }
             Ename b = null;
-            DtaFilePointer.Record(e, false).get("BASE", ref b);
+            DtaFilePointer.Record(DtaType.ObjectExpr, e, false).get("BASE", ref b);
             scordBase = Ename.isNullOrEmpty(b) ? e : b;
             return true;
         }
@@ -87,7 +87,7 @@ namespace Cpl_Net
         /// <summary>The entity's object type name (its DXF name).</summary>
         public static bool objectType(Ename e, ref string type)
         {
-            DataItem data = DtaFilePointer.Record(e, false);
+            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
             string dxf = null;
             if (data != null && data.get("DXF", ref dxf))
             {
@@ -107,7 +107,7 @@ namespace Cpl_Net
         public static Matrix3d gEMtx(Ename e)
         {
             Matrix3d m = null;
-            DataItem data = DtaFilePointer.Record(e, false);
+            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
             return data != null && data.get("MTX", ref m) && m != null ? new Matrix3d(m) : new Matrix3d();
         }
 
@@ -115,7 +115,7 @@ namespace Cpl_Net
         public static VertexArray gEVl(Ename e)
         {
             VertexArray vl = null;
-            DataItem data = DtaFilePointer.Record(e, false);
+            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
             return data != null && data.get("VL", ref vl) && vl != null ? vl.copy() : null;
         }
 
@@ -219,7 +219,7 @@ namespace Cpl_Net
         /// </summary>
         public static void bgrSolid2(Ename dataObject, Ename block, lUnit unit)
         {
-            DataItem data = DtaFilePointer.Record(dataObject, false) ?? new DataItem();
+            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, dataObject, false) ?? new DataItem();
             lUnit from = lUnit.kMillimeter;
             data.get(new DataKey("", "INSUNIT"), ref from);
             double factor = 1.0;
@@ -286,7 +286,7 @@ namespace Cpl_Net
         /// <summary>The screwed joint in the edit object, as assembly part data; null when it holds none.</summary>
         public static DataItem bgrScordFromObj(Ename editObject)
         {
-            DataItem data = DtaFilePointer.Record(editObject, false);
+            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, editObject, false);
             if (data == null || data.Count == 0)
             {
                 return null;
@@ -339,7 +339,7 @@ namespace Cpl_Net
         /// </summary>
         public static DataItem scordAnalyse(Ename scordBase, Ename[] cords)
         {
-            DataItem baseData = DtaFilePointer.Record(scordBase, false);
+            DataItem baseData = DtaFilePointer.Record(DtaType.ObjectExpr, scordBase, false);
             if (baseData == null)
             {
                 return null;
@@ -349,7 +349,7 @@ namespace Cpl_Net
             entities.AddRange(cords ?? new Ename[0]);
             for (int i = 0; i < entities.Count; i++)
             {
-                DataItem data = DtaFilePointer.Record(entities[i], false) ?? new DataItem();
+                DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, entities[i], false) ?? new DataItem();
                 result.set(new DataKey(i, "BT"), data.get(_KeyGen) ?? new DataItem());
                 result.set(new DataKey(i, "E"), entities[i]);
                 Ename[] above = null;

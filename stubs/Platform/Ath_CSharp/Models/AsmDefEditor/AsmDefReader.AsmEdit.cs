@@ -259,7 +259,7 @@ namespace Ath_CSharp.Models.AsmDefEditor
 
         private static bool Exists(Ename id)
         {
-            return DtaFilePointer.exists(id);
+            return DtaFilePointer.exists(DtaType.ObjectExpr, id);
         }
 
         private static DataItem ReadRecord(Ename id)

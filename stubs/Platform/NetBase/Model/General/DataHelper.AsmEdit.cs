@@ -26,6 +26,11 @@ namespace NetBase.Model.General
                 value = t;
                 return true;
             }
+            if (typeof(T) == typeof(Ename) && (v is long || v is int))
+            {
+                value = (T)(object)new Ename(Convert.ToInt64(v));
+                return true;
+            }
             if (v == null || v is string || typeof(T) == typeof(string) || !(v is IConvertible))
             {
                 return false;
