@@ -25,6 +25,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using ViewType = PLATIUM.ViewModels.GdxFolder.ViewType;
 using Clipboard = System.Windows.Clipboard;
 using DataFormats = System.Windows.DataFormats;
 using IDataObject = System.Windows.IDataObject;
