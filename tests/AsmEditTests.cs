@@ -7,7 +7,10 @@ using Ath_CSharp.VMs.AsmDefEditor;
 using Ath_Net;
 using Cpl_Net;
 using RalvoNor.VMs;
+using Autodesk.AutoCAD.DatabaseServices;
 using Xunit;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using HostPoint = Autodesk.AutoCAD.Geometry.Point3d;
 using ReturnCode = Ath_CSharp.VMs.AsmDefEditor.AsmDefEditorVM.ReturnCode;
 
 namespace Tests
@@ -19,9 +22,9 @@ namespace Tests
         public AsmEditTests()
         {
             Clear();
-            if (Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument == null)
+            if (Application.DocumentManager.MdiActiveDocument == null)
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Add("Drawing1.dwg");
+                Application.DocumentManager.Add("Drawing1.dwg");
             }
         }
 
@@ -81,6 +84,94 @@ namespace Tests
             Record(data, source);
             var reader = new AsmDefReader(source);
             return new AsmDefEditorACADVM(reader, reader.ReadFromSource()) { WindowHandle = new IntPtr(1), HelpTopic = "~_BGR_EDIT_STD" };
+        }
+
+        private static ObjectId AddToModelSpace(Entity entity)
+        {
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
+                ObjectId id = space.AppendEntity(entity);
+                tr.AddNewlyCreatedDBObject(entity, true);
+                tr.Commit();
+                return id;
+            }
+        }
+
+        private static void SetData(ObjectId id, DataKey key, object value)
+        {
+            using (var p = DtaFilePointer.open(DtaType.ObjectExpr, DtaFilePointer.kReadWrite, new Ename(id)))
+            {
+                p.set(key, value);
+            }
+        }
+
+        [Fact]
+        public void ObjectsPickedInTheDrawingBecomePartsPlacedFromTheBasePoint()
+        {
+            var vm = Editor(Assembly("A", null), out Ename source);
+            var seal = new Entity("CPL_EXTR");
+            seal.TransformBy(Autodesk.AutoCAD.Geometry.Matrix3d.Displacement(new Autodesk.AutoCAD.Geometry.Vector3d(100, 0, 0)));
+            ObjectId sealId = AddToModelSpace(seal);
+            SetData(sealId, new DataKey("GEN", "TYPE"), "DICHT");
+            SetData(sealId, new DataKey("GEN", "VIEW"), 1);
+            var outline = new Polyline();
+            outline.AddVertexAt(0, new Autodesk.AutoCAD.Geometry.Point2d(0, 0), 0, 0, 0);
+            outline.AddVertexAt(1, new Autodesk.AutoCAD.Geometry.Point2d(40, 0), 0, 0, 0);
+            outline.AddVertexAt(2, new Autodesk.AutoCAD.Geometry.Point2d(40, 20), 0, 0, 0);
+            outline.AddVertexAt(3, new Autodesk.AutoCAD.Geometry.Point2d(0, 20), 0, 0, 0);
+            outline.Closed = true;
+            ObjectId outlineId = AddToModelSpace(outline);
+            ObjectId panelId = AddToModelSpace(new Entity("CPL_DRILL"));
+            SetData(panelId, new DataKey("TYPE"), "PANEL");
+
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(new[] { sealId, outlineId, panelId });
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(new HostPoint(10, 0, 0));
+            vm.AddObjects();
+
+            Assert.Equal("2 Bauteil(e) hinzugefügt", vm.InfoMessage);
+            Assert.Equal("1 Objekt(e) ungeeignet", vm.ErrorMessage);
+            Assert.Equal(2, vm.Selection.Count);
+            DataItem data = Read(source);
+            var placed = vm.CurrentAssemblyVM.Parts.ToDictionary(p => ((ExtrusionDefinition)p.Model).Region, p => p.Name);
+            Matrix3d m = null;
+            Assert.True(data.get(new DataKey(placed[ExtrusionDefinition.RegionType.Flat], "MTX"), ref m));
+            Assert.Equal(90, m.translation().x, 9);
+            Assert.True(data.get(new DataKey(placed[ExtrusionDefinition.RegionType.Profile], "MTX"), ref m));
+            Assert.Equal(10, m.translation().x, 9);
+            Vertex3Array region = null;
+            Assert.True(data.get(new DataKey(placed[ExtrusionDefinition.RegionType.Profile], "REGION"), ref region));
+            Assert.Equal(4, region.getVertex2Array(0).getVertexArray(0).len());
+
+            // a cancelled pick adds nothing
+            vm.AddObjects();
+            Assert.Equal(2, vm.CurrentAssemblyVM.Parts.Count);
+        }
+
+        [Fact]
+        public void TheBlockOfTheInteractiveStepHoldsTheOtherPartsAndTheSlicePlaneMarkers()
+        {
+            var vm = Editor(Assembly("A", null, Part("EXTR1", "EXTR", 0), Part("DRILL1", "DRILL", 30), Part("SLICE1", "SLICE", 500)), out Ename source);
+            Assert.Null(vm.CreateBlockWithOutSelection());
+            vm.SetSelection(vm.CurrentAssemblyVM.Parts.First(p => p.Name == "EXTR1"));
+
+            string name = vm.CreateBlockWithOutSelection();
+
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var table = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
+                var scaled = (BlockTableRecord)tr.GetObject(table[name], OpenMode.ForRead);
+                var reference = (BlockReference)tr.GetObject(scaled.Single(), OpenMode.ForRead);
+                var block = (BlockTableRecord)tr.GetObject(reference.BlockTableRecord, OpenMode.ForRead);
+                List<Entity> entities = block.Select(id => (Entity)tr.GetObject(id, OpenMode.ForRead)).ToList();
+                Assert.Equal(new[] { "3DSOLID", "3DSOLID", "CIRCLE", "LINE", "POINT" }, entities.Select(e => e.DxfName).OrderBy(n => n));
+                Assert.Contains(entities, e => e.DxfName == "3DSOLID" && e.Ecs.Translation.X == 30);
+                Assert.Contains(entities, e => e is Circle c && c.Center.X == 500);
+                tr.Commit();
+            }
+            Assert.NotNull(Read(source).get("EXTR1"));
         }
 
         [Fact]

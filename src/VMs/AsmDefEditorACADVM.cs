@@ -1017,11 +1017,6 @@ namespace RalvoNor.VMs
         }
 
         /// <summary>
-        /// The data goes into a temporary Xrecord, which is committed before bgrSolid2 reads it by
-        /// entity name. The record is erased afterward even if that erase fails; the failure is
-        /// only logged.
-        /// </summary>
-        /// <summary>
         /// Builds the block of the whole assembly as edited.
         /// </summary>
         public ObjectId CreateBlock()
@@ -1029,6 +1024,11 @@ namespace RalvoNor.VMs
             return CreateBlock(Reader.GetData(), CurrentAssemblyVM.Model.DefinitionUnit);
         }
 
+        /// <summary>
+        /// The data goes into a temporary Xrecord, which is committed before bgrSolid2 reads it by
+        /// entity name. The record is erased afterward even if that erase fails; the failure is
+        /// only logged.
+        /// </summary>
         internal static ObjectId CreateBlock(DataItem asmData, lUnit target_unit)
         {
             var db = Application.DocumentManager.MdiActiveDocument.Database;
@@ -1077,6 +1077,7 @@ namespace RalvoNor.VMs
                     {
                         record.Erase();
                     }
+                    transaction.Commit();
                 }
             }
             catch (System.Exception e)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Cpl_Net
 {
@@ -84,17 +85,36 @@ namespace Cpl_Net
             return true;
         }
 
+        /// <summary>The drawing entity of the name, or null.</summary>
+        private static Entity EntityOf(Ename e)
+        {
+            if (Ename.isNullOrEmpty(e))
+            {
+                return null;
+            }
+            var id = new ObjectId(new IntPtr(e.e0));
+            if (!id.IsValid || id.IsErased)
+            {
+                return null;
+            }
+            using (Transaction tr = id.Database.TransactionManager.StartTransaction())
+            {
+                var entity = tr.GetObject(id, OpenMode.ForRead) as Entity;
+                tr.Commit();
+                return entity;
+            }
+        }
+
         /// <summary>The entity's object type name (its DXF name).</summary>
         public static bool objectType(Ename e, ref string type)
         {
-            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
-            string dxf = null;
-            if (data != null && data.get("DXF", ref dxf))
+            Entity entity = EntityOf(e);
+            if (entity == null)
             {
-                type = dxf;
-                return true;
+                return false;
             }
-            return false;
+            type = entity.DxfName;
+            return true;
         }
 
         /// <summary>The drawing's insert unit (the same as the drawing unit).</summary>
@@ -103,20 +123,54 @@ namespace Cpl_Net
             return acadUnitGet();
         }
 
-        /// <summary>The entity's own transformation (object to world).</summary>
+        /// <summary>The entity's own transformation (object to world): its data's MTX, else its coordinate system.</summary>
         public static Matrix3d gEMtx(Ename e)
         {
             Matrix3d m = null;
             DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
-            return data != null && data.get("MTX", ref m) && m != null ? new Matrix3d(m) : new Matrix3d();
+            if (data != null && data.get("MTX", ref m) && m != null)
+            {
+                return new Matrix3d(m);
+            }
+            var result = new Matrix3d();
+            Entity entity = EntityOf(e);
+            if (entity != null)
+            {
+                double[] ecs = entity.Ecs.ToArray();
+                for (int i = 0; i < 16; i++)
+                {
+                    result[i / 4, i % 4] = ecs[i];
+                }
+            }
+            return result;
         }
 
-        /// <summary>The entity's outline as a polygon, or null.</summary>
+        /// <summary>The entity's outline as a polygon (its data's VL, else the curve's points), or null.</summary>
         public static VertexArray gEVl(Ename e)
         {
             VertexArray vl = null;
             DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
-            return data != null && data.get("VL", ref vl) && vl != null ? vl.copy() : null;
+            if (data != null && data.get("VL", ref vl) && vl != null)
+            {
+                return vl.copy();
+            }
+            var points = new List<Autodesk.AutoCAD.Geometry.Point3d>();
+            switch (EntityOf(e))
+            {
+                case Polyline polyline:
+                    for (int i = 0; i < polyline.NumberOfVertices; i++)
+                    {
+                        points.Add(polyline.GetPoint3dAt(i));
+                    }
+                    break;
+                case Curve curve:
+                    points.Add(curve.StartPoint);
+                    points.Add(curve.EndPoint);
+                    break;
+                default:
+                    return null;
+            }
+            return new VertexArray(points.Select(p => new Point3d(p.X, p.Y, p.Z)));
         }
 
         /// <summary>Whether the polygon can be used as a contour.</summary>
@@ -214,8 +268,8 @@ namespace Cpl_Net
         }
 
         /// <summary>
-        /// Builds the assembly's solids into the block: one entry per part of the data in the object's record,
-        /// with the part's placement converted to the target unit.
+        /// Builds the assembly's solids into the block: one solid per part of the data in the object's record, placed
+        /// by the part's placement converted to the target unit (listed in the block's record under SOLIDS).
         /// </summary>
         public static void bgrSolid2(Ename dataObject, Ename block, lUnit unit)
         {
@@ -250,6 +304,21 @@ namespace Cpl_Net
             {
                 p.set("SOLIDS", solids);
                 p.set("INSUNIT", unit);
+            }
+            var blockId = new ObjectId(new IntPtr(block.e0));
+            using (Transaction tr = blockId.Database.TransactionManager.StartTransaction())
+            {
+                var record = (BlockTableRecord)tr.GetObject(blockId, OpenMode.ForWrite);
+                foreach (var solid in solids.Children)
+                {
+                    Matrix3d m = null;
+                    solid.Value.get("MTX", ref m);
+                    var entity = new Entity("3DSOLID");
+                    entity.TransformBy(new Autodesk.AutoCAD.Geometry.Matrix3d(Enumerable.Range(0, 16).Select(i => m[i / 4, i % 4]).ToArray()));
+                    record.AppendEntity(entity);
+                    tr.AddNewlyCreatedDBObject(entity, true);
+                }
+                tr.Commit();
             }
         }
 
