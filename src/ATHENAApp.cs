@@ -23,6 +23,7 @@ using static Cpl_Net.Main;
 using RalvoNor.Commands;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Exception = System.Exception;
 
 namespace RalvoNor
 {
@@ -88,6 +89,7 @@ namespace RalvoNor
             if (doc != null)
             {
                 doc.CommandEnded += OnCommandEnded;
+                RegisterExecuteCommand();
             }
             RegisterQuiescentStateEventHandler(doc);
         }
@@ -209,6 +211,7 @@ namespace RalvoNor
             {
                 UpdateSettings();
                 e.Document.CommandEnded += OnCommandEnded;
+                RegisterExecuteCommand();
             }
         }
 

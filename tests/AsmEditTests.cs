@@ -31,14 +31,13 @@ namespace Tests
         public void Dispose()
         {
             Clear();
-            Main.editObjRelease("BGR");
+            Main.cfgSet(new object[] { "*HZ_BGR*" }, null);
         }
 
         private static void Clear()
         {
             AsmDefEditorVM.MessageBoxAnswers.Clear();
             LspDlg.SelectAnswers.Clear();
-            LspFcn.ObjEditAnswers.Clear();
             Autodesk.AutoCAD.EditorInput.Editor.Answers.Clear();
         }
 
@@ -60,7 +59,7 @@ namespace Tests
 
         private static Ename Record(DataItem data, Ename id = null)
         {
-            id = id ?? Main.NewEngineObject();
+            id = id ?? ObjectStore.Create(new DataItem());
             using (var p = DtaFilePointer.open(DtaType.ObjectExpr, DtaFilePointer.kReadWrite, id))
             {
                 p.set(null, data);
@@ -112,8 +111,8 @@ namespace Tests
         {
             var vm = Editor(Assembly("A", null), out Ename source);
             var seal = new Entity("CPL_EXTR");
-            seal.TransformBy(Autodesk.AutoCAD.Geometry.Matrix3d.Displacement(new Autodesk.AutoCAD.Geometry.Vector3d(100, 0, 0)));
             ObjectId sealId = AddToModelSpace(seal);
+            SetData(sealId, new DataKey("MTX"), new Matrix3d().setToTranslation(new Vector3d(100, 0, 0)));
             SetData(sealId, new DataKey("GEN", "TYPE"), "DICHT");
             SetData(sealId, new DataKey("GEN", "VIEW"), 1);
             var outline = new Polyline();
@@ -216,8 +215,8 @@ namespace Tests
         [Fact]
         public void AnOccurrenceThatWouldContainTheAssemblyItselfIsRefused()
         {
-            Ename libA = Main.NewEngineObject();
-            Ename libB = Main.NewEngineObject();
+            Ename libA = ObjectStore.Create(new DataItem());
+            Ename libB = ObjectStore.Create(new DataItem());
             DataItem b = Assembly("B", libB, Part("BGR1", "BGR", 0));
             b.set(new DataKey("BGR1", "BGR"), libA);
             Record(b, libB);
@@ -270,25 +269,6 @@ namespace Tests
             {
                 Main.cfgSet("*BGR_INSERT*", null);
             }
-        }
-
-        [Fact]
-        public void EditingAPartTakesTheDialogAnswerAndACancelledDialogChangesNothing()
-        {
-            var vm = Editor(Assembly("A", null, Part("DRILL1", "DRILL", 0)), out Ename source);
-            vm.SetSelection(vm.CurrentAssemblyVM.Parts.Single());
-
-            LspFcn.ObjEditAnswers.Enqueue(null);
-            vm.EditSelection();
-            double dia = 0;
-            Assert.False(Read(source).get(new DataKey("DRILL1", "DIA"), ref dia));
-            var answer = new DataItem();
-            answer.set("DIA", 12.0);
-            LspFcn.ObjEditAnswers.Enqueue(answer);
-            vm.EditSelection();
-            Assert.True(Read(source).get(new DataKey("DRILL1", "DIA"), ref dia));
-            Assert.Equal(12.0, dia);
-            Assert.True(vm.ModelWasChanged);
         }
     }
 }

@@ -12,65 +12,19 @@ namespace Cpl_Net
         private const string _KeyType = "TYPE";
         private const string _KeyGen = "GEN";
 
-        private static readonly Dictionary<string, Ename> _EditObjects = new Dictionary<string, Ename>(StringComparer.OrdinalIgnoreCase);
-        private static long _NextEngineId = 1L << 40;
 
         /// <summary>The platform's LISP programs load with the platform.</summary>
         private static readonly bool _LispProgramsLoaded = LispPrograms.Load();
 
-        /// <summary>A new name for an engine object that is not a drawing entity (edit objects, library records).</summary>
-        public static Ename NewEngineObject()
-        {
-            return new Ename(++_NextEngineId);
-        }
-
-        /// <summary>The engine's edit object of the type; false when there is none.</summary>
-        public static bool editObj(ref Ename editObject, string type)
-        {
-            return editObj(ref editObject, type, false);
-        }
-
-        /// <summary>The engine's edit object of the type; with create, a new empty one when there is none.</summary>
-        public static bool editObj(ref Ename editObject, string type, bool create)
-        {
-            Ename id;
-            if (!_EditObjects.TryGetValue(type, out id))
-            {
-                if (!create)
-                {
-                    return false;
-                }
-                id = NewEngineObject();
-                _EditObjects[type] = id;
-                using (DtaFilePointer p = DtaFilePointer.open(DtaType.ObjectExpr, DtaFilePointer.kReadWrite, id))
-                {
-                    p.set(new DataKey("", _KeyType), type);
-                }
-            }
-            editObject = new Ename(id.e0);
-            return true;
-        }
-
-        /// <summary>Forgets the edit object of the type (the engine's end of an edit).</summary>
-        public static void editObjRelease(string type)
-        {
-            _EditObjects.Remove(type);
-        }
-
         private static string Kind(Ename e)
         {
             string kind = null;
-            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
-            return data != null && data.get(_KeyType, ref kind) ? kind : null;
+            return !Ename.isNullOrEmpty(e) && ObjectStore.Data(e).get(_KeyType, ref kind) ? kind : null;
         }
 
         public static bool bgrType(Ename e) => Kind(e) == "BGR";
 
-        public static bool barType(Ename e) => Kind(e) == "BAR";
-
         public static bool panelType(Ename e) => Kind(e) == "PANEL";
-
-        public static bool normBarType(Ename e) => Kind(e) == "NORMBAR";
 
         /// <summary>Whether the entity belongs to a screwed joint; gives the joint's base entity.</summary>
         public static bool scordType(Ename e, ref Ename scordBase)
@@ -80,88 +34,30 @@ namespace Cpl_Net
                 return false;
             }
             Ename b = null;
-            DtaFilePointer.Record(DtaType.ObjectExpr, e, false).get("BASE", ref b);
+            ObjectStore.Data(e).get("BASE", ref b);
             scordBase = Ename.isNullOrEmpty(b) ? e : b;
             return true;
         }
 
-        /// <summary>The drawing entity of the name, or null.</summary>
-        private static Entity EntityOf(Ename e)
-        {
-            if (Ename.isNullOrEmpty(e))
-            {
-                return null;
-            }
-            var id = new ObjectId(new IntPtr(e.e0));
-            if (!id.IsValid || id.IsErased)
-            {
-                return null;
-            }
-            using (Transaction tr = id.Database.TransactionManager.StartTransaction())
-            {
-                var entity = tr.GetObject(id, OpenMode.ForRead) as Entity;
-                tr.Commit();
-                return entity;
-            }
-        }
-
-        /// <summary>The entity's object type name (its DXF name).</summary>
-        public static bool objectType(Ename e, ref string type)
-        {
-            Entity entity = EntityOf(e);
-            if (entity == null)
-            {
-                return false;
-            }
-            type = entity.DxfName;
-            return true;
-        }
-
-        /// <summary>The drawing's insert unit (the same as the drawing unit).</summary>
-        public static lUnit acad_insunit()
-        {
-            return acadUnitGet();
-        }
-
-        /// <summary>The entity's own transformation (object to world): its data's MTX, else its coordinate system.</summary>
-        public static Matrix3d gEMtx(Ename e)
-        {
-            Matrix3d m = null;
-            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
-            if (data != null && data.get("MTX", ref m) && m != null)
-            {
-                return new Matrix3d(m);
-            }
-            var result = new Matrix3d();
-            Entity entity = EntityOf(e);
-            if (entity != null)
-            {
-                double[] ecs = entity.Ecs.ToArray();
-                for (int i = 0; i < 16; i++)
-                {
-                    result[i / 4, i % 4] = ecs[i];
-                }
-            }
-            return result;
-        }
-
-        /// <summary>The entity's outline as a polygon (its data's VL, else the curve's points), or null.</summary>
+        /// <summary>The entity's outline (its data's VL, else the curve's segments), or null.</summary>
         public static VertexArray gEVl(Ename e)
         {
             VertexArray vl = null;
-            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, e, false);
+            DataItem data = RecordOf(e, false);
             if (data != null && data.get("VL", ref vl) && vl != null)
             {
-                return vl.copy();
+                return new VertexArray(vl);
             }
             var points = new List<Autodesk.AutoCAD.Geometry.Point3d>();
-            switch (EntityOf(e))
+            bool closed = false;
+            switch (HostObject(e))
             {
                 case Polyline polyline:
                     for (int i = 0; i < polyline.NumberOfVertices; i++)
                     {
                         points.Add(polyline.GetPoint3dAt(i));
                     }
+                    closed = polyline.Closed;
                     break;
                 case Curve curve:
                     points.Add(curve.StartPoint);
@@ -170,66 +66,20 @@ namespace Cpl_Net
                 default:
                     return null;
             }
-            return new VertexArray(points.Select(p => new Point3d(p.X, p.Y, p.Z)));
-        }
-
-        /// <summary>Whether the polygon can be used as a contour.</summary>
-        public static bool gVlChk(VertexArray vl)
-        {
-            return vl != null && vl.len() >= 2;
-        }
-
-        /// <summary>Flattens the polygon into the XY plane.</summary>
-        public static void g2d(ref VertexArray vl)
-        {
-            vl = new VertexArray(vl.Points.Select(p => new Point3d(p.x, p.y, 0.0)));
-        }
-
-        /// <summary>
-        /// Makes regions of the contours: each closed contour is an outline, a contour lying inside another's box
-        /// becomes a hole of the smallest one around it; open contours are dropped.
-        /// </summary>
-        public static Vertex3Array gVllRegions(Vertex2Array contours)
-        {
-            var result = new Vertex3Array();
-            if (contours == null)
+            var result = new VertexArray();
+            int segments = closed ? points.Count : points.Count - 1;
+            for (int i = 0; i < segments; i++)
             {
-                return result;
-            }
-            var closed = new List<Tuple<VertexArray, Point3d, Point3d>>();
-            for (int i = 0; i < contours.len(); i++)
-            {
-                VertexArray c = contours.getVertexArray(i);
-                if (!c.isClosed())
-                {
-                    continue;
-                }
-                var one = new Vertex2Array();
-                one.append(c);
-                Point3d min = null, max = null;
-                one.extents(ref min, ref max);
-                closed.Add(Tuple.Create(c, min, max));
-            }
-            Func<Tuple<VertexArray, Point3d, Point3d>, Tuple<VertexArray, Point3d, Point3d>, bool> inside = (a, b) =>
-                a != b && a.Item2.x >= b.Item2.x && a.Item2.y >= b.Item2.y && a.Item3.x <= b.Item3.x && a.Item3.y <= b.Item3.y;
-            Func<Tuple<VertexArray, Point3d, Point3d>, double> area = t => (t.Item3.x - t.Item2.x) * (t.Item3.y - t.Item2.y);
-            var regions = new Dictionary<Tuple<VertexArray, Point3d, Point3d>, Vertex2Array>();
-            foreach (var c in closed.Where(c => !closed.Any(o => inside(c, o))))
-            {
-                var region = new Vertex2Array();
-                region.append(c.Item1);
-                regions[c] = region;
-            }
-            foreach (var hole in closed.Where(c => !regions.ContainsKey(c)))
-            {
-                var owner = regions.Keys.Where(o => inside(hole, o)).OrderBy(area).First();
-                regions[owner].append(hole.Item1);
-            }
-            foreach (Vertex2Array region in regions.Values)
-            {
-                result.append(region);
+                Autodesk.AutoCAD.Geometry.Point3d a = points[i], b = points[(i + 1) % points.Count];
+                result.append(new Vertex(new Point3d(a.X, a.Y, a.Z), new Point3d(b.X, b.Y, b.Z)));
             }
             return result;
+        }
+
+        /// <summary>Makes regions of the closed outlines (an outline inside another is its hole).</summary>
+        public static Vertex3Array gVllRegions(Vertex2Array contours)
+        {
+            return gVllRegions(contours ?? new Vertex2Array(), true);
         }
 
         /// <summary>The contours of region data: every polygon stored in it.</summary>
@@ -273,7 +123,7 @@ namespace Cpl_Net
         /// </summary>
         public static void bgrSolid2(Ename dataObject, Ename block, lUnit unit)
         {
-            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, dataObject, false) ?? new DataItem();
+            DataItem data = RecordOf(dataObject, false) ?? new DataItem();
             lUnit from = lUnit.kMillimeter;
             data.get(new DataKey("", "INSUNIT"), ref from);
             double factor = 1.0;
@@ -322,12 +172,6 @@ namespace Cpl_Net
             }
         }
 
-        /// <summary>The assembly preview: a display list of the data, drawn with the parameters.</summary>
-        public static GdxInterface gdx_image_by_type(string type, DtaFilePointer data, DtaFilePointer parameters)
-        {
-            return new GdxInterface(type, data.get(null), parameters.get(null));
-        }
-
         /// <summary>Whether standard-part data describes a screwed joint; gives its part keys.</summary>
         public static bool normScordp(DataItem data, ref string[] keys)
         {
@@ -355,7 +199,7 @@ namespace Cpl_Net
         /// <summary>The screwed joint in the edit object, as assembly part data; null when it holds none.</summary>
         public static DataItem bgrScordFromObj(Ename editObject)
         {
-            DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, editObject, false);
+            DataItem data = RecordOf(editObject, false);
             if (data == null || data.Count == 0)
             {
                 return null;
@@ -408,7 +252,7 @@ namespace Cpl_Net
         /// </summary>
         public static DataItem scordAnalyse(Ename scordBase, Ename[] cords)
         {
-            DataItem baseData = DtaFilePointer.Record(DtaType.ObjectExpr, scordBase, false);
+            DataItem baseData = RecordOf(scordBase, false);
             if (baseData == null)
             {
                 return null;
@@ -418,7 +262,7 @@ namespace Cpl_Net
             entities.AddRange(cords ?? new Ename[0]);
             for (int i = 0; i < entities.Count; i++)
             {
-                DataItem data = DtaFilePointer.Record(DtaType.ObjectExpr, entities[i], false) ?? new DataItem();
+                DataItem data = RecordOf(entities[i], false) ?? new DataItem();
                 result.set(new DataKey(i, "BT"), data.get(_KeyGen) ?? new DataItem());
                 result.set(new DataKey(i, "E"), entities[i]);
                 Ename[] above = null;
@@ -428,6 +272,11 @@ namespace Cpl_Net
                 }
             }
             return result;
+        }
+
+        private static DataItem RecordOf(Ename e, bool create)
+        {
+            return !Ename.isNullOrEmpty(e) && (create || ObjectStore.HasData(e)) ? ObjectStore.Data(e) : null;
         }
 
         internal static string Invariant(object value) => Convert.ToString(value, CultureInfo.InvariantCulture);

@@ -1,14 +1,11 @@
-// Stands in for the platform's result of one step of an interactive transformation.
+// Stands in for the platform's outcome of one step of an interactive transformation (Error names a cancelled step).
 namespace Cpl_Net
 {
     public enum TransformationStepResult
     {
-        /// <summary>The step ended without a result (cancelled, or failed).</summary>
-        cancelled = 0,
-        Error = 0,
-        /// <summary>All steps are done.</summary>
-        finished = 1,
-        /// <summary>Another command took over the input.</summary>
+        finished = 0,
+        cancelled = 1,
+        Error = 1,
         interrupted = 2,
         /// <summary>The step is done and more steps follow.</summary>
         Continue = 3,

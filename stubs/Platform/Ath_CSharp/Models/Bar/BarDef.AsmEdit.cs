@@ -1,4 +1,4 @@
-// Stands in for the platform's bar definition: its parts by key.
+// Stands in for the platform's bar definition: its main parts as the assembly editor reads them.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,11 +6,7 @@ namespace Ath_CSharp.Models.Bar
 {
     public partial class BarDef
     {
-        private readonly Dictionary<string, BarPartDef> _Parts = new Dictionary<string, BarPartDef>();
-
-        public IDictionary<string, BarPartDef> Parts => _Parts;
-
-        /// <summary>The parts that are not extensions of other parts.</summary>
-        public IEnumerable<BarPartDef> MainParts => _Parts.Values.Where(p => string.IsNullOrEmpty(p.ExtendedPartId));
+        /// <summary>The parts that are not extensions of other parts, in the definition's unit.</summary>
+        public IEnumerable<BarMainPartDef> MainParts => Parts.Values.Where(p => !p.IsExtension).Select(p => new BarMainPartDef(p, DefinitionUnit));
     }
 }

@@ -50,11 +50,6 @@ namespace NetBase.Model.General
             return TryGetValue(data?.get(null), key, out value);
         }
 
-        public static void SetValue(DataItem data, DataKey key, object value)
-        {
-            data.set(key, value);
-        }
-
         public static void SetValue(DtaFilePointer data, DataKey key, object value)
         {
             data.set(key, value);
@@ -67,7 +62,7 @@ namespace NetBase.Model.General
 
         public static bool Remove(DtaFilePointer data, DataKey key)
         {
-            return data != null && data.remove(key);
+            return data != null && data.Remove(key);
         }
 
         /// <summary>The label of object data: its LABEL, else its type.</summary>
