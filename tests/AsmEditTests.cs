@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Ath_CSharp.Models.Libs;
+using Ath_CSharp.Views.Interfaces;
+using RalvoNor.Commands;
 using Ath_CSharp.Models.AsmDefEditor;
 using Ath_CSharp.Models.Assembly;
 using Ath_CSharp.VMs.AsmDefEditor;
@@ -269,6 +273,207 @@ namespace Tests
             {
                 Main.cfgSet("*BGR_INSERT*", null);
             }
+        }
+    }
+
+    /// <summary>The 3D panel command (ATH_C3D_PANEL) behind its licence check: panels made in the fields of a frame.</summary>
+    [Collection("Host")]
+    public class C3dPanelTests : IDisposable
+    {
+        private const int WM_LBUTTONDOWN = 0x0201;
+
+        public C3dPanelTests()
+        {
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Clear();
+            if (Application.DocumentManager.MdiActiveDocument == null)
+            {
+                Application.DocumentManager.Add("Drawing1.dwg");
+            }
+        }
+
+        public void Dispose()
+        {
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Clear();
+        }
+
+        /// <summary>The library picker: gives the panel type it was made with.</summary>
+        private class PanelPicker : ILibLoadCmd
+        {
+            private readonly Ename _PanelType;
+
+            public PanelPicker(Ename panelType)
+            {
+                _PanelType = panelType;
+            }
+
+            public Ename SelectDefinition(LibraryType libType, LibraryObjectType typeFilter, Ename preSelection) => _PanelType;
+        }
+
+        /// <summary>The user clicks the field's marker while the prompt waits (the pick itself hits no object).</summary>
+        private class ClickOn : IEnumerable<ObjectId>
+        {
+            private readonly Func<Autodesk.AutoCAD.GraphicsInterface.Transient> _Target;
+
+            public ClickOn(Func<Autodesk.AutoCAD.GraphicsInterface.Transient> target)
+            {
+                _Target = target;
+            }
+
+            public IEnumerator<ObjectId> GetEnumerator()
+            {
+                Autodesk.AutoCAD.GraphicsInterface.TransientManager.SendDeviceInput(_Target(), WM_LBUTTONDOWN);
+                yield break;
+            }
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        }
+
+        private static Ename Record(params object[] keysAndValues)
+        {
+            var data = new DataItem();
+            for (int i = 0; i < keysAndValues.Length; i += 2)
+            {
+                data.set(keysAndValues[i], keysAndValues[i + 1]);
+            }
+            return ObjectStore.Create(data);
+        }
+
+        private static VertexArray Square(double size)
+        {
+            var a = new Point3d(0, 0);
+            var b = new Point3d(size, 0);
+            var c = new Point3d(size, size);
+            var d = new Point3d(0, size);
+            return new VertexArray(new Vertex(a, b)).append(new Vertex(b, c)).append(new Vertex(c, d)).append(new Vertex(d, a));
+        }
+
+        private static ObjectId Bar(Ename frame)
+        {
+            var bar = new Entity("ATH_BAR");
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
+                ObjectId id = space.AppendEntity(bar);
+                tr.AddNewlyCreatedDBObject(bar, true);
+                tr.Commit();
+                using (var p = DtaFilePointer.open(DtaType.LINE, DtaFilePointer.kReadWrite, new Ename(id)))
+                {
+                    p.set("TYPE", "BAR");
+                    p.set("TOP", frame);
+                }
+                return id;
+            }
+        }
+
+        /// <summary>What Run does after the licence check: the prompt steps, then the panels (1 when made).</summary>
+        private static int RunBehindLicence(C3dPanelCmd command)
+        {
+            Type type = typeof(C3dPanelCmd);
+            MethodInfo step = type.GetMethod("HandleState", BindingFlags.NonPublic | BindingFlags.Instance);
+            object state = Enum.Parse(type.GetNestedType("CommandState", BindingFlags.NonPublic), "SelectPanel");
+            while (state.ToString() != "Apply" && state.ToString() != "Cancel")
+            {
+                state = step.Invoke(command, new[] { state });
+            }
+            if (state.ToString() != "Apply")
+            {
+                return 0;
+            }
+            type.GetMethod("CreatePanels", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, null);
+            return 1;
+        }
+
+        private static Ename[] PanelsOf(Ename field)
+        {
+            Ename[] panels = null;
+            using (var p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kRead, field))
+            {
+                p.get("PANEL", ref panels);
+            }
+            return panels ?? new Ename[0];
+        }
+
+        [Fact]
+        public void PanelsAreMadeInTheNeighbouringFieldsLeftSelected()
+        {
+            Ename panelType = Record("TYPE", "PANEL");
+            Ename axis2 = Record("TYPE", "AXIS"), axis3 = Record("TYPE", "AXIS");
+            Ename frame = ObjectStore.Create(new DataItem());
+            ObjectId barId = Bar(frame);
+            var axis1 = new Ename(barId);
+            Ename field1 = Record("LIM", new[] { axis1, axis2 }, "VL", Square(1000));
+            Ename field2 = Record("LIM", new[] { axis1, axis3 }, "VL", Square(500), "MTX", new Matrix3d().setToTranslation(new Vector3d(0, 0, 3000)));
+            Ename field3 = Record("LIM", new[] { axis2, axis3 }, "VL", Square(800), "PANEL", new[] { panelType });
+            using (var p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kReadWrite, frame))
+            {
+                p.set("TYPE", "PLAN");
+                p.set("BOT", new[] { field1, field2, field3 });
+            }
+            var command = new C3dPanelCmd(new PanelPicker(panelType));
+            Assert.Equal(0, command.Run("~_C3D_PANEL"));
+
+            // the markers stand where the fields are; the second field's marker is clicked off
+            Func<Autodesk.AutoCAD.GraphicsInterface.Transient> secondMarker = () => Autodesk.AutoCAD.GraphicsInterface.TransientManager.Transients
+                .OfType<SelectableTransient>().Last();
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(barId);
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue("ANgrenzende");
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(new ClickOn(secondMarker));
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue("Übernehmen");
+            Assert.Equal(1, RunBehindLicence(command));
+
+            Ename panel = Assert.Single(PanelsOf(field1));
+            Assert.Empty(PanelsOf(field2));
+            Assert.Equal(panelType, Assert.Single(PanelsOf(field3)));
+            Ename def = null, placedIn = null;
+            string side = null;
+            using (var p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kRead, panel))
+            {
+                p.get("DEF", ref def);
+                p.get("FIELD", ref placedIn);
+                p.get("SIDE", ref side);
+            }
+            Assert.Equal(panelType, def);
+            Assert.Equal(field1, placedIn);
+            Assert.Equal("W", side);
+            Assert.Empty(Autodesk.AutoCAD.GraphicsInterface.TransientManager.Transients);
+        }
+
+        [Fact]
+        public void AnUnsuitablePickIsAskedAgainAndASingleFreeFieldIsFilledAtOnce()
+        {
+            Ename panelType = Record("TYPE", "PANEL");
+            Ename frame = ObjectStore.Create(new DataItem());
+            ObjectId barId = Bar(frame);
+            Ename field = Record("LIM", new[] { new Ename(barId) }, "VL", Square(100));
+            using (var p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kReadWrite, frame))
+            {
+                p.set("TYPE", "PLAN");
+                p.set("BOT", new[] { field });
+            }
+            ObjectId other;
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
+                var line = new Line(HostPoint.Origin, new HostPoint(1, 0, 0));
+                other = space.AppendEntity(line);
+                tr.AddNewlyCreatedDBObject(line, true);
+                tr.Commit();
+            }
+            var editor = Application.DocumentManager.MdiActiveDocument.Editor;
+            var command = new C3dPanelCmd(new PanelPicker(panelType));
+
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(other);
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(barId);
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue("ALle");
+            Assert.Equal(1, RunBehindLicence(command));
+            Assert.Contains(editor.Messages, m => m.StartsWith("Objekt nicht geeignet"));
+            Assert.Single(PanelsOf(field));
+
+            // the frame is full now: the bar is refused until the prompt is cancelled
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(barId);
+            Assert.Equal(0, RunBehindLicence(new C3dPanelCmd(new PanelPicker(panelType))));
         }
     }
 }
