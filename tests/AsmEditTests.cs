@@ -250,6 +250,58 @@ namespace Tests
         }
 
         [Fact]
+        public void ACopiedNestedPartKeepsItsPlaceInTheAssemblyUnit()
+        {
+            DataItem c = Assembly("C", null, Part("EXTR1", "EXTR", 2));
+            c.set(new DataKey("", "INSUNIT"), lUnit.kMeter);
+            Ename libC = Record(c);
+            DataItem a = Assembly("A", null, Part("BGR1", "BGR", 100));
+            a.set(new DataKey("BGR1", "BGR"), libC);
+            var vm = Editor(a, out Ename source);
+            var occurrence = Assert.IsType<AssemblyOccurrenceVM>(vm.CurrentAssemblyVM.Parts.Single());
+            vm.SetSelection(occurrence.Parts.Single());
+
+            vm.CopySelection();
+
+            AssemblyPartVM copy = vm.CurrentAssemblyVM.Parts.Last();
+            Assert.Same(copy, vm.CurrentPartVM);
+            Assert.Null(copy.Parent);
+            Matrix3d m = null;
+            Assert.True(Read(source).get(new DataKey(copy.Name, "MTX"), ref m));
+            Assert.Equal(2100, m.translation().x, 9);
+            Assert.Equal(2, vm.CurrentAssemblyVM.Parts.Count);
+        }
+
+        [Fact]
+        public void AScrewedJointIsMadeFromTheDialogInTheAssemblyUnit()
+        {
+            DataItem data = Assembly("A", null);
+            data.set(new DataKey("", "INSUNIT"), lUnit.kCentimeter);
+            var vm = Editor(data, out Ename source);
+            Ath_CSharp.Dialoge.ScordDlg.Answers.Clear();
+
+            Ath_CSharp.Dialoge.ScordDlg.Answers.Enqueue(null);
+            vm.AddPart<ScrewedJointDefinition>();
+            Assert.Empty(vm.CurrentAssemblyVM.Parts);
+
+            var entries = new DataItem();
+            entries.set("LEN", 80.0);
+            entries.set(new DataKey("", "INSUNIT"), lUnit.kMillimeter);
+            Ath_CSharp.Dialoge.ScordDlg.Answers.Enqueue(entries);
+            vm.AddPart<ScrewedJointDefinition>();
+
+            var joint = Assert.Single(vm.CurrentAssemblyVM.Parts);
+            Assert.True(joint.IsScrewedJoint);
+            double length = 0;
+            string type = null;
+            Assert.True(Read(source).get(new DataKey(joint.Name, "LEN"), ref length));
+            Read(source).get(new DataKey(joint.Name, "TYPE"), ref type);
+            Assert.Equal(8.0, length, 9);
+            Assert.Equal("SCORD", type);
+            Main.cfgSet(new object[] { "*HZ_SCORD*" }, null);
+        }
+
+        [Fact]
         public void InsertLeavesTheParametersInTheConfigurationAndClosesTheDialog()
         {
             var vm = Editor(Assembly("A", null, Part("EXTR1", "EXTR", 0)), out Ename source);

@@ -1,13 +1,14 @@
-// Stands in for the platform's screwed joint dialog (Windows Forms): it edits the SCORD edit object; the user's answer is queued.
+// Stands in for the platform's screwed joint dialog (Windows Forms): it edits the SCORD edit object; the user's entries are queued.
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Cpl_Net;
 
 namespace Ath_CSharp.Dialoge
 {
     public partial class ScordDlg : Form
     {
-        /// <summary>How the user closes the coming dialogs, in order; none left cancels.</summary>
-        public static readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
+        /// <summary>The user's entries in the coming dialogs, in order: merged into the SCORD edit object (OK); null (or none left) cancels.</summary>
+        public static readonly Queue<DataItem> Answers = new Queue<DataItem>();
 
         public ScordDlg()
         {
@@ -16,7 +17,17 @@ namespace Ath_CSharp.Dialoge
 
         public new DialogResult ShowDialog()
         {
-            DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Cancel;
+            DataItem entries = Answers.Count > 0 ? Answers.Dequeue() : null;
+            Ename edit = new Ename();
+            if (entries == null || !Cpl_Net.Main.editObj(ref edit, "SCORD"))
+            {
+                DialogResult = DialogResult.Cancel;
+                return DialogResult;
+            }
+            DataItem data = ObjectStore.Data(edit);
+            data.mergeFrom(entries, MergeMode.kOverwriteValue);
+            data.set(new DataKey("", "TYPE"), "SCORD");
+            DialogResult = DialogResult.OK;
             return DialogResult;
         }
     }
