@@ -95,9 +95,5 @@ namespace Cpl_Net
         private static Autodesk.AutoCAD.Geometry.Point3d ToHost(Point3d p) => new Autodesk.AutoCAD.Geometry.Point3d(p.x, p.y, p.z);
 
         private static Point3d FromHost(Autodesk.AutoCAD.Geometry.Point3d p) => new Point3d(p.X, p.Y, p.Z);
-
-        public void Dispose()
-        {
-        }
     }
 }
