@@ -29,6 +29,7 @@ using System.Windows.Threading;
 using PLATIUM.ViewModels.Scripting;
 using AcadApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Vertex = Cpl_Net.Vertex;
+using Main = Cpl_Net.Main;
 
 namespace RalvoNor.VMs
 {

@@ -24,28 +24,29 @@ namespace Ath_Net
             data.set(new object[] { "", "OBJ" }, definitionId);
             data.set(new object[] { "", "EDITED" }, false);
             ObjectStore.Replace(EditObject(type), data);
+            string name = null;
+            data.get("NAME", ref name);
+            Main.cfgSet(new object[] { "*HZ_" + type + "*", "NAME" }, name);
             return true;
         }
 
-        /// <summary>Saves the edit object into the definition it came from; false when it has none.</summary>
-        public static bool ObjSaveMute(string type, IntPtr parent)
+        /// <summary>
+        /// Saves the edit object of the type as the stored definition of that name: the definition it came from when it
+        /// has that name, else a new one, which the edit object then belongs to.
+        /// </summary>
+        private static bool SaveDefinition(string type, string name)
         {
             Ename edit = EditObject(type);
             Ename definitionId = null;
-            if (!ObjectStore.Data(edit).get(new object[] { "", "OBJ" }, ref definitionId) || Ename.isNullOrEmpty(definitionId))
+            string current = null;
+            if (!ObjectStore.Data(edit).get(new object[] { "", "OBJ" }, ref definitionId) || Ename.isNullOrEmpty(definitionId)
+                || !ObjectStore.Data(definitionId).get("NAME", ref current) || current != name)
             {
-                return false;
+                definitionId = ObjectStore.Create(new DataItem());
             }
+            ObjectStore.Data(edit).set("NAME", name);
             Store(edit, definitionId);
-            return true;
-        }
-
-        /// <summary>Saves the edit object as a new definition, which it then belongs to.</summary>
-        public static bool ObjSaveAs(string type, long parent)
-        {
-            Ename edit = EditObject(type);
-            Ename definitionId = ObjectStore.Create(new DataItem());
-            Store(edit, definitionId);
+            Main.cfgSet(new object[] { "*HZ_" + type + "*", "NAME" }, name);
             return true;
         }
 

@@ -8,67 +8,40 @@ namespace Cpl_Net
 {
     public static partial class Main
     {
-        private static readonly Dictionary<string, Ename> _EditObjects = new Dictionary<string, Ename>(StringComparer.OrdinalIgnoreCase);
-
         /// <summary>The objects the bar editors asked the platform to update, in order.</summary>
         public static readonly List<Ename> UpdatedObjects = new List<Ename>();
 
-        /// <summary>The edit object of the type (the platform's scratch copy of a definition being edited); false when there is none.</summary>
-        public static bool editObj(ref Ename id, string type)
-        {
-            return editObj(ref id, type, false);
-        }
-
-        /// <summary>As above; with create, a missing edit object is made (empty).</summary>
+        /// <summary>The edit object of the type; with create, a missing one is made (empty) and becomes the type's edited object.</summary>
         public static bool editObj(ref Ename id, string type, bool create)
         {
-            lock (_EditObjects)
+            if (editObj(ref id, type))
             {
-                Ename existing;
-                if (_EditObjects.TryGetValue(type, out existing))
-                {
-                    id = existing;
-                    return true;
-                }
-                if (!create)
-                {
-                    return false;
-                }
-                id = ObjectStore.Create(new DataItem());
-                _EditObjects[type] = id;
                 return true;
             }
+            if (!create)
+            {
+                return false;
+            }
+            id = ObjectStore.Create(new DataItem());
+            cfgSet(new object[] { "*HZ_" + type + "*", "ORIG" }, id.e0);
+            return true;
         }
 
         /// <summary>The object's type: the platform's TYPE for its objects, else the host entity's kind (INSERT, LWPOLYLINE, ...).</summary>
         public static bool objectType(Ename id, ref string type)
         {
             string platformType = null;
-            if (ObjectStore.Data(id).get("TYPE", ref platformType))
+            if (ObjectStore.Entity(id).get("TYPE", ref platformType))
             {
                 type = platformType;
                 return true;
             }
-            object obj = HostObject(id);
-            if (obj == null)
+            var entity = HostObject(id) as Autodesk.AutoCAD.DatabaseServices.Entity;
+            if (entity == null)
             {
                 return false;
             }
-            switch (obj.GetType().Name)
-            {
-                case "BlockReference":
-                    type = "INSERT";
-                    break;
-                case "Polyline":
-                    type = "LWPOLYLINE";
-                    break;
-                case "DBPoint":
-                    type = "POINT";
-                    break;
-                default:
-                    type = obj.GetType().Name.ToUpperInvariant();
-                    break;
-            }
+            type = entity.DxfName;
             return true;
         }
 
@@ -93,7 +66,7 @@ namespace Cpl_Net
         private static string PlatformType(Ename id)
         {
             string type = null;
-            return !Ename.isNullOrEmpty(id) && ObjectStore.Data(id).get("TYPE", ref type) ? type : null;
+            return !Ename.isNullOrEmpty(id) && ObjectStore.Entity(id).get("TYPE", ref type) ? type : null;
         }
 
         /// <summary>A bar (of a bar definition).</summary>
@@ -108,22 +81,6 @@ namespace Cpl_Net
         /// <summary>The drawing's insertion unit.</summary>
         public static lUnit acad_insunit() => acadUnitGet();
 
-        /// <summary>Imports a library object: the object is made and its id stored in the result under the LIB@ key.</summary>
-        public static bool lib_obj_import(string type, string ateKey, DataItem result, IntPtr parent)
-        {
-            if (string.IsNullOrEmpty(ateKey) || !ateKey.StartsWith("ATE@", StringComparison.Ordinal))
-            {
-                return false;
-            }
-            string path = ateKey.Substring(ateKey.IndexOf('@', 4) + 1);
-            var data = new DataItem();
-            data.set("TYPE", type);
-            data.set("NAME", path);
-            Ename id = ObjectStore.Create(data);
-            result.set("LIB@" + ateKey.Substring(4), id);
-            return true;
-        }
-
         /// <summary>Updates the object in the drawing (recorded).</summary>
         public static void objUpd(Ename id)
         {
@@ -137,7 +94,7 @@ namespace Cpl_Net
         public static Matrix3d gEMtx(Ename id)
         {
             Matrix3d mtx = null;
-            if (ObjectStore.Data(id).get("MTX", ref mtx))
+            if (ObjectStore.Entity(id).get("MTX", ref mtx))
             {
                 return new Matrix3d(mtx);
             }
@@ -145,14 +102,13 @@ namespace Cpl_Net
         }
 
         /// <summary>
-        /// The preview of an object of the type: for a bar definition the outlines of its parts' contours placed by their
-        /// matrices (and by the parameters' MTX); parts exchanged for NUL are left out.
+        /// The outlines of a bar definition's parts' contours placed by their matrices (and by the parameters' MTX);
+        /// parts exchanged for NUL are left out.
         /// </summary>
-        public static GdxInterface gdx_image_by_type(string type, DtaFilePointer definition, DtaFilePointer parameters)
+        internal static List<VertexArray> BarOutlines(DataItem data, DataItem parm)
         {
-            var image = new GdxInterface();
-            DataItem data = definition.get();
-            DataItem parm = parameters?.get() ?? new DataItem();
+            var image = new List<VertexArray>();
+            parm = parm ?? new DataItem();
             Matrix3d placement = null;
             parm.get("MTX", ref placement);
             DataItem parts = data.Find("BT");
@@ -188,17 +144,147 @@ namespace Cpl_Net
                     Vertex2Array region = placed.getVertex2Array(i);
                     for (int j = 0; j < region.len(); j++)
                     {
-                        image.Outlines.Add(region.getVertexArray(j));
+                        image.Add(region.getVertexArray(j));
                     }
                 }
             }
             return image;
         }
 
-        /// <summary>TEMP until the host's entities arrive.</summary>
+        /// <summary>The placement of a host entity: a block reference's block transform, else none.</summary>
         private static Matrix3d HostPlacement(object obj)
         {
-            return new Matrix3d();
+            return obj is Autodesk.AutoCAD.DatabaseServices.BlockReference reference ? FromHost(reference.BlockTransform) : new Matrix3d();
+        }
+
+        private static Matrix3d FromHost(Autodesk.AutoCAD.Geometry.Matrix3d m)
+        {
+            var r = new Matrix3d();
+            for (int i = 0; i < 4; i++)
+            {
+                for (int j = 0; j < 4; j++)
+                {
+                    r[i, j] = m[i, j];
+                }
+            }
+            return r;
+        }
+
+        private static Point3d FromHost(Autodesk.AutoCAD.Geometry.Point3d p) => new Point3d(p.X, p.Y, p.Z);
+
+        private static Autodesk.AutoCAD.Geometry.Point3d ToHost(Point3d p) => new Autodesk.AutoCAD.Geometry.Point3d(p.x, p.y, p.z);
+
+        /// <summary>The outline of a curve entity (polyline, circle, arc, line) in the drawing; empty for anything else.</summary>
+        public static VertexArray gEVl(Ename id, bool closedOnly)
+        {
+            var vl = new VertexArray();
+            switch (HostObject(id))
+            {
+                case Autodesk.AutoCAD.DatabaseServices.Polyline pl:
+                    int n = pl.NumberOfVertices;
+                    for (int i = 0; i < (pl.Closed ? n : n - 1); i++)
+                    {
+                        vl.append(new Vertex(FromHost(pl.GetPoint3dAt(i)), FromHost(pl.GetPoint3dAt((i + 1) % n)), pl.GetBulgeAt(i)));
+                    }
+                    break;
+                case Autodesk.AutoCAD.DatabaseServices.Circle c:
+                    Point3d center = FromHost(c.Center);
+                    var east = new Point3d(center.x + c.Radius, center.y, center.z);
+                    var west = new Point3d(center.x - c.Radius, center.y, center.z);
+                    vl.append(new Vertex(east, west, 1.0)).append(new Vertex(west, east, 1.0));
+                    break;
+                case Autodesk.AutoCAD.DatabaseServices.Arc a:
+                    double sweep = a.EndAngle - a.StartAngle;
+                    while (sweep <= 0)
+                    {
+                        sweep += 2 * Math.PI;
+                    }
+                    vl.append(new Vertex(FromHost(a.StartPoint), FromHost(a.EndPoint), gAngBulg(sweep)));
+                    break;
+                case Autodesk.AutoCAD.DatabaseServices.Line l:
+                    vl.append(new Vertex(FromHost(l.StartPoint), FromHost(l.EndPoint)));
+                    break;
+            }
+            return closedOnly && !gVlChk(vl) ? new VertexArray() : vl;
+        }
+
+        /// <summary>A new anonymous block of the active drawing; gives its record.</summary>
+        private static Autodesk.AutoCAD.DatabaseServices.BlockTableRecord NewBlock(Autodesk.AutoCAD.DatabaseServices.Transaction tr, Autodesk.AutoCAD.DatabaseServices.Database db)
+        {
+            var record = new Autodesk.AutoCAD.DatabaseServices.BlockTableRecord { Name = "*U" };
+            var table = (Autodesk.AutoCAD.DatabaseServices.BlockTable)tr.GetObject(db.BlockTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
+            table.Add(record);
+            tr.AddNewlyCreatedDBObject(record, true);
+            return record;
+        }
+
+        /// <summary>Appends the outline as a polyline to the block.</summary>
+        private static void AppendOutline(Autodesk.AutoCAD.DatabaseServices.Transaction tr, Autodesk.AutoCAD.DatabaseServices.BlockTableRecord block, VertexArray vl)
+        {
+            var pl = new Autodesk.AutoCAD.DatabaseServices.Polyline();
+            for (int i = 0; i < vl.len(); i++)
+            {
+                Vertex v = vl.getVertex(i);
+                pl.AddVertexAt(i, new Autodesk.AutoCAD.Geometry.Point2d(v.p1.x, v.p1.y), v.bulg, 0, 0);
+            }
+            pl.Closed = gVlChk(vl);
+            block.AppendEntity(pl);
+            tr.AddNewlyCreatedDBObject(pl, true);
+        }
+
+        /// <summary>
+        /// The cross-section block of a bar definition: an anonymous block with the outlines of the parts' contours
+        /// (placed by their matrices and the parameters' MTX); gives the block's name.
+        /// </summary>
+        public static string barCsBlk0(DataItem barData, DataItem parameters)
+        {
+            List<VertexArray> outlines = BarOutlines(barData, parameters);
+            Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var block = NewBlock(tr, db);
+                foreach (VertexArray vl in outlines)
+                {
+                    AppendOutline(tr, block, vl);
+                }
+                tr.Commit();
+                return block.Name;
+            }
+        }
+
+        /// <summary>
+        /// Generates an object from its data into the block: a norm profile (W x H, T) as its outer and inner rectangle,
+        /// placed by the matrix.
+        /// </summary>
+        public static void obj_make(DataItem genData, Matrix3d mtx, Ename blockId)
+        {
+            double w = 0, h = 0, t = 0;
+            genData.get("W", ref w);
+            genData.get("H", ref h);
+            genData.get("T", ref t);
+            var block = HostObject(blockId) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+            if (block == null || w <= 0 || h <= 0)
+            {
+                return;
+            }
+            using (var tr = block.Database.TransactionManager.StartTransaction())
+            {
+                AppendOutline(tr, block, Rectangle(w, h).transformBy(mtx));
+                if (t > 0 && 2 * t < w && 2 * t < h)
+                {
+                    AppendOutline(tr, block, Rectangle(w - 2 * t, h - 2 * t).transformBy(mtx));
+                }
+                tr.Commit();
+            }
+        }
+
+        private static VertexArray Rectangle(double w, double h)
+        {
+            var a = new Point3d(-w / 2, -h / 2);
+            var b = new Point3d(w / 2, -h / 2);
+            var c = new Point3d(w / 2, h / 2);
+            var d = new Point3d(-w / 2, h / 2);
+            return new VertexArray(new Vertex(a, b)).append(new Vertex(b, c)).append(new Vertex(c, d)).append(new Vertex(d, a));
         }
 
         /// <summary>The key of a glazing thickness (clamping), e.g. 24 gives "24".</summary>

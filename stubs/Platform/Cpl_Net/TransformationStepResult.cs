@@ -1,4 +1,4 @@
-// Stands in for the platform's outcome of one step of an interactive transformation.
+// Stands in for the platform's outcome of one step of an interactive transformation (more steps follow after Continue).
 namespace Cpl_Net
 {
     public enum TransformationStepResult
@@ -6,5 +6,7 @@ namespace Cpl_Net
         finished = 0,
         cancelled = 1,
         interrupted = 2,
+        Continue = 3,
+        Error = 4,
     }
 }

@@ -6,8 +6,6 @@ namespace Cpl_Net
 {
     public partial class VertexArray
     {
-        private readonly List<Vertex> _Vertices = new List<Vertex>();
-
         public VertexArray()
         {
         }
@@ -25,12 +23,6 @@ namespace Cpl_Net
         public int len() => _Vertices.Count;
 
         public Vertex getVertex(int index) => _Vertices[index];
-
-        public VertexArray append(Vertex v)
-        {
-            _Vertices.Add(v);
-            return this;
-        }
 
         public VertexArray append(VertexArray other)
         {

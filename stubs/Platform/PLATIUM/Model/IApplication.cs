@@ -1,9 +1,10 @@
-// Stands in for the platform's application as its view models see it.
+// Stands in for the platform's interface of a running application: its settings and current object.
 namespace PLATIUM.Model
 {
-    public partial interface IApplication
+    public interface IApplication
     {
-        IElementRef CurrentObject { get; }
         PLATIUM.Model.Application.ApplicationSettings Settings { get; }
+
+        IElementRef CurrentObject { get; }
     }
 }

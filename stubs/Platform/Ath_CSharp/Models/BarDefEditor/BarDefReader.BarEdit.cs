@@ -261,7 +261,7 @@ namespace Ath_CSharp.Models.BarDefEditor
             node.set("TYPE", type);
             node.set("ENT", entity);
             node.set("INV", inverted);
-            node.set("GEN", ObjectStore.Data(entity).Clone());
+            node.set("GEN", ObjectStore.Entity(entity).Clone());
             Matrix3d placement = Cpl_Net.Main.gEMtx(entity);
             Vector3d move = ToDefinitionUnit(placement.translation().asPoint().subtract(basePoint));
             SetPlacement(node, move, Cpl_Net.Main.angle(Point3d.kOrigin, placement.axis(0).asPoint()));
@@ -327,36 +327,6 @@ namespace Ath_CSharp.Models.BarDefEditor
             data.set(new object[] { "BT", "1" }, node);
             ObjectStore.Replace(bar, data);
             return true;
-        }
-
-        /// <summary>Closed outlines and blocks of them can serve as contours.</summary>
-        public static bool IsAcceptableContourType(Ename id)
-        {
-            string type = null;
-            if (!Cpl_Net.Main.objectType(id, ref type))
-            {
-                return false;
-            }
-            switch (type)
-            {
-                case "INSERT":
-                case "CIRCLE":
-                case "ELLIPSE":
-                case "LWPOLYLINE":
-                case "POLYLINE":
-                case "SPLINE":
-                case "REGION":
-                    return true;
-                default:
-                    return false;
-            }
-        }
-
-        /// <summary>Platform objects and contours can become parts of a bar definition.</summary>
-        public static bool CanAddToBarDefinition(Ename id)
-        {
-            string type = null;
-            return ObjectStore.Data(id).get("TYPE", ref type) || IsAcceptableContourType(id);
         }
 
         private Vector3d ToDefinitionUnit(Vector3d drawingVector)

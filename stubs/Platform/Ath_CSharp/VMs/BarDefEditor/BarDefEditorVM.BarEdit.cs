@@ -34,7 +34,7 @@ namespace Ath_CSharp.VMs.BarDefEditor
         private object _CurrentPartVM;
         private object _CurrentGlazingPartVM;
         private string _StatusText = string.Empty;
-        private TabItem _SelectedTabItem = TabItem.MAIN;
+        private TabItem _SelectedTabItem = TabItem.None;
         private BarGlazing _CurrentGlazingDefinition;
         private BarDefReferenceVM _SelectedBarDefReference;
         private BarDefVariantVM _SelectedVariant;

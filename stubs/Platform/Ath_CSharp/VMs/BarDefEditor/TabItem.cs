@@ -1,8 +1,9 @@
-// Stands in for the platform's tabs of the bar definition editor.
+// Stands in for the platform's tabs of the bar definition editor (None until the view shows one).
 namespace Ath_CSharp.VMs.BarDefEditor
 {
     public enum TabItem
     {
+        None = -1,
         MAIN = 0,
         VARIANTS = 1,
         GLAZING = 2,
