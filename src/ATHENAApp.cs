@@ -89,6 +89,7 @@ namespace RalvoNor
             if (doc != null)
             {
                 doc.CommandEnded += OnCommandEnded;
+                RegisterExecuteCommand();
             }
             RegisterQuiescentStateEventHandler(doc);
         }
@@ -210,6 +211,7 @@ namespace RalvoNor
             {
                 UpdateSettings();
                 e.Document.CommandEnded += OnCommandEnded;
+                RegisterExecuteCommand();
             }
         }
 

@@ -7,4 +7,5 @@ namespace Cpl_Net
 
         public static DataKey concat(DataKey a, string b) => new DataKey(a, b);
     }
+
 }

@@ -1,15 +1,15 @@
-// Stands in for the platform's data pointer: the whole data, and removing a key.
+// Stands in for the platform's data access handle: the whole tree, and removing a node.
 namespace Cpl_Net
 {
     public partial class DtaFilePointer
     {
-        /// <summary>A copy of the whole data.</summary>
-        public DataItem get() => get(null);
+        /// <summary>A copy of the whole tree.</summary>
+        public DataItem get() => Target(false)?.Clone();
 
-        /// <summary>Removes the key; false when it was not there.</summary>
         public bool Remove(DataKey key)
         {
-            bool removed = Target(false)?.remove(key) ?? false;
+            DataItem data = Target(false);
+            bool removed = data != null && data.remove(key);
             Commit();
             return removed;
         }

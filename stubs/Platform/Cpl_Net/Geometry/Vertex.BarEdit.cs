@@ -15,6 +15,11 @@ namespace Cpl_Net
             p2 = new Point3d();
         }
 
+        public Vertex(Point3d p1, Point3d p2)
+            : this(p1, p2, 0.0)
+        {
+        }
+
         public Vertex(Point3d p1, Point3d p2, double bulg)
         {
             this.p1 = new Point3d(p1);

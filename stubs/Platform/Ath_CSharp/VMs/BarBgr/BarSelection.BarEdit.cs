@@ -29,7 +29,7 @@ namespace Ath_CSharp.VMs.BarBgr
         /// </summary>
         public static BarSelection Create(Ename bar)
         {
-            DataItem data = ObjectStore.Entity(bar);
+            DataItem data = ObjectStore.Data(bar);
             var selection = new BarSelection(bar) { IsNormBar = Cpl_Net.Main.normBarType(bar) };
             selection.GenData = data.get("GEN");
             if (selection.IsNormBar)
@@ -52,7 +52,7 @@ namespace Ath_CSharp.VMs.BarBgr
                 selection.BarDefinitionId = definition;
                 return selection;
             }
-            return ObjectStore.Data(bar).Find(NetBase.Model.General.DataKeys.Xr) != null ? selection : null;
+            return data.Find(NetBase.Model.General.DataKeys.Xr) != null ? selection : null;
         }
     }
 }

@@ -1,9 +1,9 @@
-// Stands in for the platform's bar editing a bar cross-section dialog calls back.
+// Stands in for the platform's interface of a bar edit command, called back by the bar dialogs.
 using System;
 
 namespace Ath_CSharp.VMs.Interfaces
 {
-    public partial interface IBarEditCmd
+    public interface IBarEditCmd
     {
         bool Edit(IntPtr parentWindow);
         void BarEditObjects(string helpTopic);
