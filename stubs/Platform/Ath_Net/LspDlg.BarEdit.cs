@@ -24,7 +24,40 @@ namespace Ath_Net
             data.set(new object[] { "", "OBJ" }, definitionId);
             data.set(new object[] { "", "EDITED" }, false);
             ObjectStore.Replace(EditObject(type), data);
+            string name = null;
+            data.get("NAME", ref name);
+            Main.cfgSet(new object[] { "*HZ_" + type + "*", "NAME" }, name);
             return true;
+        }
+
+        /// <summary>
+        /// Saves the edit object of the type as the stored definition of that name: the definition it came from when it
+        /// has that name, else a new one, which the edit object then belongs to.
+        /// </summary>
+        private static bool SaveDefinition(string type, string name)
+        {
+            Ename edit = EditObject(type);
+            Ename definitionId = null;
+            string current = null;
+            if (!ObjectStore.Data(edit).get(new object[] { "", "OBJ" }, ref definitionId) || Ename.isNullOrEmpty(definitionId)
+                || !ObjectStore.Data(definitionId).get("NAME", ref current) || current != name)
+            {
+                definitionId = ObjectStore.Create(new DataItem());
+            }
+            ObjectStore.Data(edit).set("NAME", name);
+            Store(edit, definitionId);
+            Main.cfgSet(new object[] { "*HZ_" + type + "*", "NAME" }, name);
+            return true;
+        }
+
+        private static void Store(Ename edit, Ename definitionId)
+        {
+            DataItem data = ObjectStore.Data(edit);
+            data.set(new object[] { "", "OBJ" }, definitionId);
+            data.set(new object[] { "", "EDITED" }, false);
+            DataItem stored = data.Clone();
+            stored.remove("");
+            ObjectStore.Replace(definitionId, stored);
         }
 
         /// <summary>The engine's bar editor: edits the BAR edit object (there must be one).</summary>

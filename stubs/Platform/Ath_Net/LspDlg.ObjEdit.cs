@@ -41,6 +41,10 @@ namespace Ath_Net
         /// <summary>The edited object's data (GEN) when there is one, else the type's attributes, stored by name.</summary>
         private static bool SaveAs(string objType, string name)
         {
+            if (objType == "BAR")
+            {
+                return SaveDefinition(objType, name);
+            }
             DataItem data = null;
             Ename edited = new Ename();
             if (Main.editObj(ref edited, objType))

@@ -261,7 +261,7 @@ namespace Ath_CSharp.Models.BarDefEditor
             node.set("TYPE", type);
             node.set("ENT", entity);
             node.set("INV", inverted);
-            node.set("GEN", ObjectStore.Data(entity).Clone());
+            node.set("GEN", ObjectStore.Entity(entity).Clone());
             Matrix3d placement = Cpl_Net.Main.gEMtx(entity);
             Vector3d move = ToDefinitionUnit(placement.translation().asPoint().subtract(basePoint));
             SetPlacement(node, move, Cpl_Net.Main.angle(Point3d.kOrigin, placement.axis(0).asPoint()));

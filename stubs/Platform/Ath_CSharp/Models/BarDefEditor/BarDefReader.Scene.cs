@@ -7,11 +7,12 @@ namespace Ath_CSharp.Models.BarDefEditor
 {
     public partial class BarDefReader
     {
-        /// <summary>A closed curve (polyline, circle, spline) can be a bar's contour.</summary>
+        /// <summary>A closed curve (polyline, circle, spline) or a block of them can be a bar's contour.</summary>
         public static bool IsAcceptableContourType(Ename ename)
         {
-            var curve = EntityOf(ename) as Curve;
-            return curve != null && curve.Closed && SelectionFilter.WildMatch(curve.DxfName, "LWPOLYLINE,POLYLINE,CIRCLE,SPLINE");
+            Entity entity = EntityOf(ename);
+            var curve = entity as Curve;
+            return curve != null && curve.Closed && SelectionFilter.WildMatch(curve.DxfName, "LWPOLYLINE,POLYLINE,CIRCLE,SPLINE") || entity is BlockReference;
         }
 
         /// <summary>Platform objects, regions, curves and inserts can be added to a bar definition; bars themselves cannot.</summary>

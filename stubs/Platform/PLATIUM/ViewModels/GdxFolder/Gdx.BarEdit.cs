@@ -21,13 +21,15 @@ namespace PLATIUM.ViewModels.GdxFolder
 
         public void clear()
         {
+            _DisplayLists.Clear();
             Outlines.Clear();
             Points.Clear();
         }
 
-        /// <summary>Draws the display list's outlines.</summary>
+        /// <summary>Adds the display list and draws its outlines.</summary>
         public void AddDisplayList(GdxInterface displayList)
         {
+            AddDisplayList(displayList, false);
             if (displayList == null)
             {
                 return;
