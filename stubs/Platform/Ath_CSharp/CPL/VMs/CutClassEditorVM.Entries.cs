@@ -24,8 +24,6 @@ namespace Ath_CSharp.CPL.VMs
         /// <summary>The exchange file the library is written to after the dialog.</summary>
         public FileInfo DexFileInfo { get; }
 
-        public string HelpTopic { get; set; }
-
         /// <summary>The chosen class; null when the chosen class was removed.</summary>
         public CutClass SelectedCutClass
         {
