@@ -130,6 +130,27 @@ namespace Tests
         }
 
         [Fact]
+        public void FilterNamesOfOtherCallersSelectWithTheFilterOfTheirKind()
+        {
+            ObjectId onLayer1 = Add(new Line(Point3d.Origin, new Point3d(1, 0, 0)) { Layer = "1" });
+            ObjectId onLayer0 = Add(new Line(Point3d.Origin, new Point3d(0, 1, 0)));
+            ObjectId circle = Add(new Circle(Point3d.Origin, Vector3d.ZAxis, 2));
+            ObjectId bar = AddPart("ATH_BAR", "BAR", true);
+            var scene = new ACADScene(Doc);
+            Func<SelectionFilterType, ObjectId[]> pick = type =>
+            {
+                Editor.Answers.Enqueue(new[] { onLayer1, onLayer0, circle, bar });
+                return scene.SelectEntities("Select", null, out Scene3DErrorCode e, type).Select(ACADScene.ToObjectId).ToArray();
+            };
+
+            Assert.Equal(new[] { onLayer1 }, pick(SelectionFilterType.Curves));
+            Assert.Equal(new[] { circle }, pick(SelectionFilterType.Contour));
+            Assert.Equal(new[] { circle }, pick(SelectionFilterType.CONTOUR));
+            Assert.Equal(new[] { circle }, pick(SelectionFilterType.DEFAULT_CLOSED_DRAWABLES));
+            Assert.Equal(new[] { circle, bar }, pick(SelectionFilterType.var));
+        }
+
+        [Fact]
         public void ExcludedEntitiesCannotBePickedAndGetTheirLayerBack()
         {
             ObjectId kept = AddPart("CPL_PLATE", "PANEL", true);
