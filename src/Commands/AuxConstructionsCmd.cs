@@ -48,7 +48,7 @@ namespace RalvoNor.Commands
                 CurrentVM = new AuxiliaryConstrACADVM();
 
             AuxiliaryConstructionView view = new AuxiliaryConstructionView();
-            CurrentVM.WindowTitle = new Message("AUX_CONSTR_033", "Kontruktionshilfen");
+            CurrentVM.WindowTitle = new Message("AUX_CONSTR_033", "Konstruktionshilfen");
             CurrentVM.HelpTopic = helpTopic;
             view.DataContext = CurrentVM;
             var exitStatus = view.ShowModalWindow(null, true, true);

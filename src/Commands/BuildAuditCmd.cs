@@ -43,7 +43,7 @@ namespace RalvoNor.Commands
             // A null reader result is taken to mean no defects, so only a message box is shown.
             if (audit == null)
             {
-                MessageBox.Show(new Message("ATH_BUILD_107", "Keine Maengel festgestell"));
+                MessageBox.Show(new Message("ATH_BUILD_107", "Keine Maengel festgestellt"));
                 _Active = false;
                 return 0;
             }
