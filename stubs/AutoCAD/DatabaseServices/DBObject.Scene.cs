@@ -6,6 +6,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public partial class DBObject : Drawable
     {
+        /// <summary>The transaction that last opened the object for read (an UpgradeOpen makes it keep the state).</summary>
+        internal Transaction OpenedIn;
+
         public ObjectId Id => ObjectId;
 
         public Handle Handle => new Handle(ObjectId.OldId);

@@ -67,6 +67,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void UpgradeOpen()
         {
+            OpenedIn?.Keep(this);
         }
 
         public void DowngradeOpen()
@@ -148,7 +149,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
 
-        /// <summary>The object under the id; its state is kept so that an abort can restore it.</summary>
+        /// <summary>The object under the id; opened for write (now or by UpgradeOpen), its state is kept so that an abort can restore it.</summary>
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
         {
             DBObject obj = Database.Lookup(id);
@@ -156,11 +157,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 throw new InvalidOperationException("eWasErased or invalid id " + id);
             }
-            if (!_Ended && !_Before.ContainsKey(id.OldId) && !_Added.Contains(id))
+            if (mode == OpenMode.ForWrite)
             {
-                _Before[id.OldId] = obj.CopyState();
+                Keep(obj);
+            }
+            else
+            {
+                obj.OpenedIn = this;
             }
             return obj;
+        }
+
+        /// <summary>Keeps the state of an object opened for write, once, so that an abort can restore it.</summary>
+        internal void Keep(DBObject obj)
+        {
+            if (!_Ended && !obj.ObjectId.IsNull && !_Before.ContainsKey(obj.ObjectId.OldId) && !_Added.Contains(obj.ObjectId))
+            {
+                _Before[obj.ObjectId.OldId] = obj.CopyState();
+            }
         }
 
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
