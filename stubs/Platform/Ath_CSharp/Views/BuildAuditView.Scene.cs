@@ -1,7 +1,16 @@
-// Stands in for the platform's view of the project-audit dialog (code-only WPF).
+// Stands in for the platform's view of the project-audit dialog (WPF, code only): the item numbers to assign.
+using System.Windows.Controls;
+using System.Windows.Data;
+
 namespace Ath_CSharp.Views
 {
-    public partial class BuildAuditView : System.Windows.Controls.UserControl
+    public partial class BuildAuditView : DialogView
     {
+        public BuildAuditView() : base("Projekt prüfen")
+        {
+            var list = new ListBox();
+            list.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("CurrentBuildAudit.AssignedItems"));
+            SetBody(list);
+        }
     }
 }

@@ -42,11 +42,5 @@ namespace Ath_CSharp.VMs.Ath_K3DForm
         {
             CurrentPartVM.Slope = GetAngle(Cpl_Net.Main.msgGet("AUX_CONSTR_SLOPE", "Neigung"));
         }
-
-        /// <summary>The dialog's OK and Cancel buttons.</summary>
-        public void Close(bool ok)
-        {
-            CompleteAction?.Invoke(ok ? (int)PLATIUM.ViewModels.Core.DialogReturnValues.OK : (int)PLATIUM.ViewModels.Core.DialogReturnValues.Cancel);
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for the platform's project-audit dialog: it shows the audit and closes with OK or Cancel.
+// Stands in for the platform's project-audit dialog: the audit it shows.
 using Ath_CSharp.Models.BuildAudit;
 
 namespace Ath_CSharp.VMs.BuildAudit
@@ -11,11 +11,5 @@ namespace Ath_CSharp.VMs.BuildAudit
         }
 
         public ItemNumberDBChecker CurrentBuildAudit { get; }
-
-        /// <summary>The dialog's OK (assign the numbers) and Cancel buttons.</summary>
-        public void Close(bool ok)
-        {
-            CompleteAction?.Invoke(ok ? 1 : 0);
-        }
     }
 }
