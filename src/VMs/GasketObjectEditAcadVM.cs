@@ -14,6 +14,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using PLATIUM.ViewModels.Core;
 using PLATIUM.ViewModels.CommandVMs;
 using PLATIUM.ViewModels.GdxFolder;
+using RelayCommand = PLATIUM.ViewModels.CommandVMs.RelayCommand;
 
 namespace RalvoNor.VMs
 {
@@ -27,7 +28,7 @@ namespace RalvoNor.VMs
         readonly List<Tuple<LayerHatchType, string>> _LayerHatchTypes;
 
         internal GasketObjectEditAcadVM(AthGasketDefinition definition)
-            : base(definition, new AcadVMFunctionality("DICHT"))
+            : base(definition, new AcadVMFunctionality("DICHT"), new LibObjectPreviewFactory())
         {
             _FormTypes = new List<Tuple<FormType, string>>();
             foreach (FormType t in Enum.GetValues(typeof(FormType)))

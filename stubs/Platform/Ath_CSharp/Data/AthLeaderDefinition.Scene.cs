@@ -1,5 +1,4 @@
-// Stands in for the platform's leader definition ("LDR"): layer, arrow size and text, kept in the type's attributes.
-using Cpl_Net;
+// Stands in for the platform's leader definition ("LDR"): layer, arrow size and text, attributes in the definition's data.
 using PLATIUM.Model.Data.Objects;
 
 namespace Ath_CSharp.Data
@@ -7,35 +6,26 @@ namespace Ath_CSharp.Data
     public partial class AthLeaderDefinition : DefinitionObject
     {
         public AthLeaderDefinition()
-            : base("LDR")
         {
+            Type = "LDR";
         }
 
-        public string Layer { get; set; } = "0";
-
-        public double ArrowSize { get; set; } = 2.5;
-
-        public string Text { get; set; } = string.Empty;
-
-        protected internal override void ReadFrom(DataItem gen)
+        public string Layer
         {
-            base.ReadFrom(gen);
-            string layer = Layer, text = Text;
-            double arrow = ArrowSize;
-            gen.get("LAYER", ref layer);
-            gen.get("ARROW", ref arrow);
-            gen.get("TEXT", ref text);
-            Layer = layer;
-            ArrowSize = arrow;
-            Text = text;
+            get { return Value("LAYER", "0"); }
+            set { Data.set("LAYER", value); }
         }
 
-        protected internal override void WriteTo(DataItem gen)
+        public double ArrowSize
         {
-            base.WriteTo(gen);
-            gen.set("LAYER", Layer);
-            gen.set("ARROW", ArrowSize);
-            gen.set("TEXT", Text);
+            get { return Value("ARROW", 2.5); }
+            set { Data.set("ARROW", value); }
+        }
+
+        public string Text
+        {
+            get { return Value("TEXT", string.Empty); }
+            set { Data.set("TEXT", value); }
         }
     }
 }
