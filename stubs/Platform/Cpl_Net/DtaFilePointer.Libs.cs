@@ -48,6 +48,9 @@ namespace Cpl_Net
                     return new DtaFilePointer(data, null, null);
                 case null:
                     return new DtaFilePointer(new DataItem(), null, null);
+                case string id when Main.libRefp(id) || Main.ateRefp(id):
+                    object[] entryPath = Main.RefPath(id, true);
+                    return new DtaFilePointer(Main.cfgNode(entryPath), entryPath, null);
                 default:
                     object[] path = DataItem.Path(source);
                     return new DtaFilePointer(Main.cfgNode(path), path, null);

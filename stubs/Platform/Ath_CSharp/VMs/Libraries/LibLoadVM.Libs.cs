@@ -78,6 +78,15 @@ namespace Ath_CSharp.VMs.Libraries
             Complete(SelectedDefinition == null ? ResultTypes.Cancel : ResultTypes.Accepted);
         }
 
+        /// <summary>Opens a library file among the libraries offered and shows it.</summary>
+        public Library OpenFile(System.IO.FileInfo file)
+        {
+            Library library = Libraries.OpenLibrary(file, FolderType.User);
+            library.Load();
+            LibTreeRoot.CurrentLibrary = library;
+            return library;
+        }
+
         public bool CanTest()
         {
             var item = LibTreeRoot.CurrentTreeItem as LibraryObjectVM;
