@@ -25,6 +25,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using ViewType = PLATIUM.ViewModels.GdxFolder.ViewType;
 using Clipboard = System.Windows.Clipboard;
 using DataFormats = System.Windows.DataFormats;
 using IDataObject = System.Windows.IDataObject;
@@ -1016,6 +1017,14 @@ namespace RalvoNor.VMs
         }
 
         /// <summary>
+        /// Builds the block of the whole assembly as edited.
+        /// </summary>
+        public ObjectId CreateBlock()
+        {
+            return CreateBlock(Reader.GetData(), CurrentAssemblyVM.Model.DefinitionUnit);
+        }
+
+        /// <summary>
         /// The data goes into a temporary Xrecord, which is committed before bgrSolid2 reads it by
         /// entity name. The record is erased afterward even if that erase fails; the failure is
         /// only logged.
@@ -1068,6 +1077,7 @@ namespace RalvoNor.VMs
                     {
                         record.Erase();
                     }
+                    transaction.Commit();
                 }
             }
             catch (System.Exception e)

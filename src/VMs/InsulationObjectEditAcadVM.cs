@@ -12,6 +12,7 @@ using Ath_Net.Model.Libs;
 using PLATIUM.ViewModels.Core;
 using PLATIUM.ViewModels.CommandVMs;
 using PLATIUM.ViewModels.GdxFolder;
+using RelayCommand = PLATIUM.ViewModels.CommandVMs.RelayCommand;
 
 namespace RalvoNor.VMs
 {
@@ -25,7 +26,7 @@ namespace RalvoNor.VMs
         readonly List<Tuple<ConstructionType, string>> _ConstructionTypes;
 
         internal InsulationObjectEditAcadVM(AthInsulationDefinition definition)
-            : base(definition, new AcadVMFunctionality("DM"))
+            : base(definition, new AcadVMFunctionality("DM"), new LibObjectPreviewFactory())
         {
             _FormTypes = new List<Tuple<FormType, string>>();
             foreach (FormType t in Enum.GetValues(typeof(FormType)))

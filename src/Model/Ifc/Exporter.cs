@@ -13,6 +13,7 @@ using Xbim.Ifc.MeasureResource;
 using Xbim.Ifc.PresentationResource;
 using Xbim.XbimExtensions;
 using AcGe = Autodesk.AutoCAD.Geometry;
+using Face = Autodesk.AutoCAD.BoundaryRepresentation.Face;
 
 namespace RalvoNor.Model.Ifc
 {

@@ -1,5 +1,4 @@
-// Stands in for the platform's spacer definition ("KLOTZ"), kept in the type's attributes.
-using Cpl_Net;
+// Stands in for the platform's spacer definition ("KLOTZ"): its values are attributes in the definition's data.
 using PLATIUM.Model.Data.Objects;
 
 namespace Ath_CSharp.Data
@@ -7,34 +6,38 @@ namespace Ath_CSharp.Data
     public partial class AthSpacerDefinition : DefinitionObject
     {
         public AthSpacerDefinition()
-            : base("KLOTZ")
         {
+            Type = "KLOTZ";
         }
 
-        public bool DetermineOnScreen { get; set; }
-        public FormType FormType { get; set; } = FormType.Surface;
-        public LayerHatchType HatchType { get; set; }
-        public LayerHatchType LayerType { get; set; }
-        public GeometryView View { get; set; } = GeometryView.Perspective;
-
-        protected internal override void ReadFrom(DataItem gen)
+        public bool DetermineOnScreen
         {
-            base.ReadFrom(gen);
-            DetermineOnScreen = Attributes.Read(gen, "SCREEN", DetermineOnScreen);
-            FormType = Attributes.Read(gen, "FORM", FormType);
-            HatchType = Attributes.Read(gen, "IS_HATCH", HatchType);
-            LayerType = Attributes.Read(gen, "IS_LAY", LayerType);
-            View = Attributes.Read(gen, "VIEW", View);
+            get { return Value("SCREEN", false); }
+            set { Data.set("SCREEN", value ? 1 : 0); }
         }
 
-        protected internal override void WriteTo(DataItem gen)
+        public FormType FormType
         {
-            base.WriteTo(gen);
-            gen.set("SCREEN", DetermineOnScreen ? 1 : 0);
-            gen.set("FORM", (int)FormType);
-            gen.set("IS_HATCH", (int)HatchType);
-            gen.set("IS_LAY", (int)LayerType);
-            gen.set("VIEW", (int)View);
+            get { return Value("FORM", FormType.Surface); }
+            set { Data.set("FORM", (int)value); }
+        }
+
+        public LayerHatchType HatchType
+        {
+            get { return Value("IS_HATCH", LayerHatchType.SYSTEM); }
+            set { Data.set("IS_HATCH", (int)value); }
+        }
+
+        public LayerHatchType LayerType
+        {
+            get { return Value("IS_LAY", LayerHatchType.SYSTEM); }
+            set { Data.set("IS_LAY", (int)value); }
+        }
+
+        public GeometryView View
+        {
+            get { return Value("VIEW", GeometryView.Perspective); }
+            set { Data.set("VIEW", (int)value); }
         }
     }
 }
