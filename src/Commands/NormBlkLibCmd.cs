@@ -26,6 +26,22 @@ namespace RalvoNor.Commands
 
 		public void InitializeLayers()
 		{
+			// The block library's contours are picked on the layers "1" to "4" (the block selection
+			// filter of ACADScene), so the drawing gets those of them it lacks.
+			var db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+			using (var tr = db.TransactionManager.StartTransaction())
+			{
+				var layers = (Autodesk.AutoCAD.DatabaseServices.LayerTable)tr.GetObject(db.LayerTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
+				foreach (string name in new[] { "1", "2", "3", "4" })
+				{
+					if (layers.Has(name))
+						continue;
+					var layer = new Autodesk.AutoCAD.DatabaseServices.LayerTableRecord { Name = name };
+					layers.Add(layer);
+					tr.AddNewlyCreatedDBObject(layer, true);
+				}
+				tr.Commit();
+			}
 		}
 
 		public int Run(string helpTopic = null)

@@ -14,6 +14,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     continue;
                 }
                 var owner = Database.Lookup(entity.OwnerId) as BlockTableRecord;
+                // Opened in the top transaction (when there is one), so that an abort gives them back.
+                Transaction top = Database.TransactionManager.TopTransaction;
+                top?.GetObject(id, OpenMode.ForWrite);
+                if (owner != null)
+                {
+                    top?.GetObject(owner.ObjectId, OpenMode.ForWrite);
+                }
                 owner?._Entities.Remove(id);
                 if (!_Entities.Contains(id))
                 {
