@@ -283,5 +283,24 @@ namespace Tests
             Assert.Equal("Profile\\P1", bar.Path);
             Assert.Null(selection.GetLastSelection(libs, LibraryObjectType.Panel));
         }
+        [Fact]
+        public void PreviewOfADefinitionIsDrawnFromItsDataInTheChosenView()
+        {
+            DrawingFolder("Stahl", "BGR", "A1");
+            Library lib = CurrentDrawing(LibraryType.BGR_OBJECT);
+            LibObjectDefinition a1 = lib.FindDefinition("Stahl\\A1");
+            var factory = new LibObjectPreviewFactory();
+
+            PLATIUM.ViewModels.GdxFolder.Gdx preview = factory.CreatePreview(lib, a1, PLATIUM.ViewModels.GdxFolder.ViewDirection.SimpleFront, PLATIUM.ViewModels.GdxFolder.ViewType.FullModel);
+
+            GdxInterface drawn = Assert.Single(preview.DisplayLists);
+            Assert.Equal("BGR", drawn.Kind);
+            string name = null;
+            bool full = false;
+            Assert.True(drawn.Data.get(new[] { "", "NAME" }, ref name) && drawn.Parameters.get("FULL", ref full));
+            Assert.Equal("A1", name);
+            Assert.True(full);
+            Assert.NotNull(drawn.Parameters.get("VIEW"));
+        }
     }
 }
