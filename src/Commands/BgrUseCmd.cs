@@ -5,6 +5,7 @@ using PLATIUM.ViewModels.GdxFolder;
 using NetCommands;
 using RalvoNor.Helpers;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
 using RalvoNor.Model.Libs;
 
 namespace RalvoNor.Commands
