@@ -158,8 +158,6 @@ namespace Cpl_Net
             _Owrite = mode;
         }
 
-        public static int libOwriteGet() => _Owrite;
-
         /// <summary>Asks whether to overwrite (0 no, 1 yes, 2 yes to all); the answer is the next queued one, else no.</summary>
         public static int dlgQuestionAll(string text, IntPtr owner)
         {

@@ -4,8 +4,5 @@ namespace Cpl_Net
     public enum RTYPE
     {
         RTNORM = 5100,
-        RTNONE = 5000,
-        RTCAN = -5002,
-        RTERROR = -5001,
     }
 }

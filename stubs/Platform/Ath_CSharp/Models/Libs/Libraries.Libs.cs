@@ -15,7 +15,6 @@ namespace Ath_CSharp.Models.Libs
         public Libraries(ILibraryFactory factory, ISet<LibSourceType> sources)
         {
             _Factory = factory;
-            Sources = sources;
             if (sources.Contains(LibSourceType.CurrentDwg))
             {
                 CurrentLibrary = factory.Create(LibSourceType.CurrentDwg);
@@ -26,7 +25,6 @@ namespace Ath_CSharp.Models.Libs
             }
         }
 
-        public ISet<LibSourceType> Sources { get; }
         public Library CurrentLibrary { get; }
         public Library Catalogue { get; }
         public IReadOnlyList<Library> LibraryFiles => _Files;

@@ -215,7 +215,5 @@ namespace Ath_CSharp.Models.Libs
         {
             Cpl_Net.Main.libOwriteSet((int)mode);
         }
-
-        public static IEnumerable<LibraryType> SingleTypes() => _TypeStrings.Keys.ToList();
     }
 }
