@@ -12,7 +12,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.FileNotFound, fileName);
             }
             Document doc = Add(fileName);
-            doc.Database.ReadDwgFile(fileName, FileShare.Read, true, string.Empty);
+            doc.Database.ReadDwgFile(fileName, forReadOnly ? Autodesk.AutoCAD.DatabaseServices.FileOpenMode.OpenForReadAndAllShare : Autodesk.AutoCAD.DatabaseServices.FileOpenMode.OpenForReadAndWriteNoShare, true, string.Empty);
             return doc;
         }
     }
