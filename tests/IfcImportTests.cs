@@ -52,7 +52,7 @@ namespace Tests
             Assert.Equal(Path.Combine(_Dir, "ATH_Metric.dwt"), vm.ExportTemplateFullFileName);
             vm.ImportFullFileName = _Ifc;
             vm.ExportFullFileName = dwg;
-            vm.Apply();
+            vm.CmdOk.Execute(null);
             Assert.Equal("", vm.ErrorMessage);
 
             var db = new Database(false, true);
@@ -81,7 +81,7 @@ namespace Tests
 
             vm.ImportFullFileName = Path.Combine(_Dir, "none.ifc");
             vm.ExportFullFileName = Path.Combine(_Dir, "a.dwg");
-            vm.Apply();
+            vm.CmdOk.Execute(null);
             Assert.NotEqual("", vm.ErrorMessage);
             Assert.False(File.Exists(vm.ExportFullFileName));
 
@@ -93,7 +93,7 @@ namespace Tests
             {
                 vm.ImportFullFileName = _Ifc;
                 vm.ExportFullFileName = open;
-                vm.Apply();
+                vm.CmdOk.Execute(null);
                 Assert.Equal("", vm.ImportFullFileName);
                 Assert.Equal("", vm.ExportFullFileName);
                 Assert.NotEqual("", vm.ErrorMessage);

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Input;
 using Cpl_Net;
 using PLATIUM.GeometryModel.Geometry;
 using PLATIUM.GeometryModel.ObjectGenerator;
@@ -42,7 +43,13 @@ namespace PLATIUM.ViewModels.CommandVMs
         #region Preset
 
         /// <summary>Takes the stored preset (template and solid creation).</summary>
-        public void LoadPreset()
+        public ICommand CmdUseTemplate => new RelayCommand(o => LoadPreset());
+
+        public ICommand CmdSaveTemplate => new RelayCommand(o => SavePreset());
+
+        public ICommand CmdDeleteTemplate => new RelayCommand(o => DeleteTemplate());
+
+        private void LoadPreset()
         {
             DataItem data = UseTemplate();
             if (data == null)
@@ -57,17 +64,12 @@ namespace PLATIUM.ViewModels.CommandVMs
             TryCreateSolid = solid != 0;
         }
 
-        public void SavePreset()
+        private void SavePreset()
         {
             var data = new DataItem();
             data.set("TEMPLATE", ExportTemplateFullFileName);
             data.set("SOLID", TryCreateSolid ? 1 : 0);
             SaveTemplate(data);
-        }
-
-        public void DeletePreset()
-        {
-            DeleteTemplate();
         }
 
         protected virtual DataItem UseTemplate() => null;
@@ -84,20 +86,11 @@ namespace PLATIUM.ViewModels.CommandVMs
 
         #region Files
 
-        public void ChooseImportFile()
-        {
-            ImportFullFileName = OpenFile(ImportFullFileName, FileType.Ifc, true);
-        }
+        public ICommand CmdOpenIfcFile => new RelayCommand(o => ImportFullFileName = OpenFile(ImportFullFileName, FileType.Ifc, true));
 
-        public void ChooseExportFile()
-        {
-            ExportFullFileName = OpenFile(ExportFullFileName, FileType.Dwg, false);
-        }
+        public ICommand CmdOpenDwgFile => new RelayCommand(o => ExportFullFileName = OpenFile(ExportFullFileName, FileType.Dwg, false));
 
-        public void ChooseTemplateFile()
-        {
-            ExportTemplateFullFileName = OpenFile(ExportTemplateFullFileName, FileType.Dwt, true);
-        }
+        public ICommand CmdOpenTemplateFile => new RelayCommand(o => ExportTemplateFullFileName = OpenFile(ExportTemplateFullFileName, FileType.Dwt, true));
 
         /// <summary>The file dialog: the proposed file is taken when it may be (it exists, where it must); else none.</summary>
         protected virtual string OpenFile(string initFileName, FileType fileType, bool checkFileExists)
@@ -192,13 +185,15 @@ namespace PLATIUM.ViewModels.CommandVMs
         }
 
         /// <summary>The dialog's import button: imports and closes the dialog as accepted.</summary>
-        public void Apply()
+        public ICommand CmdOk => new RelayCommand(o =>
         {
             if (OnApply())
             {
                 CompleteAction?.Invoke((int)ResultTypes.Accepted);
             }
-        }
+        });
+
+        public ICommand CmdCancel => new RelayCommand(o => CompleteAction?.Invoke((int)ResultTypes.Cancelled));
 
         #endregion
     }
