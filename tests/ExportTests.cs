@@ -1,18 +1,18 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
-using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.BoundaryRepresentation;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
-using RalvoNor.Commands;
-using Xunit;
-using Face = Autodesk.AutoCAD.BoundaryRepresentation.Face;
-
 namespace Tests
 {
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Text.RegularExpressions;
+    using Autodesk.AutoCAD.ApplicationServices;
+    using Autodesk.AutoCAD.BoundaryRepresentation;
+    using Autodesk.AutoCAD.DatabaseServices;
+    using Autodesk.AutoCAD.Geometry;
+    using RalvoNor.Commands;
+    using Xunit;
+    using Face = Autodesk.AutoCAD.BoundaryRepresentation.Face;
+
     /// <summary>STEP export of solids.</summary>
     [Collection("Host")]
     public class StepExportTests : IDisposable
@@ -162,6 +162,496 @@ namespace Tests
 
         private class OtherCurve : Curve3d
         {
+        }
+    }
+}
+
+namespace Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Text.RegularExpressions;
+    using Ath_CSharp.Models.BimExport;
+    using Autodesk.AutoCAD.DatabaseServices;
+    using Cpl_Net;
+    using RalvoNor.Model.Ifc;
+    using Xunit;
+
+    /// <summary>IFC export of the objects the engine mapped (configuration *IFC_OBJECTS*).</summary>
+    [Collection("Host")]
+    public class IfcExportTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "ifctest_" + Guid.NewGuid().ToString("N"));
+
+        public IfcExportTests()
+        {
+            Directory.CreateDirectory(_Dir);
+            var box = new Solid3d();
+            box.CreateBox(10, 10, 10);
+            Ename boxName = new Ename(StepExportTests.ActiveDatabase().AddDBObject(box));
+
+            // an element with a bar of two boxes side by side (two placements of one solid), and a panel
+            Main.cfgSet(new object[] { "*IFC_PROJECT*", "NAME" }, "Hall");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "E1", "NAME" }, "Element 1");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "E1", "TYPE" }, "ELEM");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "NAME" }, "Bar 1");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "TYPE" }, "BAR");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "PARENT" }, "E1");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "ATTR", "Fire" }, "F30");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "ATTR", "Maker" }, "Smith's");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "SOLIDS", 0, "ENAME" }, boxName);
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "SOLIDS", 0, "COLOR", "R" }, 255);
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "SOLIDS", 0, "COLOR", "G" }, 0);
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "SOLIDS", 0, "COLOR", "B" }, 0);
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "MATRIX", 0 }, new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "B1", "MATRIX", 1 }, new double[] { 1, 0, 0, 10, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "P1", "NAME" }, "Panel 1");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "P1", "TYPE" }, "PANEL");
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "P1", "ATTR", "Fire" }, "F90");
+        }
+
+        public void Dispose()
+        {
+            Main.cfgSet("*IFC_OBJECTS*", null);
+            Main.cfgSet("*IFC_PROJECT*", null);
+            Directory.Delete(_Dir, true);
+        }
+
+        /// <summary>The records of the file: type name and parameters, by id.</summary>
+        private static Dictionary<string, KeyValuePair<string, string>> Read(string path)
+        {
+            string text = File.ReadAllText(path);
+            Assert.StartsWith("ISO-10303-21;", text);
+            Assert.Contains("FILE_SCHEMA(('IFC2X3'));", text);
+            Assert.EndsWith("END-ISO-10303-21;", text.TrimEnd());
+            var records = new Dictionary<string, KeyValuePair<string, string>>();
+            foreach (Match m in Regex.Matches(text, @"^(#\d+)=([A-Z0-9]+)\((.*)\);$", RegexOptions.Multiline))
+            {
+                records.Add(m.Groups[1].Value, new KeyValuePair<string, string>(m.Groups[2].Value, m.Groups[3].Value));
+            }
+            foreach (Match reference in Regex.Matches(text.Substring(text.IndexOf("DATA;", StringComparison.Ordinal)), @"#\d+"))
+            {
+                Assert.True(records.ContainsKey(reference.Value), "undefined " + reference.Value);
+            }
+            return records;
+        }
+
+        private static List<string> Of(Dictionary<string, KeyValuePair<string, string>> records, string type) =>
+            records.Values.Where(r => r.Key == type).Select(r => r.Value).ToList();
+
+        [Fact]
+        public void SelectedItemsAreWrittenWithSharedPointsColoursAndTheUsersAttributes()
+        {
+            var exporter = new Exporter();
+            BimProject project = exporter.ExportBim();
+            Assert.Equal("Hall", project.Name);
+            Assert.Equal(new[] { "E1", "B1", "P1" }, project.Items.Select(i => i.ItemNumber));
+            Assert.Equal("F30", project.Items[1].Attributes["Fire"]);
+
+            // the user changes the bar's attributes in the dialog
+            BimItem bar = project.Items[1];
+            bar.Attributes["Fire"] = "F60";
+            exporter.setAttributes(new List<BimItem> { bar });
+            string path = Path.Combine(_Dir, "hall.ifc");
+            exporter.ExportBimRevit(path, new List<string> { "E1" }, true, false);
+
+            var records = Read(path);
+            Assert.Equal("'Hall'", Of(records, "IFCPROJECT").Single().Split(',')[2]);
+            var assembly = Of(records, "IFCELEMENTASSEMBLY").Single();
+            Assert.Contains("'Element 1'", assembly);
+            var member = Of(records, "IFCMEMBER").Single();
+            Assert.Contains("'Bar 1'", member);
+            Assert.EndsWith(",'B1'", member);
+            Assert.Empty(Of(records, "IFCPLATE"));
+            // the bar is a part of the element
+            Assert.Equal(4, Of(records, "IFCRELAGGREGATES").Count);
+
+            // two placements of a box of 8 corners share a side of 4 corners; the origin once
+            var points = Of(records, "IFCCARTESIANPOINT");
+            Assert.Equal(13, points.Count);
+            Assert.Equal(points.Count, points.Distinct().Count());
+            Assert.Contains("(15.,5.,-5.)", points);
+            Assert.Equal(2, Of(records, "IFCFACETEDBREP").Count);
+            Assert.Equal(12, Of(records, "IFCFACE").Count);
+            // one colour for both, red
+            Assert.Equal(new[] { "$,1.,0.,0." }, Of(records, "IFCCOLOURRGB"));
+            Assert.Equal(2, Of(records, "IFCSTYLEDITEM").Count);
+
+            // attributes as properties: the user's value, text escaped
+            var properties = Of(records, "IFCPROPERTYSINGLEVALUE");
+            Assert.Equal(new[] { "'Fire',$,IFCLABEL('F60'),$", "'Maker',$,IFCLABEL('Smith''s'),$" }, properties);
+            Assert.Single(Of(records, "IFCRELDEFINESBYPROPERTIES"));
+            var elementsInStorey = Of(records, "IFCRELCONTAINEDINSPATIALSTRUCTURE").Single();
+            Assert.Matches(@"^'[0-9A-Za-z_$]{22}',#\d+,\$,\$,\(#\d+\),#\d+$", elementsInStorey);
+        }
+
+        [Fact]
+        public void FamilyGathersTheItemsWithoutAttributesAndTheWholeMappingGoesToTheConfiguredFile()
+        {
+            string family = Path.Combine(_Dir, "Door.ifc");
+            new Exporter().ExportBimRevit(family, new List<string> { "B1", "P1" }, false, true);
+
+            var records = Read(family);
+            Assert.Contains("'Door'", Of(records, "IFCELEMENTASSEMBLY").Single());
+            Assert.Single(Of(records, "IFCMEMBER"));
+            Assert.Single(Of(records, "IFCPLATE"));
+            Assert.Empty(Of(records, "IFCPROPERTYSET"));
+
+            string all = Path.Combine(_Dir, "all.ifc");
+            Main.cfgSet(new object[] { "*IFC_PROJECT*", "FILE" }, all);
+            new Exporter().ExportIfc();
+
+            records = Read(all);
+            Assert.Single(Of(records, "IFCELEMENTASSEMBLY"));
+            Assert.Single(Of(records, "IFCMEMBER"));
+            Assert.Single(Of(records, "IFCPLATE"));
+            Assert.Equal(2, Of(records, "IFCPROPERTYSET").Count);
+            Assert.Contains("'Fire',$,IFCLABEL('F90'),$", Of(records, "IFCPROPERTYSINGLEVALUE"));
+        }
+
+        [Fact]
+        public void RoundSolidsAreWrittenAsClosedShellsWithEveryEdgeWalkedBothWays()
+        {
+            var cylinder = new Solid3d();
+            cylinder.CreateFrustum(10, 5, 5, 5);
+            var cone = new Solid3d();
+            cone.CreateFrustum(10, 5, 5, 0);
+            var solids = new List<KeyValuePair<Color, Ename>>
+            {
+                new KeyValuePair<Color, Ename>(null, new Ename(StepExportTests.ActiveDatabase().AddDBObject(cylinder))),
+                new KeyValuePair<Color, Ename>(null, new Ename(StepExportTests.ActiveDatabase().AddDBObject(cone))),
+            };
+            string path = Path.Combine(_Dir, "round.ifc");
+            new Exporter().Write(path, new List<ExportObject> { new ExportObject("Round", ExportObjectType.SOLID, new Dictionary<string, string>(), solids, new List<Matrix3d>()) }, false, false, "P");
+
+            var records = Read(path);
+            // caps of 16 corners and a band of 16 quadrilaterals; a base and a fan of 16 triangles
+            var shells = Of(records, "IFCCLOSEDSHELL");
+            Assert.Equal(new[] { 18, 17 }, shells.Select(s => Regex.Matches(s, "#").Count));
+            Assert.Empty(Of(records, "IFCSTYLEDITEM"));
+            foreach (string shell in shells)
+            {
+                // in a closed shell whose faces all turn the same way, each edge is walked once in each direction
+                var edges = new List<string>();
+                foreach (Match face in Regex.Matches(shell, @"#\d+"))
+                {
+                    string bound = Regex.Match(records[face.Value].Value, @"#\d+").Value;
+                    string loop = Regex.Match(records[bound].Value, @"#\d+").Value;
+                    List<string> points = Regex.Matches(records[loop].Value, @"#\d+").Cast<Match>().Select(m => m.Value).ToList();
+                    for (int i = 0; i < points.Count; i++)
+                    {
+                        edges.Add(points[i] + ">" + points[(i + 1) % points.Count]);
+                    }
+                }
+                Assert.Equal(edges.Count, edges.Distinct().Count());
+                Assert.All(edges, e => Assert.Contains(e.Split('>')[1] + ">" + e.Split('>')[0], edges));
+            }
+        }
+    }
+}
+
+namespace Tests
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using System.Xml.Linq;
+    using Autodesk.AutoCAD.ApplicationServices;
+    using Autodesk.AutoCAD.DatabaseServices;
+    using Cpl_Net;
+    using RalvoNor.Commands;
+    using Xunit;
+
+    /// <summary>Export of the drawing's building projects, and the list of the invalid ones.</summary>
+    [Collection("Host")]
+    public class ProjectExportTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "projtest_" + Guid.NewGuid().ToString("N"));
+        private readonly Document _Doc;
+
+        public ProjectExportTests()
+        {
+            Directory.CreateDirectory(_Dir);
+            _Doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Add("projects.dwg");
+
+            // Hall: a wall with a window; Shed: its door has been erased from the drawing
+            AddProject("Hall", new object[] { "1", "Wall", AddObject(false) }, new object[] { "1/1", "Window", AddObject(false) });
+            AddProject("Shed", new object[] { "7", "Door", AddObject(true) });
+        }
+
+        public void Dispose()
+        {
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Close(_Doc);
+            Directory.Delete(_Dir, true);
+        }
+
+        private Ename AddObject(bool erased)
+        {
+            var obj = new DBObject();
+            ObjectId id = _Doc.Database.AddDBObject(obj);
+            if (erased)
+            {
+                obj.Erase();
+            }
+            return new Ename(id);
+        }
+
+        private static void AddProject(string name, object[] item, object[] subItem = null)
+        {
+            Ename id = null;
+            Assert.True(Main.dictXRec(ref id, new[] { "BUILD_PROJECT", name }, true));
+            DtaFilePointer fp = DtaFilePointer.open(DtaType.NODE, DtaFilePointer.kReadWrite, id);
+            fp.set("NAME", name);
+            fp.set(new object[] { "ITEMS", item[0], "NAME" }, item[1]);
+            fp.set(new object[] { "ITEMS", item[0], "ENAME" }, item[2]);
+            if (subItem != null)
+            {
+                fp.set(new object[] { "ITEMS", item[0], "ITEMS", subItem[0], "NAME" }, subItem[1]);
+                fp.set(new object[] { "ITEMS", item[0], "ITEMS", subItem[0], "ENAME" }, subItem[2]);
+            }
+            DtaFilePointer.close(ref fp);
+        }
+
+        [Fact]
+        public void OnlyValidProjectsAreExportedAndTheInvalidOnesAreListed()
+        {
+            var cmd = new ProjectExportCmd { ExportPath = _Dir, FilePrefix = "P" };
+            Assert.Equal(0, cmd.Run(""));
+
+            string hall = Path.Combine(_Dir, "P_Hall.xml");
+            Assert.True(File.Exists(hall));
+            Assert.False(File.Exists(Path.Combine(_Dir, "P_Shed.xml")));
+            XElement project = XDocument.Load(hall).Root;
+            Assert.Equal("Hall", (string)project.Attribute("Name"));
+            Assert.Equal(new[] { "Wall", "Window" }, project.Elements("Item").Select(i => (string)i.Attribute("Name")));
+            // the target is not left behind in the configuration
+            string target = "";
+            Assert.False(Main.cfgGet(new object[] { "*BUILD*", "TARGET" }, ref target));
+
+            Assert.Equal(new[] { "Shed" }, cmd.GetInvalidProjects());
+        }
+
+        [Fact]
+        public void AMissingFolderOrABadPrefixIsRefusedBeforeAnyExport()
+        {
+            Assert.Throws<ArgumentException>(() => new ProjectExportCmd { ExportPath = Path.Combine(_Dir, "none"), FilePrefix = "P" }.Run(""));
+            Assert.Throws<ArgumentException>(() => new ProjectExportCmd { ExportPath = _Dir, FilePrefix = "a/b" }.Run(""));
+            Assert.Throws<ArgumentException>(() => new ProjectExportCmd { ExportPath = _Dir, FilePrefix = null }.Run(""));
+            Assert.Empty(Directory.GetFiles(_Dir));
+        }
+    }
+}
+
+namespace Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
+    using Ath_CSharp.Models.BimExport;
+    using Autodesk.AutoCAD.ApplicationServices;
+    using Autodesk.AutoCAD.DatabaseServices;
+    using Autodesk.AutoCAD.EditorInput;
+    using Cpl_Net;
+    using RalvoNor.Commands;
+    using Xunit;
+
+    /// <summary>The BIM export's work around its dialog: the project's items and their stored attributes, the family settings.</summary>
+    [Collection("Host")]
+    public class BimExportTests : IDisposable
+    {
+        private readonly Document _Doc;
+        private readonly Ename _Project;
+
+        public BimExportTests()
+        {
+            _Doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Add("bim.dwg");
+            Ename project = null;
+            Assert.True(Main.dictXRec(ref project, new[] { "BUILD_PROJECT", "Hall" }, true));
+            _Project = project;
+            DtaFilePointer fp = DtaFilePointer.open(DtaType.NODE, DtaFilePointer.kReadWrite, project);
+            fp.set("NAME", "Hall");
+            fp.set(new object[] { "ITEMS", "1", "NAME" }, "Wall");
+            fp.set(new object[] { "ITEMS", "1", "TYPE" }, "PANEL");
+            fp.set(new object[] { "ITEMS", "1", "ATTR", "Fire" }, "F30");
+            fp.set(new object[] { "ITEMS", "1", "ITEMS", "2", "NAME" }, "Post");
+            fp.set(new object[] { "ITEMS", "1", "ITEMS", "2", "TYPE" }, "BAR");
+            DtaFilePointer.close(ref fp);
+        }
+
+        public void Dispose()
+        {
+            Main.cfgSet("*IFC_OBJECTS*", null);
+            Main.cfgSet("*IFC_PROJECT*", null);
+            Editor.Answers.Clear();
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Close(_Doc);
+        }
+
+        private static object Call(BimExportCmd cmd, string method, params object[] args) =>
+            typeof(BimExportCmd).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cmd, args);
+
+        [Fact]
+        public void AttributesStoredOnTheProjectComeBackInTheNextExport()
+        {
+            var cmd = new BimExportCmd();
+
+            // the selection dialog offers the drawing's project; cancelling chooses none
+            Editor.Answers.Enqueue(PromptStatus.OK);
+            Assert.Equal(_Project, Call(cmd, "SelectProject"));
+            Editor.Answers.Enqueue(PromptStatus.Cancel);
+            Assert.True(Ename.isNullOrEmpty((Ename)Call(cmd, "SelectProject")));
+
+            var project = (BimProject)Call(cmd, "InitializeBimData", _Project);
+            Assert.Equal(new[] { "1", "2" }, project.Items.Select(i => i.ItemNumber));
+            Assert.Equal("F30", project.Items[0].Attributes["Fire"]);
+
+            // the dialog's changes are stored on the project node after the export ...
+            BimItem wall = project.Items[0];
+            wall.Attributes["Fire"] = "F90";
+            wall.Attributes["Sound"] = "42 dB";
+            Call(cmd, "WriteIFCAttributesinProject", _Project, new List<BimItem> { wall });
+
+            // ... and override the mapped attributes when the dialog opens again
+            var again = new object[] { _Project, (BimProject)Call(cmd, "InitializeBimData", _Project) };
+            typeof(BimExportCmd).GetMethod("ReadIFCAttributesinProject", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cmd, again);
+            var attributes = ((BimProject)again[1]).Items[0].Attributes;
+            Assert.Equal("F90", attributes["Fire"]);
+            Assert.Equal("42 dB", attributes["Sound"]);
+            Assert.Empty(((BimProject)again[1]).Items[1].Attributes);
+        }
+
+        [Fact]
+        public void FamilySettingsAreReadFromTheDrawingsRevitDictionary()
+        {
+            var cmd = new BimExportCmd();
+            // no dictionary: no settings
+            Assert.Null(Call(cmd, "ReadRevitExportParameterData"));
+
+            using (Transaction tr = _Doc.Database.TransactionManager.StartTransaction())
+            {
+                var nod = (DBDictionary)tr.GetObject(_Doc.Database.NamedObjectsDictionaryId, OpenMode.ForWrite);
+                var cpl = new DBDictionary();
+                nod.SetAt("CPL_DICT", cpl);
+                var revit = new DBDictionary();
+                cpl.SetAt("ATH_REVIT", revit);
+                revit.SetAt("Door", new Xrecord { Data = new ResultBuffer(new TypedValue(1, "folder"), new TypedValue(1, "/out/families")) });
+                tr.Commit();
+            }
+
+            var data = (RevitExportParameterData)Call(cmd, "ReadRevitExportParameterData");
+            Assert.Equal("Door", data.XmlFilename);
+            Assert.Equal("/out/families", data.Folder);
+        }
+    }
+}
+
+namespace Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using Autodesk.AutoCAD.ApplicationServices;
+    using Autodesk.AutoCAD.DatabaseServices;
+    using Cpl_Net;
+    using PLATIUM.GeometryModel.Reader.Impl;
+    using RalvoNor.Helpers;
+    using RalvoNor.Model.Ifc;
+    using RalvoNor.VMs;
+    using Xunit;
+
+    /// <summary>The IFC import after its dialog: the IFC file read and written to a new drawing.</summary>
+    [Collection("Host")]
+    public class IfcImportTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "ifcimp_" + Guid.NewGuid().ToString("N"));
+        private readonly string _Ifc;
+
+        public IfcImportTests()
+        {
+            Directory.CreateDirectory(_Dir);
+            HostApplicationServices.Current.Environment["TemplatePath"] = _Dir;
+
+            // an IFC file of one red box, 10 x 20 x 30, placed twice
+            var box = new Solid3d();
+            box.CreateBox(10, 20, 30);
+            Ename boxName = new Ename(StepExportTests.ActiveDatabase().AddDBObject(box));
+            var color = new Color(255, 0, 0);
+            var exportObject = new ExportObject("Box", ExportObjectType.SOLID, new Dictionary<string, string>(),
+                new List<KeyValuePair<Color, Ename>> { new KeyValuePair<Color, Ename>(color, boxName) },
+                new List<Matrix3d> { new Matrix3d(), new Matrix3d().setToTranslation(new Vector3d(100, 0, 0)) });
+            _Ifc = Path.Combine(_Dir, "box.ifc");
+            new Exporter().Write(_Ifc, new List<ExportObject> { exportObject }, false, false, "Boxes");
+        }
+
+        public void Dispose()
+        {
+            HostApplicationServices.Current.Environment.Remove("TemplatePath");
+            HostApplicationServices.WorkingDatabase.Measurement = MeasurementValue.Metric;
+            Directory.Delete(_Dir, true);
+        }
+
+        [Fact]
+        public void TheIfcSolidsBecomeSolidsOfTheNewDrawing()
+        {
+            string dwg = Path.Combine(_Dir, "imp.dwg");
+            var vm = new IfcImportAcadVM(new IfcReader(), new EntityGenerator());
+            Assert.Equal(Path.Combine(_Dir, "ATH_Metric.dwt"), vm.ExportTemplateFullFileName);
+            vm.ImportFullFileName = _Ifc;
+            vm.ExportFullFileName = dwg;
+            vm.CmdOk.Execute(null);
+            Assert.Equal("", vm.ErrorMessage);
+
+            var db = new Database(false, true);
+            db.ReadDwgFile(dwg, FileOpenMode.OpenForReadAndAllShare, true, "");
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var blocks = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
+                var model = (BlockTableRecord)tr.GetObject(blocks[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                List<Solid3d> solids = model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Solid3d>().ToList();
+                Assert.Equal(2, solids.Count);
+                // the box's 8 corners and 6 faces, the second one where its placement put it
+                Assert.All(solids, s => Assert.Equal(8, s.MeshVertices.Count));
+                Assert.All(solids, s => Assert.Equal(6, s.MeshFaces.Count));
+                Assert.Equal(105.0, solids[1].MeshVertices.Max(p => p.X), 6);
+                Assert.Equal(-15.0, solids[1].MeshVertices.Min(p => p.Z), 6);
+                Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb() & 0xFFFFFF, solids[0].Color.ColorValue.ToArgb() & 0xFFFFFF);
+            }
+        }
+
+        [Fact]
+        public void TheImportIsRefusedForAMissingFileOrAnOpenTargetAndTakesTheImperialTemplate()
+        {
+            HostApplicationServices.WorkingDatabase.Measurement = MeasurementValue.English;
+            var vm = new IfcImportAcadVM(new IfcReader(), new EntityGenerator());
+            Assert.Equal(Path.Combine(_Dir, "ATH_Imperial.dwt"), vm.ExportTemplateFullFileName);
+
+            vm.ImportFullFileName = Path.Combine(_Dir, "none.ifc");
+            vm.ExportFullFileName = Path.Combine(_Dir, "a.dwg");
+            vm.CmdOk.Execute(null);
+            Assert.NotEqual("", vm.ErrorMessage);
+            Assert.False(File.Exists(vm.ExportFullFileName));
+
+            // a drawing open in the editor is not overwritten: both names are cleared
+            string open = Path.Combine(_Dir, "open.dwg");
+            File.WriteAllText(open, "");
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Add(open);
+            try
+            {
+                vm.ImportFullFileName = _Ifc;
+                vm.ExportFullFileName = open;
+                vm.CmdOk.Execute(null);
+                Assert.Equal("", vm.ImportFullFileName);
+                Assert.Equal("", vm.ExportFullFileName);
+                Assert.NotEqual("", vm.ErrorMessage);
+                Assert.Equal("", File.ReadAllText(open));
+            }
+            finally
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Close(doc);
+            }
         }
     }
 }
