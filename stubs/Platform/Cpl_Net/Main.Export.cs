@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Ath_CSharp.Models.AthProject;
 using Ath_CSharp.Models.AthProject.Model;
+using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Cpl_Net
 {
@@ -10,7 +11,7 @@ namespace Cpl_Net
     {
         /// <summary>
         /// Maps the project's items for the IFC export: the project's name under *IFC_PROJECT* and
-        /// each item (number, name, type, parent, attributes, its drawing object with its colour)
+        /// each item (number, name, type, parent, attributes, its drawing object with the object's colour)
         /// under *IFC_OBJECTS*.
         /// </summary>
         public static void ifc_export_map(Ename projectId)
@@ -24,11 +25,32 @@ namespace Cpl_Net
                 cfgSet(new object[] { key, "TYPE" }, item.Type);
                 cfgSet(new object[] { key, "PARENT" }, item.Parent?.Number);
                 cfgSet(new object[] { key, "ATTR" }, item.Attributes);
-                if (!Ename.isNullOrEmpty(item.Entity))
+                Entity entity = DrawingObject(item.Entity);
+                if (entity != null)
                 {
                     cfgSet(new object[] { key, "SOLIDS", 0, "ENAME" }, item.Entity);
-                    cfgSet(new object[] { key, "SOLIDS", 0, "COLOR" }, item.Color);
+                    cfgSet(new object[] { key, "SOLIDS", 0, "COLOR", "R" }, (int)entity.Color.Red);
+                    cfgSet(new object[] { key, "SOLIDS", 0, "COLOR", "G" }, (int)entity.Color.Green);
+                    cfgSet(new object[] { key, "SOLIDS", 0, "COLOR", "B" }, (int)entity.Color.Blue);
                 }
+            }
+        }
+
+        /// <summary>The drawing object of the name, or null when there is none.</summary>
+        private static Entity DrawingObject(Ename name)
+        {
+            if (Ename.isNullOrEmpty(name))
+            {
+                return null;
+            }
+            var id = new ObjectId(new IntPtr(name.e0));
+            if (!id.IsValid || id.IsErased)
+            {
+                return null;
+            }
+            using (Transaction transaction = id.Database.TransactionManager.StartOpenCloseTransaction())
+            {
+                return transaction.GetObject(id, OpenMode.ForRead) as Entity;
             }
         }
     }

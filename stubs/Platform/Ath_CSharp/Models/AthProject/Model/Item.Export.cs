@@ -23,7 +23,6 @@ namespace Ath_CSharp.Models.AthProject.Model
             object entity = data.Find("ENAME")?.Value;
             Entity = entity is Ename e ? e : entity is long l ? new Ename(l) : null;
             Attributes = data.get("ATTR");
-            Color = data.get("COLOR");
             DataItem subItems = data.Find("ITEMS");
             if (subItems != null)
             {
@@ -40,7 +39,6 @@ namespace Ath_CSharp.Models.AthProject.Model
         public Item Parent { get; }
         public Ename Entity { get; }
         public DataItem Attributes { get; }
-        public DataItem Color { get; }
 
         /// <summary>Valid while the drawing object it stands for is there (an item without one is a pure grouping).</summary>
         public bool IsValid
