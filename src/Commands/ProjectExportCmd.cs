@@ -1,5 +1,6 @@
 using Ath_CSharp.Models.AthProject;
 using Ath_CSharp.Models.Build;
+using CPL;
 using Cpl_Net;
 using System;
 using System.Collections.Generic;
@@ -13,7 +14,7 @@ namespace RalvoNor.Commands
     /// Writes one XML file for each valid building project, named prefix_projectname.xml, into
     /// ExportPath.
     /// </summary>
-    internal class ProjectExportCmd : CPL.ICommand
+    internal class ProjectExportCmd : ICommand
     {
         private bool _Active;
 
