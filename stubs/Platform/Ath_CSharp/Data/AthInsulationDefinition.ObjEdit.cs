@@ -1,4 +1,5 @@
-// Stands in for the platform's insulation definition ("DM"): its values are attributes in the definition's data.
+// Stands in for the platform's insulation definition ("DM"), kept in the type's attributes.
+using Cpl_Net;
 using PLATIUM.Model.Data.Objects;
 
 namespace Ath_CSharp.Data
@@ -6,50 +7,40 @@ namespace Ath_CSharp.Data
     public partial class AthInsulationDefinition : DefinitionObject
     {
         public AthInsulationDefinition()
+            : base("DM")
         {
-            Type = "DM";
         }
 
-        public ConstructionType ConstructionType
+        public ConstructionType ConstructionType { get; set; }
+        public bool IsIsle { get; set; }
+        public FormType FormType { get; set; } = FormType.Fill;
+        public LayerHatchType HatchType { get; set; }
+        public double WidthFactor { get; set; } = 1.0;
+        public bool DividingLines { get; set; }
+        public LayerHatchType LayerType { get; set; }
+
+        protected internal override void ReadFrom(DataItem gen)
         {
-            get { return Value("CONS_TYPE", ConstructionType.Standard); }
-            set { Data.set("CONS_TYPE", (int)value); }
+            base.ReadFrom(gen);
+            ConstructionType = Attributes.Read(gen, "CONS_TYPE", ConstructionType);
+            IsIsle = Attributes.Read(gen, "ISLE", IsIsle);
+            FormType = Attributes.Read(gen, "FORM", FormType);
+            HatchType = Attributes.Read(gen, "IS_HATCH", HatchType);
+            WidthFactor = Attributes.Read(gen, "WFAC", WidthFactor);
+            DividingLines = Attributes.Read(gen, "DIVLINES", DividingLines);
+            LayerType = Attributes.Read(gen, "IS_LAY", LayerType);
         }
 
-        public bool IsIsle
+        protected internal override void WriteTo(DataItem gen)
         {
-            get { return Value("ISLE", false); }
-            set { Data.set("ISLE", value ? 1 : 0); }
-        }
-
-        public FormType FormType
-        {
-            get { return Value("FORM", FormType.Fill); }
-            set { Data.set("FORM", (int)value); }
-        }
-
-        public LayerHatchType HatchType
-        {
-            get { return Value("IS_HATCH", LayerHatchType.SYSTEM); }
-            set { Data.set("IS_HATCH", (int)value); }
-        }
-
-        public double WidthFactor
-        {
-            get { return Value("WFAC", 1.0); }
-            set { Data.set("WFAC", value); }
-        }
-
-        public bool DividingLines
-        {
-            get { return Value("DIVLINES", false); }
-            set { Data.set("DIVLINES", value ? 1 : 0); }
-        }
-
-        public LayerHatchType LayerType
-        {
-            get { return Value("IS_LAY", LayerHatchType.SYSTEM); }
-            set { Data.set("IS_LAY", (int)value); }
+            base.WriteTo(gen);
+            gen.set("CONS_TYPE", (int)ConstructionType);
+            gen.set("ISLE", IsIsle ? 1 : 0);
+            gen.set("FORM", (int)FormType);
+            gen.set("IS_HATCH", (int)HatchType);
+            gen.set("WFAC", WidthFactor);
+            gen.set("DIVLINES", DividingLines ? 1 : 0);
+            gen.set("IS_LAY", (int)LayerType);
         }
     }
 }

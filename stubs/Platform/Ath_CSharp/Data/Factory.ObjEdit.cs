@@ -1,4 +1,4 @@
-// Stands in for the platform's definition factory: a type's definition read from its attributes (*HZ_<type>*/GEN).
+// Stands in for the platform's definition factory: definitions read from and written to their type's attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,30 +21,31 @@ namespace Ath_CSharp.Data
             }
             using (var attributes = new AttributeMgr(objType))
             {
-                definition.Data = attributes.gen_from_cfg() ?? new DataItem();
+                definition.ReadFrom(attributes.gen_from_cfg() ?? new DataItem());
             }
             return definition;
         }
 
-        /// <summary>The definition's data with its type, written to the type's attributes.</summary>
+        /// <summary>Writes the definition into its type's attributes and returns them.</summary>
         public static DataItem WriteDefinition(DefinitionObject definition)
         {
             DataItem gen = GetGendata(definition);
-            if (definition?.Type != null)
+            using (var attributes = new AttributeMgr(definition.ObjType))
             {
-                new AttributeMgr(definition.Type).gen_to_cfg(gen);
+                attributes.gen_to_cfg(gen);
             }
             return gen;
         }
 
-        /// <summary>The definition's data with its type, without storing it.</summary>
+        /// <summary>The type's attributes with the definition's values put in, without storing them.</summary>
         public static DataItem GetGendata(DefinitionObject definition)
         {
-            DataItem gen = definition?.Data?.Clone() ?? new DataItem();
-            if (definition?.Type != null)
+            DataItem gen;
+            using (var attributes = new AttributeMgr(definition.ObjType))
             {
-                gen.set("TYPE", definition.Type);
+                gen = attributes.gen_from_cfg() ?? new DataItem();
             }
+            definition.WriteTo(gen);
             return gen;
         }
 
@@ -81,8 +82,8 @@ namespace Ath_CSharp.Data
                 _DefinitionTypes = LoadableTypes()
                     .Where(t => t != null && t.Namespace == typeof(Factory).Namespace && t.Name.EndsWith("Definition") && IsDefinition(t))
                     .Select(t => (DefinitionObject)Activator.CreateInstance(t))
-                    .Where(d => d.Type != null)
-                    .GroupBy(d => d.Type)
+                    .Where(d => d.ObjType != null)
+                    .GroupBy(d => d.ObjType)
                     .ToDictionary(g => g.Key, g => g.First().GetType());
             }
             Type type;

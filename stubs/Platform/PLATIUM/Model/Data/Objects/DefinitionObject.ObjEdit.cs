@@ -1,25 +1,39 @@
-// Stands in for the platform's object definition: the attributes all types share, kept in the definition's data.
+// Stands in for the platform's object definition: the type it belongs to and the attributes all types share.
+using Cpl_Net;
+
 namespace PLATIUM.Model.Data.Objects
 {
-    public partial class DefinitionObject
+    public abstract partial class DefinitionObject
     {
-        public string Material
+        protected DefinitionObject(string objType)
         {
-            get { return Value<string>("MAT"); }
-            set { Data.set("MAT", value); }
+            ObjType = objType;
         }
 
-        public string ItemNumber
+        /// <summary>The object type key (for example "DICHT"); it selects the attributes the definition is kept in.</summary>
+        public string ObjType { get; }
+
+        public string Material { get; set; }
+
+        public string ItemNumber { get; set; }
+
+        /// <summary>Takes the definition's values from the type's attributes.</summary>
+        protected internal virtual void ReadFrom(DataItem gen)
         {
-            get { return Value<string>("ORDER"); }
-            set { Data.set("ORDER", value); }
+            string material = Material;
+            gen.get("MAT", ref material);
+            Material = material;
+            string itemNumber = ItemNumber;
+            gen.get("ORDER", ref itemNumber);
+            ItemNumber = itemNumber;
         }
 
-        /// <summary>The attribute's value in the data, or the default when it is missing or of another kind.</summary>
-        protected T Value<T>(string key, T defaultValue = default(T))
+        /// <summary>Puts the definition's values into the type's attributes.</summary>
+        protected internal virtual void WriteTo(DataItem gen)
         {
-            T value = defaultValue;
-            return Data != null && Data.get(key, ref value) ? value : defaultValue;
+            gen.set("TYPE", ObjType);
+            gen.set("MAT", Material);
+            gen.set("ORDER", ItemNumber);
         }
     }
 }
