@@ -1,5 +1,4 @@
-// Stands in for the platform's seal definition ("SILIKON"), kept in the type's attributes.
-using Cpl_Net;
+// Stands in for the platform's seal definition ("SILIKON"): its values are attributes in the definition's data.
 using PLATIUM.Model.Data.Objects;
 
 namespace Ath_CSharp.Data
@@ -7,43 +6,56 @@ namespace Ath_CSharp.Data
     public partial class AthSealDefinition : DefinitionObject
     {
         public AthSealDefinition()
-            : base("SILIKON")
         {
+            Type = "SILIKON";
         }
 
-        public bool DetermineOnScreen { get; set; }
-        public bool Cons { get; set; }
-        public string VariantType { get; set; } = "1";
-        public bool Hatch { get; set; }
-        public bool Hatch2 { get; set; }
-        public LayerHatchType HatchType { get; set; }
-        public LayerHatchType HatchType2 { get; set; }
-        public LayerHatchType LayerType { get; set; }
-
-        protected internal override void ReadFrom(DataItem gen)
+        public bool DetermineOnScreen
         {
-            base.ReadFrom(gen);
-            DetermineOnScreen = Attributes.Read(gen, "SCREEN", DetermineOnScreen);
-            Cons = Attributes.Read(gen, "CONS", Cons);
-            VariantType = Attributes.Read(gen, "VAR", VariantType);
-            Hatch = Attributes.Read(gen, "HATCH", Hatch);
-            Hatch2 = Attributes.Read(gen, "HATCH2", Hatch2);
-            HatchType = Attributes.Read(gen, "IS_HATCH", HatchType);
-            HatchType2 = Attributes.Read(gen, "IS_HATCH2", HatchType2);
-            LayerType = Attributes.Read(gen, "IS_LAY", LayerType);
+            get { return Value("SCREEN", false); }
+            set { Data.set("SCREEN", value ? 1 : 0); }
         }
 
-        protected internal override void WriteTo(DataItem gen)
+        public bool Cons
         {
-            base.WriteTo(gen);
-            gen.set("SCREEN", DetermineOnScreen ? 1 : 0);
-            gen.set("CONS", Cons ? 1 : 0);
-            gen.set("VAR", VariantType);
-            gen.set("HATCH", Hatch ? 1 : 0);
-            gen.set("HATCH2", Hatch2 ? 1 : 0);
-            gen.set("IS_HATCH", (int)HatchType);
-            gen.set("IS_HATCH2", (int)HatchType2);
-            gen.set("IS_LAY", (int)LayerType);
+            get { return Value("CONS", false); }
+            set { Data.set("CONS", value ? 1 : 0); }
+        }
+
+        public string VariantType
+        {
+            get { return Value("VAR", "1"); }
+            set { Data.set("VAR", value); }
+        }
+
+        public bool Hatch
+        {
+            get { return Value("HATCH", false); }
+            set { Data.set("HATCH", value ? 1 : 0); }
+        }
+
+        public bool Hatch2
+        {
+            get { return Value("HATCH2", false); }
+            set { Data.set("HATCH2", value ? 1 : 0); }
+        }
+
+        public LayerHatchType HatchType
+        {
+            get { return Value("IS_HATCH", LayerHatchType.SYSTEM); }
+            set { Data.set("IS_HATCH", (int)value); }
+        }
+
+        public LayerHatchType HatchType2
+        {
+            get { return Value("IS_HATCH2", LayerHatchType.SYSTEM); }
+            set { Data.set("IS_HATCH2", (int)value); }
+        }
+
+        public LayerHatchType LayerType
+        {
+            get { return Value("IS_LAY", LayerHatchType.SYSTEM); }
+            set { Data.set("IS_LAY", (int)value); }
         }
     }
 }

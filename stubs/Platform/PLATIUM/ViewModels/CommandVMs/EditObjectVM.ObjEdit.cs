@@ -158,7 +158,7 @@ namespace PLATIUM.ViewModels.CommandVMs
             {
                 return;
             }
-            object[] attributes = { "*HZ_" + _DataObject.ObjType + "*", "GEN" };
+            object[] attributes = { "*HZ_" + _DataObject.Type + "*", "GEN" };
             DataItem stored = Main.cfgGet(attributes);
             Preview = _PreviewFactory.CreatePreview(_DataObject, _CurrentViewDirection, null);
             Main.cfgSet(attributes, stored);
