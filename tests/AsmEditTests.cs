@@ -359,6 +359,8 @@ namespace Tests
             }
 
             public Ename SelectDefinition(LibraryType libType, LibraryObjectType typeFilter, Ename preSelection) => _PanelType;
+
+            public bool ImportDefinitions(Library targetLibrary) => false;
         }
 
         /// <summary>The user clicks the field's marker while the prompt waits (the pick itself hits no object).</summary>

@@ -8,13 +8,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
 
         public event LispWillStartEventHandler LispWillStart;
-        public event EventHandler LispEnded;
         public event EventHandler LispCancelled;
 
         /// <summary>Raised by the host around each LISP expression it evaluates.</summary>
         public void RaiseLispWillStart(string firstLine) => LispWillStart?.Invoke(this, new LispWillStartEventArgs(firstLine));
-
-        public void RaiseLispEnded() => LispEnded?.Invoke(this, EventArgs.Empty);
 
         public void RaiseLispCancelled() => LispCancelled?.Invoke(this, EventArgs.Empty);
     }

@@ -6,9 +6,11 @@ namespace Cpl_Net
         translation = 0,
         Translation = 0,
         kMove = 0,
+        Place = 0,
         rotation = 1,
         Rotation = 1,
         kRotation = 1,
+        Rotate = 1,
         reflection = 2,
         Reflection = 2,
     }
