@@ -302,6 +302,37 @@ namespace Tests
         }
 
         [Fact]
+        public void AProfileRegionIsTakenFromPickedContoursAndACancelKeepsTheRegionType()
+        {
+            DataItem data = Assembly("A", null, Part("DICHT1", "DICHT", 0));
+            data.set(new DataKey("", "INSUNIT"), lUnit.kCentimeter);
+            var vm = Editor(data, out Ename source);
+            var seal = Assert.IsType<ExtrusionVM>(vm.CurrentAssemblyVM.Parts.Single());
+            Assert.Equal(ExtrusionDefinition.RegionType.Flat, seal.Region);
+
+            vm.ChangeRegionType(seal, ExtrusionDefinition.RegionType.Profile);
+            Assert.Equal(ExtrusionDefinition.RegionType.Flat, seal.Region);
+
+            var outline = new Polyline();
+            outline.AddVertexAt(0, new Autodesk.AutoCAD.Geometry.Point2d(10, 0), 0, 0, 0);
+            outline.AddVertexAt(1, new Autodesk.AutoCAD.Geometry.Point2d(110, 0), 0, 0, 0);
+            outline.AddVertexAt(2, new Autodesk.AutoCAD.Geometry.Point2d(110, 50), 0, 0, 0);
+            outline.Closed = true;
+            ObjectId outlineId = AddToModelSpace(outline);
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(outlineId);
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(new HostPoint(10, 0, 0));
+            vm.ChangeRegionType(seal, ExtrusionDefinition.RegionType.Profile);
+
+            Assert.Equal(ExtrusionDefinition.RegionType.Profile, seal.Region);
+            Vertex3Array region = null;
+            Assert.True(Read(source).get(new DataKey("DICHT1", "REGION"), ref region));
+            VertexArray contour = region.getVertex2Array(0).getVertexArray(0);
+            Assert.Equal(3, contour.len());
+            Assert.Equal(10, contour.getVertex(1).p1.x, 9);
+            Assert.Equal(5, contour.getVertex(2).p1.y, 9);
+        }
+
+        [Fact]
         public void InsertLeavesTheParametersInTheConfigurationAndClosesTheDialog()
         {
             var vm = Editor(Assembly("A", null, Part("EXTR1", "EXTR", 0)), out Ename source);

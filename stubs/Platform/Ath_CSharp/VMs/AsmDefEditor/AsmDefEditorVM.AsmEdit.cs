@@ -206,9 +206,9 @@ namespace Ath_CSharp.VMs.AsmDefEditor
             }
         }
 
+        /// <summary>The region type chosen for the extrusion: the editor makes the change (or keeps the old type).</summary>
         public void ChangeRegionType(ExtrusionVM part, ExtrusionDefinition.RegionType regionType)
         {
-            part.Region = regionType;
             SetRegionType(part, regionType);
             InvalidatePreview();
         }
