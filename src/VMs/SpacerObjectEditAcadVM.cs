@@ -34,7 +34,7 @@ namespace RalvoNor.VMs
 		#region Methods
 
 		internal SpacerObjectEditAcadVM ( AthSpacerDefinition definition )
-			: base( definition, new GUI.AcadVMFunctionality( "KLOTZ" ) ) {
+			: base( definition, new GUI.AcadVMFunctionality( "KLOTZ" ), new LibObjectPreviewFactory() ) {
 			_FormTypes = new List<Tuple<FormType, string>>();
 			foreach ( FormType t in Enum.GetValues( typeof( FormType ) ) )
 				_FormTypes.Add( Tuple.Create( t, t.ToString() ) );

@@ -1,4 +1,4 @@
-// Stands in for the platform's definition factory: definitions read from and written to their type's attributes.
+// Stands in for the platform's definition factory: a type's definition read from its attributes (*HZ_<type>*/GEN).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,31 +21,30 @@ namespace Ath_CSharp.Data
             }
             using (var attributes = new AttributeMgr(objType))
             {
-                definition.ReadFrom(attributes.gen_from_cfg() ?? new DataItem());
+                definition.Data = attributes.gen_from_cfg() ?? new DataItem();
             }
             return definition;
         }
 
-        /// <summary>Writes the definition into its type's attributes and returns them.</summary>
+        /// <summary>The definition's data with its type, written to the type's attributes.</summary>
         public static DataItem WriteDefinition(DefinitionObject definition)
         {
             DataItem gen = GetGendata(definition);
-            using (var attributes = new AttributeMgr(definition.ObjType))
+            if (definition?.Type != null)
             {
-                attributes.gen_to_cfg(gen);
+                new AttributeMgr(definition.Type).gen_to_cfg(gen);
             }
             return gen;
         }
 
-        /// <summary>The type's attributes with the definition's values put in, without storing them.</summary>
+        /// <summary>The definition's data with its type, without storing it.</summary>
         public static DataItem GetGendata(DefinitionObject definition)
         {
-            DataItem gen;
-            using (var attributes = new AttributeMgr(definition.ObjType))
+            DataItem gen = definition?.Data?.Clone() ?? new DataItem();
+            if (definition?.Type != null)
             {
-                gen = attributes.gen_from_cfg() ?? new DataItem();
+                gen.set("TYPE", definition.Type);
             }
-            definition.WriteTo(gen);
             return gen;
         }
 
@@ -62,15 +61,28 @@ namespace Ath_CSharp.Data
             }
         }
 
+        /// <summary>Whether the type is a definition class that can be made (one that cannot load here is none).</summary>
+        private static bool IsDefinition(Type type)
+        {
+            try
+            {
+                return typeof(DefinitionObject).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         private static DefinitionObject CreateDefinition(string objType)
         {
             if (_DefinitionTypes == null)
             {
                 _DefinitionTypes = LoadableTypes()
-                    .Where(t => t != null && typeof(DefinitionObject).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+                    .Where(t => t != null && t.Namespace == typeof(Factory).Namespace && t.Name.EndsWith("Definition") && IsDefinition(t))
                     .Select(t => (DefinitionObject)Activator.CreateInstance(t))
-                    .Where(d => d.ObjType != null)
-                    .GroupBy(d => d.ObjType)
+                    .Where(d => d.Type != null)
+                    .GroupBy(d => d.Type)
                     .ToDictionary(g => g.Key, g => g.First().GetType());
             }
             Type type;
