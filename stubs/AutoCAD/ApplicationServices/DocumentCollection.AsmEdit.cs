@@ -1,4 +1,4 @@
-// Stands in for the host's document collection: the document the current command works in, and lock changes.
+// Stands in for the host's document collection: lock changes.
 namespace Autodesk.AutoCAD.ApplicationServices
 {
     public partial class DocumentCollection
