@@ -1,4 +1,4 @@
-// Stands in for the platform's bar functions: whether a bar definition is plain (has no parameters of its own).
+// Stands in for the platform's bar functions: whether a bar definition is parametric (has parameters of its own).
 using Cpl_Net;
 
 namespace Ath_CSharp
@@ -7,7 +7,7 @@ namespace Ath_CSharp
     {
         public static bool bar_parmp(DtaFilePointer definition)
         {
-            return definition != null && definition.get("PARM") == null;
+            return definition != null && definition.get("PARM") != null;
         }
     }
 }

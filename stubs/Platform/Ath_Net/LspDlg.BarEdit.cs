@@ -90,15 +90,4 @@ namespace Ath_Net
             return true;
         }
     }
-
-    /// <summary>Bar services of the engine.</summary>
-    public static partial class ath
-    {
-        /// <summary>Whether the bar definition has parameters.</summary>
-        public static bool bar_parmp(DtaFilePointer definition)
-        {
-            DataItem parm = definition.get(new DataKey("PARM"));
-            return parm != null && !parm.isEmpty();
-        }
-    }
 }

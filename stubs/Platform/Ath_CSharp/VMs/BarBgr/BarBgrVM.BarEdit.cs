@@ -27,18 +27,18 @@ namespace Ath_CSharp.VMs.BarBgr
             SelectedBar = selectedBar;
             DefinitionList = new ObservableCollection<BarRasterEditVM>(rasterDefinitions.Select(d => new BarRasterEditVM(d)));
             _SelectedRasterVM = DefinitionList.FirstOrDefault();
-            CmdLoad = new RelayCommand(_ => LoadBgrDefinition(), new Predicate<object>[] { _ => SelectedRasterVM != null });
-            CmdTranslate = new RelayCommand(_ => Transform(ReturnCode.translateFirst), new Predicate<object>[] { _ => SelectedRasterVM != null });
-            CmdRotate = new RelayCommand(_ => Transform(ReturnCode.rotateFirst), new Predicate<object>[] { _ => SelectedRasterVM != null });
-            CmdAdd = new RelayCommand(o => AddDefinition(o is PositioningType t ? t : PositioningType.Start));
-            CmdRemove = new RelayCommand(_ => RemoveDefinition(), new Predicate<object>[] { _ => SelectedRasterVM != null });
-            CmdOk = new RelayCommand(_ =>
+            CmdLoad = new PLATIUM.ViewModels.Core.RelayCommand(_ => LoadBgrDefinition(), new Predicate<object>[] { _ => SelectedRasterVM != null });
+            CmdTranslate = new PLATIUM.ViewModels.Core.RelayCommand(_ => Transform(ReturnCode.translateFirst), new Predicate<object>[] { _ => SelectedRasterVM != null });
+            CmdRotate = new PLATIUM.ViewModels.Core.RelayCommand(_ => Transform(ReturnCode.rotateFirst), new Predicate<object>[] { _ => SelectedRasterVM != null });
+            CmdAdd = new PLATIUM.ViewModels.Core.RelayCommand(o => AddDefinition(o is PositioningType t ? t : PositioningType.Start));
+            CmdRemove = new PLATIUM.ViewModels.Core.RelayCommand(_ => RemoveDefinition(), new Predicate<object>[] { _ => SelectedRasterVM != null });
+            CmdOk = new PLATIUM.ViewModels.Core.RelayCommand(_ =>
             {
                 ApplyDefinitions();
                 CurrentReturnCode = ReturnCode.leave;
                 CompleteAction?.Invoke(ReturnCode.leave);
             });
-            CmdCancel = new RelayCommand(_ =>
+            CmdCancel = new PLATIUM.ViewModels.Core.RelayCommand(_ =>
             {
                 CurrentReturnCode = ReturnCode.cancel;
                 CompleteAction?.Invoke(ReturnCode.cancel);

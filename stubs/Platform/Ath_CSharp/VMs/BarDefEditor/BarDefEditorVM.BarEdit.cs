@@ -46,7 +46,7 @@ namespace Ath_CSharp.VMs.BarDefEditor
             SelectedParts.CollectionChanged += (s, e) => UpdateCurrentPart();
             SelectedGlazingParts.CollectionChanged += (s, e) => UpdateCurrentGlazingPart();
             Model = model;
-            CmdOk = new RelayCommand(_ =>
+            CmdOk = new PLATIUM.ViewModels.Core.RelayCommand(_ =>
             {
                 if (CanApply())
                 {
@@ -54,17 +54,17 @@ namespace Ath_CSharp.VMs.BarDefEditor
                     CompleteAction?.Invoke(ReturnCode.leave);
                 }
             });
-            CmdCancel = new RelayCommand(_ =>
+            CmdCancel = new PLATIUM.ViewModels.Core.RelayCommand(_ =>
             {
                 if (ConfirmClosing())
                 {
                     CompleteAction?.Invoke(ReturnCode.CANCELLED);
                 }
             });
-            CmdSave = new RelayCommand(_ => Save(false), new Predicate<object>[] { _ => Parts.Count > 0 });
-            CmdSaveAs = new RelayCommand(_ => Save(true), new Predicate<object>[] { _ => Parts.Count > 0 });
-            CmdRemoveParts = new RelayCommand(_ => RemoveSelectedParts(), new Predicate<object>[] { _ => SelectedParts.Count > 0 });
-            CmdConvertToReference = new RelayCommand(_ =>
+            CmdSave = new PLATIUM.ViewModels.Core.RelayCommand(_ => Save(false), new Predicate<object>[] { _ => Parts.Count > 0 });
+            CmdSaveAs = new PLATIUM.ViewModels.Core.RelayCommand(_ => Save(true), new Predicate<object>[] { _ => Parts.Count > 0 });
+            CmdRemoveParts = new PLATIUM.ViewModels.Core.RelayCommand(_ => RemoveSelectedParts(), new Predicate<object>[] { _ => SelectedParts.Count > 0 });
+            CmdConvertToReference = new PLATIUM.ViewModels.Core.RelayCommand(_ =>
             {
                 if (ConvertToReference(SelectedParts.Select(p => p.Model).ToList()))
                 {
@@ -72,13 +72,13 @@ namespace Ath_CSharp.VMs.BarDefEditor
                     Rebuild();
                 }
             }, new Predicate<object>[] { _ => AllowInteraction && SelectedParts.Count > 0 && SelectedParts.All(p => !p.IsReferencePart && !p.IsAxisPart) });
-            CmdEditObject = new RelayCommand(o => EditObjectPart(o as BarPartDefVM ?? CurrentPartVM as BarPartDefVM),
+            CmdEditObject = new PLATIUM.ViewModels.Core.RelayCommand(o => EditObjectPart(o as BarPartDefVM ?? CurrentPartVM as BarPartDefVM),
                 new Predicate<object>[] { o => (o as BarPartDefVM ?? CurrentPartVM as BarPartDefVM)?.IsObjectPart == true });
-            CmdAddReference = new RelayCommand(_ => AddReferencePart(), new Predicate<object>[] { _ => AllowInteraction });
-            CmdOpenReference = new RelayCommand(_ => LoadBarDefinition(SelectedBarDefReference.Model), new Predicate<object>[] { _ => SelectedBarDefReference != null });
-            CmdAddContourPart = new RelayCommand(_ => AddContourPart(), new Predicate<object>[] { _ => AllowInteraction });
-            CmdPickPoint = new RelayCommand(_ => PickPartPoint(), new Predicate<object>[] { _ => AllowInteraction && CurrentPartVM is BarPartDefVM });
-            CmdAddVariant = new RelayCommand(_ => AddVariant(), new Predicate<object>[] { _ => SelectedBarDefReference != null });
+            CmdAddReference = new PLATIUM.ViewModels.Core.RelayCommand(_ => AddReferencePart(), new Predicate<object>[] { _ => AllowInteraction });
+            CmdOpenReference = new PLATIUM.ViewModels.Core.RelayCommand(_ => LoadBarDefinition(SelectedBarDefReference.Model), new Predicate<object>[] { _ => SelectedBarDefReference != null });
+            CmdAddContourPart = new PLATIUM.ViewModels.Core.RelayCommand(_ => AddContourPart(), new Predicate<object>[] { _ => AllowInteraction });
+            CmdPickPoint = new PLATIUM.ViewModels.Core.RelayCommand(_ => PickPartPoint(), new Predicate<object>[] { _ => AllowInteraction && CurrentPartVM is BarPartDefVM });
+            CmdAddVariant = new PLATIUM.ViewModels.Core.RelayCommand(_ => AddVariant(), new Predicate<object>[] { _ => SelectedBarDefReference != null });
         }
 
         #region Model and state

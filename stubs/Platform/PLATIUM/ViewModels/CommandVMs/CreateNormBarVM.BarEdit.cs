@@ -17,8 +17,8 @@ namespace PLATIUM.ViewModels.CommandVMs.NormProfileVMs
             Source = source;
             Materials = Material.Norm;
             SelectedMaterial = Materials.First();
-            CmdOk = new Ath_CSharp.RelayCommand(_ => Accept(), new System.Predicate<object>[] { _ => SelectedProfiles != null && SelectedProfile != null });
-            CmdCancel = new Ath_CSharp.RelayCommand(_ => CompleteAction?.Invoke(0));
+            CmdOk = new PLATIUM.ViewModels.Core.RelayCommand(_ => Accept(), new System.Predicate<object>[] { _ => SelectedProfiles != null && SelectedProfile != null });
+            CmdCancel = new PLATIUM.ViewModels.Core.RelayCommand(_ => CompleteAction?.Invoke(0));
         }
 
         public IApplication Application { get; }

@@ -22,8 +22,8 @@ namespace PLATIUM.ViewModels.CommandVMs.ParametricProfiles
             Width = Remembered(remembered, nameof(Width), 50.0);
             Height = Remembered(remembered, nameof(Height), 30.0);
             Thickness = Remembered(remembered, nameof(Thickness), 2.0);
-            CmdOk = new Ath_CSharp.RelayCommand(_ => Accept(), new System.Predicate<object>[] { _ => IsValid });
-            CmdCancel = new Ath_CSharp.RelayCommand(_ => CompleteAction?.Invoke(0));
+            CmdOk = new PLATIUM.ViewModels.Core.RelayCommand(_ => Accept(), new System.Predicate<object>[] { _ => IsValid });
+            CmdCancel = new PLATIUM.ViewModels.Core.RelayCommand(_ => CompleteAction?.Invoke(0));
         }
 
         public IApplication Application { get; }

@@ -10,7 +10,7 @@ namespace PLATIUM.ViewModels.Core
         private readonly Predicate<object> _CanExecute;
 
         public RelayCommand(Action<object> execute)
-            : this(execute, null)
+            : this(execute, (Predicate<object>)null)
         {
         }
 

@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ath_CSharp.Models.Bar;
+using Ath_CSharp.Models.BarDefEditor;
+using Ath_CSharp.Models.Libs;
+using Ath_CSharp.Views.Interfaces;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using Cpl_Net;
+using NetCommands;
+using PLATIUM.Views.Controls;
+using PLATIUM.Views.Controls.GeneralMessageBox;
+using Xunit;
+using EditorVM = RalvoNor.VMs.BarDefEditorVM;
+using ReturnCode = Ath_CSharp.VMs.BarDefEditor.BarDefEditorVM.ReturnCode;
+using CplPoint = Cpl_Net.Point3d;
+using Vector3d = Cpl_Net.Vector3d;
+using Vertex = Cpl_Net.Vertex;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+
+namespace Tests
+{
+    /// <summary>The bar definition editor, its parts and the profile commands, through the plug-in's own classes.</summary>
+    [Collection("Host")]
+    public class BarEditTests : IDisposable
+    {
+        /// <summary>The library selection the editor asks: gives the queued definitions.</summary>
+        private sealed class QueuedLibrary : ILibLoadCmd
+        {
+            public readonly Queue<Ename> Next = new Queue<Ename>();
+
+            public Ename SelectDefinition(LibraryType libType, LibraryObjectType typeFilter, Ename preSelection) => Next.Count > 0 ? Next.Dequeue() : null;
+        }
+
+        private readonly QueuedLibrary _Library = new QueuedLibrary();
+        private readonly Document _Doc;
+
+        public BarEditTests()
+        {
+            _Doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("Drawing1.dwg");
+            Editor.Answers.Clear();
+            GeneralMessageBoxHelper.Answers.Clear();
+            Ath_Net.LspDlg.NameAnswers.Clear();
+            PLATIUM.ViewModels.Core.CommandVM.InitMessageBox(GeneralMessageBoxHelper.ShowMessageBox);
+        }
+
+        public void Dispose()
+        {
+            Editor.Answers.Clear();
+            GeneralMessageBoxHelper.Answers.Clear();
+            Ath_Net.LspDlg.NameAnswers.Clear();
+            PLATIUM.ViewModels.Core.CommandVM.InitMessageBox(null);
+        }
+
+        private static BarDefReader NewReader()
+        {
+            Ename bar = new Ename();
+            Main.editObj(ref bar, "BAR", true);
+            var reader = new BarDefReader(bar);
+            reader.Reset();
+            return reader;
+        }
+
+        private EditorVM NewEditor(BarDefReader reader)
+        {
+            return new EditorVM(reader, true, _Library) { WindowHandle = new IntPtr(1) };
+        }
+
+        private ObjectId AddToModelSpace(Entity entity)
+        {
+            Database db = _Doc.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var table = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
+                var space = (BlockTableRecord)tr.GetObject(table[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+                ObjectId id = space.AppendEntity(entity);
+                tr.AddNewlyCreatedDBObject(entity, true);
+                tr.Commit();
+                return id;
+            }
+        }
+
+        private static Polyline Outline(params double[] xy)
+        {
+            var pl = new Polyline();
+            for (int i = 0; i < xy.Length; i += 2)
+            {
+                pl.AddVertexAt(i / 2, new Point2d(xy[i], xy[i + 1]), 0, 0, 0);
+            }
+            pl.Closed = true;
+            return pl;
+        }
+
+        private static Polyline Rectangle(double x, double y, double w, double h) => Outline(x, y, x + w, y, x + w, y + h, x, y + h);
+
+        private static DataItem Data(BarDefReader reader) => ObjectStore.Data(reader.Source);
+
+        private static Vector3d Moved(DataItem data, string key)
+        {
+            Vector3d v = null;
+            data.get(new object[] { "BT", key, "MOV" }, ref v);
+            return v;
+        }
+
+        [Fact]
+        public void EditorAddsMovesRemovesPartsAndSavesTheDefinition()
+        {
+            BarDefReader reader = NewReader();
+            EditorVM vm = NewEditor(reader);
+            ObjectId a = AddToModelSpace(Rectangle(0, 0, 20, 10));
+            ObjectId b = AddToModelSpace(Rectangle(100, 0, 10, 10));
+
+            Editor.Answers.Enqueue("0,0,0");
+            Editor.Answers.Enqueue(new[] { a, b });
+            vm.CmdAddParts.Execute(null);
+
+            Assert.Equal(new[] { "1", "2" }, vm.Parts.Select(p => p.Key));
+            Assert.True(vm.Parts.All(p => p.IsContourPart));
+            Assert.Equal("1", ((Ath_CSharp.VMs.BarDefEditor.BarPartDefVM)vm.CurrentPartVM).Key);
+
+            // Drag part 1: base point, new position, then the direction of its new rotation.
+            Editor.Answers.Enqueue("0,0,0");
+            Editor.Answers.Enqueue("30,40,0");
+            Editor.Answers.Enqueue("30,50,0");
+            vm.CmdMove.Execute(vm.Parts[0]);
+
+            Vector3d moved = Moved(Data(reader), "1");
+            Assert.Equal(30.0, moved.x, 6);
+            Assert.Equal(40.0, moved.y, 6);
+            double rotation = 0;
+            Data(reader).get(new object[] { "BT", "1", "ROT" }, ref rotation);
+            Assert.Equal(Math.PI / 2, rotation, 6);
+
+            vm.SelectedParts.Clear();
+            vm.SelectedParts.Add(vm.Parts[1]);
+            vm.CmdRemoveParts.Execute(null);
+            Assert.Null(Data(reader).Find(new object[] { "BT", "2" }));
+            Assert.True(vm.IsChanged);
+
+            vm.CmdSaveAs.Execute(null);
+            Assert.True(vm.IsChanged);
+
+            Ath_Net.LspDlg.NameAnswers.Enqueue("Bar A");
+            vm.CmdSaveAs.Execute(null);
+
+            Assert.False(vm.IsChanged);
+            Assert.True(reader.TryGetLibId(out Ename saved));
+            BarDef stored = reader.ReadFromXR(saved);
+            string name = null;
+            ObjectStore.Data(saved).get("NAME", ref name);
+            Assert.Equal("Bar A", name);
+            Assert.Equal(new[] { "1" }, stored.Parts.Keys);
+            Assert.Equal(30.0, stored.Parts["1"].Translation.x, 6);
+        }
+
+        [Fact]
+        public void CancelledOrEmptyPicksAddNoParts()
+        {
+            BarDefReader reader = NewReader();
+            EditorVM vm = NewEditor(reader);
+
+            Editor.Answers.Enqueue(PromptStatus.Cancel);
+            vm.CmdAddParts.Execute(null);
+            Assert.Empty(vm.Parts);
+
+            Editor.Answers.Enqueue("0,0,0");
+            Editor.Answers.Enqueue(PromptStatus.Cancel);
+            vm.CmdAddParts.Execute(null);
+            Assert.Empty(vm.Parts);
+            Assert.False(vm.IsChanged);
+        }
+
+        [Fact]
+        public void AddPartsAsksTheReferencePointOfASingleRegionAndCountsOpenOutlines()
+        {
+            BarDefReader reader = NewReader();
+            var scene = new ACADScene(_Doc);
+            Ename rect = ACADScene.ToEname(AddToModelSpace(Rectangle(10, 10, 20, 20)));
+            Ename line = ACADScene.ToEname(AddToModelSpace(new Line(new Autodesk.AutoCAD.Geometry.Point3d(0, 0, 0), new Autodesk.AutoCAD.Geometry.Point3d(5, 0, 0))));
+
+            Editor.Answers.Enqueue(PromptStatus.Cancel);
+            Assert.False(EditorVM.AddParts(new[] { rect, line }, new CplPoint(0, 0, 0), scene, reader, null, out string status));
+            Assert.Equal(0, reader.CurrentIndex);
+
+            Editor.Answers.Enqueue("10,10,0");
+            Assert.True(EditorVM.AddParts(new[] { rect, line }, new CplPoint(0, 0, 0), scene, reader, null, out status));
+            Assert.Contains("1", status);
+            Assert.Equal(1, reader.CurrentIndex);
+            Assert.Equal(10.0, Moved(Data(reader), "1").x, 6);
+            BarDef def = reader.ReadFromSource();
+            Vertex first = def.Parts["1"].Contour.getVertex2Array(0).getVertexArray(0).getVertex(0);
+            Assert.Equal(0.0, first.p1.x, 6);
+            Assert.Equal(0.0, first.p1.y, 6);
+        }
+
+        [Fact]
+        public void UnreadableDefinitionGoesToTheExtendedDialogOrStartsANewOne()
+        {
+            BarDefReader reader = NewReader();
+            EditorVM vm = NewEditor(reader);
+            var newer = new DataItem();
+            newer.set("VERSION", 2);
+            Ename definition = ObjectStore.Create(newer);
+            object closedWith = null;
+            vm.CompleteAction = o => closedWith = o;
+
+            _Library.Next.Enqueue(definition);
+            GeneralMessageBoxHelper.Answers.Enqueue(MessageBoxResult.Yes);
+            vm.CmdLoad.Execute(null);
+
+            // The command hands the bar to the extended dialog for translateFirst.
+            Assert.Equal(ReturnCode.translateFirst, (ReturnCode)closedWith);
+            Assert.Equal(new[] { "Erweiterter Dialog", "Zurücksetzen", "Abbrechen" }, GeneralMessageBoxHelper.LastButtons);
+            int version = 0;
+            Assert.True(Data(reader).get("VERSION", ref version));
+
+            closedWith = null;
+            _Library.Next.Enqueue(definition);
+            GeneralMessageBoxHelper.Answers.Enqueue(MessageBoxResult.Cancel);
+            vm.CmdLoad.Execute(null);
+            Assert.Null(closedWith);
+        }
+
+        [Fact]
+        public void CutContourFollowsTheChosenKind()
+        {
+            BarDefReader reader = NewReader();
+            reader.AddContour(Main.gVllRegions(new Vertex2Array(Main.gEVl(ACADScene.ToEname(AddToModelSpace(Outline(0, 0, 20, 0, 20, 5, 5, 5, 5, 20, 0, 20))), false)), true),
+                new CplPoint(0, 0, 0), null);
+            EditorVM vm = NewEditor(reader);
+            vm.SelectedParts.Add(vm.Parts.Single());
+            var part = (Ath_CSharp.VMs.BarDefEditor.BarPartDefVM)vm.CurrentPartVM;
+
+            vm.CmdEditCutContour.Execute(ContourType.BlockRemoval);
+            Assert.Equal(ContourType.BlockRemoval, part.SelectedCutContour.Value);
+            Assert.Equal(6, part.Model.CutContour.getVertexArray(0).len());
+
+            vm.CmdEditCutContour.Execute(ContourType.StubRemoval);
+            Assert.Equal(ContourType.StubRemoval, part.SelectedCutContour.Value);
+            Vertex2Array cut = null;
+            Assert.True(Data(reader).get(new object[] { "BT", "1", "CUT" }, ref cut));
+            Assert.Equal(4, cut.getVertexArray(0).len());
+
+            vm.SelectedMachiningState.Value = MachiningState.Notch;
+            vm.CmdEditCutContour.Execute(ContourType.Lav);
+            Assert.Equal(ContourType.Lav, part.SelectedCutContour.Value);
+        }
+
+        [Fact]
+        public void PartsConvertToReferencesOfTheirOwnDefinitions()
+        {
+            BarDefReader reader = NewReader();
+            EditorVM vm = NewEditor(reader);
+            ObjectId a = AddToModelSpace(Rectangle(0, 0, 20, 10));
+            ObjectId b = AddToModelSpace(Rectangle(50, 0, 10, 10));
+            Editor.Answers.Enqueue("0,0,0");
+            Editor.Answers.Enqueue(new[] { a, b });
+            vm.CmdAddParts.Execute(null);
+            vm.SelectedParts.Clear();
+            foreach (var p in vm.Parts.ToList())
+            {
+                vm.SelectedParts.Add(p);
+            }
+
+            Ath_Net.LspDlg.NameAnswers.Enqueue("Part 1");
+            Ath_Net.LspDlg.NameAnswers.Enqueue("Part 2");
+            vm.CmdConvertToReference.Execute(null);
+
+            Assert.Equal(2, vm.Parts.Count);
+            Assert.True(vm.Parts.All(p => p.IsReferencePart));
+            foreach (BarReferencePartDef reference in vm.Model.Parts.Values.Cast<BarReferencePartDef>())
+            {
+                Assert.Single(reference.ReferencedDefinition.Parts);
+            }
+            Assert.False(reader.TryGetLibId(out Ename _));
+        }
+
+        [Fact]
+        public void ProfileCommandsPointThePlatformAtTheApplicationsSettings()
+        {
+            var app = new RalvoNor.Commands.ParametricProfileCmd.MyApp();
+            Assert.Equal(app.Settings.PersistentPropertiesFolder, PLATIUM.ViewModels.Persistence.PersistentPropertyManager.DirectoryPath);
+            Assert.Null(app.CurrentObject);
+            Assert.Equal(1, app.MainWindowHandle);
+            Assert.EndsWith("ParametricProfiles", app.CurrentParametricProfileLib.Folder);
+        }
+    }
+}
