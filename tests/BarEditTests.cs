@@ -33,6 +33,8 @@ namespace Tests
             public readonly Queue<Ename> Next = new Queue<Ename>();
 
             public Ename SelectDefinition(LibraryType libType, LibraryObjectType typeFilter, Ename preSelection) => Next.Count > 0 ? Next.Dequeue() : null;
+
+            public bool ImportDefinitions(Library library) => false;
         }
 
         private readonly QueuedLibrary _Library = new QueuedLibrary();

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using RalvoNor.Commands;
 using Xunit;
+using Face = Autodesk.AutoCAD.BoundaryRepresentation.Face;
 
 namespace Tests
 {

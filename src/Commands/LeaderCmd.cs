@@ -11,7 +11,6 @@ using PLATIUM.Model;
 using PLATIUM.Model.Application;
 using PLATIUM.Model.Data.Objects;
 using PLATIUM.Views.CommandViews;
-using PLATIUM.Views.FloorPlanViews;
 using PLATIUM.Views.GraphView;
 using static PLATIUM.Model.Application.ApplicationSettings;
 

@@ -14,6 +14,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using PLATIUM.ViewModels.Core;
 using PLATIUM.ViewModels.CommandVMs;
 using PLATIUM.ViewModels.GdxFolder;
+using RelayCommand = PLATIUM.ViewModels.CommandVMs.RelayCommand;
 
 
 namespace RalvoNor.VMs
@@ -28,7 +29,7 @@ namespace RalvoNor.VMs
         readonly List<Tuple<MembraneType, string>> _MembraneTypes;
 
         internal MembraneObjectEditAcadVM(AthMembraneDefinition definition)
-            : base(definition, new AcadVMFunctionality("FOLIE"))
+            : base(definition, new AcadVMFunctionality("FOLIE"), new LibObjectPreviewFactory())
         {
             _FormTypes = new List<Tuple<FormType, string>>();
             foreach (FormType t in Enum.GetValues(typeof(FormType)))

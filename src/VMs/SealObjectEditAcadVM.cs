@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using PText = PLATIUM.ViewModels.Core.Text;
 using Main = Cpl_Net.Main;
+using RelayCommand = PLATIUM.ViewModels.CommandVMs.RelayCommand;
 
 namespace RalvoNor.VMs
 {
@@ -19,7 +20,7 @@ namespace RalvoNor.VMs
     internal class SealObjectEditAcadVM : SealObjectEditVM
     {
         internal SealObjectEditAcadVM(AthSealDefinition definition)
-            : base(definition, new RalvoNor.GUI.AcadVMFunctionality(@"SILIKON"))
+            : base(definition, new RalvoNor.GUI.AcadVMFunctionality(@"SILIKON"), new RalvoNor.Model.Libs.LibObjectPreviewFactory())
         {
             _LayerHatchTypes = new List<Tuple<LayerHatchType, string>>
             {

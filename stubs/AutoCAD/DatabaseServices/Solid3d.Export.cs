@@ -8,12 +8,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public partial class Solid3d : Entity
     {
-        private readonly List<Face> _BoundaryFaces = new List<Face>();
+        private readonly List<BoundaryRepresentation.Face> _BoundaryFaces = new List<BoundaryRepresentation.Face>();
 
-        internal IEnumerable<Face> BoundaryFaces => _BoundaryFaces;
+        internal IEnumerable<BoundaryRepresentation.Face> BoundaryFaces => _BoundaryFaces;
 
         /// <summary>Sets the solid's boundary to the given faces.</summary>
-        public void SetBoundary(IEnumerable<Face> faces)
+        public void SetBoundary(IEnumerable<BoundaryRepresentation.Face> faces)
         {
             _BoundaryFaces.Clear();
             _BoundaryFaces.AddRange(faces);
@@ -42,10 +42,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
                 return e;
             };
-            Func<Vector3d, int[], Face> face = (normal, c) =>
+            Func<Vector3d, int[], BoundaryRepresentation.Face> face = (normal, c) =>
             {
                 var loop = new BoundaryLoop(LoopType.LoopExterior, edge(c[0], c[1]), edge(c[1], c[2]), edge(c[2], c[3]), edge(c[3], c[0]));
-                return new Face(new Plane(p[c[0]], normal), true, loop);
+                return new BoundaryRepresentation.Face(new Plane(p[c[0]], normal), true, loop);
             };
             SetBoundary(new[]
             {
@@ -66,11 +66,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var topCenter = new Point3d(0, 0, height / 2);
             var bottom = new Edge(new CircularArc3d(bottomCenter, Vector3d.ZAxis, Vector3d.XAxis, xRadius, 0, 2 * Math.PI));
             Edge top = topXRadius > 0 ? new Edge(new CircularArc3d(topCenter, Vector3d.ZAxis, Vector3d.XAxis, topXRadius, 0, 2 * Math.PI)) : null;
-            var faces = new List<Face>();
-            faces.Add(new Face(new Plane(bottomCenter, -Vector3d.ZAxis), true, new BoundaryLoop(LoopType.LoopExterior, bottom)));
+            var faces = new List<BoundaryRepresentation.Face>();
+            faces.Add(new BoundaryRepresentation.Face(new Plane(bottomCenter, -Vector3d.ZAxis), true, new BoundaryLoop(LoopType.LoopExterior, bottom)));
             if (top != null)
             {
-                faces.Add(new Face(new Plane(topCenter, Vector3d.ZAxis), true, new BoundaryLoop(LoopType.LoopExterior, top)));
+                faces.Add(new BoundaryRepresentation.Face(new Plane(topCenter, Vector3d.ZAxis), true, new BoundaryLoop(LoopType.LoopExterior, top)));
             }
             Surface side;
             if (Math.Abs(topXRadius - xRadius) < 1e-12)
@@ -82,8 +82,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 side = new Cone(xRadius, bottomCenter, Vector3d.ZAxis, Vector3d.XAxis, Math.Atan2(xRadius - topXRadius, height));
             }
             faces.Add(top != null
-                ? new Face(side, true, new BoundaryLoop(LoopType.LoopExterior, bottom), new BoundaryLoop(LoopType.LoopInterior, top))
-                : new Face(side, true, new BoundaryLoop(LoopType.LoopExterior, bottom)));
+                ? new BoundaryRepresentation.Face(side, true, new BoundaryLoop(LoopType.LoopExterior, bottom), new BoundaryLoop(LoopType.LoopInterior, top))
+                : new BoundaryRepresentation.Face(side, true, new BoundaryLoop(LoopType.LoopExterior, bottom)));
             SetBoundary(faces);
         }
     }

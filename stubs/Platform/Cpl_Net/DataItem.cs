@@ -340,6 +340,11 @@ namespace Cpl_Net
                     result = target;
                     return true;
                 }
+                if (type == typeof(Ename) && (value is long || value is int))
+                {
+                    result = new Ename(Convert.ToInt64(value, CultureInfo.InvariantCulture));
+                    return true;
+                }
                 if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
                 {
                     result = Convert.ChangeType(value, type, CultureInfo.InvariantCulture);

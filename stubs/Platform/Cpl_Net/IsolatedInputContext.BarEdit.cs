@@ -5,16 +5,8 @@ using Autodesk.AutoCAD.EditorInput;
 
 namespace Cpl_Net
 {
-    public partial class IsolatedInputContext : IDisposable
+    public partial class IsolatedInputContext
     {
-        /// <summary>The background blocks shown while the context is open.</summary>
-        public List<string> Emplaced { get; } = new List<string>();
-
-        public void Emplace(string blockName)
-        {
-            Emplaced.Add(blockName);
-        }
-
         /// <summary>
         /// Places the block: with base point selection the user first picks the point to drag by; each kind of
         /// transformation (all of them when switching is allowed, else the first) then asks for a point: the new
@@ -58,11 +50,6 @@ namespace Cpl_Net
                 }
             }
             return new TransformationResult(false, position, rotation);
-        }
-
-        public void Dispose()
-        {
-            Emplaced.Clear();
         }
     }
 

@@ -148,13 +148,20 @@ namespace PLATIUM.ViewModels.CommandVMs
             }
         }
 
-        /// <summary>Makes the preview again from the current definition and view direction.</summary>
+        /// <summary>
+        /// Makes the preview again from the current definition and view direction; the type's stored attributes
+        /// (*HZ_type*/GEN) stay as they were, so that only an accepted dialog stores the definition.
+        /// </summary>
         public void UpdatePreview()
         {
-            if (_PreviewFactory != null && _DataObject != null)
+            if (_PreviewFactory == null || _DataObject == null)
             {
-                Preview = _PreviewFactory.CreatePreview(_DataObject, _CurrentViewDirection, null);
+                return;
             }
+            object[] attributes = { "*HZ_" + _DataObject.Type + "*", "GEN" };
+            DataItem stored = Main.cfgGet(attributes);
+            Preview = _PreviewFactory.CreatePreview(_DataObject, _CurrentViewDirection, null);
+            Main.cfgSet(attributes, stored);
         }
 
         public void NotifyPropertyChanged(string propertyName)

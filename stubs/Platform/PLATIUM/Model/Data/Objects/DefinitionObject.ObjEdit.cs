@@ -1,39 +1,25 @@
-// Stands in for the platform's object definition: the type it belongs to and the attributes all types share.
-using Cpl_Net;
-
+// Stands in for the platform's object definition: the attributes all types share, kept in the definition's data.
 namespace PLATIUM.Model.Data.Objects
 {
-    public abstract partial class DefinitionObject
+    public partial class DefinitionObject
     {
-        protected DefinitionObject(string objType)
+        public string Material
         {
-            ObjType = objType;
+            get { return Value<string>("MAT"); }
+            set { Data.set("MAT", value); }
         }
 
-        /// <summary>The object type key (for example "DICHT"); it selects the attributes the definition is kept in.</summary>
-        public string ObjType { get; }
-
-        public string Material { get; set; }
-
-        public string ItemNumber { get; set; }
-
-        /// <summary>Takes the definition's values from the type's attributes.</summary>
-        protected internal virtual void ReadFrom(DataItem gen)
+        public string ItemNumber
         {
-            string material = Material;
-            gen.get("MAT", ref material);
-            Material = material;
-            string itemNumber = ItemNumber;
-            gen.get("ORDER", ref itemNumber);
-            ItemNumber = itemNumber;
+            get { return Value<string>("ORDER"); }
+            set { Data.set("ORDER", value); }
         }
 
-        /// <summary>Puts the definition's values into the type's attributes.</summary>
-        protected internal virtual void WriteTo(DataItem gen)
+        /// <summary>The attribute's value in the data, or the default when it is missing or of another kind.</summary>
+        protected T Value<T>(string key, T defaultValue = default(T))
         {
-            gen.set("TYPE", ObjType);
-            gen.set("MAT", Material);
-            gen.set("ORDER", ItemNumber);
+            T value = defaultValue;
+            return Data != null && Data.get(key, ref value) ? value : defaultValue;
         }
     }
 }
