@@ -18,6 +18,7 @@ using EditorVM = RalvoNor.VMs.BarDefEditorVM;
 using ReturnCode = Ath_CSharp.VMs.BarDefEditor.BarDefEditorVM.ReturnCode;
 using CplPoint = Cpl_Net.Point3d;
 using Vector3d = Cpl_Net.Vector3d;
+using Matrix3d = Cpl_Net.Matrix3d;
 using Vertex = Cpl_Net.Vertex;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
@@ -278,6 +279,78 @@ namespace Tests
                 Assert.Single(reference.ReferencedDefinition.Parts);
             }
             Assert.False(reader.TryGetLibId(out Ename _));
+        }
+
+        /// <summary>A bar of the definition in the drawing, with a raster at its start; its definition has one contour part.</summary>
+        private Ename NewBar(out Ename assembly)
+        {
+            var definition = new DataItem();
+            var contour = new Vertex3Array(new Vertex2Array(Main.gEVl(ACADScene.ToEname(AddToModelSpace(Rectangle(0, 0, 20, 10))), false)));
+            definition.set(new object[] { "BT", "1", "CONTOUR" }, contour);
+            Ename definitionId = ObjectStore.Create(definition);
+            Ename bar = ACADScene.ToEname(AddToModelSpace(new Entity("ATH_BAR")));
+            DataItem data = ObjectStore.Data(bar);
+            data.set("TYPE", "BAR");
+            data.set("NAME", definitionId);
+            var asm = new DataItem();
+            asm.set(new object[] { "", "INSUNIT" }, (int)lUnit.kMillimeter);
+            assembly = ObjectStore.Create(asm);
+            var raster = new Ath_CSharp.Models.BarBgr.RasterDefinition(Ath_CSharp.Models.BarBgr.PositioningType.Start);
+            using (var pointer = DtaFilePointer.open(DtaType.OBJNUM, DtaFilePointer.kReadWrite, bar))
+            {
+                Ath_CSharp.Models.BarBgr.RasterDefinition.WriteTo(pointer, new DataKey("BGRS", "*BGRS*"), raster);
+            }
+            return bar;
+        }
+
+        [Fact]
+        public void RasterEditorPlacesTheAssemblyAndWritesTheRastersBack()
+        {
+            Ename bar = NewBar(out Ename assembly);
+            var selection = Ath_CSharp.VMs.BarBgr.BarSelection.Create(bar);
+            var rasters = new List<Ath_CSharp.Models.BarBgr.RasterDefinition> { Ath_CSharp.Models.BarBgr.RasterDefinition.Read(ObjectStore.Data(bar).get(new object[] { "BGRS", "*BGRS*" })) };
+            var vm = new RalvoNor.VMs.BarBgrACADVM(rasters, selection, _Library);
+            object closedWith = null;
+            vm.CompleteAction = o => closedWith = o;
+
+            // Without an assembly there is nothing to place.
+            vm.CmdTranslate.Execute(null);
+            Assert.Null(closedWith);
+
+            string barBlock = vm.CreateBarBlock();
+            using (Transaction tr = _Doc.Database.TransactionManager.StartTransaction())
+            {
+                var table = (BlockTable)tr.GetObject(_Doc.Database.BlockTableId, OpenMode.ForRead);
+                var block = (BlockTableRecord)tr.GetObject(table[barBlock], OpenMode.ForRead);
+                Assert.Single(block);
+            }
+
+            _Library.Next.Enqueue(assembly);
+            vm.CmdLoad.Execute(null);
+            vm.CmdTranslate.Execute(null);
+            Assert.Equal(Ath_CSharp.VMs.BarBgr.BarBgrVM.ReturnCode.translateFirst, (Ath_CSharp.VMs.BarBgr.BarBgrVM.ReturnCode)closedWith);
+            Assert.NotNull(vm.CreateAsmBlock());
+
+            // The interactive step as the command runs it: a move of 10 along the drawing's X.
+            var request = new TransformationRequest(TransformationTypePolicy.CreateFromDescriptions(new[] { TransformationType.translation }))
+            {
+                Transformation = vm.GetAssemblyTransformation(),
+            };
+            Editor.Answers.Enqueue(new Vector3d(10, 0, 0));
+            Assert.Equal(TransformationStepResult.finished, request.Next());
+            vm.ApplyAssemblyTransformation(request.Transformation);
+
+            // The raster frame takes the drawing's X as its -Y.
+            Vector3d moved = vm.SelectedRasterVM.Model.GetTransformation().translation();
+            Assert.Equal(-10.0, moved.y, 6);
+            Assert.Equal(0.0, moved.x, 6);
+
+            vm.CmdOk.Execute(null);
+            Matrix3d stored = null;
+            Assert.True(ObjectStore.Data(bar).get(new object[] { "BGRS", "*BGRS*", "MTX" }, ref stored));
+            Assert.Equal(-10.0, stored.translation().y, 6);
+            Assert.Contains(bar, Ath_Net.Ath.RebuiltBars);
+            Assert.Contains(bar, Main.UpdatedObjects);
         }
 
         [Fact]

@@ -332,13 +332,13 @@ namespace RalvoNor.Commands
                         // Reads the code stored on the view model rather than the dialog result.
                         // GetEditModeOrder throws on any value other than translateFirst or
                         // rotateFirst.
-                        BarBgrVM.ReturnCode returnCode = _EditorVM.ReturnCode;
+                        BarBgrVM.ReturnCode returnCode = _EditorVM.CurrentReturnCode;
                         Cpl_Net.TransformationType[] order = GetEditModeOrder(returnCode);
                         using (Cpl_Net.IsolatedInputContext context = new Cpl_Net.IsolatedInputContext())
                         {
                             PrepareContext(context);
                             TransformationTypePolicy policy = TransformationTypePolicy.CreateFromDescriptions(order);
-                            Cpl_Net.TransformationRequest request = new Cpl_Net.TransformationRequest(policy);
+                            Cpl_Net.TransformationRequest request = new Cpl_Net.TransformationRequest(policy) { BlockName = _EditorVM.CreateAsmBlock(), Transformation = _EditorVM.GetAssemblyTransformation() };
 
                             Cpl_Net.TransformationStepResult NextStep()
                             {
@@ -380,6 +380,10 @@ namespace RalvoNor.Commands
                                     yield return false;
                                 }
                             } while (result != Cpl_Net.TransformationStepResult.cancelled && result != Cpl_Net.TransformationStepResult.finished);
+                            if (result == Cpl_Net.TransformationStepResult.finished)
+                            {
+                                _EditorVM.ApplyAssemblyTransformation(request.Transformation);
+                            }
                         }
 
                         // After finishing or cancelling, the dialog opens again on the same view
