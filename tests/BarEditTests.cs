@@ -200,6 +200,44 @@ namespace Tests
         }
 
         [Fact]
+        public void SheetPartsTakeTheirSideFromThePickedDirection()
+        {
+            BarDefReader reader = NewReader();
+            var scene = new ACADScene(_Doc);
+            Ename Sheet(string scons)
+            {
+                var pl = new Polyline();
+                pl.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
+                pl.AddVertexAt(1, new Point2d(10, 0), 0, 0, 0);
+                Ename e = ACADScene.ToEname(AddToModelSpace(pl));
+                ObjectStore.Entity(e).set("TYPE", "BLECH");
+                ObjectStore.Entity(e).set("SCONS", scons);
+                return e;
+            }
+            bool Inverted(string key)
+            {
+                bool inv = false;
+                Data(reader).get(new object[] { "BT", key, "INV" }, ref inv);
+                return inv;
+            }
+            Ename below = Sheet("SHEET"), above = Sheet("SHEET"), bond = Sheet("BOND");
+            ObjectStore.Entity(bond).set("INV", true);
+
+            Editor.Answers.Enqueue("0,-10,0");
+            Editor.Answers.Enqueue("0,10,0");
+            Assert.True(EditorVM.AddParts(new[] { below, above, bond }, new CplPoint(0, 0, 0), scene, reader, null, out string status));
+            Assert.Equal(3, reader.CurrentIndex);
+            Assert.True(Inverted("1"));
+            Assert.False(Inverted("2"));
+            Assert.True(Inverted("3"));
+
+            // A cancelled direction adds nothing.
+            Editor.Answers.Enqueue(PromptStatus.Cancel);
+            Assert.False(EditorVM.AddParts(new[] { Sheet("SHEET") }, new CplPoint(0, 0, 0), scene, reader, null, out status));
+            Assert.Equal(3, reader.CurrentIndex);
+        }
+
+        [Fact]
         public void UnreadableDefinitionGoesToTheExtendedDialogOrStartsANewOne()
         {
             BarDefReader reader = NewReader();
