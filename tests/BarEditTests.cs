@@ -56,6 +56,7 @@ namespace Tests
             GeneralMessageBoxHelper.Answers.Clear();
             Ath_Net.LspDlg.NameAnswers.Clear();
             PLATIUM.ViewModels.Core.CommandVM.InitMessageBox(null);
+            Main.cfgSet(new object[] { "*HZ_BAR*" }, null);
         }
 
         private static BarDefReader NewReader()
