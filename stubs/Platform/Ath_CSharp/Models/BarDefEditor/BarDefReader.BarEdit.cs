@@ -178,6 +178,7 @@ namespace Ath_CSharp.Models.BarDefEditor
                 }
             }
             WriteVariants(data, definition.Variants);
+            WritePlanarAngle(data, definition.PlanarAngle);
             SetEdited(data);
         }
 
@@ -582,6 +583,25 @@ namespace Ath_CSharp.Models.BarDefEditor
             SetPlacement(node, part.Translation, part.Rotation.Value);
             node.set("ATTACH", (int)part.Attach);
             data.set(path, node);
+        }
+
+        private static void WritePlanarAngle(DataItem data, PlanarAngleDef planarAngle)
+        {
+            if (planarAngle == null)
+            {
+                data.set("PLANANG", null);
+                return;
+            }
+            var node = new DataItem();
+            node.set("ANG", planarAngle.AngleDefinition.Value);
+            node.set("MODE", (int)planarAngle.Mode);
+            foreach (PlanarAnglePartDef part in planarAngle.Parts.Values)
+            {
+                node.set(new object[] { "PARTS", part.Key, "DIR" }, (int)part.Direction);
+                node.set(new object[] { "PARTS", part.Key, "RP" }, new Point3d(part.RotationPoint));
+                node.set(new object[] { "PARTS", part.Key, "RPO" }, new Vector3d(part.ReferencePointOffset));
+            }
+            data.set("PLANANG", node);
         }
 
         private void WriteVariants(DataItem data, List<BarDefVariant> variants)

@@ -503,9 +503,13 @@ namespace Ath_CSharp.VMs.BarDefEditor
             _IsChanged = true;
         }
 
+        /// <summary>The planar angle changed: the definition is written and counts as changed.</summary>
         protected virtual void OnPlanarAnglePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            _IsChanged = true;
+            if (e.PropertyName == nameof(PlanarAngleVM.AngleDefinition))
+            {
+                SaveModel();
+            }
         }
 
         protected virtual void OnVariantPropertyChanged(object sender, PropertyChangedEventArgs e)
