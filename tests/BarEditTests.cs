@@ -292,6 +292,24 @@ namespace Tests
         }
 
         [Fact]
+        public void BlockRemovalOfAPartWithoutContourKeepsItsKind()
+        {
+            BarDefReader reader = NewReader();
+            Ename profile = ACADScene.ToEname(AddToModelSpace(new Entity("ATH_PROFIL")));
+            ObjectStore.Entity(profile).set("TYPE", "PROFIL");
+            reader.AddPart(new CplPoint(0, 0, 0), "PROFIL", profile, false);
+            EditorVM vm = NewEditor(reader);
+            vm.SelectedParts.Add(vm.Parts.Single());
+            var part = (Ath_CSharp.VMs.BarDefEditor.BarPartDefVM)vm.CurrentPartVM;
+            Assert.True(part.IsObjectPart);
+
+            vm.CmdEditCutContour.Execute(ContourType.BlockRemoval);
+
+            Assert.Equal(ContourType.DefaultBlock, part.SelectedCutContour.Value);
+            Assert.Null(part.Model.CutContour);
+        }
+
+        [Fact]
         public void PartsConvertToReferencesOfTheirOwnDefinitions()
         {
             BarDefReader reader = NewReader();

@@ -1418,7 +1418,7 @@ namespace RalvoNor.VMs
                                         // The removal contour is taken from the default cut
                                         // contour without removal and then placed with the part
                                         // matrix.
-                                        Vertex2Array? modelRemovalContour = partVM.GetDefaultCutContour(false).transformBy(partVM.Model.Matrix);
+                                        Vertex2Array? modelRemovalContour = partVM.GetDefaultCutContour(false)?.transformBy(partVM.Model.Matrix);
                                         if (modelRemovalContour is not null)
                                         {
                                             partVM.SetCutContour(modelRemovalContour);
