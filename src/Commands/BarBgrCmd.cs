@@ -501,8 +501,8 @@ namespace RalvoNor.Commands
             try
             {
                 BarDefEditorVM.ReturnCode code = BarDefEditorVM.ReturnCode.leave;
-                // An incompatible bar asks the user what to do. Yes opens BAR_EDIT and No returns;
-                // Cancel resets the reader and goes on with an empty definition.
+                // An incompatible bar asks the user what to do. Yes opens BAR_EDIT and Cancel returns;
+                // No resets the reader and goes on with an empty definition.
                 if (!IsCompatible())
                 {
                     code = ShowMessageBox();
@@ -604,9 +604,9 @@ namespace RalvoNor.Commands
             {
                 case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.Yes:
                     return BarDefEditorVM.ReturnCode.translateFirst;
-                case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.Cancel:
-                    return BarDefEditorVM.ReturnCode.emptyBar;
                 case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.No:
+                    return BarDefEditorVM.ReturnCode.emptyBar;
+                case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.Cancel:
                     return BarDefEditorVM.ReturnCode.cancel;
             }
 
