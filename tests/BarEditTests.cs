@@ -310,6 +310,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ItemNumbersAreSetThroughTheOrderDialog()
+        {
+            BarDefReader reader = NewReader();
+            reader.AddContour(new Vertex3Array(new Vertex2Array(Main.gEVl(ACADScene.ToEname(AddToModelSpace(Rectangle(0, 0, 5, 5))), false))), new CplPoint(0, 0, 0), null);
+            EditorVM vm = NewEditor(reader);
+            Ath_CSharp.Dialoge.ObjOrderNewDlg.Answers.Clear();
+
+            Ath_CSharp.Dialoge.ObjOrderNewDlg.Answers.Enqueue("P-7");
+            vm.CmdSetItemNumber.Execute(vm.Parts.Single());
+            Ath_CSharp.Dialoge.ObjOrderNewDlg.Answers.Enqueue("B-1");
+            vm.CmdSetItemNumber.Execute(vm);
+
+            string part = null, bar = null;
+            Data(reader).get(new object[] { "BT", "1", "ORDER" }, ref part);
+            Data(reader).get("ORDER", ref bar);
+            Assert.Equal("P-7", part);
+            Assert.Equal("B-1", bar);
+        }
+
+        [Fact]
         public void PartsConvertToReferencesOfTheirOwnDefinitions()
         {
             BarDefReader reader = NewReader();
