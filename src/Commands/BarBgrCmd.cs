@@ -332,13 +332,13 @@ namespace RalvoNor.Commands
                         // Reads the code stored on the view model rather than the dialog result.
                         // GetEditModeOrder throws on any value other than translateFirst or
                         // rotateFirst.
-                        BarBgrVM.ReturnCode returnCode = _EditorVM.ReturnCode;
+                        BarBgrVM.ReturnCode returnCode = _EditorVM.CurrentReturnCode;
                         Cpl_Net.TransformationType[] order = GetEditModeOrder(returnCode);
                         using (Cpl_Net.IsolatedInputContext context = new Cpl_Net.IsolatedInputContext())
                         {
                             PrepareContext(context);
                             TransformationTypePolicy policy = TransformationTypePolicy.CreateFromDescriptions(order);
-                            Cpl_Net.TransformationRequest request = new Cpl_Net.TransformationRequest(policy);
+                            Cpl_Net.TransformationRequest request = new Cpl_Net.TransformationRequest(policy) { BlockName = _EditorVM.CreateAsmBlock(), Transformation = _EditorVM.GetAssemblyTransformation() };
 
                             Cpl_Net.TransformationStepResult NextStep()
                             {
@@ -380,6 +380,10 @@ namespace RalvoNor.Commands
                                     yield return false;
                                 }
                             } while (result != Cpl_Net.TransformationStepResult.cancelled && result != Cpl_Net.TransformationStepResult.finished);
+                            if (result == Cpl_Net.TransformationStepResult.finished)
+                            {
+                                _EditorVM.ApplyAssemblyTransformation(request.Transformation);
+                            }
                         }
 
                         // After finishing or cancelling, the dialog opens again on the same view
@@ -497,8 +501,8 @@ namespace RalvoNor.Commands
             try
             {
                 BarDefEditorVM.ReturnCode code = BarDefEditorVM.ReturnCode.leave;
-                // An incompatible bar asks the user what to do. Yes opens BAR_EDIT and No returns;
-                // Cancel resets the reader and goes on with an empty definition.
+                // An incompatible bar asks the user what to do. Yes opens BAR_EDIT and Cancel returns;
+                // No resets the reader and goes on with an empty definition.
                 if (!IsCompatible())
                 {
                     code = ShowMessageBox();
@@ -600,9 +604,9 @@ namespace RalvoNor.Commands
             {
                 case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.Yes:
                     return BarDefEditorVM.ReturnCode.translateFirst;
-                case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.Cancel:
-                    return BarDefEditorVM.ReturnCode.emptyBar;
                 case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.No:
+                    return BarDefEditorVM.ReturnCode.emptyBar;
+                case PLATIUM.Views.Controls.GeneralMessageBox.MessageBoxResult.Cancel:
                     return BarDefEditorVM.ReturnCode.cancel;
             }
 

@@ -1,4 +1,4 @@
-// Stands in for the platform's objects that are no drawing entities (edit objects, stored definitions): new ids and their data.
+// Stands in for the platform's objects that are no drawing entities (edit objects, stored definitions): new ids, and their data kept where the data pointers find it.
 using System.Threading;
 
 namespace Cpl_Net
@@ -7,15 +7,16 @@ namespace Cpl_Net
     {
         private static long _NextId = 0x40000000;
 
-        /// <summary>The object's data (live), as every data pointer on it reaches it.</summary>
+        /// <summary>The object's live data tree: the platform's data of the object (Main.ObjectData), as every data pointer on it reaches it.</summary>
         public static DataItem Data(Ename id) => Main.ObjectData(id);
 
-        /// <summary>The platform's record of a drawing entity (live): its TYPE, NAME, object data; the same data.</summary>
+        /// <summary>The platform's record of a drawing entity (its TYPE, NAME, object data): the same live tree.</summary>
         public static DataItem Entity(Ename id) => Main.ObjectData(id);
 
+        /// <summary>Whether the object has any data.</summary>
         public static bool HasData(Ename id) => !Ename.isNullOrEmpty(id) && !Main.ObjectData(id).isEmpty();
 
-        /// <summary>A new platform object with a copy of the data.</summary>
+        /// <summary>A new platform object (not an entity of the drawing) with a copy of the data.</summary>
         public static Ename Create(DataItem data)
         {
             var id = new Ename(Interlocked.Increment(ref _NextId));
@@ -23,7 +24,7 @@ namespace Cpl_Net
             return id;
         }
 
-        /// <summary>Replaces the object's data by a copy of the tree.</summary>
+        /// <summary>Replaces the object's data by a copy of the given tree.</summary>
         public static void Replace(Ename id, DataItem data)
         {
             DataItem target = Main.ObjectData(id);
