@@ -42,6 +42,14 @@ namespace Tests
         private static Document Doc => CoreApp.DocumentManager.MdiActiveDocument;
 
         [Fact]
+        public void LispRoundTripGivesANestedList()
+        {
+            ResultBuffer rb = NetCommands.AthCommands.LispToCSharpToLisp2(null);
+            Assert.Equal(new short[] { 5005, 5016, 5005, 5005, 5017, 5005 }, rb.AsArray().Select(v => v.TypeCode));
+            Assert.Equal("Nested List Item 2", rb.AsArray()[3].Value);
+        }
+
+        [Fact]
         public void CutClassLibraryIsReadExtendedAndWrittenWithItsDexFile()
         {
             Main.cfgSet(new object[] { "*CPL_MAT*", "CUT_CLASSES", "S2" }, "Sägeschnitt");
