@@ -104,10 +104,9 @@ namespace Host
                 {
                     methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
                 }
-                catch (System.Exception e)
+                catch (TypeLoadException)
                 {
-                    Console.WriteLine("; " + type.Name + ": " + e.GetType().Name + ": " + e.Message);
-                    continue;
+                    continue; // a view class: WPF does not load here
                 }
                 foreach (MethodInfo method in methods)
                 {
