@@ -6,17 +6,25 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The plug-in's start: its description read from the configuration.</summary>
+    [Collection("Host")]
     public class StartTests
     {
         [Fact]
         public void DescriptionTakesAliasAndRegistryKeyFromTheConfiguration()
         {
             Main.cfgSet(Main._DKCFG_ANWPFAD, "ATH");
-            var description = new ATHDescription();
+            try
+            {
+                var description = new ATHDescription();
 
-            Assert.Equal("ATH", description.AppAlias);
-            Assert.Equal(@"SOFTWARE\NORSADEX\ATH\" + description.Version.Major, description.RegKey);
-            Assert.EndsWith("\\", description.AppFolder);
+                Assert.Equal("ATH", description.AppAlias);
+                Assert.Equal(@"SOFTWARE\NORSADEX\ATH\" + description.Version.Major, description.RegKey);
+                Assert.EndsWith("\\", description.AppFolder);
+            }
+            finally
+            {
+                Main.cfgSet(Main._DKCFG_ANWPFAD, null);
+            }
         }
 
         [Fact]
@@ -26,8 +34,14 @@ namespace Tests
             Assert.Equal(Language.German, new ATHDescription().InitialLanguage);
 
             Main.cfgSet(new object[] { Ath_CSharp.Main._DKCFG_COUNTRY }, "33");
-            Assert.Equal(Language.French, new ATHDescription().InitialLanguage);
-            Main.cfgSet(Ath_CSharp.Main._DKCFG_COUNTRY, null);
+            try
+            {
+                Assert.Equal(Language.French, new ATHDescription().InitialLanguage);
+            }
+            finally
+            {
+                Main.cfgSet(Ath_CSharp.Main._DKCFG_COUNTRY, null);
+            }
         }
     }
 }
