@@ -56,13 +56,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _Vertices.Insert(index, new PolylineVertex { Point = point, Bulge = bulge, StartWidth = startWidth, EndWidth = endWidth });
         }
 
-        public void RemoveVertexAt(int index)
-        {
-            _Vertices.RemoveAt(index);
-        }
-
-        public Point2d GetPoint2dAt(int index) => _Vertices[index].Point;
-
         public Point3d GetPoint3dAt(int index)
         {
             Point2d p = _Vertices[index].Point;
@@ -75,15 +68,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public double GetBulgeAt(int index) => _Vertices[index].Bulge;
-
-        public void SetBulgeAt(int index, double bulge)
-        {
-            _Vertices[index].Bulge = bulge;
-        }
-
-        public double GetStartWidthAt(int index) => _Vertices[index].StartWidth;
-
-        public double GetEndWidthAt(int index) => _Vertices[index].EndWidth;
 
         /// <summary>The length of the straight and arc segments.</summary>
         public double Length

@@ -236,10 +236,6 @@ namespace Autodesk.AutoCAD.EditorInput
         {
         }
 
-        public void Regen()
-        {
-        }
-
         private ObjectId[] Filter(IEnumerable<ObjectId> ids, SelectionFilter filter)
         {
             var kept = new List<ObjectId>();

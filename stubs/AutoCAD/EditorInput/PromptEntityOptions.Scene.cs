@@ -14,19 +14,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public string RejectMessage { get; private set; }
 
-        public bool AllowObjectOnLockedLayer { get; set; }
-
-        public void SetRejectMessage(string message)
-        {
-            RejectMessage = message;
-        }
-
-        public void AddAllowedClass(Type type, bool exactMatch)
-        {
-            _Allowed.Add(type);
-            _Exact[type] = exactMatch;
-        }
-
         private readonly Dictionary<Type, bool> _Exact = new Dictionary<Type, bool>();
 
         /// <summary>Whether an object of the type may be picked.</summary>

@@ -37,27 +37,11 @@ namespace Autodesk.AutoCAD.GraphicsInterface
             return true;
         }
 
-        public bool UpdateTransient(Drawable drawable, IntegerCollection viewportNumbers)
-        {
-            Shown shown = _Shown.FirstOrDefault(s => s.Drawable == drawable);
-            if (shown == null)
-            {
-                return false;
-            }
-            Draw(shown);
-            return true;
-        }
-
         /// <summary>Takes the drawable off the screen, with its children.</summary>
         public bool EraseTransient(Drawable drawable, IntegerCollection viewportNumbers)
         {
             int removed = _Shown.RemoveAll(s => s.Drawable == drawable || s.Parent == drawable);
             return removed > 0;
-        }
-
-        public void EraseTransients(TransientDrawingMode mode, int subDrawingMode, IntegerCollection viewportNumbers)
-        {
-            _Shown.RemoveAll(s => s.Mode == mode);
         }
 
         /// <summary>The mode the drawable is shown in; null when it is not shown.</summary>
