@@ -457,7 +457,7 @@ namespace Tests
             Type type = typeof(C3dPanelCmd);
             MethodInfo step = type.GetMethod("HandleState", BindingFlags.NonPublic | BindingFlags.Instance);
             object state = Enum.Parse(type.GetNestedType("CommandState", BindingFlags.NonPublic), "SelectPanel");
-            while (state.ToString() != "Apply" && state.ToString() != "Cancel")
+            for (int i = 0; i < 100 && state.ToString() != "Apply" && state.ToString() != "Cancel"; i++)
             {
                 state = step.Invoke(command, new[] { state });
             }

@@ -15,7 +15,7 @@ namespace Cpl_Net
             IsEnabled = true;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             IsEnabled = false;
         }
