@@ -147,30 +147,10 @@ namespace Cpl_Net
             return r;
         }
 
-        /// <summary>The inverse of this affine matrix, as a new matrix.</summary>
+        /// <summary>The inverse of this affine matrix, as a new matrix (the host's geometry computes it).</summary>
         public Matrix3d inverse()
         {
-            double[] m = _M;
-            double det = m[0] * (m[5] * m[10] - m[6] * m[9]) - m[1] * (m[4] * m[10] - m[6] * m[8]) + m[2] * (m[4] * m[9] - m[5] * m[8]);
-            if (Math.Abs(det) < 1e-300)
-            {
-                throw new InvalidOperationException("singular matrix");
-            }
-            var r = new double[16];
-            r[0] = (m[5] * m[10] - m[6] * m[9]) / det;
-            r[1] = (m[2] * m[9] - m[1] * m[10]) / det;
-            r[2] = (m[1] * m[6] - m[2] * m[5]) / det;
-            r[4] = (m[6] * m[8] - m[4] * m[10]) / det;
-            r[5] = (m[0] * m[10] - m[2] * m[8]) / det;
-            r[6] = (m[2] * m[4] - m[0] * m[6]) / det;
-            r[8] = (m[4] * m[9] - m[5] * m[8]) / det;
-            r[9] = (m[1] * m[8] - m[0] * m[9]) / det;
-            r[10] = (m[0] * m[5] - m[1] * m[4]) / det;
-            r[3] = -(r[0] * m[3] + r[1] * m[7] + r[2] * m[11]);
-            r[7] = -(r[4] * m[3] + r[5] * m[7] + r[6] * m[11]);
-            r[11] = -(r[8] * m[3] + r[9] * m[7] + r[10] * m[11]);
-            r[15] = 1;
-            return new Matrix3d { _M = r };
+            return new Matrix3d { _M = new Autodesk.AutoCAD.Geometry.Matrix3d(_M).Inverse().ToArray() };
         }
 
         public bool isEqualTo(Matrix3d other)
