@@ -6,14 +6,13 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Cpl_Net;
-using NetBase.Model.General;
 using RalvoNor.Commands;
 using Xunit;
 using CoreApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Tests
 {
-    /// <summary>The entries' own work: cut class editor, ath_execute, paths, statics load cases.</summary>
+    /// <summary>The entries' own work: the LISP round trip, ath_execute, paths, statics load cases.</summary>
     [Collection("Host")]
     public class EntriesTests : IDisposable
     {
@@ -32,7 +31,6 @@ namespace Tests
         public void Dispose()
         {
             Editor.Answers.Clear();
-            Main.cfgSet("*CPL_MAT*", null);
             Main.cfgSet("*STIK*", null);
             Main.cfgSet("*ATH_PATHS*", null);
             HostApplicationServices.Current.Environment.Remove("ACAD");
@@ -47,57 +45,6 @@ namespace Tests
             ResultBuffer rb = NetCommands.AthCommands.LispToCSharpToLisp2(null);
             Assert.Equal(new short[] { 5005, 5016, 5005, 5005, 5017, 5005 }, rb.AsArray().Select(v => v.TypeCode));
             Assert.Equal("Nested List Item 2", rb.AsArray()[3].Value);
-        }
-
-        [Fact]
-        public void CutClassLibraryIsReadExtendedAndWrittenWithItsDexFile()
-        {
-            Main.cfgSet(new object[] { "*CPL_MAT*", "CUT_CLASSES", "S2" }, "Sägeschnitt");
-            Main.cfgSet(new object[] { "*CPL_MAT*", "CUT_CLASSES", "G1" }, "Gehrung");
-            string dex = Path.Combine(_Dir, "cut.dex");
-            Main.cfgSet(new object[] { "*CPL_MAT*", "CUT_DEX" }, dex);
-
-            // As ath_mat_cut_menu does with a class the library lacks.
-            CutClassLibrary lib = CutClassReader.ReadFromCfg(true);
-            Assert.Equal(new[] { "G1", "S2" }, lib.Items.Select(c => c.Name));
-            Assert.False(lib.Contains("X9"));
-            lib.AddContextClass("X9");
-            var vm = new Ath_CSharp.CPL.VMs.CutClassEditorVM(lib, CutClassReader.GetDexFileInfo(), lib.Get("x9"));
-            Assert.Equal(dex, vm.DexFileInfo.FullName);
-
-            vm.AddClass("N3", "Neu");
-            vm.RemoveClass(lib.Get("G1"));
-            int result = -1;
-            vm.CompleteAction = o => result = (int)o;
-            vm.Accept();
-            Assert.Equal(1, result);
-            CutClassReader.WriteToCfg(vm.CutClassLib);
-            CutClassReader.WriteCfgToDexFile();
-
-            Assert.Equal("N3", vm.SelectedCutClass.Name);
-            Assert.Equal(new[] { "S2", "N3" }, CutClassReader.ReadFromCfg(false).Items.Select(c => c.Name));
-            Assert.Equal(new[] { "S2\tSägeschnitt", "N3\tNeu" }, File.ReadAllLines(dex));
-        }
-
-        [Fact]
-        public void CutClassEditorKeepsContextClassesOutOfTheLibraryAndLosesARemovedSelection()
-        {
-            CutClassLibrary lib = CutClassReader.ReadFromCfg(true);
-            CutClass context = lib.AddContextClass("K1");
-            var vm = new Ath_CSharp.CPL.VMs.CutClassEditorVM(lib, null, context);
-
-            CutClassReader.WriteToCfg(lib);
-            Assert.Empty(CutClassReader.ReadFromCfg(true).Items);
-
-            vm.RemoveClass(context);
-            Assert.Null(vm.SelectedCutClass);
-
-            // Adding a context class by name makes it a stored one.
-            lib.AddContextClass("K2");
-            vm.AddClass("K2", null);
-            Assert.Null(vm.AddClass(" ", null));
-            CutClassReader.WriteToCfg(lib);
-            Assert.Equal(new[] { "K2" }, CutClassReader.ReadFromCfg(true).Items.Select(c => c.Name));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using Ath_CSharp.VMs.Ath_K3DForm;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Cpl_Net;
+using PLATIUM.ViewModels.Core;
 using RalvoNor.Commands;
 using RalvoNor.Model.Scene;
 using RalvoNor.VMs;
@@ -12,7 +13,7 @@ using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
 
 namespace Tests
 {
-    /// <summary>The auxiliary constructions, the project audit and the leader below their dialogs.</summary>
+    /// <summary>The auxiliary constructions below their dialog: the picks of baseline, width and slope, and the drawn outline.</summary>
     [Collection("Host")]
     public class SceneCommandsTests : SceneTestBase
     {
@@ -70,37 +71,53 @@ namespace Tests
         }
 
         [Fact]
-        public void PickedConstructionIsDrawnAsLinesThatAnAbortedTransactionTakesBack()
+        public void ConstructionPickedInAMetreDrawingIsDrawnAtItsSizeKeepsItsSlopeOnEscAndAnAbortedTransactionTakesItBack()
         {
-            var vm = ShownVM();
-            foreach (object answer in new object[] { new Point3d(0, 0, 0), new Point3d(1000, 0, 0), PromptStatus.None, new Point3d(500, -100, 0), 200.0 })
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("INSUNITS", (short)6);
+            DocumentSettingsVM.Instance.Unit = lUnit.kMeter;
+            try
             {
-                Editor.Answers.Enqueue(answer);
-            }
-            vm.PickBaseline();
-            vm.PickWidth();
-            VertexArray outline = vm.CurrentPartVM.GetGeometry();
+                var vm = ShownVM();
+                foreach (object answer in new object[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0), PromptStatus.None, new Point3d(0.5, -0.1, 0), 0.2, 0.5, PromptStatus.Cancel })
+                {
+                    Editor.Answers.Enqueue(answer);
+                }
+                vm.PickBaseline();
+                vm.PickWidth();
+                vm.PickSlope();
+                vm.PickSlope();
+                // After OK, as the command does: the outline in mm, scaled to the drawing's unit, drawn in a transaction.
+                VertexArray outline = vm.CurrentPartVM.GetGeometry();
+                double scale = 1.0;
+                Main.acad_unit_cv(ref scale, lUnit.kMillimeter, DocumentSettingsVM.Instance.Unit);
+                outline.transformBy(new Cpl_Net.Matrix3d().setToScaling(scale));
 
-            Ename[] kept;
-            using (Transaction tr = Doc.Database.TransactionManager.StartTransaction())
-            {
-                kept = AuxiliaryConstructionBuilder.run(outline);
-                tr.Commit();
-            }
-            Ename[] dropped;
-            using (Transaction tr = Doc.Database.TransactionManager.StartTransaction())
-            {
-                dropped = AuxiliaryConstructionBuilder.run(outline);
-                tr.Abort();
-            }
+                Ename[] kept;
+                using (Transaction tr = Doc.Database.TransactionManager.StartTransaction())
+                {
+                    kept = AuxiliaryConstructionBuilder.run(outline);
+                    tr.Commit();
+                }
+                Ename[] dropped;
+                using (Transaction tr = Doc.Database.TransactionManager.StartTransaction())
+                {
+                    dropped = AuxiliaryConstructionBuilder.run(outline);
+                    tr.Abort();
+                }
 
-            Assert.Equal(4, kept.Length);
-            Line[] lines = RalvoNor.Extensions.EnameExtensions.ToObjectIds(kept).Select(Open<Line>).ToArray();
-            Assert.Equal(new Point3d(1000, 0, 0), lines[0].EndPoint);
-            Assert.Equal(new Point3d(1000, -200, 0), lines[1].EndPoint);
-            Assert.Equal(new Point3d(0, 0, 0), lines[3].EndPoint);
-            Assert.All(RalvoNor.Extensions.EnameExtensions.ToObjectIds(dropped), id => Assert.False(id.IsValid));
-            Assert.Equal(4, Open<BlockTableRecord>(Doc.Database.CurrentSpaceId).Cast<ObjectId>().Count());
+                Assert.Equal(4, kept.Length);
+                Line[] lines = RalvoNor.Extensions.EnameExtensions.ToObjectIds(kept).Select(Open<Line>).ToArray();
+                Assert.True(lines[0].EndPoint.IsEqualTo(new Point3d(1, 0, 0)));
+                Assert.True(lines[1].EndPoint.IsEqualTo(new Point3d(1, -0.2, 0.2 * Math.Tan(0.5))), lines[1].EndPoint.ToString());
+                Assert.Equal(new Point3d(0, 0, 0), lines[3].EndPoint);
+                Assert.All(RalvoNor.Extensions.EnameExtensions.ToObjectIds(dropped), id => Assert.False(id.IsValid));
+                Assert.Equal(4, Open<BlockTableRecord>(Doc.Database.CurrentSpaceId).Cast<ObjectId>().Count());
+            }
+            finally
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("INSUNITS", (short)4);
+                DocumentSettingsVM.Instance.Unit = lUnit.kMillimeter;
+            }
         }
     }
 }

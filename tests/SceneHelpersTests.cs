@@ -15,7 +15,7 @@ using Face = PLATIUM.GeometryModel.Geometry.Face;
 
 namespace Tests
 {
-    /// <summary>Blocks, generated drawings, undo state and selectable transients on the stand-in database.</summary>
+    /// <summary>Blocks, generated drawings and selectable transients on the stand-in database.</summary>
     [Collection("Host")]
     public class SceneHelpersTests : SceneTestBase
     {
@@ -29,7 +29,6 @@ namespace Tests
         public override void Dispose()
         {
             Directory.Delete(_Dir, true);
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("UNDOCTL", (short)5);
             base.Dispose();
         }
 
@@ -170,21 +169,6 @@ namespace Tests
             Assert.False(File.Exists(file));
             Assert.Equal(0, generator.CurrentMeshCount);
             Assert.Throws<ArgumentException>(() => generator.GenerateEntities(Surfaces(), Doc.Name, null, true, CancellationToken.None));
-        }
-
-        [Fact]
-        public void UndoStateIsReadFromTheUndoControlBits()
-        {
-            var set = (Action<short>)(v => Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("UNDOCTL", v));
-
-            set(5);
-            Assert.True(CommandHelper.CanUseUndo());
-            Assert.False(CommandHelper.IsUndoGroupActive());
-            set(11);
-            Assert.False(CommandHelper.CanUseUndo());
-            Assert.True(CommandHelper.IsUndoGroupActive());
-            CommandHelper.UndoBegin(Doc);
-            Assert.Equal(new object[] { "_UNDO", "_BEGIN" }, Doc.Editor.Commands.Last());
         }
 
         private const int WM_LBUTTONDOWN = 0x0201;

@@ -1,11 +1,13 @@
+using System.Reflection;
 using Cpl_Net;
 using PLATIUM.Model.Application;
+using PLATIUM.ViewModels.Core;
 using RalvoNor;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The plug-in's start: its description read from the configuration.</summary>
+    /// <summary>The plug-in's start: its description read from the configuration, the drawing's settings from the system variables.</summary>
     [Collection("Host")]
     public class StartTests
     {
@@ -41,6 +43,35 @@ namespace Tests
             finally
             {
                 Main.cfgSet(Ath_CSharp.Main._DKCFG_COUNTRY, null);
+            }
+        }
+
+        [Fact]
+        public void DocumentSettingsFollowTheSystemVariablesWithAunitsTwoInGradians()
+        {
+            void set(string name, short value) => Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable(name, value);
+            MethodInfo update = typeof(ATHDescription).Assembly.GetType("RalvoNor.ATHENAApp").GetMethod("UpdateDocumentSettings", BindingFlags.NonPublic | BindingFlags.Static);
+            set("INSUNITS", 6);
+            set("LUNITS", 4);
+            set("LUPREC", 3);
+            set("AUNITS", 2);
+            set("AUPREC", 1);
+            try
+            {
+                update.Invoke(null, null);
+
+                DocumentSettingsVM s = DocumentSettingsVM.Instance;
+                Assert.Equal(new object[] { lUnit.kMeter, false, lFormat.FormatArchitectural, 3, AngleUnit.Grad, 1 },
+                    new object[] { s.Unit, s.IsUnitImperial, s.Format, s.Precision, s.AngleUnit, s.AnglePrecision });
+            }
+            finally
+            {
+                set("INSUNITS", 4);
+                set("LUNITS", 2);
+                set("LUPREC", 4);
+                set("AUNITS", 0);
+                set("AUPREC", 0);
+                update.Invoke(null, null);
             }
         }
     }

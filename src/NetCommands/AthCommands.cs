@@ -351,7 +351,7 @@ namespace NetCommands {
             {
                 // The reported type is the CLR type of the boxed value, not the AutoLISP type
                 // code.
-                throw new ArgumentTypeMissmatch(args[pos].Value.GetType(), pos, typeof(string));
+                throw new ArgumentTypeMissmatch(args[pos].Value?.GetType(), pos, typeof(string));
             }
         }
         static int GetIntArg(TypedValue[] args, int pos)
@@ -373,7 +373,7 @@ namespace NetCommands {
             }
             else
             {
-                throw new ArgumentTypeMissmatch(args[pos].Value.GetType(), pos, typeof(int));
+                throw new ArgumentTypeMissmatch(args[pos].Value?.GetType(), pos, typeof(int));
             }
         }
         static double GetDoubleArg(TypedValue[] args, int pos)
@@ -400,7 +400,7 @@ namespace NetCommands {
             }
             else
             {
-                throw new ArgumentTypeMissmatch(args[pos].Value.GetType(), pos, typeof(double));
+                throw new ArgumentTypeMissmatch(args[pos].Value?.GetType(), pos, typeof(double));
             }
         }
         #region Cut Class Editor

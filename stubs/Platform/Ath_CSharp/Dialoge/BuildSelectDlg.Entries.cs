@@ -1,4 +1,6 @@
 // Stands in for the platform's build selection dialog.
+using Cpl_Net;
+
 namespace Ath_CSharp.Dialoge
 {
     public partial class BuildSelectDlg : DlgBase
@@ -8,6 +10,17 @@ namespace Ath_CSharp.Dialoge
 
         public BuildSelectDlg() : base("Bauwerk wählen")
         {
+        }
+
+        /// <summary>On OK the chosen build's record is stored in *BUILD* OBJ, where its callers read it.</summary>
+        protected override void OnResult(int result)
+        {
+            Ename build = new Ename();
+            if (result == 1 && SelectedIndex < Projects.Count
+                && Cpl_Net.Main.dictXRec(ref build, new[] { "BUILD_PROJECT", Projects[SelectedIndex] }, false))
+            {
+                Cpl_Net.Main.cfgSet(new object[] { "*BUILD*", "OBJ" }, build);
+            }
         }
     }
 }

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Ath_CSharp.Models.AthProject;
+using Ath_CSharp.Models.AthProject.Model;
 using Cpl_Net;
 
 namespace Ath_CSharp.Models.BuildAudit
@@ -9,27 +11,26 @@ namespace Ath_CSharp.Models.BuildAudit
     public static partial class BuildAuditReader
     {
         /// <summary>
-        /// The parts of the project (PROJECT in their data record) grouped by class (TYPE) and key (KEY): a group
+        /// The parts of the project (the drawing objects of its items) grouped by class (TYPE) and key (KEY): a group
         /// whose parts lack an item number (POS) or disagree gets one, its smallest number or else the next free.
         /// Null when every group is in order.
         /// </summary>
         public static ItemNumberDBChecker ReadModel(Ename project)
         {
+            var members = new HashSet<long>(new Project(project, true).GetTreeItems<Item>(true).Where(i => i.Entity != null).Select(i => i.Entity.e0));
             var groups = new Dictionary<Tuple<string, string>, List<int>>();
             int highest = 0;
             foreach (Ename part in Cpl_Net.Main.ModelSpaceParts())
             {
                 var record = DtaFilePointer.open(DtaType.Entity, DtaFilePointer.kRead, part);
-                Ename owner = null;
                 string type = null, key = null;
                 int pos = 0;
-                bool inProject = record.get(new DataKey("PROJECT"), ref owner) && owner.e0 == project.e0;
                 record.get(new DataKey("TYPE"), ref type);
                 record.get(new DataKey("KEY"), ref key);
                 record.get(new DataKey("POS"), ref pos);
                 DtaFilePointer.close(ref record);
                 highest = Math.Max(highest, pos);
-                if (!inProject || type == null || key == null)
+                if (!members.Contains(part.e0) || type == null || key == null)
                 {
                     continue;
                 }

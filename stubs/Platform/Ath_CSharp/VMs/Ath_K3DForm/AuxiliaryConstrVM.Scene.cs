@@ -1,4 +1,4 @@
-// Stands in for the platform's dialog of auxiliary constructions: it asks the scene for baseline, width and slope and keeps them in its part.
+// Stands in for the platform's dialog of auxiliary constructions: it asks the scene for baseline, width and slope and keeps them in its part, in mm.
 using System;
 using Cpl_Net;
 
@@ -22,6 +22,7 @@ namespace Ath_CSharp.VMs.Ath_K3DForm
             Tuple<VertexArray, Orientation> baseline = GetBaseline();
             if (baseline != null)
             {
+                baseline.Item1.transformBy(new Matrix3d().setToScaling(ToMillimeters(1.0)));
                 CurrentPartVM.Baseline = baseline.Item1;
                 CurrentPartVM.Side = baseline.Item2;
             }
@@ -33,14 +34,27 @@ namespace Ath_CSharp.VMs.Ath_K3DForm
             double width = GetDistance(Cpl_Net.Main.msgGet("AUX_CONSTR_WIDTH", "Breite"));
             if (width >= 0)
             {
-                CurrentPartVM.Width = width;
+                CurrentPartVM.Width = ToMillimeters(width);
             }
         }
 
-        /// <summary>The dialog's "pick slope" button.</summary>
+        /// <summary>The dialog's "pick slope" button; a cancelled pick keeps the previous slope.</summary>
         public void PickSlope()
         {
-            CurrentPartVM.Slope = GetAngle(Cpl_Net.Main.msgGet("AUX_CONSTR_SLOPE", "Neigung"));
+            try
+            {
+                CurrentPartVM.Slope = GetAngle(Cpl_Net.Main.msgGet("AUX_CONSTR_SLOPE", "Neigung"));
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>A length in the drawing's unit, in mm.</summary>
+        private static double ToMillimeters(double length)
+        {
+            Cpl_Net.Main.acad_unit_cv(ref length, Cpl_Net.Main.acadUnitGet(), lUnit.kMillimeter);
+            return length;
         }
     }
 }
