@@ -92,6 +92,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TheLibraryOfAnotherDrawingDoesNotListThisDrawingsBlocks()
+        {
+            NewBlock(new NormBlkLibAcadVM(new BlockLibrary()), AddLine(new Point3d(1, 1, 0), new Point3d(2, 1, 0)), new Point3d(1, 1, 0));
+            Document other = Application.DocumentManager.Add("OtherBlocks.dwg");
+            try
+            {
+                Assert.Equal(0, new BlockLibrary().ReadBlocksCfg());
+            }
+            finally
+            {
+                Application.DocumentManager.Close(other);
+            }
+        }
+
+        [Fact]
         public void LayerInitialisationGivesTheDrawingTheBlockLibraryLayersOnce()
         {
             new NormBlkLibCmd().InitializeLayers();

@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Ath_CSharp.Models.Libs;
+using Ath_CSharp.VMs.Libraries;
 using Autodesk.AutoCAD.ApplicationServices;
 using Cpl_Net;
+using RalvoNor.Commands;
 using RalvoNor.Model.Libs;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
@@ -34,6 +37,7 @@ namespace Tests
             Main.cfgSet("*LIB_TREE*", null);
             Main.cfgSet(Main.CatalogueRoot, null);
             Main.cfgSet("*ATE_XREF*", null);
+            Main.cfgSet("*SAVE*", null);
             Main.QuestionAnswers.Clear();
             Directory.Delete(_Dir, true);
         }
@@ -283,6 +287,50 @@ namespace Tests
             Assert.Equal("Profile\\P1", bar.Path);
             Assert.Null(selection.GetLastSelection(libs, LibraryObjectType.Panel));
         }
+
+        /// <summary>The save command's steps before its view, in its order, and the save dialog they open.</summary>
+        private static LibSaveVM SaveDialog(LibSaveCmd cmd, Library library)
+        {
+            Func<string, object[], object> step = (name, args) => typeof(LibSaveCmd).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, args);
+            var saving = (LibObjectDefinition)step("ReadDefinitionData", new object[0]);
+            var lastFolder = (LibraryFolder)step("GetLastSelectedFolder", new object[] { library });
+            var preSelection = (LibObjectDefinition)step("GetPreSelection", new object[] { library });
+            return new LibSaveVM(library, new LibObjectPreviewFactory(), new LibObjectTest(), saving.ObjectType, saving, preSelection, lastFolder, cmd);
+        }
+
+        [Fact]
+        public void SaveWritesTheChosenFolderNameAndItemNumberAndTheNextSaveStartsInThatFolder()
+        {
+            DrawingFolder("Fassade", "BGR", "A1");
+            Library drawing = CurrentDrawing(LibraryType.BGR_OBJECT);
+            drawing.Reader.CreateFolder(drawing.FindFolder("Fassade"), "Fenster");
+            Main.cfgSet(new[] { "*SAVE*", "SUBTYPE" }, "BGR");
+            Main.cfgSet(new[] { "*SAVE*", "NAME" }, "N1");
+            Main.cfgSet(new[] { "*SAVE*", "ORDER" }, "7");
+            var cmd = new LibSaveCmd();
+            Library library = LibraryFactory.Create(LibraryType.BGR_OBJECT).Create(LibSourceType.Current);
+            LibSaveVM vm = SaveDialog(cmd, library);
+            object closedWith = null;
+            vm.CompleteAction = o => closedWith = o;
+
+            vm.CmdSave.Execute(null);
+            Assert.Null(closedWith);
+            vm.SelectedFolder = library.FindFolder("Fassade\\Fenster");
+            Ath_CSharp.Dialoge.ObjOrderNewDlg.Answers.Enqueue("42");
+            vm.CmdItemNumber.Execute(null);
+            vm.CmdSave.Execute(null);
+            Assert.Equal(1, closedWith);
+            typeof(LibSaveCmd).GetMethod("WriteData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, new object[] { vm.SavingDefinition, vm.SelectedFolder, vm.DefinitionToOverwrite });
+
+            string[] folder = null;
+            string name = null, order = null;
+            Assert.True(Main.cfgGet(new[] { "*SAVE*", "FOLDER" }, ref folder) && Main.cfgGet(new[] { "*SAVE*", "NAME" }, ref name) && Main.cfgGet(new[] { "*SAVE*", "ORDER" }, ref order));
+            Assert.Equal(new[] { "Fassade", "Fenster" }, folder);
+            Assert.Equal("N1", name);
+            Assert.Equal("42", order);
+            Assert.Equal("Fassade\\Fenster\\", SaveDialog(new LibSaveCmd(), LibraryFactory.Create(LibraryType.BGR_OBJECT).Create(LibSourceType.Current)).SelectedFolder.Path);
+        }
+
         [Fact]
         public void PreviewOfADefinitionIsDrawnFromItsDataInTheChosenView()
         {

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Ath_CSharp.VMs.Libraries;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Cpl_Net;
 using PLATIUM.ViewModels.GdxFolder;
 using RalvoNor.Commands;
+using RalvoNor.VMs;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
@@ -34,6 +36,7 @@ namespace Tests
                 };
             }
             Ath_Net.LspFcn.UseCalls.Clear();
+            ObjUseACADVM.PreSelectedMode.Clear();
         }
 
         public void Dispose()
@@ -49,6 +52,80 @@ namespace Tests
             Main.cfgSet("*WALL_USE*", null);
             Main.cfgSet("*BAR_PARM*", null);
             Ath_Net.LspFcn.UseCalls.Clear();
+            ObjUseACADVM.PreSelectedMode.Clear();
+        }
+
+        /// <summary>The command's run after its view: the drawing's only definition of its type chosen, the mode offered first (or the given one) accepted, the command's work done.</summary>
+        private static ObjUseACADVM Accept(ObjUseCmd cmd, UseModeType[] offered, UseModeType mode = UseModeType.Undefined)
+        {
+            Ath_CSharp.Models.Libs.Libraries libraries = cmd.CreateLibraries();
+            ObjUseACADVM vm = cmd.CreateVM(libraries, null);
+            Assert.Equal(offered, vm.UseModes.ToArray());
+            object closedWith = null;
+            vm.CompleteAction = o => closedWith = o;
+            libraries.CurrentLibrary.Load();
+            vm.Select(libraries.CurrentLibrary, libraries.CurrentLibrary.CollectDefinitions().Single());
+            if (mode != UseModeType.Undefined)
+            {
+                vm.SelectedUseModeType = mode;
+            }
+            vm.CmdApply.Execute(null);
+            Assert.Equal(1, closedWith);
+            typeof(ObjUseCmd).GetMethod("ExecuteUseMode", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(cmd, new object[] { vm.SelectedUseModeType, vm.ImportedDefinitionId, vm.SelectedViewDirection, vm.SelectedViewMode });
+            return vm;
+        }
+
+        [Fact]
+        public void BarAssemblyAndSectionUseOfferTheirModesAndApplyTheAcceptedDefinition()
+        {
+            Accept(new BarUseCmd(), new[] { UseModeType.Insert, UseModeType.Detach, UseModeType.Attach, UseModeType.Update, UseModeType.EditParams });
+            Assert.Equal(new object[] { "ath_st3d_bar_new", _Definition.ToObjectId(), "nil" }, Assert.Single(_LispCalls));
+
+            Ename assembly = LibsTests.DrawingFolder("Baugruppen", "BGR", "B1")[0];
+            Accept(new BgrUseCmd(), new[] { UseModeType.ObjBlock, UseModeType.ObjSolid, UseModeType.ObjProjection }, UseModeType.ObjSolid);
+            Assert.Equal(new object[] { "BgrSolid", assembly, "~\\~_BGR_USE" }, Assert.Single(Ath_Net.LspFcn.UseCalls));
+
+            Ename section = LibsTests.DrawingFolder("Baugruppen", "REGION", "R1")[0];
+            ObjUseACADVM vm = Accept(new RegionUseCmd(), new[] { UseModeType.New, UseModeType.Update });
+            Assert.Equal(new object[] { "RegionNew", section, RalvoNor.Model.Libs.LibObjectPreviewFactory.GetViewParmInt(vm.SelectedViewDirection), "~\\~_REGION_USE" }, Ath_Net.LspFcn.UseCalls[1]);
+        }
+
+        [Fact]
+        public void PanelElementAndWallUseOfferTheirModesAndWriteTheAcceptedOne()
+        {
+            var modes = new[] { UseModeType.New, UseModeType.Detach, UseModeType.Attach, UseModeType.Update };
+            string mode = null;
+            Ename chosen = null;
+            Ename panel = LibsTests.DrawingFolder("Fassade", "PANEL", "P1")[0];
+            Accept(new PanelUseCmd(), modes.Concat(new[] { UseModeType.Insert }).ToArray(), UseModeType.Insert);
+            Assert.True(Main.cfgGet(new[] { "*PANEL_EDIT*", "3D_MODE" }, ref mode) && Main.cfgGet(new[] { "*RESTORE*", "BGR" }, ref chosen));
+            Assert.Equal("INSERT", mode);
+            Assert.Equal(panel, chosen);
+
+            LibsTests.DrawingFolder("Fassade", "ELEM", "E1");
+            Accept(new ElemUseCmd(), modes);
+            Assert.True(Main.cfgGet(new[] { "*ELEM_USE*", "3D_MODE" }, ref mode));
+            Assert.Equal("NEW", mode);
+
+            Ename wall = LibsTests.DrawingFolder("Baugruppen", "WALL", "W1")[0];
+            Accept(new WallUseCmd(), modes, UseModeType.Attach);
+            Assert.True(Main.cfgGet(new[] { "*WALL_USE*", "3D_MODE" }, ref mode) && Main.cfgGet(new[] { "*RESTORE*", "BGR" }, ref chosen));
+            Assert.Equal("ATTACH", mode);
+            Assert.Equal(wall, chosen);
+        }
+
+        [Fact]
+        public void TheAcceptedModeStartsTheNextDialogOfItsKindOnly()
+        {
+            LibsTests.DrawingFolder("Fassade", "PANEL", "P1");
+            LibsTests.DrawingFolder("Fassade", "ELEM", "E1");
+            var panelUse = new PanelUseCmd();
+            Accept(panelUse, new[] { UseModeType.New, UseModeType.Detach, UseModeType.Attach, UseModeType.Update, UseModeType.Insert }, UseModeType.Insert);
+
+            Assert.Equal(UseModeType.Insert, panelUse.CreateVM(panelUse.CreateLibraries(), null).SelectedUseModeType);
+            var elemUse = new ElemUseCmd();
+            Assert.Equal(UseModeType.New, elemUse.CreateVM(elemUse.CreateLibraries(), null).SelectedUseModeType);
         }
 
         private class Bar : BarUseCmd

@@ -214,6 +214,45 @@ namespace RalvoNor.VMs
             UseModeType.CopyArms
         };
 
+        private readonly List<UseModeType> _BarLibUseModes = new List<UseModeType>
+        {
+            UseModeType.Insert,
+            UseModeType.Detatch,
+            UseModeType.Attach,
+            UseModeType.Update,
+            UseModeType.EditParams
+        };
+
+        private readonly List<UseModeType> _PanelLibUseModes = new List<UseModeType>
+        {
+            UseModeType.New,
+            UseModeType.Detach,
+            UseModeType.Attach,
+            UseModeType.Update,
+            UseModeType.Insert
+        };
+
+        private readonly List<UseModeType> _BgrLibUseModes = new List<UseModeType>
+        {
+            UseModeType.ObjBlock,
+            UseModeType.ObjSolid,
+            UseModeType.ObjProjection
+        };
+
+        private readonly List<UseModeType> _RegionLibUseModes = new List<UseModeType>
+        {
+            UseModeType.New,
+            UseModeType.Update
+        };
+
+        private readonly List<UseModeType> _ElemOrWallLibUseModes = new List<UseModeType>
+        {
+            UseModeType.New,
+            UseModeType.Detach,
+            UseModeType.Attach,
+            UseModeType.Update
+        };
+
         private List<UseModeType> _UseModes = new List<UseModeType>();
 
         public List<UseModeType> UseModes
@@ -259,6 +298,29 @@ namespace RalvoNor.VMs
                     case LibraryType.TWAND:
                         CurrentUseType = UseType.TWAND;
                         UseModes = _RegionOrWallUseModes;
+                        break;
+                    case LibraryType.BAR:
+                        CurrentUseType = UseType.TBAR;
+                        UseModes = _BarLibUseModes;
+                        break;
+                    case LibraryType.BGR_OBJECT:
+                        CurrentUseType = UseType.TBGR;
+                        UseModes = _BgrLibUseModes;
+                        break;
+                    case LibraryType.ELEM:
+                        CurrentUseType = UseType.TELEM;
+                        UseModes = _ElemOrWallLibUseModes;
+                        break;
+                    case LibraryType.PANEL:
+                        CurrentUseType = UseType.TPLAT;
+                        UseModes = _PanelLibUseModes;
+                        break;
+                    case LibraryType.REGION:
+                        UseModes = _RegionLibUseModes;
+                        break;
+                    case LibraryType.WALL:
+                        CurrentUseType = UseType.TWAND;
+                        UseModes = _ElemOrWallLibUseModes;
                         break;
                 }
             }

@@ -20,7 +20,7 @@ namespace Ath_CSharp.Models.Libs
         public LibraryObjectType ObjectType { get; private set; }
         public string Name { get; private set; }
         public LibDescription Description { get; private set; }
-        public string ItemNumber { get; private set; }
+        public string ItemNumber { get; internal set; }
         public DateTime CreationTime { get; private set; }
         public DateTime ChangedTime { get; private set; }
 

@@ -21,7 +21,6 @@ namespace Ath_CSharp.VMs.Libraries
             library.Load();
             DefinitionToOverwrite = preSelection;
             SelectedFolder = lastFolder ?? preSelection?.Parent ?? library.Root;
-            ItemNumber = savingDefinition?.ItemNumber;
         }
 
         public Library Library { get; }
@@ -35,9 +34,21 @@ namespace Ath_CSharp.VMs.Libraries
         /// <summary>The definition the saved one replaces, or null for a new one.</summary>
         public LibObjectDefinition DefinitionToOverwrite { get; set; }
 
-        public string ItemNumber { get; private set; }
+        /// <summary>The saved definition's number, which the item-number dialog sets.</summary>
+        public string ItemNumber => SavingDefinition?.ItemNumber;
 
-        public ICommand CmdSave => new Ath_CSharp.RelayCommand(o => Complete(ResultTypes.Accepted), o => SelectedFolder != null);
+        public ICommand CmdSave => new Ath_CSharp.RelayCommand(o => Save(), o => CanSave());
+
+        /// <summary>Definitions are saved into a folder below the library's top folder only.</summary>
+        private bool CanSave() => SelectedFolder?.Parent != null;
+
+        private void Save()
+        {
+            if (CanSave())
+            {
+                Complete(ResultTypes.Accepted);
+            }
+        }
 
         public ICommand CmdCancel => new Ath_CSharp.RelayCommand(o => Complete(ResultTypes.Cancel));
 
@@ -51,7 +62,7 @@ namespace Ath_CSharp.VMs.Libraries
             {
                 return false;
             }
-            ItemNumber = number;
+            SavingDefinition.ItemNumber = number;
             NotifyPropertyChanged(nameof(ItemNumber));
             return true;
         }

@@ -1,6 +1,7 @@
 // Stands in for the platform's standard block library: its blocks, read from and written to the configuration ("*NORM_BLK*/BLOCKS").
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
 using Cpl_Net;
 
 namespace PLATIUM.Model.Libraries.BlockLibrary
@@ -12,7 +13,7 @@ namespace PLATIUM.Model.Libraries.BlockLibrary
 
         public IReadOnlyList<Block> Blocks => _Blocks;
 
-        /// <summary>Reads the blocks of the configuration: each key a drawing block's name, its NAME the name shown.</summary>
+        /// <summary>Reads the blocks of the configuration that the working drawing holds: each key a drawing block's name, its NAME the name shown.</summary>
         public int ReadBlocksCfg()
         {
             _Blocks.Clear();
@@ -21,11 +22,16 @@ namespace PLATIUM.Model.Libraries.BlockLibrary
             {
                 object[] keys = null;
                 cfg.getKeyList(ref keys);
-                foreach (string key in keys.OfType<string>())
+                Database db = HostApplicationServices.WorkingDatabase;
+                using (Transaction tr = db.TransactionManager.StartTransaction())
                 {
-                    string name = key;
-                    cfg.get(new object[] { key, "NAME" }, ref name);
-                    _Blocks.Add(new Block(key, name));
+                    var table = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
+                    foreach (string key in keys.OfType<string>().Where(table.Has))
+                    {
+                        string name = key;
+                        cfg.get(new object[] { key, "NAME" }, ref name);
+                        _Blocks.Add(new Block(key, name));
+                    }
                 }
             }
             return _Blocks.Count;
