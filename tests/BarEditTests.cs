@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Ath_CSharp.Models.Bar;
 using Ath_CSharp.Models.BarDefEditor;
 using Ath_CSharp.Models.Libs;
@@ -13,6 +14,8 @@ using Cpl_Net;
 using NetCommands;
 using PLATIUM.Views.Controls;
 using PLATIUM.Views.Controls.GeneralMessageBox;
+using PLATIUM.ViewModels.CommandVMs.NormProfileVMs;
+using PLATIUM.ViewModels.Persistence;
 using Xunit;
 using EditorVM = RalvoNor.VMs.BarDefEditorVM;
 using ReturnCode = Ath_CSharp.VMs.BarDefEditor.BarDefEditorVM.ReturnCode;
@@ -178,6 +181,35 @@ namespace Tests
         }
 
         [Fact]
+        public void BlockIsPickedAsAContourPart()
+        {
+            BarDefReader reader = NewReader();
+            EditorVM vm = NewEditor(reader);
+            ObjectId block;
+            using (Transaction tr = _Doc.Database.TransactionManager.StartTransaction())
+            {
+                var table = (BlockTable)tr.GetObject(_Doc.Database.BlockTableId, OpenMode.ForWrite);
+                var record = new BlockTableRecord { Name = "BAR_EDIT_PART" };
+                block = table.Add(record);
+                tr.AddNewlyCreatedDBObject(record, true);
+                Polyline outline = Rectangle(0, 0, 10, 5);
+                record.AppendEntity(outline);
+                tr.AddNewlyCreatedDBObject(outline, true);
+                tr.Commit();
+            }
+            ObjectId insert = AddToModelSpace(new BlockReference(new Autodesk.AutoCAD.Geometry.Point3d(50, 0, 0), block));
+
+            // Base point, the block, then the part's own base point.
+            Editor.Answers.Enqueue("0,0,0");
+            Editor.Answers.Enqueue(new[] { insert });
+            Editor.Answers.Enqueue("50,0,0");
+            vm.CmdAddContourPart.Execute(null);
+
+            Assert.Equal(50.0, Moved(Data(reader), "1").x, 6);
+            Assert.Equal(10.0, vm.Model.Parts["1"].Contour.getVertex2Array(0).getVertexArray(0).getVertex(0).p2.x, 6);
+        }
+
+        [Fact]
         public void AddPartsAsksTheReferencePointOfASingleRegionAndCountsOpenOutlines()
         {
             BarDefReader reader = NewReader();
@@ -276,15 +308,17 @@ namespace Tests
             vm.SelectedParts.Add(vm.Parts.Single());
             var part = (Ath_CSharp.VMs.BarDefEditor.BarPartDefVM)vm.CurrentPartVM;
 
-            vm.CmdEditCutContour.Execute(ContourType.BlockRemoval);
-            Assert.Equal(ContourType.BlockRemoval, part.SelectedCutContour.Value);
-            Assert.Equal(6, part.Model.CutContour.getVertexArray(0).len());
-
+            // Without a cut contour yet, stub removal takes the rectangle around the default one.
+            Assert.Null(part.Model.CutContour);
             vm.CmdEditCutContour.Execute(ContourType.StubRemoval);
             Assert.Equal(ContourType.StubRemoval, part.SelectedCutContour.Value);
             Vertex2Array cut = null;
             Assert.True(Data(reader).get(new object[] { "BT", "1", "CUT" }, ref cut));
             Assert.Equal(4, cut.getVertexArray(0).len());
+
+            vm.CmdEditCutContour.Execute(ContourType.BlockRemoval);
+            Assert.Equal(ContourType.BlockRemoval, part.SelectedCutContour.Value);
+            Assert.Equal(6, part.Model.CutContour.getVertexArray(0).len());
 
             vm.SelectedMachiningState.Value = MachiningState.Notch;
             vm.CmdEditCutContour.Execute(ContourType.Lav);
@@ -307,6 +341,23 @@ namespace Tests
 
             Assert.Equal(ContourType.DefaultBlock, part.SelectedCutContour.Value);
             Assert.Null(part.Model.CutContour);
+        }
+
+        [Fact]
+        public void RemovedPartLeavesTheGlazing()
+        {
+            BarDefReader reader = NewReader();
+            var glazing = new BarGlazing("24", 24, lUnit.kMillimeter);
+            foreach (double x in new[] { 0.0, 10.0 })
+            {
+                reader.AddContour(new Vertex3Array(new Vertex2Array(Main.gEVl(ACADScene.ToEname(AddToModelSpace(Rectangle(x, 0, 5, 5))), false))), new CplPoint(0, 0, 0), null);
+                reader.WriteToSource(new BarGlazingPart(reader.CurrentIndex.ToString()), glazing);
+            }
+            EditorVM vm = NewEditor(reader);
+            vm.SelectedParts.Add(vm.Parts[1]);
+            vm.CmdRemoveParts.Execute(null);
+
+            Assert.Equal(new[] { "1" }, NewEditor(reader).GlazingParts.Select(p => p.Key));
         }
 
         [Fact]
@@ -371,6 +422,7 @@ namespace Tests
             data.set("NAME", definitionId);
             var asm = new DataItem();
             asm.set(new object[] { "", "INSUNIT" }, (int)lUnit.kMillimeter);
+            asm.set(new object[] { "", "NAME" }, "Raster A");
             assembly = ObjectStore.Create(asm);
             var raster = new Ath_CSharp.Models.BarBgr.RasterDefinition(Ath_CSharp.Models.BarBgr.PositioningType.Start);
             using (var pointer = DtaFilePointer.open(DtaType.OBJNUM, DtaFilePointer.kReadWrite, bar))
@@ -404,6 +456,7 @@ namespace Tests
 
             _Library.Next.Enqueue(assembly);
             vm.CmdLoad.Execute(null);
+            Assert.Equal("Raster A", vm.CurrentAssemblyLabel);
             vm.CmdTranslate.Execute(null);
             Assert.Equal(Ath_CSharp.VMs.BarBgr.BarBgrVM.ReturnCode.translateFirst, (Ath_CSharp.VMs.BarBgr.BarBgrVM.ReturnCode)closedWith);
             Assert.NotNull(vm.CreateAsmBlock());
@@ -431,13 +484,36 @@ namespace Tests
         }
 
         [Fact]
-        public void ProfileCommandsPointThePlatformAtTheApplicationsSettings()
+        public void AcceptedNormProfileIsWhereTheNextDialogStarts()
         {
-            var app = new RalvoNor.Commands.ParametricProfileCmd.MyApp();
-            Assert.Equal(app.Settings.PersistentPropertiesFolder, PLATIUM.ViewModels.Persistence.PersistentPropertyManager.DirectoryPath);
-            Assert.Null(app.CurrentObject);
-            Assert.Equal(1, app.MainWindowHandle);
-            Assert.EndsWith("ParametricProfiles", app.CurrentParametricProfileLib.Folder);
+            Type acadVM = typeof(RalvoNor.Commands.NormProfileCmd).GetNestedType("CreateNormBarAcadVM", BindingFlags.NonPublic);
+            CreateNormBarVM Open() => (CreateNormBarVM)Activator.CreateInstance(acadVM, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RalvoNor.Commands.ParametricProfileCmd.MyApp() }, null);
+            CreateNormBarVM vm = Open();
+            string folder = PersistentPropertyManager.DirectoryPath.Replace('\\', System.IO.Path.DirectorySeparatorChar);
+            void Clear()
+            {
+                if (System.IO.Directory.Exists(folder))
+                {
+                    System.IO.Directory.Delete(folder, true);
+                }
+            }
+            Clear();
+            try
+            {
+                vm.SelectedMaterial = vm.Materials.Single(m => m.Name == "Aluminium");
+                vm.SelectedProfiles = vm.ProfileSeries.Single();
+                vm.SelectedProfile = "50x30x2";
+                vm.CmdOk.Execute(null);
+
+                CreateNormBarVM next = Open();
+                Assert.Equal("Aluminium", next.SelectedMaterial.Name);
+                Assert.Equal("RR", next.SelectedProfiles.Name);
+                Assert.Equal("50x30x2", next.SelectedProfile);
+            }
+            finally
+            {
+                Clear();
+            }
         }
     }
 }

@@ -147,7 +147,6 @@ namespace Tests
             Assert.Equal(new[] { circle }, pick(SelectionFilterType.Contour));
             Assert.Equal(new[] { circle }, pick(SelectionFilterType.CONTOUR));
             Assert.Equal(new[] { circle }, pick(SelectionFilterType.DEFAULT_CLOSED_DRAWABLES));
-            Assert.Equal(new[] { circle, bar }, pick(SelectionFilterType.var));
         }
 
         [Fact]

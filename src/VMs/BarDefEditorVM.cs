@@ -1433,9 +1433,10 @@ namespace RalvoNor.VMs
                                     if (ctChanged != partVM.SelectedCutContour.Value)
                                     {
                                         VertexArray outlinesUnion = new VertexArray();
+                                        Vertex2Array cutContour = partVM.Model.CutContour ?? partVM.GetDefaultCutContour(false);
 
-                                        for (int i = 0; i < partVM.Model.CutContour!.len(); ++i)
-                                            outlinesUnion.append(partVM.Model.CutContour.getVertexArray(i));
+                                        for (int i = 0; i < cutContour.len(); ++i)
+                                            outlinesUnion.append(cutContour.getVertexArray(i));
 
                                         // All loops of the cut contour are merged and replaced by
                                         // their enclosing rectangle, then placed with the part

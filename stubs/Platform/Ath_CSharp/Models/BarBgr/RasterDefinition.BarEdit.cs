@@ -21,7 +21,7 @@ namespace Ath_CSharp.Models.BarBgr
                 string name = string.Empty;
                 if (!Ename.isNullOrEmpty(AssemblyDefinitionId))
                 {
-                    ObjectStore.Data(AssemblyDefinitionId).get("NAME", ref name);
+                    ObjectStore.Data(AssemblyDefinitionId).get(new object[] { "", "NAME" }, ref name);
                 }
                 return name;
             }

@@ -152,7 +152,7 @@ namespace Ath_CSharp.Models.BarDefEditor
             definition.DefinitionUnit = read.DefinitionUnit;
         }
 
-        /// <summary>Writes the definition's values and parts; parts no longer in it are removed.</summary>
+        /// <summary>Writes the definition's values and parts; parts no longer in it are removed, with their glazing entries.</summary>
         public void WriteToSource(BarDef definition)
         {
             DataItem data = Data;
@@ -164,6 +164,17 @@ namespace Ath_CSharp.Models.BarDefEditor
                 if (!definition.Parts.ContainsKey(key))
                 {
                     data.remove(new object[] { "BT", key });
+                }
+            }
+            DataItem glazings = data.Find(new object[] { "GLAZING", "GD" });
+            if (glazings != null)
+            {
+                foreach (var g in glazings.Children)
+                {
+                    foreach (string key in g.Value.Children.Select(c => Convert.ToString(c.Key)).Where(k => !definition.Parts.ContainsKey(k)).ToList())
+                    {
+                        g.Value.remove(key);
+                    }
                 }
             }
             foreach (var pair in definition.Parts)

@@ -6,17 +6,27 @@ using PLATIUM.Model;
 using PLATIUM.Model.Data.Objects.HVac;
 using PLATIUM.Model.Definitions.Properties;
 using PLATIUM.Model.Geometry;
+using PLATIUM.ViewModels.Persistence;
 
 namespace PLATIUM.ViewModels.CommandVMs.NormProfileVMs
 {
     public partial class CreateNormBarVM : PLATIUM.ViewModels.Core.CommandVM
     {
+        private const string _Owner = nameof(CreateNormBarVM);
+
+        /// <summary>Starts on the profile accepted last, when one is remembered.</summary>
         public CreateNormBarVM(IApplication app, object parent, object source)
         {
             Application = app;
             Source = source;
             Materials = Material.Norm;
-            SelectedMaterial = Materials.First();
+            Dictionary<string, string> remembered = PersistentPropertyManager.Read(_Owner);
+            remembered.TryGetValue(nameof(SelectedMaterial), out string material);
+            remembered.TryGetValue(nameof(SelectedProfiles), out string series);
+            remembered.TryGetValue(nameof(SelectedProfile), out string profile);
+            SelectedMaterial = Materials.FirstOrDefault(m => m.Name == material) ?? Materials.First();
+            SelectedProfiles = ProfileSeries.FirstOrDefault(p => p.Name == series);
+            SelectedProfile = profile;
             CmdOk = new Ath_CSharp.RelayCommand(_ => Accept(), new System.Predicate<object>[] { _ => SelectedProfiles != null && SelectedProfile != null });
             CmdCancel = new Ath_CSharp.RelayCommand(_ => CompleteAction?.Invoke(0));
         }
@@ -49,7 +59,7 @@ namespace PLATIUM.ViewModels.CommandVMs.NormProfileVMs
             return ProfileProperties.FromDesignation(SelectedProfile, material);
         }
 
-        /// <summary>Takes the host's properties of the chosen profile, or the norm's when the host gives none, and closes with 1.</summary>
+        /// <summary>Takes the host's properties of the chosen profile, or the norm's when the host gives none, remembers the profile and closes with 1.</summary>
         public void Accept()
         {
             if (SelectedProfiles == null || !SelectedProfiles.Sizes.Contains(SelectedProfile))
@@ -57,6 +67,12 @@ namespace PLATIUM.ViewModels.CommandVMs.NormProfileVMs
                 return;
             }
             Result = GetProfileProperties(SelectedProfiles, SelectedMaterial) ?? ProfileProperties.FromDesignation(SelectedProfile, SelectedMaterial);
+            PersistentPropertyManager.Write(_Owner, new Dictionary<string, string>
+            {
+                { nameof(SelectedMaterial), SelectedMaterial?.Name },
+                { nameof(SelectedProfiles), SelectedProfiles.Name },
+                { nameof(SelectedProfile), SelectedProfile },
+            });
             CompleteAction?.Invoke(1);
         }
     }
