@@ -90,6 +90,7 @@ namespace Tests
         [Fact]
         public void GasketEditsAreWrittenBackWhenAccepted()
         {
+            Main.cfgSet(new object[] { "*HZ_DICHT*", "GEN" }, Answer("TXT1", "Alt", "HPNAME", "ANSI31"));
             var vm = new GasketObjectEditAcadVM(Read<AthGasketDefinition>("DICHT")) { AllowInteraction = true };
             Assert.Equal(Enum.GetValues(typeof(FormType)).Length, vm.FormTypes.Count);
             Assert.Equal(new List<LayerHatchType> { LayerHatchType.SYSTEM, LayerHatchType.MATERIAL, LayerHatchType.PROJECT }, vm.LayerHatchTypes.ConvertAll(t => t.Item1));
@@ -102,8 +103,13 @@ namespace Tests
             vm.DetermineOnScreen = true;
             Assert.False(vm.isHatchEnable);
             Assert.False(vm.HeightWeightEnable);
+            Ath_Net.MfcDlg.Answers.Enqueue(Answer("TXT1", "Dichtung"));
+            vm.CmdSetLabel.Execute(null);
             Accept(vm);
 
+            // The label the dialog's function wrote and the attributes nobody touched stay after OK.
+            Assert.Equal("Dichtung", Attribute("DICHT", "TXT1"));
+            Assert.Equal("ANSI31", Attribute("DICHT", "HPNAME"));
             var stored = Read<AthGasketDefinition>("DICHT");
             Assert.Equal(FormType.Outline, stored.FormType);
             Assert.Equal(LayerHatchType.MATERIAL, stored.HatchType);
@@ -115,6 +121,7 @@ namespace Tests
         [Fact]
         public void InsulationEditsAreWrittenBackWhenAccepted()
         {
+            Main.cfgSet(new object[] { "*HZ_DM*", "GEN", "HPNAME" }, "ANSI31");
             var vm = new InsulationObjectEditAcadVM(Read<AthInsulationDefinition>("DM"));
             Assert.Equal(Enum.GetValues(typeof(ConstructionType)).Length, vm.ConstructionTypes.Count);
             Assert.NotNull(vm.FormTypes);
@@ -126,10 +133,13 @@ namespace Tests
             vm.WidthFactor = 0.8;
             vm.IsIsle = true;
             vm.DividingLines = true;
-            vm.HatchType = LayerHatchType.PROJECT;
+            Ath_Net.MfcDlg.Answers.Enqueue(Answer("IS_HATCH", 2, new object[] { "HATCH_OWN", 2 }, "NET3"));
+            vm.CmdSetHatch.Execute(null);
             Assert.Contains("IsCornerJointTypeVisible", changed);
             Assert.False(vm.IsCornerJointTypeVisible);
             Accept(vm);
+
+            Assert.Equal("NET3", Attribute("DM", "HPNAME"));
 
             var stored = Read<AthInsulationDefinition>("DM");
             Assert.Equal(ConstructionType.Expansion, stored.ConstructionType);
@@ -142,6 +152,8 @@ namespace Tests
         [Fact]
         public void MembraneEditsAreWrittenBackWhenAccepted()
         {
+            Main.cfgSet(new object[] { "*MAT*", "PE", "LAYER" }, "FO_EIGEN");
+            Main.cfgSet(new object[] { "*HZ_FOLIE*", "GEN" }, Answer("MAT", "PE", "LAYER", "FO_ALT"));
             var vm = new MembraneObjectEditAcadVM(Read<AthMembraneDefinition>("FOLIE"));
             Assert.Equal(Enum.GetValues(typeof(MembraneType)).Length, vm.MembraneTypes.Count);
             Assert.NotNull(vm.FormTypes);
@@ -151,18 +163,29 @@ namespace Tests
             vm.FormType = FormType.Division;
             vm.LayerType = LayerHatchType.MATERIAL;
             Assert.False(vm.isHatchEnable);
+            vm.CmdSaveTemplate.Execute(null);
+            vm.FormType = FormType.Outline;
             Accept(vm);
 
             var stored = Read<AthMembraneDefinition>("FOLIE");
             Assert.Equal(MembraneType.Layer, stored.MembraneType);
             Assert.True(stored.IsLayer);
-            Assert.Equal(FormType.Division, stored.FormType);
+            Assert.Equal(FormType.Outline, stored.FormType);
             Assert.Equal(LayerHatchType.MATERIAL, stored.LayerType);
+            Assert.Equal("FO_EIGEN", Attribute("FOLIE", "LAYER"));
+
+            // The template holds the settings as they were when it was saved.
+            var again = new MembraneObjectEditAcadVM(Read<AthMembraneDefinition>("FOLIE"));
+            again.CmdUseTemplate.Execute(null);
+            Assert.Equal(MembraneType.Layer, again.MembraneType);
+            Assert.Equal(FormType.Division, again.FormType);
+            Assert.Equal("FO_EIGEN", Attribute("FOLIE", "LAYER"));
         }
 
         [Fact]
         public void SealEditsAreWrittenBackWhenAccepted()
         {
+            Main.cfgSet(new object[] { "*HZ_SILIKON*", "GEN", "HPNAME2" }, "ALT");
             var vm = new SealObjectEditAcadVM(Read<AthSealDefinition>("SILIKON")) { AllowInteraction = true };
             Assert.NotNull(vm.LayerHatchTypes);
 
@@ -170,26 +193,32 @@ namespace Tests
             vm.VariantType = "2";
             vm.Hatch = true;
             vm.Hatch2 = true;
-            vm.HatchType = LayerHatchType.PROJECT;
-            vm.HatchType2 = LayerHatchType.MATERIAL;
+            vm.HatchType = LayerHatchType.MATERIAL;
+            Ath_Net.MfcDlg.Answers.Enqueue(Answer("IS_HATCH2", 2, new object[] { "HATCH_OWN2", 2 }, "DOTS"));
+            vm.CmdSetHatch.Execute("IsHatch2");
             vm.DetermineOnScreen = true;
             Assert.False(vm.IsAngleEnable);
-            // Each hatch goes to its own attribute of the type.
-            Assert.Equal(2, Attribute("SILIKON", "IS_HATCH"));
-            Assert.Equal(1, Attribute("SILIKON", "IS_HATCH2"));
             Accept(vm);
+
+            // Each hatch goes to its own attributes of the type.
+            Assert.Equal(1, Attribute("SILIKON", "IS_HATCH"));
+            Assert.Equal(2, Attribute("SILIKON", "IS_HATCH2"));
+            Assert.Equal("DOTS", Attribute("SILIKON", "HPNAME2"));
+            Assert.Null(Attribute("SILIKON", "HPNAME"));
 
             var stored = Read<AthSealDefinition>("SILIKON");
             Assert.True(stored.Cons);
             Assert.Equal("2", stored.VariantType);
             Assert.True(stored.Hatch && stored.Hatch2 && stored.DetermineOnScreen);
-            Assert.Equal(LayerHatchType.PROJECT, stored.HatchType);
-            Assert.Equal(LayerHatchType.MATERIAL, stored.HatchType2);
+            Assert.Equal(LayerHatchType.MATERIAL, stored.HatchType);
+            Assert.Equal(LayerHatchType.PROJECT, stored.HatchType2);
         }
 
         [Fact]
         public void SpacerEditsAreWrittenBackWhenAccepted()
         {
+            Main.cfgSet(new object[] { "*MAT*", "ALU", "HATCH" }, Answer(2, "ANSI32", 50, 0.5, 40, 2.0));
+            Main.cfgSet(new object[] { "*HZ_KLOTZ*", "GEN" }, Answer("MAT", "ALU", "HPNAME", "ALT", "HPSCALE", 1.0));
             var vm = new SpacerObjectEditAcadVM(Read<AthSpacerDefinition>("KLOTZ")) { AllowInteraction = true };
             Assert.NotNull(vm.FormTypes);
             Assert.NotNull(vm.LayerHatchTypes);
@@ -203,10 +232,25 @@ namespace Tests
             vm.DetermineOnScreen = true;
             Accept(vm);
 
+            Assert.Equal("ANSI32", Attribute("KLOTZ", "HPNAME"));
+            Assert.Equal(0.5, Attribute("KLOTZ", "HPANG"));
+            Assert.Equal(2.0, Attribute("KLOTZ", "HPSCALE"));
             var stored = Read<AthSpacerDefinition>("KLOTZ");
             Assert.Equal(FormType.Surface, stored.FormType);
             Assert.Equal(LayerHatchType.MATERIAL, stored.HatchType);
             Assert.True(stored.DetermineOnScreen);
+        }
+
+        [Fact]
+        public void EditorHelpAndTitleAreTheCommandsOwn()
+        {
+            var vm = new SealObjectEditAcadVM(Read<AthSealDefinition>("SILIKON")) { HelpTopic = "~_SEAL", WindowTitle = "Versiegelung" };
+            NetBase.VMs.CommandVM window = vm;
+
+            window.HelpAction();
+
+            Assert.Equal("~_SEAL", NetBase.VMs.General.HelpAction.LastTopic);
+            Assert.Equal("Versiegelung", window.WindowTitle);
         }
 
         [Fact]
@@ -253,24 +297,10 @@ namespace Tests
             Ath_Net.MfcDlg.Answers.Enqueue(Answer("IS_HATCH", 1));
             vm.CmdSetHatch.Execute(null);
             Assert.Equal(LayerHatchType.MATERIAL, vm.HatchType);
+            Accept(vm);
             Assert.Equal(1, Attribute("DICHT", "IS_HATCH"));
             Assert.Equal("ANSI32", Attribute("DICHT", "HPNAME"));
             Assert.Equal(2.0, Attribute("DICHT", "HPSCALE"));
-        }
-
-        [Fact]
-        public void SealSecondHatchIsChosenByTheCommandParameter()
-        {
-            Main.cfgSet(new object[] { "*ATH_OBJ_HATCH*", "HATCH_OWN2", 2 }, "DOTS");
-            var vm = new SealObjectEditAcadVM(Read<AthSealDefinition>("SILIKON"));
-
-            Ath_Net.MfcDlg.Answers.Enqueue(Answer("IS_HATCH2", 2));
-            vm.CmdSetHatch.Execute("IsHatch2");
-
-            Assert.Equal(LayerHatchType.PROJECT, vm.HatchType2);
-            Assert.Equal(LayerHatchType.SYSTEM, vm.HatchType);
-            Assert.Equal("DOTS", Attribute("SILIKON", "HPNAME2"));
-            Assert.Null(Attribute("SILIKON", "HPNAME"));
         }
 
         [Fact]
@@ -305,6 +335,7 @@ namespace Tests
 
             // Back to the system layer, which the layer settings still hold.
             vm.LayerType = LayerHatchType.SYSTEM;
+            Accept(vm);
             Assert.Equal("FOLIE_SYS", Attribute("FOLIE", "LAYER"));
             Assert.Equal(0, Main.cfgGet(new object[] { "*ATH_OBJ_LAY*", "IS_LAY" }).Value);
         }
@@ -344,17 +375,18 @@ namespace Tests
 
             Dlg.MaterialAnswers.Enqueue("ALU");
             vm.CmdSelectMaterial.Execute(null);
-            Assert.Equal("ALU", vm.Material);
-            Assert.Equal("ALU", Attribute("DM", "MAT"));
-            // The material's hatch follows the new material.
-            Assert.Equal("ANSI32", Attribute("DM", "HPNAME"));
-
             vm.CmdSelectMaterial.Execute(null);
             Assert.Equal("ALU", vm.Material);
 
             Ath_CSharp.Dialoge.ObjOrderNewDlg.Answers.Enqueue("4711");
             vm.CmdSelectItemNumber.Execute(null);
             Assert.Equal("4711", vm.ItemNumber);
+            Accept(vm);
+
+            Assert.Equal("ALU", Attribute("DM", "MAT"));
+            // The material's hatch follows the new material.
+            Assert.Equal("ANSI32", Attribute("DM", "HPNAME"));
+            Assert.Equal("4711", Attribute("DM", "ORDER"));
         }
 
         [Fact]
@@ -383,37 +415,34 @@ namespace Tests
         }
 
         [Fact]
-        public void TemplatesAndFavouritesCarryTheSettings()
+        public void SaveAndFavouriteCarryTheEditedSettings()
         {
+            Ename edited = new Ename();
+            Main.editObj(ref edited, "SILIKON", true);
             var vm = new SealObjectEditAcadVM(Read<AthSealDefinition>("SILIKON"));
             vm.VariantType = "3";
-            Factory.WriteDefinition(vm.DataObject);
-            vm.CmdSaveTemplate.Execute(null);
+            vm.CmdSave.Execute(null);
+            Assert.Equal("3", DtaFilePointer.open(DtaType.kReadWriteMode, DtaFilePointer.kRead, edited, null).get("GEN").get("VAR").Value);
+
+            vm.VariantType = "2";
             vm.CmdSaveFavorite.Execute(null);
-
-            vm.VariantType = "1";
-            Factory.WriteDefinition(vm.DataObject);
-            vm.CmdUseTemplate.Execute(null);
-            Assert.Equal("3", vm.VariantType);
-
-            Main.cfgSet(new object[] { "*HZ_SILIKON*", "GEN", "VAR" }, "2");
+            Main.cfgSet(new object[] { "*HZ_SILIKON*", "GEN", "VAR" }, "1");
             vm.CmdRestoreFavorite.Execute(null);
-            Assert.Equal("3", vm.VariantType);
+            Assert.Equal("2", vm.VariantType);
         }
 
         [Fact]
         public void SavedDefinitionIsRestoredByName()
         {
             var vm = new MembraneObjectEditAcadVM(Read<AthMembraneDefinition>("FOLIE"));
+            // Without a name the save stores nothing; save-as names it.
+            vm.CmdSave.Execute(null);
+            Assert.Null(Main.cfgGet("*OBJ_SAVED*"));
             vm.MembraneType = MembraneType.Layer;
-            Factory.WriteDefinition(vm.DataObject);
-
-            Assert.False(vm.PlatformFunctionality.Save());
             Ath_Net.LspDlg.NameAnswers.Enqueue("Schicht A");
-            Assert.True(vm.PlatformFunctionality.SaveAs());
+            vm.CmdSaveAs.Execute(null);
 
             vm.MembraneType = MembraneType.Foil;
-            Factory.WriteDefinition(vm.DataObject);
             vm.CmdRestore.Execute(null);
             Assert.Equal(MembraneType.Foil, vm.MembraneType);
 

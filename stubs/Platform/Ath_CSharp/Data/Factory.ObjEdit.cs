@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Cpl_Net;
 using PLATIUM.Model.Data.Objects;
 
@@ -10,6 +11,7 @@ namespace Ath_CSharp.Data
     public static partial class Factory
     {
         private static Dictionary<string, Type> _DefinitionTypes;
+        private static readonly ConditionalWeakTable<DefinitionObject, DataItem> _ReadData = new ConditionalWeakTable<DefinitionObject, DataItem>();
 
         /// <summary>The definition of the type as its attributes hold it now; null for a type without a definition class.</summary>
         public static DefinitionObject ReadDefinition(string objType)
@@ -23,18 +25,44 @@ namespace Ath_CSharp.Data
             {
                 definition.Data = attributes.gen_from_cfg() ?? new DataItem();
             }
+            _ReadData.Add(definition, definition.Data.Clone());
             return definition;
         }
 
-        /// <summary>The definition's data with its type, written to the type's attributes.</summary>
+        /// <summary>
+        /// The definition written to the type's attributes: the attributes it changed since it was read (all it holds
+        /// when it was not read) replace the stored ones; the others stay as stored (hatch, layer, label written meanwhile).
+        /// </summary>
         public static DataItem WriteDefinition(DefinitionObject definition)
         {
             DataItem gen = GetGendata(definition);
             if (definition?.Type != null)
             {
-                new AttributeMgr(definition.Type).gen_to_cfg(gen);
+                var attributes = new AttributeMgr(definition.Type);
+                DataItem read;
+                _ReadData.TryGetValue(definition, out read);
+                DataItem stored = attributes.gen_from_cfg() ?? new DataItem();
+                foreach (object key in gen.Children.Concat(read?.Children ?? Enumerable.Empty<KeyValuePair<object, DataItem>>()).Select(c => c.Key).Distinct())
+                {
+                    if (read == null || !Same(gen.Find(key), read.Find(key)))
+                    {
+                        stored.set(key, gen.Find(key));
+                    }
+                }
+                attributes.gen_to_cfg(stored);
+                gen = stored;
             }
             return gen;
+        }
+
+        /// <summary>Whether two data trees hold the same values under the same keys (both missing counts as same).</summary>
+        private static bool Same(DataItem a, DataItem b)
+        {
+            if (a == null || b == null)
+            {
+                return a == b;
+            }
+            return Equals(a.Value, b.Value) && a.Count == b.Count && a.Children.All(c => Same(c.Value, b.Find(c.Key)));
         }
 
         /// <summary>The definition's data with its type, without storing it.</summary>

@@ -1,5 +1,6 @@
 // Stands in for the platform's object editor view model: the edited definition, its preview and the toolbar's actions.
 using System.Windows.Input;
+using Ath_CSharp.Data;
 using Cpl_Net;
 using PLATIUM.Model.Data.Objects;
 using PLATIUM.Model.Data.Units;
@@ -150,7 +151,7 @@ namespace PLATIUM.ViewModels.CommandVMs
 
         /// <summary>
         /// Makes the preview again from the current definition and view direction; the type's stored attributes
-        /// (*HZ_type*/GEN) stay as they were, so that only an accepted dialog stores the definition.
+        /// (*HZ_type*/GEN) stay as they were, so that only an accepted dialog or a save stores the definition.
         /// </summary>
         public void UpdatePreview()
         {
@@ -221,17 +222,33 @@ namespace PLATIUM.ViewModels.CommandVMs
 
         public ICommand CmdRestore => _CmdRestore ?? (_CmdRestore = new RelayCommand(o => ReplaceDataObject(PlatformFunctionality.Restore())));
 
-        public ICommand CmdSave => _CmdSave ?? (_CmdSave = new RelayCommand(o => PlatformFunctionality.Save()));
+        public ICommand CmdSave => _CmdSave ?? (_CmdSave = new RelayCommand(o =>
+        {
+            Factory.WriteDefinition(_DataObject);
+            PlatformFunctionality.Save();
+        }));
 
-        public ICommand CmdSaveAs => _CmdSaveAs ?? (_CmdSaveAs = new RelayCommand(o => PlatformFunctionality.SaveAs()));
+        public ICommand CmdSaveAs => _CmdSaveAs ?? (_CmdSaveAs = new RelayCommand(o =>
+        {
+            Factory.WriteDefinition(_DataObject);
+            PlatformFunctionality.SaveAs();
+        }));
 
         public ICommand CmdRestoreFavorite => _CmdRestoreFavorite ?? (_CmdRestoreFavorite = new RelayCommand(o => ReplaceDataObject(PlatformFunctionality.RestoreFavorite())));
 
-        public ICommand CmdSaveFavorite => _CmdSaveFavorite ?? (_CmdSaveFavorite = new RelayCommand(o => PlatformFunctionality.SaveFavorite()));
+        public ICommand CmdSaveFavorite => _CmdSaveFavorite ?? (_CmdSaveFavorite = new RelayCommand(o =>
+        {
+            Factory.WriteDefinition(_DataObject);
+            PlatformFunctionality.SaveFavorite();
+        }));
 
         public ICommand CmdUseTemplate => _CmdUseTemplate ?? (_CmdUseTemplate = new RelayCommand(o => ReplaceDataObject(PlatformFunctionality.UseTemplate())));
 
-        public ICommand CmdSaveTemplate => _CmdSaveTemplate ?? (_CmdSaveTemplate = new RelayCommand(o => PlatformFunctionality.SaveTemplate()));
+        public ICommand CmdSaveTemplate => _CmdSaveTemplate ?? (_CmdSaveTemplate = new RelayCommand(o =>
+        {
+            Factory.WriteDefinition(_DataObject);
+            PlatformFunctionality.SaveTemplate();
+        }));
 
         public ICommand CmdDeleteTemplate => _CmdDeleteTemplate ?? (_CmdDeleteTemplate = new RelayCommand(o => PlatformFunctionality.DeleteTemplate()));
 

@@ -1,4 +1,4 @@
-// Stands in for the platform's command view model: the dialog's title, its help topic and its result codes.
+// Stands in for the platform's command view model: the result codes its dialogs close with.
 namespace PLATIUM.ViewModels.Core
 {
     public partial class CommandVM
@@ -9,9 +9,5 @@ namespace PLATIUM.ViewModels.Core
             Cancelled = 0,
             Accepted = 1,
         }
-
-        public string WindowTitle { get; set; }
-
-        public string HelpTopic { get; set; }
     }
 }
