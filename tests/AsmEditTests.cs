@@ -357,6 +357,94 @@ namespace Tests
                 Main.cfgSet("*BGR_INSERT*", null);
             }
         }
+
+        /// <summary>A step of a toolbar button below the view (the buttons' handler names the WPF message box).</summary>
+        private static void Step(AsmDefEditorACADVM vm, string method, params object[] args)
+        {
+            typeof(AsmDefEditorACADVM).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(vm, args);
+        }
+
+        [Fact]
+        public void AnAssemblySavedToTheLibraryIsOpenedAgainByItsId()
+        {
+            var vm = Editor(Assembly("A", null, Part("EXTR1", "EXTR", 5)), out Ename source);
+            vm.AddExtrusion();
+            LspDlg.NameAnswers.Enqueue("A");
+            Step(vm, "SaveModel", false);
+            Step(vm, "SaveDefinition", true);
+
+            Assert.False(vm.ModelWasChanged);
+            Ename lib = null;
+            string name = null;
+            Assert.True(Read(source).get(new DataKey("", "OBJ"), ref lib));
+            Assert.True(Main.cfgGet(new object[] { "*HZ_BGR*", "NAME" }, ref name));
+            Assert.Equal("A", name);
+
+            // another assembly opened from the library and changed: a quiet save goes into its record
+            Ename libB = Record(Assembly("B", null, Part("DRILL1", "DRILL", 0)));
+            Step(vm, "LoadFromDefinition", libB, true);
+            vm.SetSelection(vm.CurrentAssemblyVM.Parts.Single());
+            vm.MoveSelection(new Vector3d(0, 4, 0));
+            Step(vm, "SaveModel", false);
+            Step(vm, "SaveDefinition", false);
+            Assert.False(vm.ModelWasChanged);
+            Matrix3d m = null;
+            Assert.True(Read(libB).get(new DataKey("DRILL1", "MTX"), ref m));
+            Assert.Equal(4, m.translation().y);
+
+            // back: the saved assembly is loaded from the library by the id its entry got
+            Step(vm, "NavigateBackward");
+            Assert.Equal("A", vm.CurrentAssemblyVM.Model.Name);
+            Assert.Equal(2, vm.CurrentAssemblyVM.Parts.Count);
+        }
+
+        /// <summary>The move step as the command runs it after the dialog: the selected part's block moved from its placement; true when finished.</summary>
+        private static bool Locate(AsmDefEditorACADVM vm, object answer)
+        {
+            Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(answer);
+            using (var context = new IsolatedInputContext())
+            {
+                context.Emplace(vm.CreateBlockWithOutSelection());
+                var selection = vm.CreateBlockWithSelection();
+                using (var request = context.CreateTransformationRequest(new[] { TransformationType.translation }))
+                {
+                    request.BlockName = selection.Item1;
+                    request.Transformation = selection.Item2;
+                    if (request.Next() != TransformationStepResult.finished)
+                    {
+                        return false;
+                    }
+                    vm.ApplyPartTransformation(request.Transformation);
+                    return true;
+                }
+            }
+        }
+
+        [Fact]
+        public void TheInteractiveStepMovesTheSelectedPartInTheAssemblyUnitAndACancelLeavesIt()
+        {
+            DataItem data = Assembly("A", null, Part("EXTR1", "EXTR", 0), Part("DRILL1", "DRILL", 30));
+            data.set(new DataKey("", "INSUNIT"), lUnit.kCentimeter);
+            var vm = Editor(data, out Ename source);
+            vm.SetSelection(vm.CurrentAssemblyVM.Parts.First(p => p.Name == "DRILL1"));
+            Application.SetSystemVariable("INSUNITS", (short)6);
+            try
+            {
+                Matrix3d m = null;
+                Assert.False(Locate(vm, Autodesk.AutoCAD.EditorInput.PromptStatus.Cancel));
+                Assert.True(Read(source).get(new DataKey("DRILL1", "MTX"), ref m));
+                Assert.Equal(30, m.translation().x, 9);
+
+                // 1 m in the drawing is 100 cm in the assembly
+                Assert.True(Locate(vm, new Vector3d(1, 0, 0)));
+                Assert.True(Read(source).get(new DataKey("DRILL1", "MTX"), ref m));
+                Assert.Equal(130, m.translation().x, 9);
+            }
+            finally
+            {
+                Application.SetSystemVariable("INSUNITS", null);
+            }
+        }
     }
 
     /// <summary>The 3D panel command (ATH_C3D_PANEL) behind its licence check: panels made in the fields of a frame.</summary>
@@ -451,7 +539,7 @@ namespace Tests
             }
         }
 
-        /// <summary>What Run does after the licence check: the prompt steps, then the panels (1 when made).</summary>
+        /// <summary>What Run does after the licence check: the prompt steps, then the panels in one transaction (1 when made, 0 when cancelled or aborted).</summary>
         private static int RunBehindLicence(C3dPanelCmd command)
         {
             Type type = typeof(C3dPanelCmd);
@@ -465,8 +553,20 @@ namespace Tests
             {
                 return 0;
             }
-            type.GetMethod("CreatePanels", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, null);
-            return 1;
+            using (Transaction tr = Application.DocumentManager.MdiActiveDocument.TransactionManager.StartTransaction())
+            {
+                try
+                {
+                    type.GetMethod("CreatePanels", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, null);
+                    tr.Commit();
+                    return 1;
+                }
+                catch (TargetInvocationException)
+                {
+                    tr.Abort();
+                    return 0;
+                }
+            }
         }
 
         private static Ename[] PanelsOf(Ename field)
@@ -559,6 +659,48 @@ namespace Tests
             // the frame is full now: the bar is refused until the prompt is cancelled
             Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(barId);
             Assert.Equal(0, RunBehindLicence(new C3dPanelCmd(new PanelPicker(panelType))));
+        }
+
+        [Fact]
+        public void AnAbortedRunKeepsNoPanel()
+        {
+            Ename panelType = Record("TYPE", "PANEL");
+            Ename frame = ObjectStore.Create(new DataItem());
+            ObjectId barId = Bar(frame);
+            Ename field1 = Record("LIM", new[] { new Ename(barId) }, "VL", Square(100));
+            Ename field2 = Record("LIM", new[] { new Ename(barId) }, "VL", Square(200));
+            using (var p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kReadWrite, frame))
+            {
+                p.set("TYPE", "PLAN");
+                p.set("BOT", new[] { field1, field2 });
+            }
+            // the second panel cannot be made
+            Func<ResultBuffer, object> make = Application.LispFunctions["ath_c3d_panel_make"];
+            var made = new List<ObjectId>();
+            Application.LispFunctions["ath_c3d_panel_make"] = args =>
+            {
+                if (made.Count > 0)
+                {
+                    throw new InvalidOperationException("no panel");
+                }
+                made.Add((ObjectId)make(args));
+                return made[0];
+            };
+            try
+            {
+                Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(barId);
+                Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue("ALle");
+                Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue("Übernehmen");
+                Assert.Equal(0, RunBehindLicence(new C3dPanelCmd(new PanelPicker(panelType))));
+            }
+            finally
+            {
+                Application.LispFunctions["ath_c3d_panel_make"] = make;
+            }
+
+            Assert.False(Assert.Single(made).IsValid);
+            Assert.Empty(PanelsOf(field1));
+            Assert.Empty(PanelsOf(field2));
         }
     }
 }

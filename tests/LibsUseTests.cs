@@ -4,6 +4,7 @@ using System.Linq;
 using Ath_CSharp.VMs.Libraries;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
 using Cpl_Net;
 using PLATIUM.ViewModels.GdxFolder;
 using RalvoNor.Commands;

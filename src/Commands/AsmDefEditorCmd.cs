@@ -400,9 +400,15 @@ namespace RalvoNor.Commands
 
                                     while (true)
                                     {
+                                        // Block des gewählten Bauteils und seine Lage
+                                        var selection = _EditorVM.CreateBlockWithSelection();
+
                                         // Solids an die Cpl-Funktion zur Manipulation übergeben
                                         using (var request = context.CreateTransformationRequest(translateFirst))
                                         {
+                                            request.BlockName = selection.Item1;
+                                            request.Transformation = selection.Item2;
+
                                             // An exception from a step is logged and sends the
                                             // state back to the dialog. Error then ends the step
                                             // loop without rethrowing.
@@ -424,6 +430,13 @@ namespace RalvoNor.Commands
                                             while (rc == TransformationStepResult.Continue)
                                             {
                                                 rc = NextStep();
+                                            }
+
+                                            // Only a finished step moves the part; a cancelled one
+                                            // leaves it where it was.
+                                            if (rc == TransformationStepResult.finished)
+                                            {
+                                                _EditorVM.ApplyPartTransformation(request.Transformation);
                                             }
                                         }
 

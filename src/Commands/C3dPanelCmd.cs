@@ -17,7 +17,7 @@ using System.Linq;
 using Matrix3d = Autodesk.AutoCAD.Geometry.Matrix3d;
 using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
 using Vector3d = Autodesk.AutoCAD.Geometry.Vector3d;
-using LispDataType = Autodesk.AutoCAD.DatabaseServices.LispDataType;
+using LispDataType = Autodesk.AutoCAD.Runtime.LispDataType;
 
 namespace RalvoNor.Commands
 {

@@ -2760,6 +2760,7 @@ namespace RalvoNor.VMs
                 // unit.
                 ScaleTranslation(transformation);
                 partVM.SetTransformation(transformation);
+                SaveModel(partVM.Model);
             }
         }
 

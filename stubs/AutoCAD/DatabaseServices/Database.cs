@@ -193,6 +193,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _Added.Clear();
         }
 
+        /// <summary>Raised by an abort, after the objects are undone: data kept beside the drawing's objects is taken back by its writer.</summary>
+        public event EventHandler Aborted;
+
         /// <summary>Undoes what was done through this transaction: objects it added go, objects it opened get their state back.</summary>
         public void Abort()
         {
@@ -212,6 +215,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             _Before.Clear();
             _Added.Clear();
+            Aborted?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>A transaction ended without Commit is aborted.</summary>

@@ -40,23 +40,33 @@ namespace Ath_Net
             Ename definitionId = null;
             string current = null;
             if (!ObjectStore.Data(edit).get(new object[] { "", "OBJ" }, ref definitionId) || Ename.isNullOrEmpty(definitionId)
-                || !ObjectStore.Data(definitionId).get("NAME", ref current) || current != name)
+                || !ObjectStore.Data(definitionId).get(NameKey(type), ref current) || current != name)
             {
                 definitionId = ObjectStore.Create(new DataItem());
             }
-            ObjectStore.Data(edit).set("NAME", name);
-            Store(edit, definitionId);
+            ObjectStore.Data(edit).set(NameKey(type), name);
+            Store(type, edit, definitionId);
             Main.cfgSet(new object[] { "*HZ_" + type + "*", "NAME" }, name);
             return true;
         }
 
-        private static void Store(Ename edit, Ename definitionId)
+        /// <summary>Where the definition keeps its name: an assembly (BGR) keeps its own values under the empty key.</summary>
+        private static object[] NameKey(string type) => type == "BGR" ? new object[] { "", "NAME" } : new object[] { "NAME" };
+
+        private static void Store(string type, Ename edit, Ename definitionId)
         {
             DataItem data = ObjectStore.Data(edit);
             data.set(new object[] { "", "OBJ" }, definitionId);
-            data.set(new object[] { "", "EDITED" }, false);
             DataItem stored = data.Clone();
-            stored.remove("");
+            if (type == "BGR")
+            {
+                stored.remove(new object[] { "", "OBJ" });
+            }
+            else
+            {
+                data.set(new object[] { "", "EDITED" }, false);
+                stored.remove("");
+            }
             ObjectStore.Replace(definitionId, stored);
         }
 

@@ -1,4 +1,4 @@
-// Stands in for the platform's object save and restore dialogs: definitions kept by name (*OBJ_SAVED*/type/name); names chosen are queued.
+// Stands in for the platform's object save and restore dialogs: bars and assemblies saved as stored definitions, other definitions kept by name (*OBJ_SAVED*/type/name); names chosen are queued.
 using System;
 using System.Collections.Generic;
 using Cpl_Net;
@@ -38,10 +38,10 @@ namespace Ath_Net
             return !string.IsNullOrEmpty(name) && SaveAs(objType, name);
         }
 
-        /// <summary>The edited object's data (GEN) when there is one, else the type's attributes, stored by name.</summary>
+        /// <summary>A bar or an assembly as its stored definition; else the edited object's data (GEN) when there is one, else the type's attributes, stored by name.</summary>
         private static bool SaveAs(string objType, string name)
         {
-            if (objType == "BAR")
+            if (objType == "BAR" || objType == "BGR")
             {
                 return SaveDefinition(objType, name);
             }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Cpl_Net
@@ -16,9 +17,9 @@ namespace Cpl_Net
         }
 
         /// <summary>
-        /// (ath_c3d_panel_make field panelType settings): makes a panel of the type in the frame field. The panel is a
-        /// new object whose data holds the field, the type and the settings (dotted pairs); the field's PANEL then
-        /// lists it. Gives the panel.
+        /// (ath_c3d_panel_make field panelType settings): makes a panel of the type in the frame field, within the
+        /// document's open transaction. The panel is a new object whose data holds the field, the type and the settings
+        /// (dotted pairs); the field's PANEL then lists it, until an abort of the transaction takes both back. Gives the panel.
         /// </summary>
         private static object C3dPanelMake(ResultBuffer args)
         {
@@ -28,8 +29,10 @@ namespace Cpl_Net
                 throw new ArgumentException("ath_c3d_panel_make: field and panel type expected");
             }
             var field = new Ename(fieldId);
+            Transaction transaction = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.TopTransaction;
             var panel = new DBObject();
-            Ename panelName = new Ename(Application.DocumentManager.MdiActiveDocument.Database.AddDBObject(panel));
+            transaction.AddNewlyCreatedDBObject(panel, true);
+            var panelName = new Ename(panel.ObjectId);
             using (DtaFilePointer p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kReadWrite, panelName))
             {
                 p.set("TYPE", "PANEL");
@@ -40,10 +43,19 @@ namespace Cpl_Net
                     p.set(setting.Key, setting.Value);
                 }
             }
+            Ename[] before = null;
             using (DtaFilePointer p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kReadWrite, field))
             {
+                p.get("PANEL", ref before);
                 p.set("PANEL", new[] { panelName });
             }
+            transaction.Aborted += (sender, e) =>
+            {
+                using (DtaFilePointer p = DtaFilePointer.open(DtaType.FRAME, DtaFilePointer.kReadWrite, field))
+                {
+                    p.set("PANEL", before);
+                }
+            };
             return panel.ObjectId;
         }
 

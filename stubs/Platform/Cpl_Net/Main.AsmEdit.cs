@@ -119,7 +119,7 @@ namespace Cpl_Net
 
         /// <summary>
         /// Builds the assembly's solids into the block: one solid per part of the data in the object's record, placed
-        /// by the part's placement converted to the target unit (listed in the block's record under SOLIDS).
+        /// by the part's placement converted to the target unit, a part marked V3D in its own frame (listed in the block's record under SOLIDS).
         /// </summary>
         public static void bgrSolid2(Ename dataObject, Ename block, lUnit unit)
         {
@@ -139,7 +139,9 @@ namespace Cpl_Net
                 }
                 DataItem part = data.get(new DataKey(key));
                 Matrix3d m = null;
-                if (!part.get("MTX", ref m) || m == null)
+                bool ownFrame = false;
+                part.get("V3D", ref ownFrame);
+                if (ownFrame || !part.get("MTX", ref m) || m == null)
                 {
                     m = new Matrix3d();
                 }

@@ -27,15 +27,9 @@ namespace Cpl_Net
             return true;
         }
 
-        /// <summary>The object's type: the platform's TYPE for its objects, else the host entity's kind (INSERT, LWPOLYLINE, ...).</summary>
+        /// <summary>The entity's kind (INSERT, LWPOLYLINE, ATH_BAR, ...); the platform's TYPE is read apart from it.</summary>
         public static bool objectType(Ename id, ref string type)
         {
-            string platformType = null;
-            if (ObjectStore.Entity(id).get("TYPE", ref platformType))
-            {
-                type = platformType;
-                return true;
-            }
             var entity = HostObject(id) as Autodesk.AutoCAD.DatabaseServices.Entity;
             if (entity == null)
             {

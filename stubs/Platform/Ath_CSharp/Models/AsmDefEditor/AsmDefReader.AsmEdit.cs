@@ -85,12 +85,13 @@ namespace Ath_CSharp.Models.AsmDefEditor
             Load(data?.Clone() ?? GetDefaultData());
         }
 
-        /// <summary>Loads the library definition into the edit object.</summary>
+        /// <summary>Loads the library definition into the edit object, whose name it becomes.</summary>
         public void LoadFromDefinition(Ename id)
         {
             DataItem data = ReadRecord(id);
             data.set(new DataKey("", "OBJ"), id);
             Load(data);
+            Cpl_Net.Main.cfgSet(new object[] { "*HZ_BGR*", "NAME" }, data.get(new DataKey("", "NAME"))?.Value);
         }
 
         private void Load(DataItem data)
