@@ -5,6 +5,7 @@ using System.Reflection;
 using Ath_CSharp.VMs.Libraries;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
 using Cpl_Net;
 using PLATIUM.ViewModels.GdxFolder;
 using RalvoNor.Commands;
