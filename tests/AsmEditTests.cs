@@ -153,6 +153,33 @@ namespace Tests
         }
 
         [Fact]
+        public void ABarPickedInAMetreDrawingKeepsItsLengthInItsUnit()
+        {
+            var vm = Editor(Assembly("A", null), out Ename source);
+            var bar = new Entity("ATH_BAR", new TypedValue(10, new HostPoint(0, 0, 0)), new TypedValue(11, new HostPoint(1.5, 0, 0)));
+            ObjectId barId = AddToModelSpace(bar);
+            SetData(barId, new DataKey("TYPE"), "NORMBAR");
+            SetData(barId, new DataKey("GEN", "TYPE"), "BAR");
+            SetData(barId, new DataKey("GEN", "VIEW"), 1);
+            SetData(barId, new DataKey("GEN", "INSUNIT"), lUnit.kMillimeter);
+            Application.SetSystemVariable("INSUNITS", (short)6);
+            try
+            {
+                Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(new[] { barId });
+                Autodesk.AutoCAD.EditorInput.Editor.Answers.Enqueue(new HostPoint(0, 0, 0));
+                vm.AddObjects();
+            }
+            finally
+            {
+                Application.SetSystemVariable("INSUNITS", null);
+            }
+
+            double length = 0;
+            Assert.True(Read(source).get(new DataKey(vm.CurrentAssemblyVM.Parts.Single().Name, "LEN"), ref length));
+            Assert.Equal(1500, length, 9);
+        }
+
+        [Fact]
         public void TheBlockOfTheInteractiveStepHoldsTheOtherPartsAndTheSlicePlaneMarkers()
         {
             var vm = Editor(Assembly("A", null, Part("EXTR1", "EXTR", 0), Part("DRILL1", "DRILL", 30), Part("SLICE1", "SLICE", 500)), out Ename source);

@@ -1,6 +1,5 @@
 // Stands in for the host's interop helpers: attaching a native value list to a result buffer.
 using System;
-using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.Runtime
@@ -8,26 +7,17 @@ namespace Autodesk.AutoCAD.Runtime
     public static partial class Interop
     {
         /// <summary>
-        /// Attaches the value list behind the pointer to the buffer. Here a list handed out by a managed stand-in:
-        /// the pointer is a handle to its values; a zero pointer attaches nothing.
+        /// Attaches the value list behind the pointer to the buffer. Here the native acdbEntGet (Native/accore.c)
+        /// hands out the entity's name, and its list is read from the drawing; a pointer to no entity attaches nothing.
         /// </summary>
         public static void AttachUnmanagedObject(ResultBuffer buffer, IntPtr unmanagedPointer, bool autoDelete)
         {
-            if (unmanagedPointer == IntPtr.Zero)
+            if (Database.Lookup(new ObjectId(unmanagedPointer)) is Entity entity)
             {
-                return;
-            }
-            GCHandle handle = GCHandle.FromIntPtr(unmanagedPointer);
-            if (handle.Target is TypedValue[] values)
-            {
-                foreach (TypedValue value in values)
+                foreach (TypedValue value in entity.DxfList())
                 {
                     buffer.Add(value);
                 }
-            }
-            if (autoDelete)
-            {
-                handle.Free();
             }
         }
     }
