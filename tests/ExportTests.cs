@@ -81,6 +81,7 @@ namespace Tests
         {
             var box = new Solid3d();
             box.CreateBox(10, 20, 30);
+            box.TransformBy(Matrix3d.Displacement(new Vector3d(1000, 0, 0)));
             string path = Path.Combine(_Dir, "box.stp");
 
             Assert.Equal(1, new StepExportCmd().ExportStepSolid(Add(box), path));
@@ -90,9 +91,9 @@ namespace Tests
             Assert.StartsWith("ISO-10303-21;", header);
             Assert.Contains("FILE_SCHEMA(('AUTOMOTIVE_DESIGN { 1 0 10303 214 3 1 1 }'));", header);
             Assert.Contains("'box.stp'", header);
-            // 8 corners and the world origin
+            // 8 corners where the box was moved to, and the world origin
             Assert.Equal(9, Count(records, "CARTESIAN_POINT"));
-            Assert.Contains(records.Values, r => r.Key == "CARTESIAN_POINT" && r.Value == "('',(-5.0,-10.0,-15.0))");
+            Assert.Contains(records.Values, r => r.Key == "CARTESIAN_POINT" && r.Value == "('',(995.0,-10.0,-15.0))");
             Assert.Equal(12, Count(records, "LINE"));
             Assert.Equal(12, Count(records, "EDGE_CURVE"));
             Assert.Equal(8, Count(records, "VERTEX_POINT"));
@@ -114,31 +115,140 @@ namespace Tests
             Assert.Matches(@"^\('xxx','xxx','',\(#\d+\)\)$", product);
         }
 
+        /// <summary>
+        /// Half a cylinder (radius 5, height 10, y &gt;= 0) as a user builds it: caps of an arc and a line,
+        /// the round face of two arcs and two lines, its reference axis towards the face; each loop runs
+        /// counter-clockwise about the outward normal, its first edge towards the second.
+        /// </summary>
+        internal static Solid3d HalfCylinder()
+        {
+            Point3d a0 = new Point3d(5, 0, 0), b0 = new Point3d(-5, 0, 0), a1 = new Point3d(5, 0, 10), b1 = new Point3d(-5, 0, 10);
+            var bottomArc = new Edge(new CircularArc3d(Point3d.Origin, -Vector3d.ZAxis, -Vector3d.XAxis, 5, 0, Math.PI));
+            var topArc = new Edge(new CircularArc3d(new Point3d(0, 0, 10), Vector3d.ZAxis, Vector3d.XAxis, 5, 0, Math.PI));
+            Edge bottomLine = new Edge(new LineSegment3d(a0, b0)), topLine = new Edge(new LineSegment3d(b1, a1));
+            Edge sideA = new Edge(new LineSegment3d(a0, a1)), sideB = new Edge(new LineSegment3d(b0, b1));
+            var solid = new Solid3d();
+            solid.SetBoundary(new[]
+            {
+                new Face(new Plane(Point3d.Origin, -Vector3d.ZAxis), false, new BoundaryLoop(LoopType.LoopExterior, bottomArc, bottomLine)),
+                new Face(new Plane(new Point3d(0, 0, 10), Vector3d.ZAxis), false, new BoundaryLoop(LoopType.LoopExterior, topArc, topLine)),
+                new Face(new Cylinder(5, Point3d.Origin, Vector3d.ZAxis, Vector3d.YAxis, true), false, new BoundaryLoop(LoopType.LoopExterior, bottomArc, sideB, topArc, sideA)),
+                new Face(new Plane(Point3d.Origin, -Vector3d.YAxis), false, new BoundaryLoop(LoopType.LoopExterior, bottomLine, sideA, topLine, sideB)),
+            });
+            return solid;
+        }
+
+        /// <summary>A 10 x 10 x 1 plate with a square hole 4 x 4 through it: planar faces, the hole an inner loop of the top and the bottom.</summary>
+        internal static Solid3d HoledPlate()
+        {
+            // corners: bottom outer 0-3, bottom hole 4-7, top outer 8-11, top hole 12-15, counter-clockwise seen from above
+            var p = new List<Point3d>();
+            foreach (double z in new[] { 0.0, 1.0 })
+            {
+                foreach (double s in new[] { 5.0, 2.0 })
+                {
+                    p.AddRange(new[] { new Point3d(-s, -s, z), new Point3d(s, -s, z), new Point3d(s, s, z), new Point3d(-s, s, z) });
+                }
+            }
+            var edges = new Dictionary<int, Edge>();
+            Edge Shared(int a, int b)
+            {
+                int key = Math.Min(a, b) * 16 + Math.Max(a, b);
+                if (!edges.ContainsKey(key))
+                {
+                    edges.Add(key, new Edge(new LineSegment3d(p[a], p[b])));
+                }
+                return edges[key];
+            }
+            // the outer loop counter-clockwise about the outward normal, the hole clockwise
+            Face PlaneFace(Vector3d normal, params int[][] loops) => new Face(new Plane(p[loops[0][0]], normal), false,
+                loops.Select((c, k) => new BoundaryLoop(k == 0 ? LoopType.LoopExterior : LoopType.LoopInterior, c.Select((a, i) => Shared(a, c[(i + 1) % c.Length])).ToArray())).ToArray());
+            var faces = new List<Face> { PlaneFace(Vector3d.ZAxis, new[] { 8, 9, 10, 11 }, new[] { 15, 14, 13, 12 }), PlaneFace(-Vector3d.ZAxis, new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }) };
+            Vector3d[] sides = { -Vector3d.YAxis, Vector3d.XAxis, Vector3d.YAxis, -Vector3d.XAxis };
+            for (int i = 0; i < 4; i++)
+            {
+                int j = (i + 1) % 4;
+                faces.Add(PlaneFace(sides[i], new[] { i, j, 8 + j, 8 + i }));
+                faces.Add(PlaneFace(-sides[i], new[] { 4 + j, 4 + i, 12 + i, 12 + j }));
+            }
+            var plate = new Solid3d();
+            plate.SetBoundary(faces);
+            return plate;
+        }
+
+        private static List<string> Refs(string value) => Regex.Matches(value, @"#\d+").Cast<Match>().Select(m => m.Value).ToList();
+
+        private static Vector3d Coordinates(string value) => new Vector3d(Regex.Match(value, @"\(([^()]*)\)\)$").Groups[1].Value.Split(',').Select(c => double.Parse(c, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
+
+        /// <summary>
+        /// The file's shell is closed and faces outward: each edge is walked once each way by the loops
+        /// (an oriented edge's sense and its bound's together); each plane, its sense applied, faces away
+        /// from the point inside; each round face takes its surface's normal (away from the axis).
+        /// </summary>
+        private static void AssertClosedShellFacingOutward(string path, Point3d inside)
+        {
+            string header;
+            var records = ReadRecords(path, out header);
+            var uses = new Dictionary<string, List<bool>>();
+            foreach (string face in records.Values.Where(r => r.Key == "ADVANCED_FACE").Select(r => r.Value))
+            {
+                List<string> refs = Refs(face);
+                var surface = records[refs.Last()];
+                if (surface.Key == "PLANE")
+                {
+                    List<string> axis = Refs(records[Refs(surface.Value)[0]].Value);
+                    Vector3d normal = Coordinates(records[axis[1]].Value) * (face.EndsWith(".T.)") ? 1 : -1);
+                    Assert.True((Coordinates(records[axis[0]].Value).GetAsPoint() - inside).DotProduct(normal) > 0, face);
+                }
+                else
+                {
+                    Assert.EndsWith(".T.)", face);
+                }
+                foreach (string bound in refs.Take(refs.Count - 1).Select(b => records[b].Value))
+                {
+                    foreach (string edge in Refs(records[Refs(bound)[0]].Value).Select(e => records[e].Value))
+                    {
+                        string curve = Refs(edge)[0];
+                        if (!uses.ContainsKey(curve))
+                        {
+                            uses.Add(curve, new List<bool>());
+                        }
+                        uses[curve].Add(edge.EndsWith(".T.)") == bound.EndsWith(".T.)"));
+                    }
+                }
+            }
+            Assert.NotEmpty(uses);
+            Assert.All(uses.Values, u => Assert.Equal(new[] { false, true }, u.OrderBy(b => b)));
+        }
+
         [Fact]
-        public void CylinderFacesTakeTheirSenseFromTheOuterLoop()
+        public void RoundSolidsAreWrittenAsClosedShellsFacingOutward()
         {
             var cylinder = new Solid3d();
             cylinder.CreateFrustum(10, 5, 5, 5);
-            string path = Path.Combine(_Dir, "cyl.stp");
+            var cone = new Solid3d();
+            cone.CreateFrustum(12, 7, 7, 0);
+            string cylinderPath = Path.Combine(_Dir, "cyl.stp"), conePath = Path.Combine(_Dir, "cone.stp"), halfPath = Path.Combine(_Dir, "half.stp");
 
-            Assert.Equal(1, new StepExportCmd().ExportStepSolid(Add(cylinder), path));
+            Assert.Equal(1, new StepExportCmd().ExportStepSolid(Add(cylinder), cylinderPath));
+            Assert.Equal(1, new StepExportCmd().ExportStepSolid(Add(cone), conePath));
+            Assert.Equal(1, new StepExportCmd().ExportStepSolid(Add(HalfCylinder()), halfPath));
 
             string header;
-            var records = ReadRecords(path, out header);
+            var records = ReadRecords(cylinderPath, out header);
             Assert.Equal(2, Count(records, "CIRCLE"));
             Assert.Equal(2, Count(records, "EDGE_CURVE"));
-            Assert.Equal(2, Count(records, "VERTEX_POINT"));
-            Assert.Equal(1, Count(records, "CYLINDRICAL_SURFACE"));
-            Assert.Equal(2, Count(records, "PLANE"));
-            Assert.Equal(3, Count(records, "FACE_OUTER_BOUND"));
             Assert.Equal(1, Count(records, "FACE_BOUND"));
             Assert.Contains(records.Values, r => r.Key == "CYLINDRICAL_SURFACE" && r.Value.EndsWith(",5.0)"));
-            // bottom cap, top cap, side: a single circle runs with the surface normal or against it
-            Assert.Equal(new[] { ".T.", ".F.", ".T.", ".T." }, Flags(records, "ORIENTED_EDGE"));
-            Assert.Equal(new[] { ".F.", ".T.", ".F." }, Flags(records, "ADVANCED_FACE"));
-            // a one-edge loop on the cylinder is bound against the circle's direction
-            Assert.Equal(new[] { ".T.", ".T.", ".F." }, Flags(records, "FACE_OUTER_BOUND"));
-            Assert.Equal(new[] { ".F." }, Flags(records, "FACE_BOUND"));
+            AssertClosedShellFacingOutward(cylinderPath, Point3d.Origin);
+            // the cone from its tip (z = 6), narrowing towards it
+            records = ReadRecords(conePath, out header);
+            string conical = records.Values.Single(r => r.Key == "CONICAL_SURFACE").Value;
+            Assert.Matches(@",0\.0,0\.528\d*\)$", conical);
+            Assert.Equal(new Vector3d(0, 0, 6), Coordinates(records[Refs(records[Refs(conical)[0]].Value)[0]].Value));
+            AssertClosedShellFacingOutward(conePath, Point3d.Origin);
+            // loops of arcs and lines turn with their arcs
+            AssertClosedShellFacingOutward(halfPath, new Point3d(0, 2, 5));
         }
 
         [Fact]
@@ -178,6 +288,7 @@ namespace Tests
     using Cpl_Net;
     using RalvoNor.Model.Ifc;
     using Xunit;
+    using Vector3d = Autodesk.AutoCAD.Geometry.Vector3d;
 
     /// <summary>IFC export of the objects the engine mapped (configuration *IFC_OBJECTS*).</summary>
     [Collection("Host")]
@@ -220,7 +331,7 @@ namespace Tests
         }
 
         /// <summary>The records of the file: type name and parameters, by id.</summary>
-        private static Dictionary<string, KeyValuePair<string, string>> Read(string path)
+        internal static Dictionary<string, KeyValuePair<string, string>> Read(string path)
         {
             string text = File.ReadAllText(path);
             Assert.StartsWith("ISO-10303-21;", text);
@@ -238,7 +349,7 @@ namespace Tests
             return records;
         }
 
-        private static List<string> Of(Dictionary<string, KeyValuePair<string, string>> records, string type) =>
+        internal static List<string> Of(Dictionary<string, KeyValuePair<string, string>> records, string type) =>
             records.Values.Where(r => r.Key == type).Select(r => r.Value).ToList();
 
         [Fact]
@@ -288,7 +399,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FamilyGathersTheItemsWithoutAttributesAndTheWholeMappingGoesToTheConfiguredFile()
+        public void FamilyGathersTheItemsWithoutAttributes()
         {
             string family = Path.Combine(_Dir, "Door.ifc");
             new Exporter().ExportBimRevit(family, new List<string> { "B1", "P1" }, false, true);
@@ -298,17 +409,6 @@ namespace Tests
             Assert.Single(Of(records, "IFCMEMBER"));
             Assert.Single(Of(records, "IFCPLATE"));
             Assert.Empty(Of(records, "IFCPROPERTYSET"));
-
-            string all = Path.Combine(_Dir, "all.ifc");
-            Main.cfgSet(new object[] { "*IFC_PROJECT*", "FILE" }, all);
-            new Exporter().ExportIfc();
-
-            records = Read(all);
-            Assert.Single(Of(records, "IFCELEMENTASSEMBLY"));
-            Assert.Single(Of(records, "IFCMEMBER"));
-            Assert.Single(Of(records, "IFCPLATE"));
-            Assert.Equal(2, Of(records, "IFCPROPERTYSET").Count);
-            Assert.Contains("'Fire',$,IFCLABEL('F90'),$", Of(records, "IFCPROPERTYSINGLEVALUE"));
         }
 
         [Fact]
@@ -322,32 +422,44 @@ namespace Tests
             {
                 new KeyValuePair<Color, Ename>(null, new Ename(StepExportTests.ActiveDatabase().AddDBObject(cylinder))),
                 new KeyValuePair<Color, Ename>(null, new Ename(StepExportTests.ActiveDatabase().AddDBObject(cone))),
+                new KeyValuePair<Color, Ename>(null, new Ename(StepExportTests.ActiveDatabase().AddDBObject(StepExportTests.HalfCylinder()))),
             };
             string path = Path.Combine(_Dir, "round.ifc");
             new Exporter().Write(path, new List<ExportObject> { new ExportObject("Round", ExportObjectType.SOLID, new Dictionary<string, string>(), solids, new List<Matrix3d>()) }, false, false, "P");
 
             var records = Read(path);
-            // caps of 16 corners and a band of 16 quadrilaterals; a base and a fan of 16 triangles
+            // caps of 16 corners and a band of 16 quadrilaterals; a base and a fan of 16 triangles;
+            // half a cylinder: two caps, its flat side and 8 quadrilaterals between its arcs
             var shells = Of(records, "IFCCLOSEDSHELL");
-            Assert.Equal(new[] { 18, 17 }, shells.Select(s => Regex.Matches(s, "#").Count));
+            Assert.Equal(new[] { 18, 17, 11 }, shells.Select(s => Regex.Matches(s, "#").Count));
             Assert.Empty(Of(records, "IFCSTYLEDITEM"));
+            var volumes = new List<double>();
             foreach (string shell in shells)
             {
                 // in a closed shell whose faces all turn the same way, each edge is walked once in each direction
                 var edges = new List<string>();
+                double volume = 0;
                 foreach (Match face in Regex.Matches(shell, @"#\d+"))
                 {
                     string bound = Regex.Match(records[face.Value].Value, @"#\d+").Value;
                     string loop = Regex.Match(records[bound].Value, @"#\d+").Value;
                     List<string> points = Regex.Matches(records[loop].Value, @"#\d+").Cast<Match>().Select(m => m.Value).ToList();
+                    List<Vector3d> corners = points.Select(p => new Vector3d(records[p].Value.Trim('(', ')').Split(',').Select(c => double.Parse(c, System.Globalization.CultureInfo.InvariantCulture)).ToArray())).ToList();
+                    // every face is planar
+                    Vector3d normal = (corners[1] - corners[0]).CrossProduct(corners[2] - corners[0]).GetNormal();
+                    Assert.All(corners, c => Assert.Equal(0, (c - corners[0]).DotProduct(normal), 9));
                     for (int i = 0; i < points.Count; i++)
                     {
                         edges.Add(points[i] + ">" + points[(i + 1) % points.Count]);
+                        volume += corners[0].DotProduct(corners[i].CrossProduct(corners[(i + 1) % points.Count])) / 6;
                     }
                 }
+                volumes.Add(volume);
                 Assert.Equal(edges.Count, edges.Distinct().Count());
                 Assert.All(edges, e => Assert.Contains(e.Split('>')[1] + ">" + e.Split('>')[0], edges));
             }
+            // the polygons' volumes, the faces turned outward
+            Assert.Equal(new[] { 765.37, 255.12, 382.68 }, volumes.Select(v => Math.Round(v, 2)));
         }
     }
 }
@@ -449,6 +561,7 @@ namespace Tests
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.IO;
     using System.Reflection;
     using Ath_CSharp.Models.BimExport;
     using Autodesk.AutoCAD.ApplicationServices;
@@ -456,6 +569,7 @@ namespace Tests
     using Autodesk.AutoCAD.EditorInput;
     using Cpl_Net;
     using RalvoNor.Commands;
+    using RalvoNor.Model.Ifc;
     using Xunit;
 
     /// <summary>The BIM export's work around its dialog: the project's items and their stored attributes, the family settings.</summary>
@@ -537,12 +651,37 @@ namespace Tests
                 var revit = new DBDictionary();
                 cpl.SetAt("ATH_REVIT", revit);
                 revit.SetAt("Door", new Xrecord { Data = new ResultBuffer(new TypedValue(1, "folder"), new TypedValue(1, "/out/families")) });
+                revit.SetAt("Notes", new Xrecord { Data = new ResultBuffer(new TypedValue(1, "author"), new TypedValue(1, "Smith")) });
                 tr.Commit();
             }
 
+            // the name is the one of the entry that holds the folder
             var data = (RevitExportParameterData)Call(cmd, "ReadRevitExportParameterData");
             Assert.Equal("Door", data.XmlFilename);
             Assert.Equal("/out/families", data.Folder);
+        }
+
+        [Fact]
+        public void TheIfcExportMapsTheDrawingsProjectsBeforeItWrites()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "bim_" + Guid.NewGuid().ToString("N") + ".ifc");
+            // left behind by an earlier BIM export of another project
+            Main.cfgSet(new object[] { "*IFC_OBJECTS*", "9", "NAME" }, "Stale");
+            Main.cfgSet(new object[] { "*IFC_PROJECT*", "FILE" }, path);
+            try
+            {
+                new Exporter().ExportIfc();
+
+                var records = IfcExportTests.Read(path);
+                Assert.Contains("'Hall'", IfcExportTests.Of(records, "IFCPROJECT").Single());
+                Assert.Contains("'Wall'", IfcExportTests.Of(records, "IFCPLATE").Single());
+                Assert.Contains("'Post'", IfcExportTests.Of(records, "IFCMEMBER").Single());
+                Assert.DoesNotContain("Stale", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
@@ -593,6 +732,19 @@ namespace Tests
             Directory.Delete(_Dir, true);
         }
 
+        /// <summary>The entities of the drawing file's model space.</summary>
+        private static List<DBObject> ModelSpace(string dwg)
+        {
+            var db = new Database(false, true);
+            db.ReadDwgFile(dwg, FileOpenMode.OpenForReadAndAllShare, true, "");
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var blocks = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
+                var model = (BlockTableRecord)tr.GetObject(blocks[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                return model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).ToList();
+            }
+        }
+
         [Fact]
         public void TheIfcSolidsBecomeSolidsOfTheNewDrawing()
         {
@@ -604,21 +756,31 @@ namespace Tests
             vm.CmdOk.Execute(null);
             Assert.Equal("", vm.ErrorMessage);
 
-            var db = new Database(false, true);
-            db.ReadDwgFile(dwg, FileOpenMode.OpenForReadAndAllShare, true, "");
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                var blocks = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
-                var model = (BlockTableRecord)tr.GetObject(blocks[BlockTableRecord.ModelSpace], OpenMode.ForRead);
-                List<Solid3d> solids = model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Solid3d>().ToList();
-                Assert.Equal(2, solids.Count);
-                // the box's 8 corners and 6 faces, the second one where its placement put it
-                Assert.All(solids, s => Assert.Equal(8, s.MeshVertices.Count));
-                Assert.All(solids, s => Assert.Equal(6, s.MeshFaces.Count));
-                Assert.Equal(105.0, solids[1].MeshVertices.Max(p => p.X), 6);
-                Assert.Equal(-15.0, solids[1].MeshVertices.Min(p => p.Z), 6);
-                Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb() & 0xFFFFFF, solids[0].Color.ColorValue.ToArgb() & 0xFFFFFF);
-            }
+            List<Solid3d> solids = ModelSpace(dwg).OfType<Solid3d>().ToList();
+            Assert.Equal(2, solids.Count);
+            // the box's 8 corners and 6 faces, the second one where its placement put it
+            Assert.All(solids, s => Assert.Equal(8, s.MeshVertices.Count));
+            Assert.All(solids, s => Assert.Equal(6, s.MeshFaces.Count));
+            Assert.Equal(105.0, solids[1].MeshVertices.Max(p => p.X), 6);
+            Assert.Equal(-15.0, solids[1].MeshVertices.Min(p => p.Z), 6);
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb() & 0xFFFFFF, solids[0].Color.ColorValue.ToArgb() & 0xFFFFFF);
+        }
+
+        [Fact]
+        public void FacesWithHolesComeInAsPartsOfASolid()
+        {
+            Ename plate = new Ename(StepExportTests.ActiveDatabase().AddDBObject(StepExportTests.HoledPlate()));
+            string ifc = Path.Combine(_Dir, "plate.ifc"), dwg = Path.Combine(_Dir, "plate.dwg");
+            new Exporter().Write(ifc, new List<ExportObject> { new ExportObject("Plate", ExportObjectType.SOLID, new Dictionary<string, string>(),
+                new List<KeyValuePair<Color, Ename>> { new KeyValuePair<Color, Ename>(null, plate) }, new List<Matrix3d>()) }, false, false, "P");
+            var vm = new IfcImportAcadVM(new IfcReader(), new EntityGenerator()) { ImportFullFileName = ifc, ExportFullFileName = dwg };
+            vm.CmdOk.Execute(null);
+            Assert.Equal("", vm.ErrorMessage);
+
+            // the plate's 16 corners and 10 faces, top and bottom round their holes
+            var solid = Assert.IsType<Solid3d>(ModelSpace(dwg).Single());
+            Assert.Equal(16, solid.MeshVertices.Count);
+            Assert.Equal(10, solid.MeshFaces.Count);
         }
 
         [Fact]
@@ -652,6 +814,15 @@ namespace Tests
             {
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Close(doc);
             }
+
+            // the file dialogs propose the template for the template only
+            string template = vm.ExportTemplateFullFileName;
+            File.WriteAllText(template, "");
+            vm.CmdOpenIfcFile.Execute(null);
+            Assert.Equal("", vm.ImportFullFileName);
+            vm.ExportTemplateFullFileName = "";
+            vm.CmdOpenTemplateFile.Execute(null);
+            Assert.Equal(template, vm.ExportTemplateFullFileName);
         }
     }
 }

@@ -313,7 +313,6 @@ namespace RalvoNor.Commands
 
                         foreach (Autodesk.AutoCAD.DatabaseServices.DBDictionaryEntry entry in erpDict)
                         {
-                            xelement = entry.m_key;
                             Autodesk.AutoCAD.DatabaseServices.ObjectId xrecId = entry.m_value;
                             string.Concat(xrecId);
 
@@ -330,6 +329,7 @@ namespace RalvoNor.Commands
                                     {
                                         if (index + 1 < dataArray.Length)
                                         {
+                                            xelement = entry.m_key;
                                             xfolder = (string)dataArray[index + 1].Value;
                                             gefunden = true;
                                             index++;

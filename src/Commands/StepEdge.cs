@@ -78,6 +78,23 @@ namespace RalvoNor.Commands
         internal override Point3d GetStartpoint() => this.step_arc_start;
 
         internal override Point3d GetEndpoint() => this.step_arc_end;
+
+        /// <summary>
+        /// The point halfway along the arc, which runs counter-clockwise about its normal (a full
+        /// circle's point opposite its start).
+        /// </summary>
+        internal Point3d GetMidpoint()
+        {
+            Vector3d start = this.step_arc_start - this.step_arc_center;
+            Vector3d end = this.step_arc_end - this.step_arc_center;
+            double sweep = System.Math.Atan2(start.CrossProduct(end).DotProduct(this.step_arc_normal), start.DotProduct(end));
+            if (sweep <= 1e-12)
+            {
+                sweep += 2 * System.Math.PI;
+            }
+
+            return this.step_arc_center + start.RotateBy(sweep / 2, this.step_arc_normal);
+        }
     }
 
     /// <summary>

@@ -648,56 +648,58 @@ namespace RalvoNor.Commands
         /// <param name="edgeIndex"> current edge index</param>
         public void PolyAdd(List<Point3d> polygon, int edgeIndex)
         {
-            //this is the current step edge
-            var startpoint = this._Edges[edgeIndex].GetStartpoint();
-            var endpoint = this._Edges[edgeIndex].GetEndpoint();
+            //this is the current step edge, an arc with its middle point so that the polygon follows it
+            var points = EdgePoints(edgeIndex);
+            var startpoint = points.First();
+            var endpoint = points.Last();
 
-            //first edge, add both points
+            //first edge, add its points
             if (polygon.Count == 0)
             {
-                polygon.Add(startpoint);
-                polygon.Add(endpoint);
+                polygon.AddRange(points);
                 return;
             }
 
-            //second edge may connect to the start of the first edge
-            if (polygon.Count == 2)
+            //second edge may connect to the start of the first edge only: the first edge is turned round
+            var last = polygon.Last();
+            if (!last.IsEqualTo(startpoint, PolygonDelta) && !last.IsEqualTo(endpoint, PolygonDelta)
+                && (polygon[0].IsEqualTo(startpoint, PolygonDelta) || polygon[0].IsEqualTo(endpoint, PolygonDelta)))
             {
-                var firstEdgeStart = polygon[0];
-                var firstEdgeEnd = polygon[1];
-
-                if (firstEdgeStart.IsEqualTo(startpoint, PolygonDelta))
-                {
-                    polygon[1] = firstEdgeStart;
-                    polygon[0] = firstEdgeEnd;
-                    polygon.Add(endpoint);
-                    return;
-                }
-
-                if (firstEdgeStart.IsEqualTo(endpoint, PolygonDelta))
-                {
-                    polygon[1] = firstEdgeStart;
-                    polygon[0] = firstEdgeEnd;
-                    polygon.Add(startpoint);
-                    return;
-                }
+                polygon.Reverse();
+                last = polygon.Last();
             }
 
-            //new edge fits ending loop point, we add its other point
-            var last = polygon.Last();
+            //new edge fits ending loop point, we add its other points
             // A later edge is appended only if it touches the current end; an edge that matches
             // neither end is silently skipped. Edges must therefore be supplied in connected
             // order.
             if (last.IsEqualTo(startpoint, PolygonDelta))
             {
-                polygon.Add(endpoint);
+                polygon.AddRange(points.Skip(1));
                 return;
             }
 
             if (last.IsEqualTo(endpoint, PolygonDelta))
             {
-                polygon.Add(startpoint);
+                points.Reverse();
+                polygon.AddRange(points.Skip(1));
             }
+        }
+
+        /// <summary>
+        /// the points of an edge from its start to its end: an arc with its middle point
+        /// </summary>
+        /// <param name="edgeIndex"></param>
+        private List<Point3d> EdgePoints(int edgeIndex)
+        {
+            var edge = this._Edges[edgeIndex];
+            var points = new List<Point3d> { edge.GetStartpoint(), edge.GetEndpoint() };
+            if (edge is StepCircle circle)
+            {
+                points.Insert(1, circle.GetMidpoint());
+            }
+
+            return points;
         }
 
         /// <summary>
@@ -708,7 +710,7 @@ namespace RalvoNor.Commands
         public StepId WriteOrientedEdge(List<Point3d> polygon, int edgeIndex)
         {
             var startpoint = this._Edges[edgeIndex].GetStartpoint();
-            var endpoint = this._Edges[edgeIndex].GetEndpoint();
+            var nextpoint = EdgePoints(edgeIndex)[1];
 
             var isSameOrientation = false;
 
@@ -716,13 +718,13 @@ namespace RalvoNor.Commands
             for (int i = 0; i < polygon.Count; i++)
             {
                 var start = polygon[i];
-                // The edge counts as forward when its start is followed by its end in the polygon.
-                // The modulo lets the last point wrap to the first. If the start point is not
-                // found, the edge defaults to .F..
+                // The edge counts as forward when its start is followed by its next point (its
+                // end, or an arc's middle) in the polygon. The modulo lets the last point wrap to
+                // the first. If the start point is not found, the edge defaults to .F..
                 if (startpoint.IsEqualTo(start, PolygonDelta))
                 {
                     var next = polygon[(i + 1) % polygon.Count];
-                    isSameOrientation = endpoint.IsEqualTo(next, PolygonDelta);
+                    isSameOrientation = nextpoint.IsEqualTo(next, PolygonDelta);
                     break;
                 }
             }

@@ -77,7 +77,7 @@ namespace RalvoNor.VMs
         protected override string OpenFile(string initFileName, FileType fileType, bool checkFileExists)
         {
             //Template wurde noch nicht gesetzt
-            if (fileType == FileType.Ifc && String.IsNullOrEmpty(initFileName))
+            if (fileType == FileType.Dwt && String.IsNullOrEmpty(initFileName))
                 initFileName = GetDefaultTemplateFileName();
 
             return base.OpenFile(initFileName, fileType, checkFileExists);

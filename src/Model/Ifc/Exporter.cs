@@ -93,7 +93,8 @@ namespace RalvoNor.Model.Ifc
         }
 
         /// <summary>
-        /// Writes every mapped object to the file given under *IFC_PROJECT* FILE, else next to the drawing.
+        /// Maps the drawing's building projects afresh (as the BIM export does before its dialog) and
+        /// writes every mapped object to the file given under *IFC_PROJECT* FILE, else next to the drawing.
         /// </summary>
         public int ExportIfc()
         {
@@ -102,6 +103,16 @@ namespace RalvoNor.Model.Ifc
             if (string.IsNullOrEmpty(fileName))
             {
                 fileName = Path.ChangeExtension(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name, ".ifc");
+            }
+            Main.cfgSet(_ObjectsKey, null);
+            Main.cfgSet(new object[] { _ProjectKey, "NAME" }, null);
+            foreach (string project in Main.dictDir("BUILD_PROJECT"))
+            {
+                Ename projectId = null;
+                if (Main.dictXRec(ref projectId, new[] { "BUILD_PROJECT", project }, false))
+                {
+                    Main.ifc_export_map(projectId);
+                }
             }
             return Write(fileName, ReadObjects(), true, false, ProjectName());
         }
@@ -670,7 +681,9 @@ namespace RalvoNor.Model.Ifc
 
         /// <summary>
         /// Planar pieces of one face: a plane gives one polygon with holes; the side of a cylinder or
-        /// cone between two circles gives a band of quadrilaterals, up to its tip a fan of triangles.
+        /// cone between two circles gives a band of quadrilaterals, up to its tip a fan of triangles;
+        /// a loop of arcs and straight edges gives the quadrilaterals between its arcs, or the
+        /// triangles between an arc and a tip.
         /// </summary>
         private static IEnumerable<List<List<AcGe.Point3d>>> FacePolygons(AcGe.Surface surface, bool orientToSurface, List<List<AcGe.Point3d>> loops)
         {
@@ -689,12 +702,13 @@ namespace RalvoNor.Model.Ifc
                 axis = cone.AxisOfSymmetry;
                 if (Math.Abs(Math.Tan(cone.HalfAngle)) > 1e-12)
                 {
-                    tip = cone.BaseCenter + cone.AxisOfSymmetry * (cone.BaseRadius / Math.Tan(cone.HalfAngle));
+                    // the cone widens along its axis from the base circle
+                    tip = cone.BaseCenter - cone.AxisOfSymmetry * (cone.BaseRadius / Math.Tan(cone.HalfAngle));
                 }
             }
             else
             {
-                AcGe.Vector3d normal = surface is AcGe.Plane plane ? (orientToSurface ? plane.Normal : plane.Normal.Negate()) : Newell(loops[0]);
+                AcGe.Vector3d normal = surface is AcGe.Plane plane ? (orientToSurface ? plane.Normal.Negate() : plane.Normal) : Newell(loops[0]);
                 var polygons = new List<List<AcGe.Point3d>>();
                 for (int i = 0; i < loops.Count; i++)
                 {
@@ -716,13 +730,15 @@ namespace RalvoNor.Model.Ifc
                     pieces.Add(new List<List<AcGe.Point3d>> { Outward(new List<AcGe.Point3d> { a[i], a[(i + 1) % n], b[(i + 1) % n], b[i] }, axisPoint, axis, orientToSurface) });
                 }
             }
-            else if (loops.Count == 1 && tip.HasValue)
+            else if (loops.Count == 1 && Rails(loops[0], axisPoint, axis, tip) is List<List<AcGe.Point3d>> rails)
             {
-                List<AcGe.Point3d> a = loops[0];
-                int n = a.Count;
-                for (int i = 0; i < n; i++)
+                // pieces between the rails, one segment of the first rail each, up to the other's tip or back along it
+                List<AcGe.Point3d> a = rails[0];
+                List<AcGe.Point3d> b = rails[1];
+                for (int i = 0; i + 1 < a.Count; i++)
                 {
-                    pieces.Add(new List<List<AcGe.Point3d>> { Outward(new List<AcGe.Point3d> { a[i], a[(i + 1) % n], tip.Value }, axisPoint, axis, orientToSurface) });
+                    List<AcGe.Point3d> piece = b.Count == 1 ? new List<AcGe.Point3d> { a[i], a[i + 1], b[0] } : new List<AcGe.Point3d> { a[i], a[i + 1], b[b.Count - 2 - i], b[b.Count - 1 - i] };
+                    pieces.Add(new List<List<AcGe.Point3d>> { Outward(piece, axisPoint, axis, orientToSurface) });
                 }
             }
             else
@@ -733,6 +749,37 @@ namespace RalvoNor.Model.Ifc
                 }
             }
             return pieces;
+        }
+
+        /// <summary>
+        /// The loop of a round face split at its segments along the surface (straight edges, from one
+        /// point of the axis's direction or the tip): two rails in the loop's order, the second one
+        /// point long (a tip) or as long as the first; a loop without such segments runs round the
+        /// tip. Null when the loop has no such shape.
+        /// </summary>
+        private static List<List<AcGe.Point3d>> Rails(List<AcGe.Point3d> loop, AcGe.Point3d axisPoint, AcGe.Vector3d axis, AcGe.Point3d? tip)
+        {
+            int n = loop.Count;
+            Func<int, AcGe.Vector3d> radial = i => (loop[i % n] - axisPoint) - axis.GetNormal() * (loop[i % n] - axisPoint).DotProduct(axis.GetNormal());
+            List<int> cuts = Enumerable.Range(0, n).Where(i => radial(i).Length < 1e-9 || radial(i + 1).Length < 1e-9 || radial(i).GetNormal().DotProduct(radial(i + 1).GetNormal()) > 1 - 1e-9).ToList();
+            var rails = new List<List<AcGe.Point3d>>();
+            if (cuts.Count == 0 && tip.HasValue)
+            {
+                rails.Add(loop.Concat(new[] { loop[0] }).ToList());
+                rails.Add(new List<AcGe.Point3d> { tip.Value });
+            }
+            var rail = new List<AcGe.Point3d>();
+            for (int k = 1; cuts.Count > 0 && k <= n; k++)
+            {
+                rail.Add(loop[(cuts[0] + k) % n]);
+                if (cuts.Contains((cuts[0] + k) % n))
+                {
+                    rails.Add(rail);
+                    rail = new List<AcGe.Point3d>();
+                }
+            }
+            rails.Sort((x, y) => y.Count.CompareTo(x.Count));
+            return rails.Count == 2 && (rails[1].Count == 1 || rails[1].Count == rails[0].Count) ? rails : null;
         }
 
         /// <summary>The other circle's points, starting at the one in the direction of the first circle's start and turning the same way.</summary>
@@ -767,7 +814,7 @@ namespace RalvoNor.Model.Ifc
             AcGe.Point3d center = Centroid(polygon);
             AcGe.Vector3d fromAxis = center - axisPoint;
             AcGe.Vector3d radial = fromAxis - axis.GetNormal() * fromAxis.DotProduct(axis.GetNormal());
-            if (!orientToSurface)
+            if (orientToSurface)
             {
                 radial = radial.Negate();
             }

@@ -22,8 +22,8 @@ namespace RalvoNor.Model.Ifc
         }
 
         /// <summary>
-        /// Returns one shared IfcCartesianPoint per exact coordinate triple, so the IFC data holds
-        /// each distinct point once. Each lookup scans the whole list.
+        /// Returns one shared IfcCartesianPoint per point (equal within the tolerance of Pt3d), so the
+        /// IFC data holds each distinct point once. Each lookup scans the whole list.
         /// </summary>
         internal static IfcCartesianPoint GetCartesianPoint(IModel model, double x, double y, double z)
         {

@@ -24,8 +24,8 @@ namespace RalvoNor.Model.Ifc
 
 
         /// <summary>
-        /// Points are equal only when all three coordinates match exactly, with no tolerance, so
-        /// 1.0 and 1.0000001 count as different points.
+        /// Points are equal when they lie within 1e-8 of each other (as the STEP export takes its
+        /// points), so a point computed twice in two ways is one point.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -34,12 +34,12 @@ namespace RalvoNor.Model.Ifc
 
         public static bool operator ==(Pt3d left, Pt3d right)
         {
-            return left.X == right.X && left.Y == right.Y && left.Z == right.Z;
+            return System.Math.Sqrt((left.X - right.X) * (left.X - right.X) + (left.Y - right.Y) * (left.Y - right.Y) + (left.Z - right.Z) * (left.Z - right.Z)) <= 1e-8;
         }
 
         public static bool operator !=(Pt3d left, Pt3d right)
         {
-            return left.X != right.X || left.Y != right.Y || left.Z != right.Z;
+            return !(left == right);
         }
 
         public override int GetHashCode()

@@ -9,7 +9,7 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation
         private readonly Surface _BaseSurface;
         private readonly List<BoundaryLoop> _Loops;
 
-        /// <param name="orientToSurface">whether the face's normal is the base surface's normal</param>
+        /// <param name="orientToSurface">whether the face's outward normal is against the base surface's normal (as the exporters read it)</param>
         public Face(Surface baseSurface, bool orientToSurface, params BoundaryLoop[] loops)
         {
             _BaseSurface = baseSurface;

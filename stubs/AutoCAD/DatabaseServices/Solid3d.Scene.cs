@@ -52,7 +52,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     loop.Add(edge);
                 }
                 var plane = new Plane(_Vertices[polygon[0]], normal.IsZeroLength() ? Vector3d.ZAxis : normal.GetNormal());
-                result.Add(new BoundaryRepresentation.Face(plane, true, new BoundaryRepresentation.BoundaryLoop(BoundaryRepresentation.LoopType.LoopExterior, loop.ToArray())));
+                result.Add(new BoundaryRepresentation.Face(plane, false, new BoundaryRepresentation.BoundaryLoop(BoundaryRepresentation.LoopType.LoopExterior, loop.ToArray())));
             }
             return result;
         }
@@ -65,6 +65,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (_Faces.Count > 0)
             {
                 SetBoundary(PolygonFaces());
+            }
+            else
+            {
+                TransformBoundary(transform);
             }
         }
 

@@ -15,6 +15,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double Radius { get; }
         public Point3d Origin { get; }
         public Vector3d AxisOfSymmetry { get; }
+        /// <summary>The direction from the axis towards the face; the exporters judge a loop's turning about it.</summary>
         public Vector3d ReferenceAxis { get; }
         public bool IsOuterNormal { get; }
     }

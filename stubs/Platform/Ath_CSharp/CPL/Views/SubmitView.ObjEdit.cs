@@ -1,5 +1,6 @@
-// Stands in for the platform's dialog footer (WPF) with the OK and Cancel buttons.
+// Stands in for the platform's dialog footer (WPF) with the OK and Cancel buttons, which run the view model's CmdOk and CmdCancel.
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Ath_CSharp.CPL.Views
 {
@@ -9,9 +10,12 @@ namespace Ath_CSharp.CPL.Views
 
         public SubmitView()
         {
+            var cancel = new Button { Content = "Cancel", IsCancel = true };
+            _OkButton.SetBinding(Button.CommandProperty, new Binding("CmdOk"));
+            cancel.SetBinding(Button.CommandProperty, new Binding("CmdCancel"));
             var panel = new StackPanel { Orientation = Orientation.Horizontal };
             panel.Children.Add(_OkButton);
-            panel.Children.Add(new Button { Content = "Cancel", IsCancel = true });
+            panel.Children.Add(cancel);
             Content = panel;
         }
 

@@ -1,6 +1,7 @@
 // Stands in for the platform's view model of the BIM export dialog: the items to choose, the kind of export and its file.
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Input;
 using Ath_CSharp.Models.BimExport;
 
 namespace Ath_CSharp.VMs.BIMExport
@@ -51,5 +52,10 @@ namespace Ath_CSharp.VMs.BIMExport
 
         /// <summary>The view model of the part of the dialog that belongs to the kind of export.</summary>
         public object ContextVM => _ExportType == BimExportType.REVIT_FAMILY ? _FamilyVM : null;
+
+        /// <summary>The dialog's OK: ends it with 1 (the command exports); Cancel with 0.</summary>
+        public ICommand CmdOk => new RelayCommand(o => Complete(ResultTypes.Accepted));
+
+        public ICommand CmdCancel => new RelayCommand(o => Complete(ResultTypes.Cancel));
     }
 }

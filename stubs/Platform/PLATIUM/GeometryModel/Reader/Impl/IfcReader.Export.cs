@@ -73,7 +73,7 @@ namespace PLATIUM.GeometryModel.Reader.Impl
             return data;
         }
 
-        /// <summary>The outer loops of the shell's faces, over shared vertices.</summary>
+        /// <summary>The shell's faces over shared vertices: each face's outer loop, its holes joined to it by a cut walked there and back.</summary>
         private Mesh BrepMesh(long brepId, double[] placement, System.Drawing.Color color)
         {
             var mesh = new Mesh();
@@ -81,38 +81,70 @@ namespace PLATIUM.GeometryModel.Reader.Impl
             Ref shell = (Ref)Attribute(brepId, 0);
             foreach (Ref face in List(Attribute(shell.Id, 0)).OfType<Ref>())
             {
-                Ref bound = List(Attribute(face.Id, 0)).OfType<Ref>().FirstOrDefault(b => Name(b.Id) == "IFCFACEOUTERBOUND");
-                if (bound.Id == 0)
+                List<Ref> bounds = List(Attribute(face.Id, 0)).OfType<Ref>().ToList();
+                Ref outer = bounds.FirstOrDefault(b => Name(b.Id) == "IFCFACEOUTERBOUND");
+                if (outer.Id == 0)
                 {
-                    bound = List(Attribute(face.Id, 0)).OfType<Ref>().FirstOrDefault();
+                    outer = bounds.FirstOrDefault();
                 }
-                if (bound.Id == 0)
+                if (outer.Id == 0)
                 {
                     continue;
                 }
-                Ref loop = (Ref)Attribute(bound.Id, 0);
-                List<Ref> points = List(Attribute(loop.Id, 0)).OfType<Ref>().ToList();
-                if (Attribute(bound.Id, 1) is bool orientation && !orientation)
+                List<int> indices = BoundIndices(mesh, vertexIndex, outer, placement);
+                foreach (Ref hole in bounds.Where(b => b.Id != outer.Id))
                 {
-                    points.Reverse();
-                }
-                var indices = new List<int>();
-                foreach (Ref point in points)
-                {
-                    int index;
-                    if (!vertexIndex.TryGetValue(point.Id, out index))
+                    List<int> inner = BoundIndices(mesh, vertexIndex, hole, placement);
+                    // the cut joins the nearest vertices of the two loops
+                    int i = 0, j = 0;
+                    for (int a = 0; a < indices.Count; a++)
                     {
-                        double[] c = List(Attribute(point.Id, 0)).Select(Convert.ToDouble).ToArray();
-                        double[] p = Transform(placement, c[0], c[1], c.Length > 2 ? c[2] : 0.0);
-                        index = mesh.Vertices.Count;
-                        mesh.Vertices.Add(new Point3D(p[0], p[1], p[2]));
-                        vertexIndex.Add(point.Id, index);
+                        for (int b = 0; b < inner.Count; b++)
+                        {
+                            if (Distance(mesh, indices[a], inner[b]) < Distance(mesh, indices[i], inner[j]))
+                            {
+                                i = a;
+                                j = b;
+                            }
+                        }
                     }
-                    indices.Add(index);
+                    indices = indices.Take(i + 1).Concat(inner.Skip(j)).Concat(inner.Take(j + 1)).Concat(indices.Skip(i)).ToList();
                 }
                 mesh.Faces.Add(new Face(indices, color));
             }
             return mesh;
+        }
+
+        /// <summary>The vertices of the bound's loop in the bound's direction, added to the mesh where new.</summary>
+        private List<int> BoundIndices(Mesh mesh, Dictionary<long, int> vertexIndex, Ref bound, double[] placement)
+        {
+            Ref loop = (Ref)Attribute(bound.Id, 0);
+            List<Ref> points = List(Attribute(loop.Id, 0)).OfType<Ref>().ToList();
+            if (Attribute(bound.Id, 1) is bool orientation && !orientation)
+            {
+                points.Reverse();
+            }
+            var indices = new List<int>();
+            foreach (Ref point in points)
+            {
+                int index;
+                if (!vertexIndex.TryGetValue(point.Id, out index))
+                {
+                    double[] c = List(Attribute(point.Id, 0)).Select(Convert.ToDouble).ToArray();
+                    double[] p = Transform(placement, c[0], c[1], c.Length > 2 ? c[2] : 0.0);
+                    index = mesh.Vertices.Count;
+                    mesh.Vertices.Add(new Point3D(p[0], p[1], p[2]));
+                    vertexIndex.Add(point.Id, index);
+                }
+                indices.Add(index);
+            }
+            return indices;
+        }
+
+        private static double Distance(Mesh mesh, int a, int b)
+        {
+            Point3D p = mesh.Vertices[a], q = mesh.Vertices[b];
+            return Math.Sqrt((p.X - q.X) * (p.X - q.X) + (p.Y - q.Y) * (p.Y - q.Y) + (p.Z - q.Z) * (p.Z - q.Z));
         }
 
         /// <summary>The surface colour of the first surface style, its alpha from the transparency.</summary>
