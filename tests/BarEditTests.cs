@@ -15,6 +15,7 @@ using NetCommands;
 using PLATIUM.Views.Controls;
 using PLATIUM.Views.Controls.GeneralMessageBox;
 using PLATIUM.ViewModels.CommandVMs.NormProfileVMs;
+using PLATIUM.ViewModels.CommandVMs.ParametricProfiles;
 using PLATIUM.ViewModels.Persistence;
 using Xunit;
 using EditorVM = RalvoNor.VMs.BarDefEditorVM;
@@ -484,15 +485,17 @@ namespace Tests
         }
 
         [Fact]
-        public void AcceptedNormProfileIsWhereTheNextDialogStarts()
+        public void ProfileCommandsStoreTheAcceptedProfileWhereTheNextDialogStarts()
         {
             Type acadVM = typeof(RalvoNor.Commands.NormProfileCmd).GetNestedType("CreateNormBarAcadVM", BindingFlags.NonPublic);
             CreateNormBarVM Open() => (CreateNormBarVM)Activator.CreateInstance(acadVM, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RalvoNor.Commands.ParametricProfileCmd.MyApp() }, null);
+            CreateParametricProfileVM OpenParametric(RalvoNor.Commands.ParametricProfileCmd.MyApp app) => new CreateParametricProfileVM(app, app.CurrentObject, null, app.CurrentParametricProfileLib);
             CreateNormBarVM vm = Open();
-            string folder = PersistentPropertyManager.DirectoryPath.Replace('\\', System.IO.Path.DirectorySeparatorChar);
+            var parametricApp = new RalvoNor.Commands.ParametricProfileCmd.MyApp();
+            string[] folders = { PersistentPropertyManager.DirectoryPath.Replace('\\', System.IO.Path.DirectorySeparatorChar), parametricApp.CurrentParametricProfileLib.Folder };
             void Clear()
             {
-                if (System.IO.Directory.Exists(folder))
+                foreach (string folder in folders.Where(System.IO.Directory.Exists))
                 {
                     System.IO.Directory.Delete(folder, true);
                 }
@@ -509,6 +512,14 @@ namespace Tests
                 Assert.Equal("Aluminium", next.SelectedMaterial.Name);
                 Assert.Equal("RR", next.SelectedProfiles.Name);
                 Assert.Equal("50x30x2", next.SelectedProfile);
+
+                // the parametric dialog stores its profile in the application's library
+                CreateParametricProfileVM parametric = OpenParametric(parametricApp);
+                parametric.Name = "U 60";
+                parametric.Width = 60;
+                parametric.CmdOk.Execute(null);
+                Assert.Equal(60, parametricApp.CurrentParametricProfileLib.Load("U 60")["Width"]);
+                Assert.Equal("U 60", OpenParametric(new RalvoNor.Commands.ParametricProfileCmd.MyApp()).Name);
             }
             finally
             {
