@@ -48,6 +48,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ANilWhereTextIsExpectedIsAnArgumentErrorThatTheEntriesCatch()
+        {
+            var getText = typeof(NetCommands.AthCommands).GetMethod("GetTextArg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var e = Assert.Throws<System.Reflection.TargetInvocationException>(() => getText.Invoke(null, new object[] { new[] { new TypedValue(5019) }, 0 }));
+            Assert.Equal("ArgumentTypeMissmatch", e.InnerException.GetType().Name);
+        }
+
+        [Fact]
         public void ExecuteGuessesTheEncodingAndDropsTheByteOrderMark()
         {
             byte[] utf8 = Encoding.UTF8.GetBytes("(princ \"Grüße\")");
