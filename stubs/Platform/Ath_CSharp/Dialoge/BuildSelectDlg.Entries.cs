@@ -15,9 +15,8 @@ namespace Ath_CSharp.Dialoge
         /// <summary>On OK the chosen build's record is stored in *BUILD* OBJ, where its callers read it.</summary>
         protected override void OnResult(int result)
         {
-            Ename build = new Ename();
-            if (result == 1 && SelectedIndex < Projects.Count
-                && Cpl_Net.Main.dictXRec(ref build, new[] { "BUILD_PROJECT", Projects[SelectedIndex] }, false))
+            Ename build = SelectedRecord();
+            if (result == 1 && !Ename.isNullOrEmpty(build))
             {
                 Cpl_Net.Main.cfgSet(new object[] { "*BUILD*", "OBJ" }, build);
             }

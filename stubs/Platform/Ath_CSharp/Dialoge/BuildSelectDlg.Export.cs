@@ -19,14 +19,19 @@ namespace Ath_CSharp.Dialoge
             {
                 dlg._mode = production ? "production" : "";
                 dlg.ShowDialog();
-                Ename id = new Ename();
-                if (dlg.m_ret != 1 || dlg.SelectedIndex >= dlg.Projects.Count
-                    || !Cpl_Net.Main.dictXRec(ref id, new[] { "BUILD_PROJECT", dlg.Projects[dlg.SelectedIndex] }, false))
-                {
-                    return new Ename();
-                }
-                return id;
+                return dlg.m_ret == 1 ? dlg.SelectedRecord() : new Ename();
             }
+        }
+
+        /// <summary>The record of the selected project, or an empty name when there is none.</summary>
+        private Ename SelectedRecord()
+        {
+            Ename id = new Ename();
+            if (SelectedIndex >= Projects.Count || !Cpl_Net.Main.dictXRec(ref id, new[] { "BUILD_PROJECT", Projects[SelectedIndex] }, false))
+            {
+                return new Ename();
+            }
+            return id;
         }
     }
 }
