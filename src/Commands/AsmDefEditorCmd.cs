@@ -55,11 +55,11 @@ namespace RalvoNor.Commands
         private string _HelpTopic = string.Empty;
 
         /// <summary>
-        /// The iterator is created once per instance, so each later Run resumes where the last one
-        /// yielded instead of starting again at enter.
+        /// The iterator is created once per instance (and anew only after a failure), so each later
+        /// Run resumes where the last one yielded instead of starting again at enter.
         /// </summary>
         private readonly IEnumerable<bool> EditStateMachine;
-        private readonly IEnumerator<bool> EditStateMachineEnumerator;
+        private IEnumerator<bool> EditStateMachineEnumerator;
 
         private EditView _MainView;
         private AsmDefParamsView _ParamsView;
@@ -119,10 +119,21 @@ namespace RalvoNor.Commands
 
             // Run pumps the state machine until it yields false (leave) or the iterator ends. A
             // yield of true only marks the end of one state step.
-            while (EditStateMachineEnumerator.MoveNext() && EditStateMachineEnumerator.Current)
-            { }
-
-            _Active = false;
+            try
+            {
+                while (EditStateMachineEnumerator.MoveNext() && EditStateMachineEnumerator.Current)
+                { }
+            }
+            catch
+            {
+                // An exception ends the iterator for good, so the next run starts a new one at enter.
+                EditStateMachineEnumerator = EditStateMachine.GetEnumerator();
+                throw;
+            }
+            finally
+            {
+                _Active = false;
+            }
             // Always returns 1, whatever the state machine did.
             return 1;
         }
@@ -190,8 +201,8 @@ namespace RalvoNor.Commands
 
         private AsmDefEditorVM.ReturnCode OpenDialog()
         {
-            // The view model is built only once, so dialog state survives an interactive round
-            // trip and a restart.
+            // The view model is built once per selection at enter, so dialog state survives an
+            // interactive round trip.
             if (_EditorVM == null)
             {
                 AsmDefEditorVM.ReturnCode createVMResult = CreateViewModel();
@@ -281,6 +292,7 @@ namespace RalvoNor.Commands
                     case EditState.enter:
                         {
                             // Selektion des Elements
+                            _EditorVM = null;
                             _editState = EditState.dialog;
 
                             break;
@@ -389,6 +401,7 @@ namespace RalvoNor.Commands
                                 // is built.
                                 if (string.IsNullOrWhiteSpace(insertCmd))
                                 {
+                                    doc.LispWillStart -= OnLispWillStart;
                                     _editState = EditState.leave;
                                     break;
                                 }
@@ -440,6 +453,14 @@ namespace RalvoNor.Commands
                                             }
                                         }
 
+                                        // A failed step goes back to the dialog without asking for
+                                        // an insert.
+                                        if (_editState == EditState.dialog)
+                                        {
+                                            doc.CommandWillStart -= OnCommandWillStart;
+                                            doc.LispWillStart -= OnLispWillStart;
+                                            break;
+                                        }
 
                                         // Removed before the insert, so the insert command's own
                                         // document lock is not vetoed.
@@ -451,6 +472,7 @@ namespace RalvoNor.Commands
 
                                         if (string.IsNullOrWhiteSpace(insertCmd))
                                         {
+                                            doc.LispWillStart -= OnLispWillStart;
                                             _editState = EditState.leave;
                                             break;
                                         }
@@ -468,6 +490,10 @@ namespace RalvoNor.Commands
                                         // ESC clears any pending input; RTN submits the chosen
                                         // insert command.
                                         doc.SendStringToExecute(EditorStuff.ESC() + insertCmd + EditorStuff.RTN(), false, false, false);
+
+                                        // The command ends, so the queued insert runs.
+                                        _editState = EditState.leave;
+                                        break;
                                     }
 
                                 }

@@ -34,13 +34,14 @@ namespace RalvoNor.Commands
         private bool _Active = false;
 
         private readonly IEnumerable<bool> EditStateMachine;
-        private readonly IEnumerator<bool> EditStateMachineEnumerator;
+        private IEnumerator<bool> EditStateMachineEnumerator;
 
         public BarBgrCmd(LibLoadCmd libLoadCmd)
         {
             _LibLoadCmd = libLoadCmd;
-            // The iterator is created once per command object, so the edit state, the selected bar
-            // and the view model carry over when the command is restarted after an interruption.
+            // The iterator is created once per command object (and anew only after a failure), so the
+            // edit state, the selected bar and the view model carry over when the command is
+            // restarted after an interruption.
             EditStateMachine = this.ProcessCommand();
             this.EditStateMachineEnumerator = this.EditStateMachine.GetEnumerator();
             CreateViews();
@@ -81,12 +82,23 @@ namespace RalvoNor.Commands
             // survives between separate runs of this command. Yielding false ends this run; the
             // loop never runs more than one step per call because ProcessCommand only yields
             // false.
-            while (EditStateMachineEnumerator.MoveNext() && EditStateMachineEnumerator.Current)
+            try
             {
-                // Just a "do while true" loop
+                while (EditStateMachineEnumerator.MoveNext() && EditStateMachineEnumerator.Current)
+                {
+                    // Just a "do while true" loop
+                }
             }
-
-            _Active = false;
+            catch
+            {
+                // An exception ends the iterator for good, so the next run starts a new one at enter.
+                EditStateMachineEnumerator = EditStateMachine.GetEnumerator();
+                throw;
+            }
+            finally
+            {
+                _Active = false;
+            }
             return 1;
         }
 
@@ -375,6 +387,7 @@ namespace RalvoNor.Commands
                                     // document.
                                     doc.CommandWillStart += Pass_Commands;
                                     // Restart command after INSERT or INSERTCONTENTSHERE
+                                    doc.LispWillStart -= Pass_LispCommands;
                                     doc.LispWillStart += Pass_LispCommands;
                                     documentManager.DocumentLockModeChanged += Pass_CommandLockModeChanged;
                                     yield return false;
