@@ -52,15 +52,13 @@ namespace RalvoNor.Commands
         }
 
         /// <summary>
-        /// Checks only one-, two- and three-byte sequences; any four-byte lead byte makes the
-        /// result false.
+        /// Checks one- to four-byte sequences up to the last byte; a sequence cut off at the end
+        /// makes the result false.
         /// </summary>
         private static bool IsUtf8WithoutBom(byte[] bytes)
         {
             int i = 0;
-            // The last two bytes are never examined, so a 0- to 2-byte input always counts as
-            // UTF-8.
-            while (i < bytes.Length - 2)
+            while (i < bytes.Length)
             {
                 if ((bytes[i] & 0x80) == 0)
                 {
@@ -70,7 +68,7 @@ namespace RalvoNor.Commands
                 else if ((bytes[i] & 0xE0) == 0xC0)
                 {
                     // Double-byte character, assume UTF-8
-                    if ((bytes[i + 1] & 0xC0) == 0x80)
+                    if (i + 1 < bytes.Length && (bytes[i + 1] & 0xC0) == 0x80)
                     {
                         i += 2;
                     }
@@ -83,9 +81,22 @@ namespace RalvoNor.Commands
                 else if ((bytes[i] & 0xF0) == 0xE0)
                 {
                     // Three-byte character, assume UTF-8
-                    if ((bytes[i + 1] & 0xC0) == 0x80 && (bytes[i + 2] & 0xC0) == 0x80)
+                    if (i + 2 < bytes.Length && (bytes[i + 1] & 0xC0) == 0x80 && (bytes[i + 2] & 0xC0) == 0x80)
                     {
                         i += 3;
+                    }
+                    else
+                    {
+                        // Not UTF-8
+                        return false;
+                    }
+                }
+                else if ((bytes[i] & 0xF8) == 0xF0)
+                {
+                    // Four-byte character, assume UTF-8
+                    if (i + 3 < bytes.Length && (bytes[i + 1] & 0xC0) == 0x80 && (bytes[i + 2] & 0xC0) == 0x80 && (bytes[i + 3] & 0xC0) == 0x80)
+                    {
+                        i += 4;
                     }
                     else
                     {
@@ -128,10 +139,10 @@ namespace RalvoNor.Commands
 
             string[] paths = HostApplicationServices.Current.GetEnvironmentVariable(envname).Split(Convert.ToChar(";"));
 
-            // An unreadable or invalid path ends the whole search with null, not just that entry.
-            try
+            // An unreadable or invalid path is skipped; the search goes on with the next entry.
+            foreach (var path in paths)
             {
-                foreach (var path in paths)
+                try
                 {
                     var files = System.IO.Directory.GetFiles(path, lispFileName, System.IO.SearchOption.TopDirectoryOnly);
                     if (files.Length > 0)
@@ -139,9 +150,9 @@ namespace RalvoNor.Commands
                         return files[0];
                     }
                 }
+                catch
+                { }
             }
-            catch
-            { }
             return null;
         }
 

@@ -65,6 +65,7 @@ namespace RalvoNor.Commands
                 toEval.Add( new TypedValue((int)LispDataType.Nil ) );
 
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
+                toEval.Dispose();
 
                 // The result buffer is disposed only when rc is 5100 and a buffer came back; any
                 // other return code leaves it undisposed.
@@ -85,6 +86,7 @@ namespace RalvoNor.Commands
                 toEval.Add( new TypedValue((int)LispDataType.ObjectId,objidBarDef));
 
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
+                toEval.Dispose();
 
                 if (rc==5100 && rslt!=null) rslt.Dispose();
                 return ;
@@ -103,6 +105,7 @@ namespace RalvoNor.Commands
                 toEval.Add( new TypedValue((int)LispDataType.ObjectId,objidBarDef));
 
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
+                toEval.Dispose();
 
                 if (rc==5100 && rslt!=null) rslt.Dispose();
                 return ;
@@ -123,6 +126,7 @@ namespace RalvoNor.Commands
                 toEval.Add( new TypedValue((int)LispDataType.ObjectId,objidBarDef));
 
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
+                toEval.Dispose();
 
                 if (rc==5100 && rslt!=null) rslt.Dispose();
                 return ;

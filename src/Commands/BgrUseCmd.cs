@@ -39,6 +39,7 @@ namespace RalvoNor.Commands
                 // On success the result buffer is disposed and the method returns; on failure it
                 // falls through with nothing else done.
                 var rval = LispCaller.InvokeLisp(lispArgsRb, ref lispResult);
+                lispArgsRb.Dispose();
                 if (lispResult == (int)RTYPE.RTNORM && rval != null)
                 {
                     rval.Dispose();

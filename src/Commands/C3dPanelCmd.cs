@@ -392,8 +392,8 @@ namespace RalvoNor.Commands
             var displayLength = 100.0;
             Main.acad_unit_cv(ref displayRadius, lUnit.mm, Main.acad_insunit());
             Main.acad_unit_cv(ref displayLength, lUnit.mm, Main.acad_insunit());
-            var displayCircle = new Circle(Point3d.Origin, Vector3d.ZAxis, displayRadius);
-            var displayLine = new Line(Point3d.Origin, new Point3d(0.0, 0.0, displayLength));
+            using var displayCircle = new Circle(Point3d.Origin, Vector3d.ZAxis, displayRadius);
+            using var displayLine = new Line(Point3d.Origin, new Point3d(0.0, 0.0, displayLength));
 
             foreach (var field in selectedFields)
             {

@@ -50,7 +50,7 @@ namespace RalvoNor.Commands
                     if (!IsProjectValid(projectId, out projectName))
                         continue;
 
-                    var fileName = FilePrefix + "_" + projectName + ".xml";
+                    var fileName = FilePrefix + "_" + string.Join("_", (projectName ?? "").Split(Path.GetInvalidFileNameChars())) + ".xml";
                     var filePath = Path.Combine(ExportPath, fileName);
                     Cpl_Net.Main.cfgSet(key, filePath);
                     Ath_Net.Ath.exportFile(projectId, Ath_Net.ExportType.XMLProject);

@@ -47,6 +47,7 @@ namespace RalvoNor.Commands
                     ObjectId value = NetCommands.ACADScene.ToObjectId(entity);
                     arg.Add(new TypedValue(5006, value));
                     ResultBuffer resultBuffer = Helpers.LispCaller.InvokeLisp(arg, ref lispErrorCode);
+                    arg.Dispose();
                     // The returned buffer is disposed only when the error code is 5100 and a
                     // buffer came back.
                     if (lispErrorCode == 5100 && resultBuffer != null)

@@ -80,7 +80,7 @@ namespace RalvoNor.Commands
 
             using (Brep brep = new Brep((Entity)solid))
             {
-                StepExporter stepExporter = new StepExporter(filename);
+                using StepExporter stepExporter = new StepExporter(filename);
 
                 // Only lines, circular arcs, elliptical arcs and NURBS curves are registered. An
                 // edge of any other curve type is never added to the exporter.
@@ -214,7 +214,7 @@ namespace RalvoNor.Commands
                                 boundIds.Add(stepExporter.WriteLoopAndFace(face, edgeIds, boundaryLoop.LoopType, sameSense));
                         }
                         ExternalBoundedSurface boundedSurface;
-                        Surface surface = (boundedSurface = face.Surface as ExternalBoundedSurface) != null ? boundedSurface.BaseSurface : face.Surface;
+                        Surface surface = (boundedSurface = face.Surface as ExternalBoundedSurface) != null ? internalBaseSurface : face.Surface;
                         StepId basis = (StepId)null;
                         switch (baseGeometryKind)
                         {

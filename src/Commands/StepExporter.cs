@@ -12,7 +12,7 @@ namespace RalvoNor.Commands
     /// <summary>
     /// Step Exporter
     /// </summary>
-    internal class StepExporter
+    internal class StepExporter : IDisposable
     {
         #region constants
 
@@ -1043,11 +1043,18 @@ namespace RalvoNor.Commands
             var solidLine = $"{brepId}=MANIFOLD_SOLID_BREP('Volumenkorper1',{closedShellId});";
             Write80(this._Sw, solidLine);
             WriteProduct(this._Sw, brepId);
-            // This is the only place that closes the writer. If it is never called, the file is
-            // left open and incomplete.
+            // The writer is closed here; Dispose closes it when the export stops before this.
             this._Sw.WriteLine("ENDSEC;");
             this._Sw.WriteLine("END-ISO-10303-21;");
             this._Sw.Close();
+        }
+
+        /// <summary>
+        /// closes the writer if WriteClose was not reached
+        /// </summary>
+        public void Dispose()
+        {
+            this._Sw.Dispose();
         }
 
         /// <summary>
@@ -1082,9 +1089,9 @@ namespace RalvoNor.Commands
             sw.WriteLine("");
 
             sw.WriteLine("FILE_NAME(");
-            sw.WriteLine($"/* name */ '{Path.GetFileName(this.FullFileName)}',");
+            sw.WriteLine($"/* name */ '{Path.GetFileName(this.FullFileName).Replace("'", "''")}',");
             sw.WriteLine($"/* time_stamp */ '{DateTime.Now}',");
-            var userName = Environment.GetEnvironmentVariable("username");
+            var userName = Environment.GetEnvironmentVariable("username")?.Replace("'", "''");
             sw.WriteLine($"/* author */ ('{userName}'),");
             sw.WriteLine("/* organization */ (''),");
             sw.WriteLine("/* preprocessor_version */ '',");
