@@ -350,5 +350,62 @@ namespace Tests
             Assert.True(full);
             Assert.NotNull(drawn.Parameters.get("VIEW"));
         }
+
+        /// <summary>Writes a library file: folder Stahl with BGR A1 referencing A2, BGR A2 and BAR P1; gives the loaded library.</summary>
+        private Library ReferencingFileLibrary(string fileName)
+        {
+            var file = new FileInfo(Path.Combine(_Dir, fileName));
+            DataItem data = LibraryReader.CreateLibDataHeader(file);
+            data.set(new[] { "FOLDER:Stahl", "" }, LibraryReader.CreateFolderData(DateTime.UtcNow, DateTime.UtcNow, "Stahl label"));
+            DataItem a1 = Record("BGR", "A1", "A1 label");
+            a1.set(new[] { "", "REF" }, new[] { "LIB@BGR@Stahl\\A2" });
+            data.set(new[] { "FOLDER:Stahl", "BGR:A1" }, a1);
+            data.set(new[] { "FOLDER:Stahl", "BGR:A2" }, Record("BGR", "A2", "A2 label"));
+            data.set(new[] { "FOLDER:Stahl", "BAR:P1" }, Record("BAR", "P1", "P1 label"));
+            Assert.True(Main.d_bwrite(null, file.FullName, data));
+            Library lib = LibraryFactory.Create(LibraryType.BGR_OBJECT | LibraryType.BAR).Create(new FileInfo(file.FullName));
+            lib.Load();
+            return lib;
+        }
+
+        [Fact]
+        public void FileLibraryWithAnUpperCaseExtensionOpensAndADeletedDefinitionLeavesNoReferenceBehind()
+        {
+            Library lib = ReferencingFileLibrary("LIB.OLBX");
+            Assert.Equal(new[] { lib.FindDefinition("Stahl\\A2").Id }, lib.FindDefinition("Stahl\\A1").IsReferencing);
+
+            Assert.True(lib.Reader.Delete(lib.FindDefinition("Stahl\\A2")));
+            lib.Clear();
+            lib.Load();
+
+            Assert.Equal(new[] { "Stahl\\A1", "Stahl\\P1" }, lib.CollectDefinitions().Select(d => d.Path).OrderBy(p => p));
+            Assert.Empty(lib.FindDefinition("Stahl\\A1").IsReferencing);
+        }
+
+        [Fact]
+        public void FileLibraryMovesOntoTheSamePlaceKeepTheEntriesAndAFilteredFolderCopyHoldsOnlyTheChosenTypes()
+        {
+            Library lib = ReferencingFileLibrary("lib.olbx");
+            lib.Reader.Move(lib.FindDefinition("Stahl\\A2"), lib.FindFolder("Stahl"), null);
+            lib.Reader.Move(lib.FindFolder("Stahl"), lib.Root, null);
+            LibraryFolder copy = lib.Reader.Copy(lib.FindFolder("Stahl"), lib.Root, "Kopie", new System.Collections.Generic.HashSet<LibraryObjectType> { LibraryObjectType.BGR });
+            Assert.True(lib.Reader.Save());
+
+            Assert.Equal(new[] { "Kopie\\A1", "Kopie\\A2" }, copy.Items.Select(d => d.Path).OrderBy(p => p));
+            Library again = LibraryFactory.Create(LibraryType.BGR_OBJECT | LibraryType.BAR).Create(new FileInfo(Path.Combine(_Dir, "lib.olbx")));
+            again.Load();
+            Assert.Equal(new[] { "Kopie\\A1", "Kopie\\A2", "Stahl\\A1", "Stahl\\A2", "Stahl\\P1" }, again.CollectDefinitions().Select(d => d.Path).OrderBy(p => p));
+        }
+
+        [Fact]
+        public void DrawingLibraryThatCannotBeReadIsReportedAsNotInitialized()
+        {
+            string path = Path.Combine(_Dir, "lib.dwg");
+            File.WriteAllText(path, string.Empty);
+            Library lib = LibraryFactory.Create(LibraryType.BGR_OBJECT).Create(new FileInfo(path));
+            File.Delete(path);
+
+            Assert.Equal("Reader not initialized", Assert.Throws<Exception>(() => lib.Load()).Message);
+        }
     }
 }

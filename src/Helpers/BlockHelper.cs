@@ -102,8 +102,10 @@ namespace RalvoNor.Helpers
             using (Transaction transaction = db.TransactionManager.StartTransaction())
             {
                 var block = CreateUnnamedBlock(transaction, db);
+                // The record is closed by the commit, so its id and name are read before.
+                var result = (NetCommands.ACADScene.ToEname(block.Id), block.Name);
                 transaction.Commit();
-                return (NetCommands.ACADScene.ToEname(block.Id), block.Name);
+                return result;
             }
         }
 

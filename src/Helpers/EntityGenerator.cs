@@ -100,7 +100,7 @@ namespace RalvoNor.Helpers
 		{
 			foreach (Document openDocument in Application.DocumentManager)
 			{
-				if (openDocument.Name == drawingFileName)
+				if (string.Equals(openDocument.Name, drawingFileName, StringComparison.OrdinalIgnoreCase))
 				{
 					return true;
 				}
@@ -190,6 +190,8 @@ namespace RalvoNor.Helpers
 			BlockTableRecord blockTableRecord = new BlockTableRecord() { Name = "*U" };
 			blockTable.UpgradeOpen();
 			ObjectId blockId = blockTable.Add(blockTableRecord);
+			// Downgraded again, so that the next mesh can upgrade the table once more.
+			blockTable.DowngradeOpen();
 			transaction.AddNewlyCreatedDBObject(blockTableRecord, true);
 
 			foreach (PLATIUM.GeometryModel.Geometry.Face face in mesh.Faces)

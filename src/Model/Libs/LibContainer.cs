@@ -332,6 +332,19 @@ namespace RalvoNor.Model.Libs
                 }
                 this._ReferencedLeaves.Remove(leafId);
             }
+            if (this._ReferencingLeaves.TryGetValue(leafId, out HashSet<Leaf> referencingLeaves2))
+            {
+                // Removes this leaf from the references of everything that referenced it, so their
+                // next lookup does not mint a new id for the removed leaf.
+                foreach (Leaf referencing in referencingLeaves2)
+                {
+                    if (_ReferencedLeaves.TryGetValue(referencing, out HashSet<Leaf> references) && references.Remove(leafId) && references.Count == 0)
+                    {
+                        _ReferencedLeaves.Remove(referencing);
+                    }
+                }
+                this._ReferencingLeaves.Remove(leafId);
+            }
         }
 
         internal void Remove(LibraryFolder folder)

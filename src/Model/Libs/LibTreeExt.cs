@@ -439,7 +439,7 @@ namespace RalvoNor.Model.Libs
         /// <summary>
         /// Moving means copying to the new key, setting NAME there, then clearing the old key. This
         /// is done in the settings first and then in LibData. If the new path equals the old one,
-        /// the final clear deletes the entry.
+        /// the old key is kept.
         /// </summary>
         internal string MoveLeaf(string defId, string targetPath, string newName)
         {
@@ -452,14 +452,20 @@ namespace RalvoNor.Model.Libs
             Main.cfgSet(newComplete, Main.cfgGet(oldComplete));
 
             Main.cfgSet(newComplete.Append("").Append("NAME").ToArray(), newName);
-            Main.cfgSet(oldComplete, null);
+            if (!newComplete.SequenceEqual(oldComplete))
+            {
+                Main.cfgSet(oldComplete, null);
+            }
 
             var oldPath = GetPath(defId, isLeaf: true);
             var newPath = GetPath(newDefId, isLeaf: true);
 
             LibData.set(newPath, LibData.get(oldPath));
             LibData.set(newPath.Append("").Append("NAME").ToArray(), newName);
-            LibData.set(oldPath, null);
+            if (!newPath.SequenceEqual(oldPath))
+            {
+                LibData.set(oldPath, null);
+            }
 
             return Main.libRef(_TypeFilter, newPath.Skip(1).ToArray());
         }
@@ -479,15 +485,21 @@ namespace RalvoNor.Model.Libs
             var newComplete = GetPath(newDefId, isLeaf: false, complete: true);
 
             // Same copy-then-clear order as MoveLeaf. If the paths are the same, the node is
-            // removed.
+            // kept.
             Main.cfgSet(newComplete, Main.cfgGet(oldComplete));
-            Main.cfgSet(oldComplete, null);
+            if (!newComplete.SequenceEqual(oldComplete))
+            {
+                Main.cfgSet(oldComplete, null);
+            }
 
             var oldPath2 = GetPath(oldDefId, isLeaf: false);
             var newPath2 = GetPath(newDefId, isLeaf: false);
 
             LibData.set(newPath2, LibData.get(oldPath2));
-            LibData.set(oldPath2, null);
+            if (!newPath2.SequenceEqual(oldPath2))
+            {
+                LibData.set(oldPath2, null);
+            }
 
             return newId;
         }

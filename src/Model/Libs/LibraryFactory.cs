@@ -98,8 +98,8 @@ namespace RalvoNor.Model.Libs
         public Library Create(FileInfo file)
         {
             if (!file.Exists) throw new ArgumentException("file does not exist");
-            // The extension check is case-sensitive, so ".DWG" or ".OLBX" is rejected.
-            if (file.Extension != ".olbx" && file.Extension != ".dwg") throw new ArgumentException("invalid library extension");
+            // The extension check ignores case, so ".DWG" or ".OLBX" is accepted too.
+            if (file.Extension.ToLowerInvariant() != ".olbx" && file.Extension.ToLowerInvariant() != ".dwg") throw new ArgumentException("invalid library extension");
 
             var reader = new LibraryReader(file, LibType);
             return new Library(file.Name, reader);

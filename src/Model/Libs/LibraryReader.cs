@@ -21,14 +21,14 @@ namespace RalvoNor.Model.Libs
         {
             SourceType = LibSourceType.File;
             TypeFilter = typeFilter;
-            LibFile = new FileInfo(Path.ChangeExtension(Path.GetTempFileName(), ".olbx"));
+            LibFile = new FileInfo(Path.Combine(Path.GetTempPath(), Path.ChangeExtension(Path.GetRandomFileName(), ".olbx")));
         }
 
         public LibraryReader(FileInfo libFile, Bitmask<LibraryType> typeFilter)
         {
             if (!libFile.Exists)
                 throw new ArgumentException("Library file does not exist");
-            switch (libFile.Extension)
+            switch (libFile.Extension.ToLowerInvariant())
             {
                 case ".dwg":
                     SourceType = LibSourceType.CurrentDwg;
@@ -79,7 +79,7 @@ namespace RalvoNor.Model.Libs
             var libtypes = GetInternalLibTypes();
 
             var fi = LibFile;
-            switch (fi.Extension)
+            switch (fi.Extension.ToLowerInvariant())
             {
                 case ".olbx":
                     if (fi.Exists)
@@ -127,6 +127,9 @@ namespace RalvoNor.Model.Libs
                     }
                     catch (Autodesk.AutoCAD.Runtime.Exception)
                     {
+                        // The container is not created, so ReadLibrary reports the reader as not
+                        // initialized.
+                        return;
                     }
                     finally
                     {
@@ -252,7 +255,7 @@ namespace RalvoNor.Model.Libs
         {
             foreach (Autodesk.AutoCAD.ApplicationServices.Document allDocument in Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager)
             {
-                if (allDocument.Name == fullFileName)
+                if (string.Equals(allDocument.Name, fullFileName, StringComparison.OrdinalIgnoreCase))
                 {
                     document = allDocument;
                     return true;
@@ -955,8 +958,17 @@ namespace RalvoNor.Model.Libs
             {
                 lt.CopyNode(sourceFolderId, targetFolderId, name);
             }
-            _LibContainer.RefreshTree();
             string newFolderId = string.IsNullOrWhiteSpace(targetFolderId) ? name : targetFolderId + "\\" + name;
+            // The copies of definitions whose type the filter leaves out are removed again (not when
+            // the folder was copied onto itself). A copy's id is the original's with the folder path
+            // replaced, as in UpdateSourceId.
+            foreach (var def in folder.CollectDefinitions().Where(d => objectFilter != null && newFolderId != sourceFolderId && !objectFilter.Contains(d.ObjectType)))
+            {
+                string sourceId = _LibContainer.GetLeafSourceId(def.Id);
+                int index = sourceId.LastIndexOf('@') + 1;
+                _LibContainer.LibTrees[def.ObjectType.ToLibraryType()].RemoveLeaf(sourceId.Substring(0, index) + newFolderId + sourceId.Substring(index + sourceFolderId.Length));
+            }
+            _LibContainer.RefreshTree();
             return _LibContainer.AddFolder(target, newFolderId);
         }
 
