@@ -476,12 +476,15 @@ namespace RalvoNor
 
         #endregion
         /// <summary>
-        /// The EnteringQuiescentStateReactor is released, but the per-document CommandEnded
-        /// handlers are not detached here.
+        /// The EnteringQuiescentStateReactor is released, and the CommandEnded handler is detached
+        /// from the active drawing, the only one that holds it.
         /// </summary>
         public void Dispose()
         {
             _EnteringQuiescentStateReactor?.Dispose();
+            var doc = Application.DocumentManager.MdiActiveDocument;
+            if (doc != null)
+                doc.CommandEnded -= OnCommandEnded;
 
             Application.DocumentManager.DocumentActivated -= DocumentActivated;
             Application.DocumentManager.DocumentToBeDeactivated -= DocumentToBeDeactivated;

@@ -56,6 +56,14 @@ namespace Tests
         }
 
         [Fact]
+        public void AnIntegerWhereANumberIsExpectedIsReadAsItsValue()
+        {
+            var num = typeof(NetCommands.AthCommands).GetMethod("RB_NUM", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Assert.Equal(2.0, num.Invoke(null, new object[] { new TypedValue(5003, (short)2) }));
+            Assert.Equal(7.0, num.Invoke(null, new object[] { new TypedValue(5010, 7) }));
+        }
+
+        [Fact]
         public void ExecuteGuessesTheEncodingAndDropsTheByteOrderMark()
         {
             byte[] utf8 = Encoding.UTF8.GetBytes("(princ \"Grüße\")");

@@ -47,6 +47,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AssemblyResolveWithoutTheFolderSettingLeavesTheRequestToOthers()
+        {
+            MethodInfo resolve = typeof(NetCommands.AthCommandsPlugin).GetMethod("OnAssemblyResolve", BindingFlags.NonPublic | BindingFlags.Static);
+            System.Environment.SetEnvironmentVariable("CPL_BASE_PATH", "NoSuchKey" + System.Guid.NewGuid().ToString("N"));
+            try
+            {
+                Assert.Null(resolve.Invoke(null, new object[] { null, new System.ResolveEventArgs("Platform, Version=1.0.0.0") }));
+                Assert.Null(resolve.Invoke(null, new object[] { null, new System.ResolveEventArgs("RalvoNor.resources, Version=1.0.0.0") }));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("CPL_BASE_PATH", null);
+            }
+        }
+
+        [Fact]
         public void DocumentSettingsFollowTheSystemVariablesWithAunitsTwoInGradians()
         {
             void set(string name, short value) => Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable(name, value);

@@ -733,7 +733,7 @@ namespace NetCommands {
 			return dlg.m_ret;
 		}
 		[LispFunction("ath_ehseet_project_menu")]
-		public int adsESheetProject(ResultBuffer lispArgs)
+		public TypedValue adsESheetProject(ResultBuffer lispArgs)
 		{
 			// The current PROJECT entry is saved so that it can be restored if the dialog ends
 			// with result 0.
@@ -748,13 +748,12 @@ namespace NetCommands {
 				Main.cfgSet(new object[] { "*EASY_SHEET*", "PROJECT" }, save);
 			}
 
-			// The AutoLISP result type codes are returned as the integer result; 1 maps to RTT and
-			// everything else to RTNIL.
-			if (dlg.m_ret == 1) return RTT;
-			return RTNIL;
+			// Result 1 returns T and everything else nil.
+			if (dlg.m_ret == 1) return acedRetT();
+			return acedRetNil();
 		}
 		[LispFunction("ath_ehseet_unfold_dim_menu")]
-		public int adsESheetUnfoldDim(ResultBuffer lispArgs)
+		public TypedValue adsESheetUnfoldDim(ResultBuffer lispArgs)
 		{
 			// The current DIMENSION entry is saved so that it can be restored if the dialog ends
 			// with result 0.
@@ -768,8 +767,8 @@ namespace NetCommands {
 				Main.cfgSet(new object[] { "*EASY_SHEET*", "DIMENSION" }, save);
 			}
 
-			if (dlg.m_ret == 1) return RTT;
-			return RTNIL;
+			if (dlg.m_ret == 1) return acedRetT();
+			return acedRetNil();
 		}
 		[LispFunction("ath_fplate_dial")]
 		public int adsFPlateDial(ResultBuffer lispArgs)
@@ -988,14 +987,14 @@ namespace NetCommands {
 			return dlg.m_ret;
 		}
 		[LispFunction("ath_table_tabgen_dial")]
-		public int adsTableTabgenDial(ResultBuffer lispArgs)
+		public TypedValue adsTableTabgenDial(ResultBuffer lispArgs)
 		{
 
             var dlg = new Ath_CSharp.Dialoge.TableTabgenDlg();
 			dlg.ShowDialog();
-			// Result 1 maps to the RTT code; every other result maps to RTNIL.
-			if (dlg.m_ret == 1) return RTT;
-			return RTNIL;
+			// Result 1 returns T; every other result returns nil.
+			if (dlg.m_ret == 1) return acedRetT();
+			return acedRetNil();
 		}
 		[LispFunction("ath_tagging_dial")]
 		public int adsTaggingDial(ResultBuffer lispArgs)
@@ -1469,11 +1468,11 @@ namespace NetCommands {
             try
             {
                 var args = lispArgs?.AsArray();
-                // With a null buffer args is null, so args.Length throws NullReferenceException;
-                // the catch-all below swallows it along with every other error.
+                // A null buffer counts as no arguments; argument errors are logged below, and
+                // every other error reaches the caller.
                 if (args == null || args.Length != 2)
                 {
-                    throw new ArgumentCountMissmatch(2, args.Length);
+                    throw new ArgumentCountMissmatch(2, args?.Length ?? 0);
                 }
 
                 _ProjectExportCmd.ExportPath = GetTextArg(args, 0);
@@ -1481,8 +1480,9 @@ namespace NetCommands {
 
                 _ProjectExportCmd.Run("");
             }
-            catch (Exception)
+            catch (LispException exc)
             {
+                ExceptionLogger.logException(exc);
             }
         }
         [LispFunction("ath_get_invalid_projects")]
@@ -1509,8 +1509,9 @@ namespace NetCommands {
                     return resBuff;
                 }
             }
-            catch (Exception)
+            catch (LispException exc)
             {
+                ExceptionLogger.logException(exc);
             }
             return null;
         }

@@ -24,11 +24,11 @@ namespace NetCommands {
 			var applic = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\" + regKey, "Applic", string.Empty);
 
 			// The per-user setting wins; the machine-wide setting is read only when the user value
-			// is empty.
-			if (applic == string.Empty)
+			// is empty or its key is missing.
+			if (string.IsNullOrEmpty(applic))
 				applic = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + regKey, "Applic", string.Empty);
 
-			var netPluginFolder = new DirectoryInfo(Environment.ExpandEnvironmentVariables(applic)).FullName;
+			var netPluginFolder = string.IsNullOrEmpty(applic) ? null : new DirectoryInfo(Environment.ExpandEnvironmentVariables(applic)).FullName;
 
 			var thisAssembly = Assembly.GetExecutingAssembly();
 
@@ -57,7 +57,8 @@ namespace NetCommands {
 					}
 					else {
 						// The folder is joined by plain concatenation, so the setting must end
-						// with a path separator.
+						// with a path separator; without a setting the request is left to others.
+						if (netPluginFolder == null) return null;
 						assemblyPath = netPluginFolder + targetName + ".dll";
 					}
 
