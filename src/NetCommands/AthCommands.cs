@@ -251,9 +251,8 @@ namespace NetCommands {
 		[LispFunction("LispToCSharpToLisp1")]
 		public TypedValue LispToCSharpToLisp1(ResultBuffer lispArgs)
 		{
-			// Indices 0 to 4 are read without checking the array length, so fewer than five
-			// arguments throws IndexOutOfRangeException.
-			if (lispArgs != null) {
+			// Indices 0 to 4 are read only when at least five arguments are given.
+			if (lispArgs != null && lispArgs.AsArray ().Length > 4) {
 				TypedValue[] resArr = lispArgs.AsArray ();
 				if (RB_ISBOOL (resArr [0])) {
 					bool b = RB_BOOL (resArr [0]);
