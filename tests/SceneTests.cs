@@ -246,5 +246,46 @@ namespace Tests
             Assert.Equal(line, ACADScene.ToObjectId(e));
             Assert.Equal(new[] { line, ObjectId.Null }, RalvoNor.Extensions.EnameExtensions.ToObjectIds(new[] { e, null }));
         }
+
+        [Fact]
+        public void SelectDistanceGivesItsDefaultOnEnter()
+        {
+            Editor.Answers.Enqueue(PromptStatus.None);
+
+            double d = new ACADScene(Doc).SelectDistance("Width", 2.5, null, out Scene3DErrorCode e);
+
+            Assert.Equal(Scene3DErrorCode.NoError, e);
+            Assert.Equal(2.5, d);
+        }
+    }
+
+    /// <summary>The scene's view and document: zoom to entities, actions queued under the document lock.</summary>
+    [Collection("Host")]
+    public class SceneViewTests : SceneTestBase
+    {
+        [Fact]
+        public void NavigateToFramesOnlyTheEntitiesFarFromTheOrigin()
+        {
+            ObjectId line = Add(new Line(new Point3d(1000, 500, 0), new Point3d(1010, 500, 0)));
+
+            new ACADScene(Doc).NavigateTo(new[] { ACADScene.ToEname(line) }, false);
+
+            var view = new Autodesk.AutoCAD.GraphicsSystem.View();
+            Doc.GraphicsManager.SetViewFromViewport(view, 2);
+            Assert.Equal(new Point3d(1005, 500, 0), view.Target);
+            Assert.Equal(10 / 0.9, view.FieldWidth, 6);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ActionThatThrowsReleasesTheLockForTheNextAction()
+        {
+            var scene = new ACADScene(Doc);
+            await Record.ExceptionAsync(() => scene.ExecuteAsync(() => throw new InvalidOperationException()));
+            bool ran = false;
+
+            await scene.ExecuteAsync(() => ran = true);
+
+            Assert.True(ran);
+        }
     }
 }

@@ -524,6 +524,7 @@ namespace NetCommands
 
             Autodesk.AutoCAD.Internal.Utils.SetFocusToDwgView();
             Extents3d extents = new Extents3d();
+            bool bFirst = true;
             foreach (Ename e in enames)
             {
                 try
@@ -536,7 +537,11 @@ namespace NetCommands
 Entity;
                     if (acadEnt != null)
                     {
-                        extents.AddExtents(acadEnt.GeometricExtents);
+                        if (bFirst)
+                            extents = acadEnt.GeometricExtents;
+                        else
+                            extents.AddExtents(acadEnt.GeometricExtents);
+                        bFirst = false;
                     }
                 }
                 catch
@@ -789,12 +794,12 @@ Entity;
             if (prStatus == PromptStatus.Cancel)
             {
                 e = Ath_Scene3DErrorCode.UserInterrupt;
-                // -1 is returned only on cancel; any other non-OK status still reports NoError
+                // -1 is returned only on cancel; any other non-OK status reports PromptError
                 // with the prompt's value.
                 return -1.0d;
             }
             double result = dstRes.Value;
-            e = Ath_Scene3DErrorCode.NoError;
+            e = prStatus == PromptStatus.OK ? Ath_Scene3DErrorCode.NoError : Ath_Scene3DErrorCode.PromptError;
             return result;
         }
 
@@ -808,6 +813,7 @@ Entity;
 ("\n" + promptText);
             // Pressing Enter accepts DefaultValue; HelpID is not used here.
             pOpt.DefaultValue = DefaultValue;
+            pOpt.UseDefaultValue = true;
             PromptDoubleResult dstRes = _MyDoc.Editor.GetDistance(pOpt);
             PromptStatus prStatus = dstRes.Status;
             if (prStatus == PromptStatus.Cancel)
@@ -816,7 +822,7 @@ Entity;
                 return -1.0d;
             }
             double result = dstRes.Value;
-            e = Ath_Scene3DErrorCode.NoError;
+            e = prStatus == PromptStatus.OK ? Ath_Scene3DErrorCode.NoError : Ath_Scene3DErrorCode.PromptError;
             return result;
         }
 
@@ -1213,6 +1219,7 @@ Entity;
                     device.Add(view);
                     device.Update();
 
+                    List<Autodesk.AutoCAD.DatabaseServices.Entity> clones = new List<Autodesk.AutoCAD.DatabaseServices.Entity>();
                     try
                     {
                         using (Autodesk.AutoCAD.GraphicsSystem.Model model = gManager.CreateAutoCADModel(acgsKernel))
@@ -1241,6 +1248,7 @@ Entity;
                             bool bFirst = true;
                             Autodesk.AutoCAD.Geometry.Matrix3d ident = Autodesk.AutoCAD.Geometry.Matrix3d.Identity;
                             Extents3d ext = new Extents3d();
+                            bool bFirstExt = true;
                             foreach (Ename ent in e)
                             {
                                 try
@@ -1254,6 +1262,7 @@ Entity;
                                         // A clone is drawn instead of the database entity so the
                                         // transform that follows never changes the drawing.
                                         Autodesk.AutoCAD.DatabaseServices.Entity clone = acadEnt.Clone() as Autodesk.AutoCAD.DatabaseServices.Entity;
+                                        clones.Add(clone);
                                         if (bFirst)
                                         {
                                             // The inverse ECS of the first entity is applied to
@@ -1266,7 +1275,11 @@ Entity;
                                         clone.TransformBy(ident);
 
                                         Extents3d en = clone.GeometricExtents;
-                                        ext.AddExtents(en);
+                                        if (bFirstExt)
+                                            ext = en;
+                                        else
+                                            ext.AddExtents(en);
+                                        bFirstExt = false;
 
                                         // Clones are added to the off-screen view only; nothing is
                                         // appended to the database.
@@ -1293,8 +1306,10 @@ Entity;
                     {
                         // Clones are removed from the view and the view from the device even if
                         // rendering throws, so the shared view is not left holding temporary
-                        // geometry.
+                        // geometry; the clones, which no database owns, are disposed.
                         view.EraseAll();
+                        foreach (Autodesk.AutoCAD.DatabaseServices.Entity clone in clones)
+                            clone.Dispose();
                         device.Erase(view);
                     }
                 }
@@ -1421,9 +1436,15 @@ Entity;
                 if (_lock)
                 {
 
-                    // If the action throws, UnlockDocument is skipped and the lock stays held.
-                    action();
-                    UnlockDocument();
+                    // The lock is released even when the action throws.
+                    try
+                    {
+                        action();
+                    }
+                    finally
+                    {
+                        UnlockDocument();
+                    }
                 }
             };
             try
@@ -1432,7 +1453,7 @@ Entity;
             }
             catch
             {
-
+                throw;
             }
         }
 
