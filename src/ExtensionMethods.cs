@@ -50,8 +50,14 @@ namespace RalvoNor
             dlg.BaseWindowSizeToContent = SizeToContent.Manual;
 
             Dlg.stackPush(dlg.WindowHandle);   // WPFダイアログ用のスタック
-            Application.ShowModalWindow(handle, dlg);
-            Dlg.stackPop();
+            try
+            {
+                Application.ShowModalWindow(handle, dlg);
+            }
+            finally
+            {
+                Dlg.stackPop();
+            }
 
             if (cvm != null)
             {
@@ -131,12 +137,18 @@ namespace RalvoNor
             SetSizes(dlg, winProps);
 
             Dlg.stackPush(dlg.WindowHandle);   // WPFダイアログ用のスタック
-            Application.ShowModalWindow(handle, dlg);
+            try
+            {
+                Application.ShowModalWindow(handle, dlg);
+            }
+            finally
+            {
+                Dlg.stackPop();
+            }
             if (cvm != null)
             {
                 dlg.Closing -= cvm.ClosingHandler;
             }
-            Dlg.stackPop();
 
             GetSizes(winProps, dlg);
 

@@ -362,6 +362,28 @@ namespace Tests
         }
 
         [Fact]
+        public void PlanarAnglePreviewMarksTheRotationOfADirectedPart()
+        {
+            BarDefReader reader = NewReader();
+            reader.AddContour(new Vertex3Array(new Vertex2Array(Main.gEVl(ACADScene.ToEname(AddToModelSpace(Rectangle(0, 0, 5, 5))), false))), new CplPoint(0, 0, 0), null);
+            Data(reader).set(new object[] { "PLANANG", "PARTS", "1", "DIR" }, (int)RotationDirection.Clockwise);
+            Data(reader).set(new object[] { "PLANANG", "PARTS", "1", "RP" }, new CplPoint(5, 0, 0));
+            EditorVM vm = NewEditor(reader);
+            vm.PlanarAngleVM.SelectedPlanarAngleParts.Add(vm.PlanarAngleVM.Parts.Single());
+            // The tab invalidates its preview; Mono's dispatcher cannot queue the update, so it is run here.
+            try
+            {
+                vm.SelectedTabItem = Ath_CSharp.VMs.BarDefEditor.TabItem.PLANAR_ANGLE;
+            }
+            catch (NotImplementedException)
+            {
+            }
+            typeof(EditorVM).GetMethod("UpdatePlanarAnglePreview", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
+
+            Assert.Equal(5.0, vm.PlanarAnglePreview.Points.Single().Value.x, 6);
+        }
+
+        [Fact]
         public void ItemNumbersAreSetThroughTheOrderDialog()
         {
             BarDefReader reader = NewReader();

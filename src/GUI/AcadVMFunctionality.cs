@@ -148,7 +148,7 @@ namespace RalvoNor.GUI
         /// </summary>
         public void EditHatchSettingsWithoutDlg(LayerHatchType hatchType, bool isHatch2)
         {
-            AttributeMgr attMgr = new AttributeMgr(_ObjType);
+            using AttributeMgr attMgr = new AttributeMgr(_ObjType);
             int hatchIndex = 0;
             if (hatchType == LayerHatchType.SYSTEM)
                 hatchIndex = 0;
@@ -213,7 +213,7 @@ namespace RalvoNor.GUI
         public LayerHatchType EditHatchSettings(bool isHatch2)
         {
 
-            AttributeMgr attMgr = new AttributeMgr(_ObjType);
+            using AttributeMgr attMgr = new AttributeMgr(_ObjType);
             DataItem aormData = attMgr.gen_from_cfg();
             if (aormData != null)
             {
@@ -278,7 +278,7 @@ namespace RalvoNor.GUI
         /// </summary>
         public void EditLayerSettingsWithoutDlg(LayerHatchType layerType)
         {
-            AttributeMgr attMgr = new AttributeMgr(_ObjType);
+            using AttributeMgr attMgr = new AttributeMgr(_ObjType);
             int layerIndex = 0;
             if (layerType == LayerHatchType.SYSTEM)
                 layerIndex = 0;
@@ -320,7 +320,7 @@ namespace RalvoNor.GUI
 
         public LayerHatchType EditLayerSettings()
         {
-            AttributeMgr attMgr = new AttributeMgr(_ObjType);
+            using AttributeMgr attMgr = new AttributeMgr(_ObjType);
             DataItem aormData = attMgr.gen_from_cfg();
             if (aormData != null)
             {
@@ -373,7 +373,7 @@ namespace RalvoNor.GUI
 
         public int EditLabelSettings()
         {
-            AttributeMgr attMgr = new AttributeMgr(_ObjType);
+            using AttributeMgr attMgr = new AttributeMgr(_ObjType);
             DataItem attData = attMgr.gen_from_cfg();
             // The dialog result is returned unchanged; only 1 stores the edit.
             int sResult = Ath_Net.MfcDlg.Label(new Ath_Net.AthDlgEnv() { typ = _ObjType }, attData);
@@ -398,7 +398,7 @@ namespace RalvoNor.GUI
         /// </summary>
         public string GetObjLabelDisplayName()
         {
-            AttributeMgr attMgr = new AttributeMgr(_ObjType);
+            using AttributeMgr attMgr = new AttributeMgr(_ObjType);
             DataItem attData = attMgr.gen_from_cfg(false);
 
             // Starts empty so that a failed generation still reaches the length check safely.
@@ -446,7 +446,8 @@ namespace RalvoNor.GUI
             {
                 //Open definition -> some parts are only set on iteration
                 objData = DtaFilePointer.open(DtaType.kReadWriteMode, DtaFilePointer.kReadWrite, definition, null);
-                var dataItem = new AttributeMgr(_ObjType).gen_from_cfg();
+                using var attMgr = new AttributeMgr(_ObjType);
+                var dataItem = attMgr.gen_from_cfg();
                 objData.set("GEN", dataItem);
             }
             if (objData != null)
@@ -469,7 +470,8 @@ namespace RalvoNor.GUI
             {
                 //Open definition -> some parts are only set on iteration
                 objData = DtaFilePointer.open(DtaType.kReadWriteMode, DtaFilePointer.kReadWrite, definition, null);
-                var dataItem = new AttributeMgr(_ObjType).gen_from_cfg();
+                using var attMgr = new AttributeMgr(_ObjType);
+                var dataItem = attMgr.gen_from_cfg();
                 objData.set("GEN", dataItem);
             }
             if (objData != null)
@@ -531,14 +533,14 @@ namespace RalvoNor.GUI
         /// </summary>
         public DefinitionObject UseTemplate()
         {
-            var attMgr = new AttributeMgr(_ObjType);
+            using var attMgr = new AttributeMgr(_ObjType);
             attMgr.att_reset();
             return Factory.ReadDefinition(_ObjType);
         }
 
         public void SaveTemplate()
         {
-            AttributeMgr attMgr = new AttributeMgr(_ObjType);
+            using AttributeMgr attMgr = new AttributeMgr(_ObjType);
             DataItem attData = attMgr.gen_from_cfg();
             Ath_Net.Ath.ObjPresetSave(_ObjType, attData);
         }

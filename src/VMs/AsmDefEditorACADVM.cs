@@ -185,7 +185,10 @@ namespace RalvoNor.VMs
             var next_entry = GetEntryAt(next);
             if (next_entry != null && Equals(next_entry.Item1, item.Item1))
             {
-                NavigateForward();
+                // The definition is loaded by the caller, or already is after a save, so only the
+                // position moves forward.
+                AddCurrentSelection(entry);
+                StackPosition = next;
                 return;
             }
 
@@ -1355,7 +1358,7 @@ namespace RalvoNor.VMs
             // The window is pushed onto the dialog stack so that the modal dialog has an owner; it
             // is popped before the result is checked.
             Dlg.stackPush(WindowHandle);
-            var dlg = new Ath_CSharp.Dialoge.ScordDlg();
+            using var dlg = new Ath_CSharp.Dialoge.ScordDlg();
             var s = dlg.ShowDialog();
             Dlg.stackPop();
             if (s != System.Windows.Forms.DialogResult.OK)
@@ -2102,7 +2105,7 @@ namespace RalvoNor.VMs
                 name2 = id.e1
             };
 
-            var values = new ResultBuffer();
+            using var values = new ResultBuffer();
             // The result buffer returned by acdbEntGet is attached with auto-delete set, so the
             // buffer takes ownership of the unmanaged list and frees it when disposed.
             Interop.AttachUnmanagedObject(values, acdbEntGet(ref adsObjId), true);

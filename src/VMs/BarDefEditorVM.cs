@@ -1224,7 +1224,7 @@ namespace RalvoNor.VMs
             ICollection<Ename>? enames = scene.SelectEntities($"\n{promptMessage}", HelpAction, out errorCode, SelectionFilterType.CONTOUR);
             EraseTemporaryContour(temporyDrawables);
             // An empty selection ends without an error message.
-            if (enames is not null && enames.Count <= 0)
+            if (enames is null || enames.Count <= 0)
             {
                 return null;
             }
@@ -2743,8 +2743,8 @@ namespace RalvoNor.VMs
                 foreach (var vmPart in vmParts)
                 {
                     // The sample radius and arc are drawn only for parts whose Direction is
-                    // neither Counterclockwise nor Clockwise.
-                    if (vmPart.Model.Direction != RotationDirection.Counterclockwise && vmPart.Model.Direction != RotationDirection.Clockwise)
+                    // Counterclockwise or Clockwise.
+                    if (vmPart.Model.Direction == RotationDirection.Counterclockwise || vmPart.Model.Direction == RotationDirection.Clockwise)
                     {
                         PlanarAnglePreview.imagePt(null, AthGdxBasics.flag_make(Gdx.color.magenta2), vmPart.Model.RotationPoint);
 

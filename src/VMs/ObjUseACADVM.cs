@@ -112,6 +112,7 @@ namespace RalvoNor.VMs
                 {
                     string typeName = string.Empty;
                     gdxObject.get("TYPE", ref typeName);
+                    ename = null;
                     // NAME takes priority; BGR is read only when NAME is absent.
                     if (!gdxObject.get("NAME", ref ename))
                     {
