@@ -551,7 +551,7 @@ namespace ATH.GUI
                 {
                     if (Equals(item.Value, sender))
                     {
-                        OnStateChanged((Type)item.Key, (e.NewState == StateEventIndex.CollapsedRolled));
+                        OnStateChanged(item.Key, (e.NewState == StateEventIndex.CollapsedRolled));
                     }
                 }
             }
