@@ -773,9 +773,9 @@ Entity;
                     {
                         // The difference is taken in UCS and then turned by the UCS matrix, giving
                         // a world vector that is independent of the UCS origin.
-                        Autodesk.AutoCAD.Geometry.Vector3d point = pPtRes.Value - basePt;
-                        point = point.TransformBy(mat);
-                        result = new Cpl_Vector3d(point.X, point.Y, point.Z);
+                        Autodesk.AutoCAD.Geometry.Vector3d direction = pPtRes.Value - basePt;
+                        direction = direction.TransformBy(mat);
+                        result = new Cpl_Vector3d(direction.X, direction.Y, direction.Z);
                         e = Ath_Scene3DErrorCode.NoError;
                     }
                 }
@@ -875,8 +875,8 @@ Entity;
                 return;
             for (int i = 0; i < items.Length; i++)
             {
-                Ename x = ToEname(items[i]);
-                var dtaId = DtaFilePointer.open(DtaType.Entity, DtaFilePointer.kRead, x);
+                Ename ename = ToEname(items[i]);
+                var dtaId = DtaFilePointer.open(DtaType.Entity, DtaFilePointer.kRead, ename);
                 string type = "";
                 dtaId.get(_KeyType, ref type);
                 Ename piece = null;
@@ -1246,7 +1246,7 @@ Entity;
                             }
 
                             bool bFirst = true;
-                            Autodesk.AutoCAD.Geometry.Matrix3d ident = Autodesk.AutoCAD.Geometry.Matrix3d.Identity;
+                            Autodesk.AutoCAD.Geometry.Matrix3d toOrigin = Autodesk.AutoCAD.Geometry.Matrix3d.Identity;
                             Extents3d ext = new Extents3d();
                             bool bFirstExt = true;
                             foreach (Ename ent in e)
@@ -1269,10 +1269,10 @@ Entity;
                                             // every clone, so the whole group keeps its relative
                                             // layout while the first entity is moved to the origin
                                             // and aligned with its own axes.
-                                            ident = clone.Ecs.Inverse(); // put into 0/0/0
+                                            toOrigin = clone.Ecs.Inverse(); // put into 0/0/0
                                             bFirst = false;
                                         }
-                                        clone.TransformBy(ident);
+                                        clone.TransformBy(toOrigin);
 
                                         Extents3d en = clone.GeometricExtents;
                                         if (bFirstExt)
@@ -1406,10 +1406,10 @@ Entity;
             AcadApplication acadAp = Application.AcadApplication as AcadApplication;
             if (acadAp != null)
             {
-                var _AppId = NetBase.VMs.ApplicationSettingsVM.Application;
+                var appId = NetBase.VMs.ApplicationSettingsVM.Application;
                 // The command is given the application id as a prefix and ends with a newline so
                 // it runs at once, e.g. app id X, "DO" and "1" give "X_DO 1\n".
-                var commandString = String.Format("{0}_{1}{2}\n", _AppId, command, (parms != null ? " " + parms : string.Empty));
+                var commandString = String.Format("{0}_{1}{2}\n", appId, command, (parms != null ? " " + parms : string.Empty));
                 acadAp.ActiveDocument.SendCommand(commandString);
             }
         }
