@@ -1432,8 +1432,7 @@ Entity;
             {
                 // Runs in command context; the action is skipped when this scene already holds the
                 // lock.
-                var _lock = LockDocument();
-                if (_lock)
+                if (LockDocument())
                 {
 
                     // The lock is released even when the action throws.
