@@ -421,9 +421,9 @@ namespace RalvoNor
             Int32.TryParse(acadGetVar("LUNITS").ToString(), out lunits);
             s.Format = ToLengthFormat(lunits);
 
-            int lupres;
-            Int32.TryParse(acadGetVar("LUPREC").ToString(), out lupres);
-            s.Precision = lupres;
+            int luprec;
+            Int32.TryParse(acadGetVar("LUPREC").ToString(), out luprec);
+            s.Precision = luprec;
 
             int aunits;
             Int32.TryParse(acadGetVar("AUNITS").ToString(), out aunits);
