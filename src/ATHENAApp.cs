@@ -388,7 +388,7 @@ namespace RalvoNor
             string cc_str = "-1" ;
             // "-1" is the default when the country key is missing; whatever language it maps to,
             // settings are applied again only when the language actually changes.
-            cfgGet(new DataKey("_COUNTRY"), ref cc_str);
+            cfgGet(new DataKey(Ath_CSharp.Main._DKCFG_COUNTRY), ref cc_str);
             Language lang = cc_str.CountryCodeToLanguage();
             if (lang != Settings.CurrentLanguage)
             {
