@@ -1105,9 +1105,9 @@ namespace NetCommands {
                     Main.cfgSet(new object[] { "*PANEL_OVERVIEW*", "OUTPUTPATH" }, sPn);
                 }
 
-                var dlg1 = new Ath_CSharp.Dialoge.PanelOverviewDlg();
-                dlg1.ShowDialog();
-                if (dlg1.m_ret == 1)
+                var overviewDlg = new Ath_CSharp.Dialoge.PanelOverviewDlg();
+                overviewDlg.ShowDialog();
+                if (overviewDlg.m_ret == 1)
                 {
                     Main.panel_overview();
                 }
@@ -1118,7 +1118,7 @@ namespace NetCommands {
                 Main.cfgSet(new object[] { "*PANEL_OVERVIEW*", "BUILD" }, nullEname);
                 Main.cfgSet(new object[] { "*BUILD*", "FILTER" }, "");
 
-                return dlg1.m_ret;
+                return overviewDlg.m_ret;
             }
 
             // Cancel path: the same reset as after the overview, so no preset build or filter is
