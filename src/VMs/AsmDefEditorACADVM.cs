@@ -1959,8 +1959,8 @@ namespace RalvoNor.VMs
             {
                 // The message templates are formatted with the counts, and a bad template only
                 // clears the messages.
-                ErrorMessage = num > 0 ? string.Format(_MessageObjectsNotSupported, num) : (string)null;
-                InfoMessage = partVMCollection.Count > 0 ? string.Format(_MessageObjectsAdded, partVMCollection.Count) : (string)null;
+                ErrorMessage = num > 0 ? string.Format(_MessageObjectsNotSupported, num) : null;
+                InfoMessage = partVMCollection.Count > 0 ? string.Format(_MessageObjectsAdded, partVMCollection.Count) : null;
             }
             catch (FormatException ex)
             {

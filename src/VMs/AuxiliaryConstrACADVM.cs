@@ -30,7 +30,7 @@ namespace RalvoNor.VMs
             if (result.Status == PromptStatus.Cancel) {
                 return -1;
             }
-            return (double)result.Value;
+            return result.Value;
         }
 
 
@@ -49,7 +49,7 @@ namespace RalvoNor.VMs
             if (result.Status != PromptStatus.OK) {
                 throw new Exception($"GetAngle result not OK ({result.ToString()})");
             }
-            return new Radians((double)result.Value);
+            return new Radians(result.Value);
         }
 
 

@@ -684,7 +684,7 @@ namespace RalvoNor.VMs
             }
             if (invalidCount > 0)
             {
-                statusText = string.Format((string)Main.msgGet("ATH_BAR_EDIT_STD_106", "{0} ungültige Konturen ausgewählt"), invalidCount);
+                statusText = string.Format(Main.msgGet("ATH_BAR_EDIT_STD_106", "{0} ungültige Konturen ausgewählt"), invalidCount);
             }
 
             // True if anything at all was added. Invalid contours alone return false, but they

@@ -59,7 +59,7 @@ namespace RalvoNor.VMs
 
         protected override Cpl_Net.DataItem UseTemplate()
         {
-            return Main.cfgGet((object)new object[] { "*ATH_OBJ_PROP*", "*IFC_IMPORT*" });
+            return Main.cfgGet(new object[] { "*ATH_OBJ_PROP*", "*IFC_IMPORT*" });
         }
         protected override void SaveTemplate(Cpl_Net.DataItem data)
         {
