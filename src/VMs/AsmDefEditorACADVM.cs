@@ -297,19 +297,19 @@ namespace RalvoNor.VMs
             // The paths are rebuilt from scratch; for a multi-selection each selected part adds
             // one path.
             entry.Item4.Clear();
-            IEnumerable<AssemblyPartVM> n;
-            if (CurrentPartVM is AssemblyPartVM a)
+            IEnumerable<AssemblyPartVM> selectedParts;
+            if (CurrentPartVM is AssemblyPartVM singlePartVM)
             {
-                n = new List<AssemblyPartVM>{ a };
-            } else if (CurrentPartVM is MultiAssemblyPartVM c)
+                selectedParts = new List<AssemblyPartVM>{ singlePartVM };
+            } else if (CurrentPartVM is MultiAssemblyPartVM multiPartVM)
             {
-                n = c.Parts;
+                selectedParts = multiPartVM.Parts;
             }
             else
             {
-                n = new List<AssemblyPartVM>();
+                selectedParts = new List<AssemblyPartVM>();
             }
-            foreach (var partVM in n)
+            foreach (var partVM in selectedParts)
             {
                 var list = new List<string>();
                 // The path is built by name from the top-level parts down through nested
@@ -1523,12 +1523,12 @@ namespace RalvoNor.VMs
             }
 
             ICollection<AssemblyPartVM> parts;
-            if (partVM is AssemblyPartVM a)
+            if (partVM is AssemblyPartVM singlePartVM)
             {
-                parts = new List<AssemblyPartVM> { a };
-            } else if (partVM is MultiAssemblyPartVM b)
+                parts = new List<AssemblyPartVM> { singlePartVM };
+            } else if (partVM is MultiAssemblyPartVM multiPartVM)
             {
-                parts = b.Parts;
+                parts = multiPartVM.Parts;
             }
             else
             {
@@ -1686,7 +1686,7 @@ namespace RalvoNor.VMs
         /// <summary>
         /// Entities are sorted by kind. Screwed joints, assemblies and bars also claim their member
         /// entities through ignore, so those are not added twice. Loose 2D geometry is collected
-        /// and turned into regions at the end. num counts entities that cannot be used.
+        /// and turned into regions at the end. unsupportedCount counts entities that cannot be used.
         /// </summary>
         protected override ICollection<AssemblyPartVM> AddParts()
         {
@@ -1715,7 +1715,7 @@ namespace RalvoNor.VMs
             }
 
             var partVMCollection = new List<AssemblyPartVM>();
-            uint num = 0;
+            uint unsupportedCount = 0;
             // Moves the picked base point to the origin. Unit scaling is applied afterward, only
             // to translations and region coordinates.
             var vector3d = Point3d.kOrigin.subtract(basePoint);
@@ -1758,7 +1758,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (Main.bgrType(entity))
@@ -1773,7 +1773,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (Main.barType(entity))
@@ -1795,18 +1795,18 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (Main.panelType(entity))
                 {
-                    num++;
+                    unsupportedCount++;
                 }
                 else if (Main.normBarType(entity))
                 {
                     if (dataItem == null || !sourceView.HasValue)
                     {
-                        num++;
+                        unsupportedCount++;
                         continue;
                     }
 
@@ -1822,7 +1822,7 @@ namespace RalvoNor.VMs
                         dataItem = CreateRegionData(entity, dataItem);
                         if (dataItem == null)
                         {
-                            num++;
+                            unsupportedCount++;
                             continue;
                         }
                     }
@@ -1843,7 +1843,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (dataItem != null)
@@ -1862,7 +1862,7 @@ namespace RalvoNor.VMs
                     var type = FromGenType(genType, subType);
                     if (type == null)
                     {
-                        num++;
+                        unsupportedCount++;
                         continue;
                     }
 
@@ -1871,7 +1871,7 @@ namespace RalvoNor.VMs
                         dataItem = CreateRegionData(entity, dataItem);
                         if (dataItem == null)
                         {
-                            num++;
+                            unsupportedCount++;
                             continue;
                         }
                     }
@@ -1914,7 +1914,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
             }
@@ -1959,7 +1959,7 @@ namespace RalvoNor.VMs
             {
                 // The message templates are formatted with the counts, and a bad template only
                 // clears the messages.
-                ErrorMessage = num > 0 ? string.Format(_MessageObjectsNotSupported, num) : null;
+                ErrorMessage = unsupportedCount > 0 ? string.Format(_MessageObjectsNotSupported, unsupportedCount) : null;
                 InfoMessage = partVMCollection.Count > 0 ? string.Format(_MessageObjectsAdded, partVMCollection.Count) : null;
             }
             catch (FormatException ex)
@@ -2459,20 +2459,20 @@ namespace RalvoNor.VMs
                 return slices;
             }
 
-            foreach (var iterammer in list)
+            foreach (var cutClassKey in list)
             {
-                if (iterammer is string cutClass)
+                if (cutClassKey is string cutClass)
                 {
                     var slicePlanes = data.get(cutClass);
-                    var i = new object[0];
-                    if (!slicePlanes.getKeyList(ref i))
+                    var positions = new object[0];
+                    if (!slicePlanes.getKeyList(ref positions))
                     {
                         continue;
                     }
 
-                    foreach (var key in i)
+                    foreach (var key in positions)
                     {
-                        if (key is double d)
+                        if (key is double position)
                         {
                             Vector3d normalVector = null;
                             if (slicePlanes.get(key, ref normalVector))
@@ -2485,7 +2485,7 @@ namespace RalvoNor.VMs
                                     var xfak = zfak.multiply(Vector3d.kZAxis).normalize();
                                     var yfak = zfak.multiply(xfak).normalize();
 
-                                    var slicePoint = new Point3d(relativeTo.x + d, 0, 0);
+                                    var slicePoint = new Point3d(relativeTo.x + position, 0, 0);
                                     var slicePlaneMatix = new Matrix3d();
                                     slicePlaneMatix.setCoordSystem(slicePoint, xfak, yfak, zfak);
 
