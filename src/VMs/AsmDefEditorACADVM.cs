@@ -127,8 +127,8 @@ namespace RalvoNor.VMs
 
             Reader.TryGetLibId(out var id);
             IReadonlyLabel label = Label.Parse(CurrentAssemblyVM.Model.ToFormattedLabel());
-            var option = CurrentAssemblyVM.DisplayName;
-            return Tuple.Create(id, option, label, new List<List<string>>());
+            var displayName = CurrentAssemblyVM.DisplayName;
+            return Tuple.Create(id, displayName, label, new List<List<string>>());
         }
 
         /// <summary>
@@ -352,26 +352,26 @@ namespace RalvoNor.VMs
             var partVMList = new List<AssemblyPartVM>();
             foreach (var path in entry.Item4)
             {
-                var occurrenceVM = CurrentAssemblyVM.Parts;
-                AssemblyPartVM p = null;
+                var parts = CurrentAssemblyVM.Parts;
+                AssemblyPartVM partVM = null;
 
                 foreach (var name in path)
                 {
-                    p = FindPartVM(occurrenceVM, name);
-                    if (p == null)
+                    partVM = FindPartVM(parts, name);
+                    if (partVM == null)
                     {
                         break;
                     }
 
-                    if (p is AssemblyOccurrenceVM o)
+                    if (partVM is AssemblyOccurrenceVM occurrenceVM)
                     {
-                        occurrenceVM = o.Parts;
+                        parts = occurrenceVM.Parts;
                     }
                 }
 
-                if (p != null)
+                if (partVM != null)
                 {
-                    partVMList.Add(p);
+                    partVMList.Add(partVM);
                 }
             }
 
@@ -474,11 +474,11 @@ namespace RalvoNor.VMs
 
             // Both data items are opened read-only and are only used during the call that builds
             // the image.
-            using (var dtaFilePointer1 = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, data))
+            using (var dataPointer = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, data))
             {
-                using (var dtaFilePointer2 = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, vp))
+                using (var viewParmPointer = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, vp))
                 {
-                    var gdx = Main.gdx_image_by_type(_StringBgr, dtaFilePointer1, dtaFilePointer2);
+                    var gdx = Main.gdx_image_by_type(_StringBgr, dataPointer, viewParmPointer);
                     preview.AddDisplayList(gdx);
                 }
             }
@@ -939,10 +939,10 @@ namespace RalvoNor.VMs
                     }
                 }
             }
-            var newFilePath = BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
+            var blockName = BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
             var mtx = partVM.Transformation;
             ScaleTranslation(mtx, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
-            return Tuple.Create(newFilePath, mtx);
+            return Tuple.Create(blockName, mtx);
         }
 
         /// <summary>
@@ -995,8 +995,7 @@ namespace RalvoNor.VMs
                     transaction.Commit();
                 }
             }
-            var newFilePath = BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
-            return newFilePath;
+            return BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
         }
 
         /// <summary>
@@ -1321,27 +1320,27 @@ namespace RalvoNor.VMs
             {
                 // The screwed joint is written into the shared edit object only long enough to
                 // read it back in assembly form; the block's former content is then restored.
-                var bt = GetEditObject("SCORD");
-                var temp = Main.normScord(res, true);
+                var scordEditObject = GetEditObject("SCORD");
+                var scordData = Main.normScord(res, true);
                 DataItem orig = null;
                 using (var ptr = DtaFilePointer.open(DtaType.ObjectExpr,
-                    DtaFilePointer.kReadWrite, bt))
+                    DtaFilePointer.kReadWrite, scordEditObject))
                 {
                     orig = ptr.get(null);
                     // Control data (temporarily)
-                    ptr.set(null, temp);
+                    ptr.set(null, scordData);
                 }
-                temp = Main.bgrScordFromObj(bt);
+                scordData = Main.bgrScordFromObj(scordEditObject);
                 using (var ptr = DtaFilePointer.open(DtaType.ObjectExpr,
-                    DtaFilePointer.kReadWrite, bt))
+                    DtaFilePointer.kReadWrite, scordEditObject))
                 {
                     // Restore original block content
                     ptr.set(null, orig);
                 }
 
                 // Apply unit conversion control data
-                Main.normScordUnitConvert(temp, CurrentAssemblyVM.Model.DefinitionUnit);
-                return temp;
+                Main.normScordUnitConvert(scordData, CurrentAssemblyVM.Model.DefinitionUnit);
+                return scordData;
             }
 
             return res;
@@ -1349,24 +1348,24 @@ namespace RalvoNor.VMs
 
         private DataItem CallScrewedJointEditDlg(DataItem oldData)
         {
-            var bt = GetEditObject("SCORD");
+            var scordEditObject = GetEditObject("SCORD");
             if (oldData != null)
             {
-                Main.bgrScordToObj(oldData, bt);
+                Main.bgrScordToObj(oldData, scordEditObject);
             }
 
             // The window is pushed onto the dialog stack so that the modal dialog has an owner; it
             // is popped before the result is checked.
             Dlg.stackPush(WindowHandle);
             using var dlg = new Ath_CSharp.Dialoge.ScordDlg();
-            var s = dlg.ShowDialog();
+            var dialogResult = dlg.ShowDialog();
             Dlg.stackPop();
-            if (s != System.Windows.Forms.DialogResult.OK)
+            if (dialogResult != System.Windows.Forms.DialogResult.OK)
             {
                 return null;
             }
 
-            var data = Main.bgrScordFromObj(bt);
+            var data = Main.bgrScordFromObj(scordEditObject);
             // Apply unit conversion control data
             Main.normScordUnitConvert(data, CurrentAssemblyVM.Model.DefinitionUnit);
             return data;
@@ -2708,14 +2707,14 @@ namespace RalvoNor.VMs
             // level with the absolute transform, so it keeps its position.
             var parent = partVM.Parent != null ? partVM.Parent.Model.AssemblyDefinition : CurrentAssemblyVM.Model;
             var component = Reader.CreateCopy(parent, partVM.Model);
-            AssemblyPartVM partVM2;
+            AssemblyPartVM copyVM;
             if (component is AssemblyOccurence def)
             {
-                partVM2 = CurrentAssemblyVM.AddOccurence(def);
+                copyVM = CurrentAssemblyVM.AddOccurence(def);
             }
             else if (component is IPartDefinition partDefinition)
             {
-                partVM2 = CurrentAssemblyVM.AddPart(partDefinition);
+                copyVM = CurrentAssemblyVM.AddPart(partDefinition);
             }
             else
             {
@@ -2723,9 +2722,9 @@ namespace RalvoNor.VMs
             }
 
             var transformation = GetAbsoluteTransformation(partVM);
-            partVM2.SetTransformation(transformation);
+            copyVM.SetTransformation(transformation);
 
-            return partVM2;
+            return copyVM;
         }
 
         /// <summary>
