@@ -165,10 +165,10 @@ namespace RalvoNor.GUI
             // is skipped once and the flag is cleared for the next call.
             if (!_ComeFromHatchDlg)
             {
-                DataItem dd = attMgr.gen_from_cfg();
-                if (dd != null)
+                DataItem attData = attMgr.gen_from_cfg();
+                if (attData != null)
                 {
-                    Main.matObjHatchInit(dd);
+                    Main.matObjHatchInit(attData);
                 }
             }
             else
@@ -214,10 +214,10 @@ namespace RalvoNor.GUI
         {
 
             using AttributeMgr attMgr = new AttributeMgr(_ObjType);
-            DataItem aormData = attMgr.gen_from_cfg();
-            if (aormData != null)
+            DataItem attData = attMgr.gen_from_cfg();
+            if (attData != null)
             {
-                Main.matObjHatchInit(aormData);
+                Main.matObjHatchInit(attData);
             }
 
             var dlgEnvironment = new Ath_Net.AthDlgEnv() { typ = _ObjType };
@@ -291,10 +291,10 @@ namespace RalvoNor.GUI
 
             Main.cfgSet(new object[] { "*ATH_OBJ_LAY*", "IS_LAY" }, layerIndex);
 
-            DataItem dd = attMgr.gen_from_cfg();
-            if (dd != null)
+            DataItem attData = attMgr.gen_from_cfg();
+            if (attData != null)
             {
-                Main.matObjLayerInit(dd);
+                Main.matObjLayerInit(attData);
             }
 
             object[] layerKey = new object[] { };
@@ -321,10 +321,10 @@ namespace RalvoNor.GUI
         public LayerHatchType EditLayerSettings()
         {
             using AttributeMgr attMgr = new AttributeMgr(_ObjType);
-            DataItem aormData = attMgr.gen_from_cfg();
-            if (aormData != null)
+            DataItem attData = attMgr.gen_from_cfg();
+            if (attData != null)
             {
-                Main.matObjLayerInit(aormData);
+                Main.matObjLayerInit(attData);
             }
 
             var dlgEnvironment = new Ath_Net.AthDlgEnv() { typ = _ObjType };
@@ -494,10 +494,10 @@ namespace RalvoNor.GUI
             if (!Ename.isNullOrEmpty(selectedEntity))
             {
                 data = DtaFilePointer.open(DtaType.kReadWriteMode, DtaFilePointer.kReadWrite, selectedEntity, null);
-                DataItem geoData = data.get("GEN");
+                DataItem genData = data.get("GEN");
                 // The picked entity's GEN data replaces the type's configuration, so the returned
                 // definition mirrors that entity.
-                new AttributeMgr(_ObjType).gen_to_cfg(geoData);
+                new AttributeMgr(_ObjType).gen_to_cfg(genData);
             }
 
             if (data != null)
