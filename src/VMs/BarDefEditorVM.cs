@@ -1173,9 +1173,9 @@ namespace RalvoNor.VMs
             // For example, a document in cm with a definition in mm gives 10, so a 5 cm outline is
             // stored as 50.
             Main.acad_unit_cv(ref scalingFactor, DocumentSettingsVM.Instance.Unit, Model.DefinitionUnit);
-            Matrix3d m = new Matrix3d();
-            m.setToScaling(scalingFactor);
-            outline.transformBy(m);
+            Matrix3d scaling = new Matrix3d();
+            scaling.setToScaling(scalingFactor);
+            outline.transformBy(scaling);
             return outline;
         }
         private static Vertex3Array RemoveInnerRegions(Vertex3Array regions)
@@ -2043,12 +2043,12 @@ namespace RalvoNor.VMs
                     // Update model
                     barGlazingPartVMs.ForEach(gp =>
                     {
-                        BarPartDefVM dVM = Parts.FirstOrDefault(p => p.Key == gp.Key);
+                        BarPartDefVM partVM = Parts.FirstOrDefault(p => p.Key == gp.Key);
                         Vector3d localTranslation = new Vector3d(globalTranslation); // Local position when transformed into default definition
                         // Each glazing part lives in its bar part's local system, so the shared
                         // drawing translation is turned back through that part's inverse matrix.
                         // Parts with different rotations therefore receive different local moves.
-                        localTranslation.transformBy(dVM.Model.Matrix.inverse()); // Default definition
+                        localTranslation.transformBy(partVM.Model.Matrix.inverse()); // Default definition
                         gp.Move(localTranslation);
                     });
                 }
