@@ -66,8 +66,8 @@ namespace RalvoNor.VMs
                     if ((polyline = ctx.RequestPolyline()).Length > 1) {
 
                         Point3dArray polylineArr = new Point3dArray();
-                        foreach (var pp in polyline) {
-                            polylineArr.append(pp);
+                        foreach (var point in polyline) {
+                            polylineArr.append(point);
                         }
 
                         var baseline = new VertexArray();
@@ -76,11 +76,11 @@ namespace RalvoNor.VMs
                         var message = new Message("K3006", "Seite für Neigung angeben");
                         Cpl_Net.Message[] dummies = { };
 
-                        Orientation view = Orientation.Parallel;
+                        Orientation side = Orientation.Parallel;
 
                         // Repeats the side prompt until the picked offset lies clearly to one side
                         // of the first segment.
-                        while (view == Orientation.Parallel) {
+                        while (side == Orientation.Parallel) {
                             var sideResult = ctx.RequestOffset(message, polyline[0], dummies, "~_K3D_FORM");
                             if (sideResult.IsCanceled()) {
                                 return;
@@ -89,12 +89,12 @@ namespace RalvoNor.VMs
                                 // The cross product of the first segment with the Z axis gives a
                                 // horizontal normal. Its dot product with the offset shows the
                                 // side: positive means Right, negative means Left.
-                                var viewV = polyline[1].subtract(polyline[0]).multiply(Cpl_Net.Vector3d.kZAxis);
-                                var viewPositive = offset.dotProduct(viewV);
-                                if (viewPositive > 0) {
-                                    view = Orientation.Right;
-                                } else if (viewPositive < 0) {
-                                    view = Orientation.Left;
+                                var normal = polyline[1].subtract(polyline[0]).multiply(Cpl_Net.Vector3d.kZAxis);
+                                var sideValue = offset.dotProduct(normal);
+                                if (sideValue > 0) {
+                                    side = Orientation.Right;
+                                } else if (sideValue < 0) {
+                                    side = Orientation.Left;
                                 } else {
                                     // An offset exactly on the segment line gives zero, so the
                                     // user is asked again.
@@ -105,7 +105,7 @@ namespace RalvoNor.VMs
                                 // making the result independent of where it was drawn.
                                 baseline.move(baselineStart.asVector().scale(-1));
 
-                                result = new Tuple<VertexArray, Orientation>(baseline, view);
+                                result = new Tuple<VertexArray, Orientation>(baseline, side);
                             }
                         }
                     }
