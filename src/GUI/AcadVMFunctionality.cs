@@ -409,13 +409,13 @@ namespace RalvoNor.GUI
                 rows = Main.ldrTxtNrm(rows);
             }
 
-            string exListText = "";
+            string labelText = "";
             if (rows.Length > 0)
             {
-                exListText = Ath_CSharp.cpl.lst_key(rows, " ");
+                labelText = Ath_CSharp.cpl.lst_key(rows, " ");
             }
 
-            return exListText.Trim();
+            return labelText.Trim();
         }
 
         public DefinitionObject ReadDataObject() => Factory.ReadDefinition(_ObjType);

@@ -989,9 +989,9 @@ namespace RalvoNor.VMs
                         AddSlicePlaneToBlock(block, transaction, sliplane.Transformation);
                     }
                     // A point at the origin is added to the block.
-                    var pts = new DBPoint(Autodesk.AutoCAD.Geometry.Point3d.Origin);
-                    block.AppendEntity(pts);
-                    transaction.AddNewlyCreatedDBObject(pts, true);
+                    var originPoint = new DBPoint(Autodesk.AutoCAD.Geometry.Point3d.Origin);
+                    block.AppendEntity(originPoint);
+                    transaction.AddNewlyCreatedDBObject(originPoint, true);
                     transaction.Commit();
                 }
             }
@@ -1007,11 +1007,11 @@ namespace RalvoNor.VMs
             var y = transformation.axis(1);
             var z = transformation.axis(2);
             var trans = transformation.translation();
-            var aMatrix = Autodesk.AutoCAD.Geometry.Matrix3d.AlignCoordinateSystem(Autodesk.AutoCAD.Geometry.Point3d.Origin, Autodesk.AutoCAD.Geometry.Vector3d.XAxis, Autodesk.AutoCAD.Geometry.Vector3d.YAxis, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, new Autodesk.AutoCAD.Geometry.Point3d(trans.x, trans.y, trans.z), new Autodesk.AutoCAD.Geometry.Vector3d(x.x, x.y, x.z), new Autodesk.AutoCAD.Geometry.Vector3d(y.x, y.y, y.z), new Autodesk.AutoCAD.Geometry.Vector3d(z.x, z.y, z.z));
+            var toPlane = Autodesk.AutoCAD.Geometry.Matrix3d.AlignCoordinateSystem(Autodesk.AutoCAD.Geometry.Point3d.Origin, Autodesk.AutoCAD.Geometry.Vector3d.XAxis, Autodesk.AutoCAD.Geometry.Vector3d.YAxis, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, new Autodesk.AutoCAD.Geometry.Point3d(trans.x, trans.y, trans.z), new Autodesk.AutoCAD.Geometry.Vector3d(x.x, x.y, x.z), new Autodesk.AutoCAD.Geometry.Vector3d(y.x, y.y, y.z), new Autodesk.AutoCAD.Geometry.Vector3d(z.x, z.y, z.z));
             var cir = new Autodesk.AutoCAD.DatabaseServices.Circle(Autodesk.AutoCAD.Geometry.Point3d.Origin, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, 10.0);
             var line = new Autodesk.AutoCAD.DatabaseServices.Line(Autodesk.AutoCAD.Geometry.Point3d.Origin, new Autodesk.AutoCAD.Geometry.Point3d(0,0,10));
-            cir.TransformBy(aMatrix);
-            line.TransformBy(aMatrix);
+            cir.TransformBy(toPlane);
+            line.TransformBy(toPlane);
             block.AppendEntity(cir);
             block.AppendEntity(line);
             transaction.AddNewlyCreatedDBObject(cir, true);
@@ -1940,9 +1940,9 @@ namespace RalvoNor.VMs
                     var dataItem = new DataItem();
                     dataItem.set(DataKeys.Region, new Vertex3Array(ext));
                     var definition = Reader.AddPart(typeof(ExtrusionDefinition), dataItem);
-                    if (definition is ExtrusionDefinition et)
+                    if (definition is ExtrusionDefinition extrusion)
                     {
-                        et.SetTransformation(mtx);
+                        extrusion.SetTransformation(mtx);
                     }
                     var partVM = CurrentAssemblyVM.AddPart(definition);
                     partVMCollection.Add(partVM);
@@ -1981,9 +1981,9 @@ namespace RalvoNor.VMs
             }
 
             DataItem regionData;
-            if (DataHelper.TryGetValue(genData, DataKeys.Name, out Ename id2))
+            if (DataHelper.TryGetValue(genData, DataKeys.Name, out Ename referenceId))
             {
-                using (var dataPointer = DtaFilePointer.open(DtaType.ObjectExpr, DtaFilePointer.kRead, id2))
+                using (var dataPointer = DtaFilePointer.open(DtaType.ObjectExpr, DtaFilePointer.kRead, referenceId))
                 {
                     regionData = dataPointer.get("REG");
                     if (DataHelper.TryGetValue(dataPointer, Cpl_Net.DataKey.concat(DataKeys.Empty, DataKeys.Insunit), out lUnit value))
