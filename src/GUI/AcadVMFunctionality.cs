@@ -459,7 +459,7 @@ namespace RalvoNor.GUI
 
             // The save result depends only on this call; a failed editObj just skips the
             // write-back.
-            return Ath_Net.LspDlg.ObjSaveMute(_ObjType, (IntPtr)OwnerVM.WindowHandle.ToInt64());
+            return Ath_Net.LspDlg.ObjSaveMute(_ObjType, OwnerVM.WindowHandle);
         }
 
         public bool SaveAs()
