@@ -127,8 +127,8 @@ namespace RalvoNor.VMs
 
             Reader.TryGetLibId(out var id);
             IReadonlyLabel label = Label.Parse(CurrentAssemblyVM.Model.ToFormattedLabel());
-            var option = CurrentAssemblyVM.DisplayName;
-            return Tuple.Create(id, option, label, new List<List<string>>());
+            var displayName = CurrentAssemblyVM.DisplayName;
+            return Tuple.Create(id, displayName, label, new List<List<string>>());
         }
 
         /// <summary>
@@ -297,19 +297,19 @@ namespace RalvoNor.VMs
             // The paths are rebuilt from scratch; for a multi-selection each selected part adds
             // one path.
             entry.Item4.Clear();
-            IEnumerable<AssemblyPartVM> n;
-            if (CurrentPartVM is AssemblyPartVM a)
+            IEnumerable<AssemblyPartVM> selectedParts;
+            if (CurrentPartVM is AssemblyPartVM singlePartVM)
             {
-                n = new List<AssemblyPartVM>{ a };
-            } else if (CurrentPartVM is MultiAssemblyPartVM c)
+                selectedParts = new List<AssemblyPartVM>{ singlePartVM };
+            } else if (CurrentPartVM is MultiAssemblyPartVM multiPartVM)
             {
-                n = c.Parts;
+                selectedParts = multiPartVM.Parts;
             }
             else
             {
-                n = new List<AssemblyPartVM>();
+                selectedParts = new List<AssemblyPartVM>();
             }
-            foreach (var partVM in n)
+            foreach (var partVM in selectedParts)
             {
                 var list = new List<string>();
                 // The path is built by name from the top-level parts down through nested
@@ -352,26 +352,26 @@ namespace RalvoNor.VMs
             var partVMList = new List<AssemblyPartVM>();
             foreach (var path in entry.Item4)
             {
-                var occurrenceVM = CurrentAssemblyVM.Parts;
-                AssemblyPartVM p = null;
+                var parts = CurrentAssemblyVM.Parts;
+                AssemblyPartVM partVM = null;
 
                 foreach (var name in path)
                 {
-                    p = FindPartVM(occurrenceVM, name);
-                    if (p == null)
+                    partVM = FindPartVM(parts, name);
+                    if (partVM == null)
                     {
                         break;
                     }
 
-                    if (p is AssemblyOccurrenceVM o)
+                    if (partVM is AssemblyOccurrenceVM occurrenceVM)
                     {
-                        occurrenceVM = o.Parts;
+                        parts = occurrenceVM.Parts;
                     }
                 }
 
-                if (p != null)
+                if (partVM != null)
                 {
-                    partVMList.Add(p);
+                    partVMList.Add(partVM);
                 }
             }
 
@@ -474,11 +474,11 @@ namespace RalvoNor.VMs
 
             // Both data items are opened read-only and are only used during the call that builds
             // the image.
-            using (var dtaFilePointer1 = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, data))
+            using (var dataPointer = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, data))
             {
-                using (var dtaFilePointer2 = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, vp))
+                using (var viewParmPointer = DtaFilePointer.open(DtaType.DataItem, DtaFilePointer.kRead, vp))
                 {
-                    var gdx = Main.gdx_image_by_type(_StringBgr, dtaFilePointer1, dtaFilePointer2);
+                    var gdx = Main.gdx_image_by_type(_StringBgr, dataPointer, viewParmPointer);
                     preview.AddDisplayList(gdx);
                 }
             }
@@ -939,10 +939,10 @@ namespace RalvoNor.VMs
                     }
                 }
             }
-            var newFilePath = BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
+            var blockName = BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
             var mtx = partVM.Transformation;
             ScaleTranslation(mtx, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
-            return Tuple.Create(newFilePath, mtx);
+            return Tuple.Create(blockName, mtx);
         }
 
         /// <summary>
@@ -989,14 +989,13 @@ namespace RalvoNor.VMs
                         AddSlicePlaneToBlock(block, transaction, sliplane.Transformation);
                     }
                     // A point at the origin is added to the block.
-                    var pts = new DBPoint(Autodesk.AutoCAD.Geometry.Point3d.Origin);
-                    block.AppendEntity(pts);
-                    transaction.AddNewlyCreatedDBObject(pts, true);
+                    var originPoint = new DBPoint(Autodesk.AutoCAD.Geometry.Point3d.Origin);
+                    block.AppendEntity(originPoint);
+                    transaction.AddNewlyCreatedDBObject(originPoint, true);
                     transaction.Commit();
                 }
             }
-            var newFilePath = BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
-            return newFilePath;
+            return BlockHelper.CreateScaledBlock(id, CurrentAssemblyVM.Model.DefinitionUnit, Main.acadUnitGet());
         }
 
         /// <summary>
@@ -1008,11 +1007,11 @@ namespace RalvoNor.VMs
             var y = transformation.axis(1);
             var z = transformation.axis(2);
             var trans = transformation.translation();
-            var aMatrix = Autodesk.AutoCAD.Geometry.Matrix3d.AlignCoordinateSystem(Autodesk.AutoCAD.Geometry.Point3d.Origin, Autodesk.AutoCAD.Geometry.Vector3d.XAxis, Autodesk.AutoCAD.Geometry.Vector3d.YAxis, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, new Autodesk.AutoCAD.Geometry.Point3d(trans.x, trans.y, trans.z), new Autodesk.AutoCAD.Geometry.Vector3d(x.x, x.y, x.z), new Autodesk.AutoCAD.Geometry.Vector3d(y.x, y.y, y.z), new Autodesk.AutoCAD.Geometry.Vector3d(z.x, z.y, z.z));
+            var toPlane = Autodesk.AutoCAD.Geometry.Matrix3d.AlignCoordinateSystem(Autodesk.AutoCAD.Geometry.Point3d.Origin, Autodesk.AutoCAD.Geometry.Vector3d.XAxis, Autodesk.AutoCAD.Geometry.Vector3d.YAxis, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, new Autodesk.AutoCAD.Geometry.Point3d(trans.x, trans.y, trans.z), new Autodesk.AutoCAD.Geometry.Vector3d(x.x, x.y, x.z), new Autodesk.AutoCAD.Geometry.Vector3d(y.x, y.y, y.z), new Autodesk.AutoCAD.Geometry.Vector3d(z.x, z.y, z.z));
             var cir = new Autodesk.AutoCAD.DatabaseServices.Circle(Autodesk.AutoCAD.Geometry.Point3d.Origin, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, 10.0);
             var line = new Autodesk.AutoCAD.DatabaseServices.Line(Autodesk.AutoCAD.Geometry.Point3d.Origin, new Autodesk.AutoCAD.Geometry.Point3d(0,0,10));
-            cir.TransformBy(aMatrix);
-            line.TransformBy(aMatrix);
+            cir.TransformBy(toPlane);
+            line.TransformBy(toPlane);
             block.AppendEntity(cir);
             block.AppendEntity(line);
             transaction.AddNewlyCreatedDBObject(cir, true);
@@ -1321,27 +1320,27 @@ namespace RalvoNor.VMs
             {
                 // The screwed joint is written into the shared edit object only long enough to
                 // read it back in assembly form; the block's former content is then restored.
-                var bt = GetEditObject("SCORD");
-                var temp = Main.normScord(res, true);
+                var scordEditObject = GetEditObject("SCORD");
+                var scordData = Main.normScord(res, true);
                 DataItem orig = null;
                 using (var ptr = DtaFilePointer.open(DtaType.ObjectExpr,
-                    DtaFilePointer.kReadWrite, bt))
+                    DtaFilePointer.kReadWrite, scordEditObject))
                 {
                     orig = ptr.get(null);
                     // Control data (temporarily)
-                    ptr.set(null, temp);
+                    ptr.set(null, scordData);
                 }
-                temp = Main.bgrScordFromObj(bt);
+                scordData = Main.bgrScordFromObj(scordEditObject);
                 using (var ptr = DtaFilePointer.open(DtaType.ObjectExpr,
-                    DtaFilePointer.kReadWrite, bt))
+                    DtaFilePointer.kReadWrite, scordEditObject))
                 {
                     // Restore original block content
                     ptr.set(null, orig);
                 }
 
                 // Apply unit conversion control data
-                Main.normScordUnitConvert(temp, CurrentAssemblyVM.Model.DefinitionUnit);
-                return temp;
+                Main.normScordUnitConvert(scordData, CurrentAssemblyVM.Model.DefinitionUnit);
+                return scordData;
             }
 
             return res;
@@ -1349,24 +1348,24 @@ namespace RalvoNor.VMs
 
         private DataItem CallScrewedJointEditDlg(DataItem oldData)
         {
-            var bt = GetEditObject("SCORD");
+            var scordEditObject = GetEditObject("SCORD");
             if (oldData != null)
             {
-                Main.bgrScordToObj(oldData, bt);
+                Main.bgrScordToObj(oldData, scordEditObject);
             }
 
             // The window is pushed onto the dialog stack so that the modal dialog has an owner; it
             // is popped before the result is checked.
             Dlg.stackPush(WindowHandle);
             using var dlg = new Ath_CSharp.Dialoge.ScordDlg();
-            var s = dlg.ShowDialog();
+            var dialogResult = dlg.ShowDialog();
             Dlg.stackPop();
-            if (s != System.Windows.Forms.DialogResult.OK)
+            if (dialogResult != System.Windows.Forms.DialogResult.OK)
             {
                 return null;
             }
 
-            var data = Main.bgrScordFromObj(bt);
+            var data = Main.bgrScordFromObj(scordEditObject);
             // Apply unit conversion control data
             Main.normScordUnitConvert(data, CurrentAssemblyVM.Model.DefinitionUnit);
             return data;
@@ -1523,12 +1522,12 @@ namespace RalvoNor.VMs
             }
 
             ICollection<AssemblyPartVM> parts;
-            if (partVM is AssemblyPartVM a)
+            if (partVM is AssemblyPartVM singlePartVM)
             {
-                parts = new List<AssemblyPartVM> { a };
-            } else if (partVM is MultiAssemblyPartVM b)
+                parts = new List<AssemblyPartVM> { singlePartVM };
+            } else if (partVM is MultiAssemblyPartVM multiPartVM)
             {
-                parts = b.Parts;
+                parts = multiPartVM.Parts;
             }
             else
             {
@@ -1686,7 +1685,7 @@ namespace RalvoNor.VMs
         /// <summary>
         /// Entities are sorted by kind. Screwed joints, assemblies and bars also claim their member
         /// entities through ignore, so those are not added twice. Loose 2D geometry is collected
-        /// and turned into regions at the end. num counts entities that cannot be used.
+        /// and turned into regions at the end. unsupportedCount counts entities that cannot be used.
         /// </summary>
         protected override ICollection<AssemblyPartVM> AddParts()
         {
@@ -1715,7 +1714,7 @@ namespace RalvoNor.VMs
             }
 
             var partVMCollection = new List<AssemblyPartVM>();
-            uint num = 0;
+            uint unsupportedCount = 0;
             // Moves the picked base point to the origin. Unit scaling is applied afterward, only
             // to translations and region coordinates.
             var vector3d = Point3d.kOrigin.subtract(basePoint);
@@ -1758,7 +1757,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (Main.bgrType(entity))
@@ -1773,7 +1772,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (Main.barType(entity))
@@ -1795,18 +1794,18 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (Main.panelType(entity))
                 {
-                    num++;
+                    unsupportedCount++;
                 }
                 else if (Main.normBarType(entity))
                 {
                     if (dataItem == null || !sourceView.HasValue)
                     {
-                        num++;
+                        unsupportedCount++;
                         continue;
                     }
 
@@ -1822,7 +1821,7 @@ namespace RalvoNor.VMs
                         dataItem = CreateRegionData(entity, dataItem);
                         if (dataItem == null)
                         {
-                            num++;
+                            unsupportedCount++;
                             continue;
                         }
                     }
@@ -1843,7 +1842,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
                 else if (dataItem != null)
@@ -1862,7 +1861,7 @@ namespace RalvoNor.VMs
                     var type = FromGenType(genType, subType);
                     if (type == null)
                     {
-                        num++;
+                        unsupportedCount++;
                         continue;
                     }
 
@@ -1871,7 +1870,7 @@ namespace RalvoNor.VMs
                         dataItem = CreateRegionData(entity, dataItem);
                         if (dataItem == null)
                         {
-                            num++;
+                            unsupportedCount++;
                             continue;
                         }
                     }
@@ -1914,7 +1913,7 @@ namespace RalvoNor.VMs
                     }
                     else
                     {
-                        num++;
+                        unsupportedCount++;
                     }
                 }
             }
@@ -1941,9 +1940,9 @@ namespace RalvoNor.VMs
                     var dataItem = new DataItem();
                     dataItem.set(DataKeys.Region, new Vertex3Array(ext));
                     var definition = Reader.AddPart(typeof(ExtrusionDefinition), dataItem);
-                    if (definition is ExtrusionDefinition et)
+                    if (definition is ExtrusionDefinition extrusion)
                     {
-                        et.SetTransformation(mtx);
+                        extrusion.SetTransformation(mtx);
                     }
                     var partVM = CurrentAssemblyVM.AddPart(definition);
                     partVMCollection.Add(partVM);
@@ -1959,8 +1958,8 @@ namespace RalvoNor.VMs
             {
                 // The message templates are formatted with the counts, and a bad template only
                 // clears the messages.
-                ErrorMessage = num > 0 ? string.Format(_MessageObjectsNotSupported, num) : (string)null;
-                InfoMessage = partVMCollection.Count > 0 ? string.Format(_MessageObjectsAdded, partVMCollection.Count) : (string)null;
+                ErrorMessage = unsupportedCount > 0 ? string.Format(_MessageObjectsNotSupported, unsupportedCount) : null;
+                InfoMessage = partVMCollection.Count > 0 ? string.Format(_MessageObjectsAdded, partVMCollection.Count) : null;
             }
             catch (FormatException ex)
             {
@@ -1982,9 +1981,9 @@ namespace RalvoNor.VMs
             }
 
             DataItem regionData;
-            if (DataHelper.TryGetValue(genData, DataKeys.Name, out Ename id2))
+            if (DataHelper.TryGetValue(genData, DataKeys.Name, out Ename referenceId))
             {
-                using (var dataPointer = DtaFilePointer.open(DtaType.ObjectExpr, DtaFilePointer.kRead, id2))
+                using (var dataPointer = DtaFilePointer.open(DtaType.ObjectExpr, DtaFilePointer.kRead, referenceId))
                 {
                     regionData = dataPointer.get("REG");
                     if (DataHelper.TryGetValue(dataPointer, Cpl_Net.DataKey.concat(DataKeys.Empty, DataKeys.Insunit), out lUnit value))
@@ -2459,20 +2458,20 @@ namespace RalvoNor.VMs
                 return slices;
             }
 
-            foreach (var iterammer in list)
+            foreach (var cutClassKey in list)
             {
-                if (iterammer is string cutClass)
+                if (cutClassKey is string cutClass)
                 {
                     var slicePlanes = data.get(cutClass);
-                    var i = new object[0];
-                    if (!slicePlanes.getKeyList(ref i))
+                    var positions = new object[0];
+                    if (!slicePlanes.getKeyList(ref positions))
                     {
                         continue;
                     }
 
-                    foreach (var key in i)
+                    foreach (var key in positions)
                     {
-                        if (key is double d)
+                        if (key is double position)
                         {
                             Vector3d normalVector = null;
                             if (slicePlanes.get(key, ref normalVector))
@@ -2485,7 +2484,7 @@ namespace RalvoNor.VMs
                                     var xfak = zfak.multiply(Vector3d.kZAxis).normalize();
                                     var yfak = zfak.multiply(xfak).normalize();
 
-                                    var slicePoint = new Point3d(relativeTo.x + d, 0, 0);
+                                    var slicePoint = new Point3d(relativeTo.x + position, 0, 0);
                                     var slicePlaneMatix = new Matrix3d();
                                     slicePlaneMatix.setCoordSystem(slicePoint, xfak, yfak, zfak);
 
@@ -2708,14 +2707,14 @@ namespace RalvoNor.VMs
             // level with the absolute transform, so it keeps its position.
             var parent = partVM.Parent != null ? partVM.Parent.Model.AssemblyDefinition : CurrentAssemblyVM.Model;
             var component = Reader.CreateCopy(parent, partVM.Model);
-            AssemblyPartVM partVM2;
+            AssemblyPartVM copyVM;
             if (component is AssemblyOccurence def)
             {
-                partVM2 = CurrentAssemblyVM.AddOccurence(def);
+                copyVM = CurrentAssemblyVM.AddOccurence(def);
             }
             else if (component is IPartDefinition partDefinition)
             {
-                partVM2 = CurrentAssemblyVM.AddPart(partDefinition);
+                copyVM = CurrentAssemblyVM.AddPart(partDefinition);
             }
             else
             {
@@ -2723,9 +2722,9 @@ namespace RalvoNor.VMs
             }
 
             var transformation = GetAbsoluteTransformation(partVM);
-            partVM2.SetTransformation(transformation);
+            copyVM.SetTransformation(transformation);
 
-            return partVM2;
+            return copyVM;
         }
 
         /// <summary>
