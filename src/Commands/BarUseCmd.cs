@@ -67,9 +67,9 @@ namespace RalvoNor.Commands
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                // The result buffer is disposed only when rc is 5100 and a buffer came back; any
+                // The result buffer is disposed only when rc is RTNORM and a buffer came back; any
                 // other return code leaves it undisposed.
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else  if (UseModeType.Detatch==useModeType)
@@ -88,7 +88,7 @@ namespace RalvoNor.Commands
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else  if (UseModeType.Attach==useModeType)
@@ -107,7 +107,7 @@ namespace RalvoNor.Commands
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else if (UseModeType.Update==useModeType)
@@ -128,7 +128,7 @@ namespace RalvoNor.Commands
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else if (UseModeType.EditParams==useModeType)

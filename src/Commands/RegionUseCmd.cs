@@ -41,16 +41,14 @@ namespace RalvoNor.Commands
                     ResultBuffer arg = new ResultBuffer();
                     int lispErrorCode = 0;
                     Cpl_Net.Ename entity = selectedDefinitionId;
-                    // Result buffer type codes: 5005 holds the Lisp function name, 5006 the
-                    // entity's object id.
-                    arg.Add(new TypedValue(5005, "ath_region_upd"));
+                    arg.Add(new TypedValue((int)LispDataType.Text, "ath_region_upd"));
                     ObjectId value = NetCommands.ACADScene.ToObjectId(entity);
-                    arg.Add(new TypedValue(5006, value));
+                    arg.Add(new TypedValue((int)LispDataType.ObjectId, value));
                     ResultBuffer resultBuffer = Helpers.LispCaller.InvokeLisp(arg, ref lispErrorCode);
                     arg.Dispose();
-                    // The returned buffer is disposed only when the error code is 5100 and a
+                    // The returned buffer is disposed only when the error code is RTNORM and a
                     // buffer came back.
-                    if (lispErrorCode == 5100 && resultBuffer != null)
+                    if (lispErrorCode == (int)Cpl_Net.RTYPE.RTNORM && resultBuffer != null)
                     {
                         resultBuffer.Dispose();
                     }

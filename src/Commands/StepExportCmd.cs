@@ -8,6 +8,7 @@ using System.Windows;
 using Surface = Autodesk.AutoCAD.Geometry.Surface;
 using Face = Autodesk.AutoCAD.BoundaryRepresentation.Face;
 using Edge = Autodesk.AutoCAD.BoundaryRepresentation.Edge;
+using LispDataType = Autodesk.AutoCAD.Runtime.LispDataType;
 
 namespace RalvoNor.Commands
 {
@@ -34,8 +35,8 @@ namespace RalvoNor.Commands
                 ResultBuffer args = new ResultBuffer();
                 // The result buffer names the routine "ath_step_export_data" and is passed to
                 // Application.Invoke as its argument list.
-                args.Add(new TypedValue(5005, (object)"ath_step_export_data"));
-                args.Add(new TypedValue(5019));
+                args.Add(new TypedValue((int)LispDataType.Text, "ath_step_export_data"));
+                args.Add(new TypedValue((int)LispDataType.Nil));
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.Invoke(args);
             }
             catch (System.Exception ex)
