@@ -453,7 +453,7 @@ namespace RalvoNor.Commands
 
                     // The returned buffer is only disposed, so the Lisp result is not checked.
                     // Failures show up only as exceptions, which abort the whole transaction.
-                    using (var result = (ResultBuffer)Autodesk.AutoCAD.ApplicationServices.Core.Application.Invoke(args))
+                    using (var result = Autodesk.AutoCAD.ApplicationServices.Core.Application.Invoke(args))
                     { }
                 }
             }

@@ -79,7 +79,7 @@ namespace RalvoNor.Commands
             if (solid == null)
                 return false;
 
-            using (Brep brep = new Brep((Entity)solid))
+            using (Brep brep = new Brep(solid))
             {
                 using StepExporter stepExporter = new StepExporter(filename);
 
@@ -164,7 +164,7 @@ namespace RalvoNor.Commands
 
                         foreach (BoundaryLoop boundaryLoop in loops)
                         {
-                            Vector3d? arcNormal = new Vector3d?();
+                            Vector3d? arcNormal = null;
                             List<int> edgeIndices = new List<int>();
                             foreach (Edge edge in boundaryLoop.Edges)
                             {
@@ -177,7 +177,7 @@ namespace RalvoNor.Commands
                                 stepExporter.FindEdgeIndex(curve3d, ref index);
                                 edgeIndices.Add(index);
                                 if (!arcNormal.HasValue && curve3d is CircularArc3d)
-                                    arcNormal = new Vector3d?(((CircularArc3d)curve3d).Normal);
+                                    arcNormal = ((CircularArc3d)curve3d).Normal;
                             }
                             List<StepId> edgeIds = new List<StepId>();
                             // A loop of one edge is treated on its own. Its orientation comes from
@@ -214,9 +214,8 @@ namespace RalvoNor.Commands
                             if (edgeIds.Count > 0)
                                 boundIds.Add(stepExporter.WriteLoopAndFace(face, edgeIds, boundaryLoop.LoopType, sameSense));
                         }
-                        ExternalBoundedSurface boundedSurface;
-                        Surface surface = (boundedSurface = face.Surface as ExternalBoundedSurface) != null ? internalBaseSurface : face.Surface;
-                        StepId basis = (StepId)null;
+                        Surface surface = face.Surface is ExternalBoundedSurface ? internalBaseSurface : face.Surface;
+                        StepId basis = null;
                         switch (baseGeometryKind)
                         {
                             case BaseGeometryKind.Plane:

@@ -618,7 +618,7 @@ namespace RalvoNor.Commands
                 polyArray.setPtAt(i, ptN);
             }
 
-            double area = 0f;
+            double area = 0.0;
             for (int j = 0; j < polyArray.len(); j++)
             {
                 var first = polyArray.getPt(j);
@@ -1022,7 +1022,7 @@ namespace RalvoNor.Commands
             var cp_Indices = new List<int>();
             // Control-point indices are stored in definition order, so index k stays control point
             // k. The spline's point list depends on that order.
-            foreach (Point3d controlpoint in (nurb).DefinitionData.ControlPoints)
+            foreach (Point3d controlpoint in nurb.DefinitionData.ControlPoints)
             {
                 cp_Indices.Add(GetOrAddPoint(controlpoint));
             }
