@@ -313,10 +313,7 @@ namespace RalvoNor.Commands
 
                         foreach (Autodesk.AutoCAD.DatabaseServices.DBDictionaryEntry entry in erpDict)
                         {
-                            Autodesk.AutoCAD.DatabaseServices.ObjectId xrecId = entry.m_value;
-                            string.Concat(xrecId);
-
-                            Autodesk.AutoCAD.DatabaseServices.Xrecord componentXrec = (Autodesk.AutoCAD.DatabaseServices.Xrecord)trans.GetObject(erpDict.GetAt(entry.m_key), Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                            Autodesk.AutoCAD.DatabaseServices.Xrecord componentXrec = (Autodesk.AutoCAD.DatabaseServices.Xrecord)trans.GetObject(erpDict.GetAt(entry.Key), Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                             if ((componentXrec != null) && (componentXrec.Data != null))
                             {
                                 Autodesk.AutoCAD.DatabaseServices.TypedValue[] dataArray = componentXrec.Data.AsArray();
@@ -329,7 +326,7 @@ namespace RalvoNor.Commands
                                     {
                                         if (index + 1 < dataArray.Length)
                                         {
-                                            xelement = entry.m_key;
+                                            xelement = entry.Key;
                                             xfolder = (string)dataArray[index + 1].Value;
                                             gefunden = true;
                                             index++;
