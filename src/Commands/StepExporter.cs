@@ -463,11 +463,11 @@ namespace RalvoNor.Commands
             var loopId = this.IdPool.GetNext();
 
             // IsOuterNormal computation for cylinders
-            var surface2 = (ExternalBoundedSurface)face.Surface;
+            var boundedSurface = (ExternalBoundedSurface)face.Surface;
 
-            var basesurface = surface2.BaseSurface;
+            var basesurface = boundedSurface.BaseSurface;
             //surface type as string
-            var typeName = basesurface.GetType();
+            var surfaceType = basesurface.GetType();
             //for normal  cylinder we need this information else this is not relevant if true or false
             var iscyl = false;
 
@@ -475,12 +475,12 @@ namespace RalvoNor.Commands
 
             // The type is matched by name; only Cylinder uses IsOuterNormal, and other surfaces
             // fall back to IsOrientToSurface.
-            if (typeName.Name == "Cylinder")
+            if (surfaceType.Name == "Cylinder")
             {
                 iscyl = true;
 
-                var data = (Cylinder)basesurface;
-                isouter = data.IsOuterNormal;
+                var cylinder = (Cylinder)basesurface;
+                isouter = cylinder.IsOuterNormal;
             }
             else
             {
@@ -500,18 +500,16 @@ namespace RalvoNor.Commands
             line.Append("));");
             Write80(this._Sw, line.ToString());
 
-            var FACEDIRECTION = "";
-
-            FACEDIRECTION = computeFaceDirection(face,  //face
-                                                 isClockwise,
-                                                 iscyl,
-                                                 isouter,
-                                                 edgeIds.Count);
+            var faceDirection = computeFaceDirection(face,  //face
+                                                     isClockwise,
+                                                     iscyl,
+                                                     isouter,
+                                                     edgeIds.Count);
 
             var faceId = this.IdPool.GetNext();
             var bound = type == LoopType.LoopExterior ? "FACE_OUTER_BOUND" : "FACE_BOUND";
 
-            var faceLine = $"{faceId}={bound}('',{loopId},{FACEDIRECTION});";
+            var faceLine = $"{faceId}={bound}('',{loopId},{faceDirection});";
             Write80(this._Sw, faceLine);
 
             return faceId;
@@ -729,10 +727,10 @@ namespace RalvoNor.Commands
                 }
             }
 
-            var ORIENT = isSameOrientation ? step_True : step_False;
+            var orientation = isSameOrientation ? step_True : step_False;
 
             var edgeId = this.IdPool.GetNext();
-            var line = $"{edgeId}=ORIENTED_EDGE('',*,*,{this._EdgeIds[edgeIndex]},{ORIENT});";
+            var line = $"{edgeId}=ORIENTED_EDGE('',*,*,{this._EdgeIds[edgeIndex]},{orientation});";
 
             Write80(this._Sw, line);
             return edgeId;
@@ -746,8 +744,8 @@ namespace RalvoNor.Commands
         public StepId WriteOrientedEdge(int edgeIndex, bool isSameOrientation)
         {
             var edgeId = this.IdPool.GetNext();
-            var ORIENT = isSameOrientation ? step_True : step_False;
-            var line = $"{edgeId}=ORIENTED_EDGE('',*,*,{this._EdgeIds[edgeIndex]},{ORIENT});";
+            var orientation = isSameOrientation ? step_True : step_False;
+            var line = $"{edgeId}=ORIENTED_EDGE('',*,*,{this._EdgeIds[edgeIndex]},{orientation});";
             Write80(this._Sw, line);
             return edgeId;
         }
@@ -759,10 +757,10 @@ namespace RalvoNor.Commands
         /// <param name="edgeIndex"></param>
         public void FindEdgeIndex(Curve3d curve, ref int edgeIndex)
         {
-            // errorIndex holds a reversed match (-1 from CheckEdge). It is used only when no
+            // reversedIndex holds a reversed match (-1 from CheckEdge). It is used only when no
             // same-direction match was found, so forward matches win. The caller must pass
             // edgeIndex below 0 for this fallback to apply.
-            var errorIndex = -1;
+            var reversedIndex = -1;
             switch (curve)
             {
                 case NurbCurve3d nurb:
@@ -786,7 +784,7 @@ namespace RalvoNor.Commands
                                         break;
 
                                     case -1:
-                                        errorIndex = i;
+                                        reversedIndex = i;
                                         break;
                                 }
                             }
@@ -794,7 +792,7 @@ namespace RalvoNor.Commands
 
                         if (edgeIndex < 0)
                         {
-                            edgeIndex = errorIndex;
+                            edgeIndex = reversedIndex;
                             return;
                         }
                     }
@@ -828,7 +826,7 @@ namespace RalvoNor.Commands
                                         {
                                             if (elarc.Center.DistanceTo(((StepEllipse)this._Edges[i]).step_ellipse_center) < 0.0001)
                                             {
-                                                errorIndex = i;
+                                                reversedIndex = i;
                                             }
                                         }
                                         break;
@@ -838,7 +836,7 @@ namespace RalvoNor.Commands
 
                         if (edgeIndex < 0)
                         {
-                            edgeIndex = errorIndex;
+                            edgeIndex = reversedIndex;
                             return;
                         }
                     }
@@ -869,7 +867,7 @@ namespace RalvoNor.Commands
                                         {
                                             if (arc.Center.DistanceTo(((StepCircle)this._Edges[i]).step_arc_center) < 0.0001)
                                             {
-                                                errorIndex = i;
+                                                reversedIndex = i;
                                             }
                                         }
                                         break;
@@ -879,7 +877,7 @@ namespace RalvoNor.Commands
 
                         if (edgeIndex < 0)
                         {
-                            edgeIndex = errorIndex;
+                            edgeIndex = reversedIndex;
                             return;
                         }
                     }
@@ -1019,15 +1017,15 @@ namespace RalvoNor.Commands
         public void AddNurbs(NurbCurve3d nurb)
         {
             //it is important that the controlpoints are ranked the way the nurbs are passed in
-            var cp_Indices = new List<int>();
+            var controlPointIndices = new List<int>();
             // Control-point indices are stored in definition order, so index k stays control point
             // k. The spline's point list depends on that order.
             foreach (Point3d controlpoint in nurb.DefinitionData.ControlPoints)
             {
-                cp_Indices.Add(GetOrAddPoint(controlpoint));
+                controlPointIndices.Add(GetOrAddPoint(controlpoint));
             }
 
-            var nurbs = new StepNurbs(nurb.Degree, nurb.DefinitionData.ControlPoints, nurb.DefinitionData.Knots, cp_Indices);
+            var nurbs = new StepNurbs(nurb.Degree, nurb.DefinitionData.ControlPoints, nurb.DefinitionData.Knots, controlPointIndices);
             this._Edges.Add(nurbs);
         }
 
@@ -1111,8 +1109,8 @@ namespace RalvoNor.Commands
         /// writes application context and product definition data
         /// </summary>
         /// <param name="sw"></param>
-        /// <param name="brepId"></param>
-        private void WriteInfo(StreamWriter sw, StepId brepId)
+        /// <param name="shapeRepresentationId"></param>
+        private void WriteInfo(StreamWriter sw, StepId shapeRepresentationId)
         {
             var appProtocolDefinition = this.IdPool.GetNext();
             var appContextId = this.IdPool.GetNext();
@@ -1123,19 +1121,19 @@ namespace RalvoNor.Commands
             appProtocolLine = "        'core data for automotive mechanical design processes'); ";
             Write80(sw, appProtocolLine);
 
+            var shapeDefinitionRepresentationId = this.IdPool.GetNext();
             var productDefinitionShapeId = this.IdPool.GetNext();
-            var prodDefId1 = this.IdPool.GetNext();
-            var prodId1 = this.IdPool.GetNext();
+            var productDefinitionId = this.IdPool.GetNext();
             var formId = this.IdPool.GetNext();
             var productId = this.IdPool.GetNext();
             var mechId = this.IdPool.GetNext();
-            var productDefId1 = this.IdPool.GetNext();
+            var productDefinitionContextId = this.IdPool.GetNext();
             var productTypeId = this.IdPool.GetNext();
-            var productLine = $"{productDefinitionShapeId}=SHAPE_DEFINITION_REPRESENTATION({prodDefId1},{brepId});";
+            var productLine = $"{shapeDefinitionRepresentationId}=SHAPE_DEFINITION_REPRESENTATION({productDefinitionShapeId},{shapeRepresentationId});";
             Write80(sw, productLine);
-            productLine = $"{prodDefId1}=PRODUCT_DEFINITION_SHAPE('','',{prodId1});";
+            productLine = $"{productDefinitionShapeId}=PRODUCT_DEFINITION_SHAPE('','',{productDefinitionId});";
             Write80(sw, productLine);
-            productLine = $"{prodId1}=PRODUCT_DEFINITION('design','',{formId},{productDefId1});";
+            productLine = $"{productDefinitionId}=PRODUCT_DEFINITION('design','',{formId},{productDefinitionContextId});";
             Write80(sw, productLine);
             productLine = $"{formId}=PRODUCT_DEFINITION_FORMATION('','',{productId});";
             Write80(sw, productLine);
@@ -1143,7 +1141,7 @@ namespace RalvoNor.Commands
             Write80(sw, productLine);
             productLine = $"{mechId}=MECHANICAL_CONTEXT('',{appContextId},'mechanical');";
             Write80(sw, productLine);
-            productLine = $"{productDefId1}=PRODUCT_DEFINITION_CONTEXT('part',{appContextId},'design');";
+            productLine = $"{productDefinitionContextId}=PRODUCT_DEFINITION_CONTEXT('part',{appContextId},'design');";
             Write80(sw, productLine);
             productLine = $"{productTypeId}=PRODUCT_TYPE('part',$,({productId}));";
             Write80(sw, productLine);
@@ -1159,17 +1157,17 @@ namespace RalvoNor.Commands
             // The world placement is written through WriteAxis, so the origin and the X and Z
             // directions reuse ids that geometry already wrote.
             var axis = WriteAxis(Point3d.Origin, Vector3d.XAxis, Vector3d.ZAxis);
-            var productId = this.IdPool.GetNext();
+            var shapeRepresentationId = this.IdPool.GetNext();
 
             var contextId = this.IdPool.GetNext();
             var sizeId = this.IdPool.GetNext();
-            var confuId = this.IdPool.GetNext();
+            var planeAngleUnitId = this.IdPool.GetNext();
             var solidAngleId = this.IdPool.GetNext();
             var uncertId = this.IdPool.GetNext();
 
             // The representation context id and its unit ids are reserved before their lines are
             // written; STEP allows forward references.
-            var productLine = $"{productId}=ADVANCED_BREP_SHAPE_REPRESENTATION('',({axis},{manifoldId}),{contextId});";
+            var productLine = $"{shapeRepresentationId}=ADVANCED_BREP_SHAPE_REPRESENTATION('',({axis},{manifoldId}),{contextId});";
             Write80(sw, productLine);
 
             //geometric context of dimension 3
@@ -1178,7 +1176,7 @@ namespace RalvoNor.Commands
 
             productLine = $"GLOBAL_UNCERTAINTY_ASSIGNED_CONTEXT(({uncertId})) GLOBAL_UNIT_ASSIGNED_CONTEXT";
             Write80(sw, productLine);
-            productLine = $"(({sizeId},{confuId},{solidAngleId})) REPRESENTATION_CONTEXT('Context #1',";
+            productLine = $"(({sizeId},{planeAngleUnitId},{solidAngleId})) REPRESENTATION_CONTEXT('Context #1',";
             Write80(sw, productLine);
             productLine = $"'3D Context with UNIT and UNCERTAINTY'));";
             Write80(sw, productLine);
@@ -1187,7 +1185,7 @@ namespace RalvoNor.Commands
             productLine = $"{sizeId}=(LENGTH_UNIT() NAMED_UNIT(*) SI_UNIT(.MILLI.,.METRE.)); ";
             Write80(sw, productLine);
 
-            productLine = $"{confuId}=(NAMED_UNIT(*) PLANE_ANGLE_UNIT() SI_UNIT($,.RADIAN.)); ";
+            productLine = $"{planeAngleUnitId}=(NAMED_UNIT(*) PLANE_ANGLE_UNIT() SI_UNIT($,.RADIAN.)); ";
             Write80(sw, productLine);
             productLine = $"{solidAngleId}=(NAMED_UNIT(*) SI_UNIT($,.STERADIAN.) SOLID_ANGLE_UNIT()); ";
             Write80(sw, productLine);
@@ -1196,9 +1194,9 @@ namespace RalvoNor.Commands
             Write80(sw, productLine);
             productLine = $"'distance_accuracy_value','confusion accuracy');";
             Write80(sw, productLine);
-            // The product data takes the shape representation id under the name brepId and binds
-            // it through SHAPE_DEFINITION_REPRESENTATION.
-            WriteInfo(sw, productId);
+            // The product data binds the shape representation through
+            // SHAPE_DEFINITION_REPRESENTATION.
+            WriteInfo(sw, shapeRepresentationId);
         }
 
         /// <summary>
@@ -1268,15 +1266,14 @@ namespace RalvoNor.Commands
             // write line from start point id vector entity id
             // write line to get id
             var line3D = this.IdPool.GetNext();
-            var lineId = $"{line3D}=LINE('',{_CartesianPointIds[startIndex]},{firstvecId});";
-            Write80(sw, lineId);
+            var curveLine = $"{line3D}=LINE('',{_CartesianPointIds[startIndex]},{firstvecId});";
+            Write80(sw, curveLine);
 
-            // This holds the end point's cartesian id, despite the name; WriteEdgeCurve turns it
-            // into a vertex.
-            var edgeCurveId = _CartesianPointIds[endIndex];
+            // The end point's cartesian id; WriteEdgeCurve turns it into a vertex.
+            var endPointId = _CartesianPointIds[endIndex];
 
             // write edge curve with id of start cartesian point , end cartesian point , line id
-            WriteEdgeCurve(sw, _CartesianPointIds[startIndex], edgeCurveId, line3D);
+            WriteEdgeCurve(sw, _CartesianPointIds[startIndex], endPointId, line3D);
         }
 
         /// <summary>
@@ -1314,8 +1311,8 @@ namespace RalvoNor.Commands
             // write circle axis to get id
             var circleAxisId = this.WriteAxis(circle.step_arc_center, circle.step_arc_reference, circle.step_arc_normal);
             var circleId = this.IdPool.GetNext();
-            var circleAxis = $"{circleId}=CIRCLE('',{circleAxisId},{Format(circle.arc_radius)});";
-            Write80(sw, circleAxis);
+            var circleLine = $"{circleId}=CIRCLE('',{circleAxisId},{Format(circle.arc_radius)});";
+            Write80(sw, circleLine);
 
             // check for points in list ,  add if not present, else use like id
             var startPointId = this.CheckAndAddPoint(circle.step_arc_start);
@@ -1377,16 +1374,16 @@ namespace RalvoNor.Commands
             // KnotUseCount and KnotValues must be non-empty and parallel, giving multiplicity and
             // distinct value per entry; First() throws on an empty list.
             line.Append($"{nurb.KnotUseCount.First()}");
-            foreach (var id in nurb.KnotUseCount.Skip(1))
+            foreach (var count in nurb.KnotUseCount.Skip(1))
             {
-                line.Append($",{id}");
+                line.Append($",{count}");
             }
 
             line.Append($"),(");
             line.Append($"{Format(nurb.KnotValues.First())}");
-            foreach (var id in nurb.KnotValues.Skip(1))
+            foreach (var value in nurb.KnotValues.Skip(1))
             {
-                line.Append("," + Format(id));
+                line.Append("," + Format(value));
             }
 
             line.Append($"),{step_Knot_Specification});");
