@@ -96,12 +96,12 @@ namespace RalvoNor.Commands
                 ResultBuffer toEval=new ResultBuffer();
                 int          rc=0;
 
-                Ename enenBarDef=selectedDefinitionId;
+                Ename enBarDef=selectedDefinitionId;
 
                 // default attach: ath_st3d_bar_attach
 
                 toEval.Add( new TypedValue((int)LispDataType.Text,"ath_st3d_bar_attach"));
-                ObjectId objidBarDef=enenBarDef.ToObjectId();
+                ObjectId objidBarDef=enBarDef.ToObjectId();
                 toEval.Add( new TypedValue((int)LispDataType.ObjectId,objidBarDef));
 
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
@@ -133,19 +133,19 @@ namespace RalvoNor.Commands
             }
             else if (UseModeType.EditParams==useModeType)
             {
-                Ename enenBarDef=selectedDefinitionId;
+                Ename enBarDef=selectedDefinitionId;
 
                 bool isPlain=false;
 
                 // The data file is opened for read/write only to ask whether the definition is
                 // plain, and it is closed before any insert runs.
-                using (DtaFilePointer dp=DtaFilePointer.open(DtaType.BarDef,DtaFilePointer.kReadWrite,enenBarDef) )
+                using (DtaFilePointer dp=DtaFilePointer.open(DtaType.BarDef,DtaFilePointer.kReadWrite,enBarDef) )
                 {
                     isPlain=ath.bar_parmp(dp);
                 }
 
                 // if it's a plain barDef, then read in last data used ...
-                bool hasDefs=isPlain && BarParmDlg.ath_bar_parm_default (enenBarDef);
+                bool hasDefs=isPlain && BarParmDlg.ath_bar_parm_default (enBarDef);
 
                 DataItem parms;
 
@@ -168,7 +168,7 @@ namespace RalvoNor.Commands
 
                 // when insert/update have not happened:  need a plain bar to edit.
 
-                if ((!isPlain) | hasDefs )  Ath_Net.LspFcn.BarCsInsert(enenBarDef,parms);
+                if ((!isPlain) | hasDefs )  Ath_Net.LspFcn.BarCsInsert(enBarDef,parms);
                 
                 return;
 

@@ -33,8 +33,8 @@ namespace RalvoNor.Commands
 		)
 		{
 			// The mode text goes under ELEM_USE/3D_MODE and the definition id under RESTORE/BGR.
-			string set1Value = UseModeToString(useModeType);
-			Cpl_Net.Main.cfgSet(new[] { "*ELEM_USE*", "3D_MODE" }, set1Value);
+			string mode3D = UseModeToString(useModeType);
+			Cpl_Net.Main.cfgSet(new[] { "*ELEM_USE*", "3D_MODE" }, mode3D);
 
 			Cpl_Net.Main.cfgSet(new[] { "*RESTORE*", "BGR" }, selectedDefinitionId);
 		}

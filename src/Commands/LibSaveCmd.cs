@@ -59,8 +59,8 @@ namespace RalvoNor.Commands
             // Drops the last character of the folder path before splitting, so a path ending in a
             // backslash gives no empty trailing segment; a path of "A\B\" is stored as { "A", "B"
             // }.
-            var arrPath = fullPath.Substring(0, fullPath.Length - 1).Split('\\');
-            Cpl_Net.Main.cfgSet(new[] { "*SAVE*", "FOLDER" }, arrPath);
+            var folderNames = fullPath.Substring(0, fullPath.Length - 1).Split('\\');
+            Cpl_Net.Main.cfgSet(new[] { "*SAVE*", "FOLDER" }, folderNames);
             // SOURCE_MODE is cleared on every save.
             Cpl_Net.Main.cfgSet(new[] { "*SAVE*", "SOURCE_MODE" }, null);
 
@@ -109,15 +109,15 @@ namespace RalvoNor.Commands
 
         private LibraryFolder GetLastSelectedFolder(Library library)
         {
-            string[] arrTemp = null;
-            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "FOLDER" }, ref arrTemp);
+            string[] folderNames = null;
+            Cpl_Net.Main.cfgGet(new[] { "*SAVE*", "FOLDER" }, ref folderNames);
 
-            if (arrTemp == null)
+            if (folderNames == null)
                 return null;
 
             // Rejoins the stored segments with backslashes, the reverse of the split in WriteData;
             // an empty array would make Aggregate throw.
-            var lastPath = arrTemp.Aggregate((x, y) => x + "\\" + y);
+            var lastPath = folderNames.Aggregate((x, y) => x + "\\" + y);
             // The library has to be loaded before FindFolder can see its folders.
             library.Load();
             return library.FindFolder(lastPath);
@@ -192,8 +192,7 @@ namespace RalvoNor.Commands
             var meta = new LibMetaData() { Type = type, Name = name, Label = label, ItemNumber = itemNumber };
             // The temporary definition has an empty Guid, which CallItemNumberDlg treats as a
             // definition not yet stored.
-            var libraryDefinitionTMP = new LibObjectDefinition(null, System.Guid.Empty, meta, null, null, false);
-            return libraryDefinitionTMP;
+            return new LibObjectDefinition(null, System.Guid.Empty, meta, null, null, false);
         }
 
         private LibraryType ReadLibraryType()

@@ -69,11 +69,11 @@ namespace RalvoNor.Commands
         private List<Ename> GetProjectIds()
         {
             var projects = new List<Ename>();
-            var dictionary = Cpl_Net.Main.dictDir("BUILD_PROJECT");
+            var entryNames = Cpl_Net.Main.dictDir("BUILD_PROJECT");
 
-            foreach (var dict in dictionary)
+            foreach (var entryName in entryNames)
             {
-                var keyPath = new[] { "BUILD_PROJECT", dict };
+                var keyPath = new[] { "BUILD_PROJECT", entryName };
                 Ename id = null;
                 // Only dictionary entries that resolve to an object id are taken as projects.
                 if (Cpl_Net.Main.dictXRec(ref id, keyPath, false))
@@ -136,9 +136,9 @@ namespace RalvoNor.Commands
             var project = new Project(id, true);
             project.Update(false);
             projectName = project.Name;
-            var invalidNodes = project.GetTreeItems<Item>(true).Any(i => !i.IsValid);
+            var hasInvalidItem = project.GetTreeItems<Item>(true).Any(i => !i.IsValid);
 
-            if (invalidNodes)
+            if (hasInvalidItem)
                 return false;
 
             return true;
