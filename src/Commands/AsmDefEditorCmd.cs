@@ -395,7 +395,7 @@ namespace RalvoNor.Commands
 
                                 // Throws NotImplementedException unless the last dialog result was
                                 // a move, rotate or reflection code.
-                                TransformationType[] translateFirst = GetEditModeOrder(_EditorVM.LastReturnCode);
+                                TransformationType[] editModeOrder = GetEditModeOrder(_EditorVM.LastReturnCode);
 
                                 // A cancelled keyword prompt ends the command before any context
                                 // is built.
@@ -417,7 +417,7 @@ namespace RalvoNor.Commands
                                         var selection = _EditorVM.CreateBlockWithSelection();
 
                                         // Solids an die Cpl-Funktion zur Manipulation übergeben
-                                        using (var request = context.CreateTransformationRequest(translateFirst))
+                                        using (var request = context.CreateTransformationRequest(editModeOrder))
                                         {
                                             request.BlockName = selection.Item1;
                                             request.Transformation = selection.Item2;
@@ -537,17 +537,17 @@ namespace RalvoNor.Commands
             Editor edit = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
 
 
-            PromptKeywordOptions pkoEnUOK = new PromptKeywordOptions(_MessageSelectInsertOption);
+            PromptKeywordOptions options = new PromptKeywordOptions(_MessageSelectInsertOption);
 
             // Enter alone is not accepted, so Default only sets the keyword offered first in the
             // prompt.
-            pkoEnUOK.AllowNone = false;
-            pkoEnUOK.Keywords.Add(projectKeywordName);
-            pkoEnUOK.Keywords.Add(solidKeywordName);
-            pkoEnUOK.Keywords.Default = solidKeywordName;
-            pkoEnUOK.AppendKeywordsToMessage = true;
+            options.AllowNone = false;
+            options.Keywords.Add(projectKeywordName);
+            options.Keywords.Add(solidKeywordName);
+            options.Keywords.Default = solidKeywordName;
+            options.AppendKeywordsToMessage = true;
 
-            PromptResult result = edit.GetKeywords(pkoEnUOK);
+            PromptResult result = edit.GetKeywords(options);
             if (result.Status != PromptStatus.OK)
                 return null;
 

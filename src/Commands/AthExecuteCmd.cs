@@ -18,11 +18,11 @@ namespace RalvoNor.Commands
         /// </summary>
         internal static string ConvertToUtf8WithBom(byte[] inputBytes)
         {
-            var src = GuessEncoding(inputBytes);
+            var encoding = GuessEncoding(inputBytes);
 
-            var src_str = src.GetString(inputBytes);
+            var text = encoding.GetString(inputBytes);
 
-            byte[] utf8Bytes = System.Text.Encoding.UTF8.GetBytes(src_str);
+            byte[] utf8Bytes = System.Text.Encoding.UTF8.GetBytes(text);
 
             byte[] bomBytes = new byte[utf8Bytes.Length + 3];
             bomBytes[0] = 0xEF;
@@ -133,11 +133,7 @@ namespace RalvoNor.Commands
             if (System.IO.File.Exists(lispFileName))
                 return lispFileName;
 
-            string envname = null;
-
-            envname = "ACAD";
-
-            string[] paths = HostApplicationServices.Current.GetEnvironmentVariable(envname).Split(Convert.ToChar(";"));
+            string[] paths = HostApplicationServices.Current.GetEnvironmentVariable("ACAD").Split(Convert.ToChar(";"));
 
             // An unreadable or invalid path is skipped; the search goes on with the next entry.
             foreach (var path in paths)
@@ -187,11 +183,11 @@ namespace RalvoNor.Commands
                 }
 
                 // Line endings are normalised to LF before the text is wrapped in one eval call.
-                string execPath = LispText?.Replace("\r\n", "\n");
-                if (!string.IsNullOrEmpty(execPath))
+                string script = LispText?.Replace("\r\n", "\n");
+                if (!string.IsNullOrEmpty(script))
                 {
                     //We don't want to call wsload within our command execution -> use sendstringtoexecute
-                    doc.SendStringToExecute("(mapcar 'eval \'(" + execPath + "))\n",
+                    doc.SendStringToExecute("(mapcar 'eval \'(" + script + "))\n",
                     true/*Active doc*/,
                     false,
                     true/*Echo*/);

@@ -657,9 +657,9 @@ namespace RalvoNor.Commands
         /// <param name="helpTopic"></param>
         public void BarEditObjects(string helpTopic)
         {
-            Document db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             NetBase.VMs.General.HelpAction helpAction = new NetBase.VMs.General.HelpAction(helpTopic);
-            ACADScene scene = new ACADScene(db);
+            ACADScene scene = new ACADScene(doc);
             Scene3DErrorCode scene3DError;
             var entHandles = new HashSet<Ename>();
 
@@ -692,8 +692,8 @@ namespace RalvoNor.Commands
                             }
                             entHandles.Add(ent);
                         }
-                        var messageToRoleOut = $"{entHandles.Count} {Cpl_Net.Main.msgGet("ATH_BAR_068", "Objekt(e) gefunden")} {cnt} {Cpl_Net.Main.msgGet("ATH_BAR_069", "Objekt(e) nicht geeignet")}";
-                        scene.DisplayMessage(messageToRoleOut);
+                        var message = $"{entHandles.Count} {Cpl_Net.Main.msgGet("ATH_BAR_068", "Objekt(e) gefunden")} {cnt} {Cpl_Net.Main.msgGet("ATH_BAR_069", "Objekt(e) nicht geeignet")}";
+                        scene.DisplayMessage(message);
                     }
                 }
 

@@ -240,7 +240,7 @@ namespace RalvoNor.Commands
         /// Reads the flat arrays written by WriteIFCAttributesinProject and turns each one back
         /// into key/value pairs for the matching item number.
         /// </summary>
-        private void ReadIFCAttributesinProject(Ename projectId, ref BimProject bimItems)
+        private void ReadIFCAttributesinProject(Ename projectId, ref BimProject bimProject)
         {
             DtaFilePointer fp = null;
 
@@ -251,12 +251,12 @@ namespace RalvoNor.Commands
                 //
                 // suche alle
                 //
-                object[] values = new object[] { };
-                fp.lobjDir(new object[] { "IFC" }, ref values);
-                foreach (string value in values)
+                object[] itemNumbers = new object[] { };
+                fp.lobjDir(new object[] { "IFC" }, ref itemNumbers);
+                foreach (string itemNumber in itemNumbers)
                 {
                     string[] attr = new string[] { };
-                    if (fp.lobjGet(new object[] { "IFC", value }, ref attr))
+                    if (fp.lobjGet(new object[] { "IFC", itemNumber }, ref attr))
                     {
                         if (attr.Length > 0)
                         {
@@ -269,7 +269,7 @@ namespace RalvoNor.Commands
                                 KeyValuePair<string, string> row = new KeyValuePair<string, string>(attr[index], attr[index + 1]);
                                 dict.Add(row);
                             }
-                            bimItems.ModifyAttributes(value, dict);
+                            bimProject.ModifyAttributes(itemNumber, dict);
                         }
                     }
                 }

@@ -164,11 +164,11 @@ namespace RalvoNor.Commands
 
         private CommandState SelectPanelDefinition()
         {
-            var path = _LibLoad.SelectDefinition(LibraryType.PANEL, LibraryObjectType.ELEMENT_TYPE, null);
-            if (Ename.isNullOrEmpty(path))
+            var definition = _LibLoad.SelectDefinition(LibraryType.PANEL, LibraryObjectType.ELEMENT_TYPE, null);
+            if (Ename.isNullOrEmpty(definition))
                 return CommandState.Cancel;
 
-            _SelectedPanelDefinition = path;
+            _SelectedPanelDefinition = definition;
 
             return CommandState.SelectBar;
         }

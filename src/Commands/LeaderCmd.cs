@@ -58,11 +58,11 @@ namespace RalvoNor.Commands
 				// keep the geometry left by the previous dialog.
 				_WinProps = new WindowProperties(new LeaderView2(), null, countryCode);
 				// Without application settings the window keeps its default geometry.
-				var widthSettings = this._AppSettings?.ReadWindowSettings(_ObjType);
-				_WinProps.Left = widthSettings?.Left ?? _WinProps.Left;
-				_WinProps.Top = widthSettings?.Top ?? _WinProps.Top;
-				_WinProps.Width = widthSettings?.Width ?? _WinProps.Width;
-				_WinProps.Height = widthSettings?.Height ?? _WinProps.Height;
+				var windowSettings = this._AppSettings?.ReadWindowSettings(_ObjType);
+				_WinProps.Left = windowSettings?.Left ?? _WinProps.Left;
+				_WinProps.Top = windowSettings?.Top ?? _WinProps.Top;
+				_WinProps.Width = windowSettings?.Width ?? _WinProps.Width;
+				_WinProps.Height = windowSettings?.Height ?? _WinProps.Height;
 			}
 
 			int result = new Leader2VM(Factory.ReadDefinition(_ObjType) as AthLeaderDefinition).ShowModalWindow(_WinProps);
