@@ -33,8 +33,8 @@ namespace RalvoNor.Commands
                 ResultBuffer lispArgsRb = new ResultBuffer();
                 int lispResult = 0;
                 lispArgsRb.Add(new TypedValue((int)LispDataType.Text, "ath_bgr_update"));
-                var backgrObj = ename.ToObjectId();
-                lispArgsRb.Add(new TypedValue((int)LispDataType.ObjectId, backgrObj));
+                var definitionObjectId = ename.ToObjectId();
+                lispArgsRb.Add(new TypedValue((int)LispDataType.ObjectId, definitionObjectId));
 
                 // On success the result buffer is disposed and the method returns; on failure it
                 // falls through with nothing else done.

@@ -32,9 +32,9 @@ namespace RalvoNor.Commands
             Ename projectId = new Ename();
             // A project chosen beforehand is read from this config key and cleared at once, so it
             // applies to one run only and a later run asks again.
-            object[] buildFilter = new object[] { "*BUILD*", "EXPORT" };
-            Main.cfgGet(buildFilter, ref projectId);
-            Main.cfgSet(buildFilter, null);
+            object[] exportKey = new object[] { "*BUILD*", "EXPORT" };
+            Main.cfgGet(exportKey, ref projectId);
+            Main.cfgSet(exportKey, null);
 
             // With no preset project the user picks one; cancelling that dialog leaves the id
             // empty and ends the command below.
@@ -288,7 +288,7 @@ namespace RalvoNor.Commands
             string ERP_REVIT = "ATH_REVIT";
             string CPL_DICT = "CPL_DICT";
 
-            string xelement = "";
+            string xmlFilename = "";
             string xfolder = "";
 
             var acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -326,7 +326,7 @@ namespace RalvoNor.Commands
                                     {
                                         if (index + 1 < dataArray.Length)
                                         {
-                                            xelement = entry.Key;
+                                            xmlFilename = entry.Key;
                                             xfolder = (string)dataArray[index + 1].Value;
                                             gefunden = true;
                                             index++;
@@ -347,7 +347,7 @@ namespace RalvoNor.Commands
             if (gefunden)
             {
                 RevitExportParameterData retVal = new RevitExportParameterData();
-                retVal.XmlFilename = xelement;
+                retVal.XmlFilename = xmlFilename;
                 retVal.Folder = xfolder;
                 return retVal;
             }

@@ -29,16 +29,16 @@ namespace RalvoNor.Commands
         {
             _Active = true;
 
-            Ename projectName = BuildSelectDlg.SelectProject(true);
+            Ename projectId = BuildSelectDlg.SelectProject(true);
 
             // Cancelling the project selection ends the command with 0 and changes nothing.
-            if (Ename.isNullOrEmpty(projectName))
+            if (Ename.isNullOrEmpty(projectId))
             {
                 _Active = false;
                 return 0;
             }   
 
-            ItemNumberDBChecker audit = BuildAuditReader.ReadModel(projectName);
+            ItemNumberDBChecker audit = BuildAuditReader.ReadModel(projectId);
 
             // A null reader result is taken to mean no defects, so only a message box is shown.
             if (audit == null)

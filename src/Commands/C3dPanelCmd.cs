@@ -539,9 +539,9 @@ namespace RalvoNor.Commands
                             VertexArray vertexArray = null;
                             pdf.get("VL", ref vertexArray);
 
-                            var aMatrix = Convert(transformationMatrix);
+                            var worldToField = Convert(transformationMatrix);
 
-                            var field = new FrameField(fieldId, vertexArray, occupied, axes, aMatrix);
+                            var field = new FrameField(fieldId, vertexArray, occupied, axes, worldToField);
                             fields.Add(field);
                         }
                     }

@@ -68,10 +68,10 @@ namespace RalvoNor.Commands
 
 			// The block configuration is read again on every run, so changes show up on the next
 			// call.
-			BlockLibrary bl = new BlockLibrary();
-			bl.ReadBlocksCfg();
+			BlockLibrary blockLibrary = new BlockLibrary();
+			blockLibrary.ReadBlocksCfg();
 
-			int retVal = new NormBlkLibAcadVM(bl).ShowModalWindow(_WindowProps);
+			int retVal = new NormBlkLibAcadVM(blockLibrary).ShowModalWindow(_WindowProps);
 			_Active = false;
 			return retVal;
 		}

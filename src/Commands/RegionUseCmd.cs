@@ -42,8 +42,8 @@ namespace RalvoNor.Commands
                     int lispErrorCode = 0;
                     Cpl_Net.Ename entity = selectedDefinitionId;
                     arg.Add(new TypedValue((int)LispDataType.Text, "ath_region_upd"));
-                    ObjectId value = NetCommands.ACADScene.ToObjectId(entity);
-                    arg.Add(new TypedValue((int)LispDataType.ObjectId, value));
+                    ObjectId entityId = NetCommands.ACADScene.ToObjectId(entity);
+                    arg.Add(new TypedValue((int)LispDataType.ObjectId, entityId));
                     ResultBuffer resultBuffer = Helpers.LispCaller.InvokeLisp(arg, ref lispErrorCode);
                     arg.Dispose();
                     // The returned buffer is disposed only when the error code is RTNORM and a

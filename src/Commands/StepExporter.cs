@@ -249,11 +249,11 @@ namespace RalvoNor.Commands
             var axisDirId = this.CheckAndAddDirection(axisDir);
             var refId = this.CheckAndAddDirection(reference);
 
-            var pl3d = this.IdPool.GetNext();
-            var line = $"{pl3d}=AXIS2_PLACEMENT_3D('',{originId},{axisDirId},{refId});";
+            var placementId = this.IdPool.GetNext();
+            var line = $"{placementId}=AXIS2_PLACEMENT_3D('',{originId},{axisDirId},{refId});";
             Write80(this._Sw, line);
 
-            return pl3d;
+            return placementId;
         }
 
         /// <summary>
@@ -309,15 +309,15 @@ namespace RalvoNor.Commands
         /// <summary>
         /// write plane
         /// </summary>
-        /// <param name="myplane"></param>
+        /// <param name="plane"></param>
         /// <returns></returns>
-        public StepId WritePlane(Plane myplane)
+        public StepId WritePlane(Plane plane)
         {
             // The plane's own X axis is used as the reference direction and its normal as the
             // axis, which keeps the two perpendicular.
-            var cSys = myplane.GetCoordinateSystem();
+            var cSys = plane.GetCoordinateSystem();
 
-            var axisId = WriteAxis(cSys.Origin, cSys.Xaxis, myplane.Normal);
+            var axisId = WriteAxis(cSys.Origin, cSys.Xaxis, plane.Normal);
 
             var planeId = this.IdPool.GetNext();
             var line = $"{planeId}=PLANE('',{axisId});";
