@@ -254,8 +254,8 @@ namespace RalvoNor.Commands
         private void PrepareContext(IsolatedInputContext context)
         {
             // Alle Solids des Baugruppe/Baugruppen  holen  
-            string project = _EditorVM.CreateBlockWithOutSelection();
-            context.Emplace(project);
+            string blockName = _EditorVM.CreateBlockWithOutSelection();
+            context.Emplace(blockName);
 
             Vector3d viewVector = EditCommandVM.ViewDirection2Vector(_EditorVM.CurrentViewDirection);
 

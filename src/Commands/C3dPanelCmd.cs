@@ -43,7 +43,7 @@ namespace RalvoNor.Commands
 
         private static readonly Message _KeywordAccept =
             new Message("ATH_C3D_PANEL_007", "Übernehmen");
-        private static readonly Message _KeywordBackwards2 =
+        private static readonly Message _KeywordRemoveBackwards =
             new Message("ATH_C3D_PANEL_008", "Zurück");
 
         private static readonly HelpAction _HelpAction = new HelpAction("~_C3D_PANEL");
@@ -327,7 +327,7 @@ namespace RalvoNor.Commands
                 PrepareSelection(selectables, _SelectedFields);
 
                 var accept = (string)_KeywordAccept;
-                var backwards = (string)_KeywordBackwards2;
+                var backwards = (string)_KeywordRemoveBackwards;
 
                 var options = new PromptEntityOptions((string)_MessageRemoveFields)
                 {
@@ -397,7 +397,7 @@ namespace RalvoNor.Commands
 
             foreach (var field in selectedFields)
             {
-                var fieldPolyline = Create(field.Geometry);
+                var fieldPolyline = CreatePolyline(field.Geometry);
                 fieldPolyline.ColorIndex = 3;
                 // The field polyline and the marker copies are placed with the same matrix. This
                 // keeps the marker and the outline aligned for each field.
@@ -424,7 +424,7 @@ namespace RalvoNor.Commands
         /// Builds a closed 3D polyline from the first point of each vertex. Later transforms place
         /// it in the drawing.
         /// </summary>
-        private static Polyline3d Create(VertexArray geometry)
+        private static Polyline3d CreatePolyline(VertexArray geometry)
         {
             var positions = new Point3dCollection();
             for (int i = 0; i < geometry.len(); ++i)
