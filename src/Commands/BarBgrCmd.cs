@@ -757,12 +757,12 @@ namespace RalvoNor.Commands
 
                 DataItem data = new DataItem();
                 Cpl_Net.Main.lib_obj_import(_StringSurface, _DefaultAteKey, data, IntPtr.Zero);
-                Ename dat = null;
+                Ename surfaceId = null;
                 // The surface is restored only if the import returned an entry under the library
                 // key.
-                if (data.get(_DefaultLibKey, ref dat))
+                if (data.get(_DefaultLibKey, ref surfaceId))
                 {
-                    Ath_Net.LspDlg.ObjRestoreDirect(_StringSurface, dat);
+                    Ath_Net.LspDlg.ObjRestoreDirect(_StringSurface, surfaceId);
                 }
             }
             finally

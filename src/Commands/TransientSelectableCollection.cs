@@ -62,15 +62,15 @@ namespace RalvoNor.Commands
 
 		private void SelectedChanged(SelectableTransient sender, EventArgs e)
 		{
-			if (this.SelectableMap.TryGetValue(sender, out T entity))
+			if (this.SelectableMap.TryGetValue(sender, out T associatedObject))
 			{
 				if (sender.IsSelected)
 				{
-					_CurrentSelection.Add(entity);
+					_CurrentSelection.Add(associatedObject);
 				}
 				else
 				{
-					_CurrentSelection.Remove(entity);
+					_CurrentSelection.Remove(associatedObject);
 				}
 			}
 		}
