@@ -510,10 +510,10 @@ namespace Tests
         public void ProfileCommandsStoreTheAcceptedProfileWhereTheNextDialogStarts()
         {
             Type acadVM = typeof(RalvoNor.Commands.NormProfileCmd).GetNestedType("CreateNormBarAcadVM", BindingFlags.NonPublic);
-            CreateNormBarVM Open() => (CreateNormBarVM)Activator.CreateInstance(acadVM, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RalvoNor.Commands.ParametricProfileCmd.AcadPlatiumApplication() }, null);
-            CreateParametricProfileVM OpenParametric(RalvoNor.Commands.ParametricProfileCmd.AcadPlatiumApplication app) => new CreateParametricProfileVM(app, app.CurrentObject, null, app.CurrentParametricProfileLib);
+            CreateNormBarVM Open() => (CreateNormBarVM)Activator.CreateInstance(acadVM, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RalvoNor.Commands.ParametricProfileCmd.MyApp() }, null);
+            CreateParametricProfileVM OpenParametric(RalvoNor.Commands.ParametricProfileCmd.MyApp app) => new CreateParametricProfileVM(app, app.CurrentObject, null, app.CurrentParametricProfileLib);
             CreateNormBarVM vm = Open();
-            var parametricApp = new RalvoNor.Commands.ParametricProfileCmd.AcadPlatiumApplication();
+            var parametricApp = new RalvoNor.Commands.ParametricProfileCmd.MyApp();
             string[] folders = { PersistentPropertyManager.DirectoryPath.Replace('\\', System.IO.Path.DirectorySeparatorChar), parametricApp.CurrentParametricProfileLib.Folder };
             void Clear()
             {
@@ -541,7 +541,7 @@ namespace Tests
                 parametric.Width = 60;
                 parametric.CmdOk.Execute(null);
                 Assert.Equal(60, parametricApp.CurrentParametricProfileLib.Load("U 60")["Width"]);
-                Assert.Equal("U 60", OpenParametric(new RalvoNor.Commands.ParametricProfileCmd.AcadPlatiumApplication()).Name);
+                Assert.Equal("U 60", OpenParametric(new RalvoNor.Commands.ParametricProfileCmd.MyApp()).Name);
             }
             finally
             {

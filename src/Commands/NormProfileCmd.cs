@@ -39,7 +39,7 @@ namespace RalvoNor.Commands
                 this._Window = new WindowProperties(new CreateNormBarView(), null, countryCode);
             }
 
-            int result = new CreateNormBarAcadVM(new ParametricProfileCmd.AcadPlatiumApplication())
+            int result = new CreateNormBarAcadVM(new ParametricProfileCmd.MyApp())
             {
                 WindowTitle = Text.DB["TODO_TRANSLATE", "Normprofile"],
             }.ShowModalWindow(this._Window);

@@ -33,7 +33,7 @@ namespace RalvoNor.Commands
             string countryCode = "";
             Main.cfgGet("_COUNTRY", ref countryCode);
 
-            var app = new AcadPlatiumApplication();
+            var app = new MyApp();
 
             // The window is kept between runs and rebuilt only when the "_COUNTRY" setting
             // changes, so its country-specific content matches the current setting.
@@ -57,11 +57,11 @@ namespace RalvoNor.Commands
         /// Application wrapper for the PLATIUM view models inside AutoCAD; it has no current
         /// element until one is assigned, and ResetCurrentElement clears it.
         /// </summary>
-        internal class AcadPlatiumApplication : PlatiumApplication
+        internal class MyApp : PlatiumApplication
         {
             private IElementRef _IElement;
 
-            internal AcadPlatiumApplication()
+            internal MyApp()
                 : base(new ATHDescription())
             {
                 // Every new instance points the persistent property store at the configured folder
