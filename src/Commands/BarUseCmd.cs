@@ -67,9 +67,9 @@ namespace RalvoNor.Commands
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                // The result buffer is disposed only when rc is 5100 and a buffer came back; any
+                // The result buffer is disposed only when rc is RTNORM and a buffer came back; any
                 // other return code leaves it undisposed.
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else  if (UseModeType.Detatch==useModeType)
@@ -88,7 +88,7 @@ namespace RalvoNor.Commands
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else  if (UseModeType.Attach==useModeType)
@@ -96,18 +96,18 @@ namespace RalvoNor.Commands
                 ResultBuffer toEval=new ResultBuffer();
                 int          rc=0;
 
-                Ename enenBarDef=selectedDefinitionId;
+                Ename enBarDef=selectedDefinitionId;
 
                 // default attach: ath_st3d_bar_attach
 
                 toEval.Add( new TypedValue((int)LispDataType.Text,"ath_st3d_bar_attach"));
-                ObjectId objidBarDef=enenBarDef.ToObjectId();
+                ObjectId objidBarDef=enBarDef.ToObjectId();
                 toEval.Add( new TypedValue((int)LispDataType.ObjectId,objidBarDef));
 
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else if (UseModeType.Update==useModeType)
@@ -128,24 +128,24 @@ namespace RalvoNor.Commands
                 ResultBuffer rslt=LispCaller.InvokeLisp (toEval,ref rc);
                 toEval.Dispose();
 
-                if (rc==5100 && rslt!=null) rslt.Dispose();
+                if (rc==(int)RTYPE.RTNORM && rslt!=null) rslt.Dispose();
                 return ;
             }
             else if (UseModeType.EditParams==useModeType)
             {
-                Ename enenBarDef=selectedDefinitionId;
+                Ename enBarDef=selectedDefinitionId;
 
                 bool isPlain=false;
 
                 // The data file is opened for read/write only to ask whether the definition is
                 // plain, and it is closed before any insert runs.
-                using (DtaFilePointer dp=DtaFilePointer.open(DtaType.BarDef,DtaFilePointer.kReadWrite,enenBarDef) )
+                using (DtaFilePointer dp=DtaFilePointer.open(DtaType.BarDef,DtaFilePointer.kReadWrite,enBarDef) )
                 {
                     isPlain=ath.bar_parmp(dp);
                 }
 
                 // if it's a plain barDef, then read in last data used ...
-                bool hasDefs=isPlain && BarParmDlg.ath_bar_parm_default (enenBarDef);
+                bool hasDefs=isPlain && BarParmDlg.ath_bar_parm_default (enBarDef);
 
                 DataItem parms;
 
@@ -168,7 +168,7 @@ namespace RalvoNor.Commands
 
                 // when insert/update have not happened:  need a plain bar to edit.
 
-                if ((!isPlain) | hasDefs )  Ath_Net.LspFcn.BarCsInsert(enenBarDef,parms);
+                if ((!isPlain) | hasDefs )  Ath_Net.LspFcn.BarCsInsert(enBarDef,parms);
                 
                 return;
 

@@ -32,9 +32,9 @@ namespace RalvoNor.Commands
             Ename projectId = new Ename();
             // A project chosen beforehand is read from this config key and cleared at once, so it
             // applies to one run only and a later run asks again.
-            object[] buildFilter = new object[] { "*BUILD*", "EXPORT" };
-            Main.cfgGet(buildFilter, ref projectId);
-            Main.cfgSet(buildFilter, null);
+            object[] exportKey = new object[] { "*BUILD*", "EXPORT" };
+            Main.cfgGet(exportKey, ref projectId);
+            Main.cfgSet(exportKey, null);
 
             // With no preset project the user picks one; cancelling that dialog leaves the id
             // empty and ends the command below.
@@ -240,7 +240,7 @@ namespace RalvoNor.Commands
         /// Reads the flat arrays written by WriteIFCAttributesinProject and turns each one back
         /// into key/value pairs for the matching item number.
         /// </summary>
-        private void ReadIFCAttributesinProject(Ename projectId, ref BimProject bimItems)
+        private void ReadIFCAttributesinProject(Ename projectId, ref BimProject bimProject)
         {
             DtaFilePointer fp = null;
 
@@ -251,12 +251,12 @@ namespace RalvoNor.Commands
                 //
                 // suche alle
                 //
-                object[] values = new object[] { };
-                fp.lobjDir(new object[] { "IFC" }, ref values);
-                foreach (string value in values)
+                object[] itemNumbers = new object[] { };
+                fp.lobjDir(new object[] { "IFC" }, ref itemNumbers);
+                foreach (string itemNumber in itemNumbers)
                 {
                     string[] attr = new string[] { };
-                    if (fp.lobjGet(new object[] { "IFC", value }, ref attr))
+                    if (fp.lobjGet(new object[] { "IFC", itemNumber }, ref attr))
                     {
                         if (attr.Length > 0)
                         {
@@ -269,7 +269,7 @@ namespace RalvoNor.Commands
                                 KeyValuePair<string, string> row = new KeyValuePair<string, string>(attr[index], attr[index + 1]);
                                 dict.Add(row);
                             }
-                            bimItems.ModifyAttributes(value, dict);
+                            bimProject.ModifyAttributes(itemNumber, dict);
                         }
                     }
                 }
@@ -288,7 +288,7 @@ namespace RalvoNor.Commands
             string ERP_REVIT = "ATH_REVIT";
             string CPL_DICT = "CPL_DICT";
 
-            string xelement = "";
+            string xmlFilename = "";
             string xfolder = "";
 
             var acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -313,10 +313,7 @@ namespace RalvoNor.Commands
 
                         foreach (Autodesk.AutoCAD.DatabaseServices.DBDictionaryEntry entry in erpDict)
                         {
-                            Autodesk.AutoCAD.DatabaseServices.ObjectId xrecId = entry.m_value;
-                            string.Concat(xrecId);
-
-                            Autodesk.AutoCAD.DatabaseServices.Xrecord componentXrec = (Autodesk.AutoCAD.DatabaseServices.Xrecord)trans.GetObject(erpDict.GetAt(entry.m_key), Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                            Autodesk.AutoCAD.DatabaseServices.Xrecord componentXrec = (Autodesk.AutoCAD.DatabaseServices.Xrecord)trans.GetObject(erpDict.GetAt(entry.Key), Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                             if ((componentXrec != null) && (componentXrec.Data != null))
                             {
                                 Autodesk.AutoCAD.DatabaseServices.TypedValue[] dataArray = componentXrec.Data.AsArray();
@@ -329,7 +326,7 @@ namespace RalvoNor.Commands
                                     {
                                         if (index + 1 < dataArray.Length)
                                         {
-                                            xelement = entry.m_key;
+                                            xmlFilename = entry.Key;
                                             xfolder = (string)dataArray[index + 1].Value;
                                             gefunden = true;
                                             index++;
@@ -350,7 +347,7 @@ namespace RalvoNor.Commands
             if (gefunden)
             {
                 RevitExportParameterData retVal = new RevitExportParameterData();
-                retVal.XmlFilename = xelement;
+                retVal.XmlFilename = xmlFilename;
                 retVal.Folder = xfolder;
                 return retVal;
             }
