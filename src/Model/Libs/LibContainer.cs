@@ -332,11 +332,11 @@ namespace RalvoNor.Model.Libs
                 }
                 this._ReferencedLeaves.Remove(leafId);
             }
-            if (this._ReferencingLeaves.TryGetValue(leafId, out HashSet<Leaf> referencingLeaves2))
+            if (this._ReferencingLeaves.TryGetValue(leafId, out HashSet<Leaf> observers))
             {
                 // Removes this leaf from the references of everything that referenced it, so their
                 // next lookup does not mint a new id for the removed leaf.
-                foreach (Leaf referencing in referencingLeaves2)
+                foreach (Leaf referencing in observers)
                 {
                     if (_ReferencedLeaves.TryGetValue(referencing, out HashSet<Leaf> references) && references.Remove(leafId) && references.Count == 0)
                     {
@@ -495,13 +495,13 @@ namespace RalvoNor.Model.Libs
         /// </summary>
         internal void AddReferences(Leaf leafId, IReadOnlyCollection<Guid> references)
         {
-            HashSet<Leaf> references2 = new HashSet<Leaf>(references.Select(r => this.GetLeafSourceId(r)).Where(r => r != null));
-            if (references2.Count == 0)
+            HashSet<Leaf> referencedLeaves = new HashSet<Leaf>(references.Select(r => this.GetLeafSourceId(r)).Where(r => r != null));
+            if (referencedLeaves.Count == 0)
             {
                 return;
             }
-            this._ReferencedLeaves[leafId] = references2;
-            foreach (Leaf leaf in references2)
+            this._ReferencedLeaves[leafId] = referencedLeaves;
+            foreach (Leaf leaf in referencedLeaves)
             {
                 if (!this._ReferencingLeaves.TryGetValue(leaf, out HashSet<Leaf> observers))
                 {
