@@ -376,10 +376,10 @@ namespace RalvoNor.Model.Libs
             // Builds the returned reference from the renamed complete path, minus its first three
             // elements.
             path[path.Length - 1] = Main.strLib(_TypeFilter, newName);
-            var path2 = path.Skip(2).ToArray();
+            var newRelPath = path.Skip(2).ToArray();
 
-            var path3 = path2.Skip(1).ToArray();
-            return Main.libRef(_TypeFilter, path3);
+            var refPath = newRelPath.Skip(1).ToArray();
+            return Main.libRef(_TypeFilter, refPath);
         }
 
         public string RenameNode(string oldNodeId, string newName)
@@ -492,13 +492,13 @@ namespace RalvoNor.Model.Libs
                 Main.cfgSet(oldComplete, null);
             }
 
-            var oldPath2 = GetPath(oldDefId, isLeaf: false);
-            var newPath2 = GetPath(newDefId, isLeaf: false);
+            var oldRelative = GetPath(oldDefId, isLeaf: false);
+            var newRelative = GetPath(newDefId, isLeaf: false);
 
-            LibData.set(newPath2, LibData.get(oldPath2));
-            if (!newPath2.SequenceEqual(oldPath2))
+            LibData.set(newRelative, LibData.get(oldRelative));
+            if (!newRelative.SequenceEqual(oldRelative))
             {
-                LibData.set(oldPath2, null);
+                LibData.set(oldRelative, null);
             }
 
             return newId;
@@ -603,12 +603,12 @@ namespace RalvoNor.Model.Libs
             string targetId = GetInternalId(targetPath);
             // The source is read from LibData, not from the settings, and the same item is written
             // to both stores.
-            var sourcePathComplete = GetPath(GetInternalId(sourcePath), isLeaf: false);
-            var targetPathComplete = GetPath(targetId, isLeaf: false);
-            var targetPathComplete2 = GetPath(targetId, isLeaf: false, complete: true);
-            DataItem copy = LibData.get(sourcePathComplete);
-            Main.cfgSet(targetPathComplete2, copy);
-            LibData.set(targetPathComplete, copy);
+            var sourceRelative = GetPath(GetInternalId(sourcePath), isLeaf: false);
+            var targetRelative = GetPath(targetId, isLeaf: false);
+            var targetComplete = GetPath(targetId, isLeaf: false, complete: true);
+            DataItem copy = LibData.get(sourceRelative);
+            Main.cfgSet(targetComplete, copy);
+            LibData.set(targetRelative, copy);
 
             return targetId;
         }
