@@ -423,18 +423,18 @@ namespace RalvoNor.Model.Libs
             }
 
             var importedDefinitions = new Dictionary<string, Cpl_Net.Ename>();
-            object[] ids2 = null;
-            if (dataItem.getKeyList(ref ids2))
+            object[] importedIds = null;
+            if (dataItem.getKeyList(ref importedIds))
             {
-                foreach (var id in ids2.OfType<string>())
+                foreach (var id in importedIds.OfType<string>())
                 {
-                    Cpl_Net.Ename na = null;
-                    if (dataItem.get(id, ref na))
+                    Cpl_Net.Ename ename = null;
+                    if (dataItem.get(id, ref ename))
                     {
                         // Keys are moved back to the "ATE@" form so they match the ids from
                         // idSelector in the export loop below, which are catalogue ids.
                         var key = id.Replace("LIB@", "ATE@");
-                        importedDefinitions[key] = na;
+                        importedDefinitions[key] = ename;
                     }
                 }
             }
@@ -563,14 +563,14 @@ namespace RalvoNor.Model.Libs
 
         private static OWrite PromptForOverwrite(LibObjectDefinition def, IntPtr parentWindow)
         {
-            int set = Cpl_Net.Main.dlgQuestionAll(
+            int answer = Cpl_Net.Main.dlgQuestionAll(
                 def.Name + Environment.NewLine +
                 $"{_MessageNameExists}{Environment.NewLine}" +
                 $"{_MessageOverWrite}",
                 parentWindow);
             // Any dialog result that is not an OWrite value is treated as Ask, which skips
             // importing this definition.
-            return System.Enum.IsDefined(typeof(OWrite), set) ? (OWrite)set : OWrite.Ask;
+            return System.Enum.IsDefined(typeof(OWrite), answer) ? (OWrite)answer : OWrite.Ask;
         }
 
         private void ImportDefinition(LibObjectDefinition def, DataProvider dataProvider, string definitionPath)
