@@ -52,9 +52,9 @@ namespace RalvoNor.Helpers
             using (Transaction transaction = db.TransactionManager.StartTransaction())
             {
 
-                var blockName2 = CreateScaledBlock(GetBlockByName(blockName, transaction, db).Id, scaleX, scaleY, scaleZ, transaction, db);
+                var scaledBlockName = CreateScaledBlock(GetBlockByName(blockName, transaction, db).Id, scaleX, scaleY, scaleZ, transaction, db);
                 transaction.Commit();
-                return blockName2;
+                return scaledBlockName;
 
             }
         }

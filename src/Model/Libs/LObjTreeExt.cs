@@ -247,9 +247,9 @@ namespace RalvoNor.Model.Libs
                 return null;
             }
 
-            var name2 = Main.strLib(_LibType, name);
+            var libName = Main.strLib(_LibType, name);
 
-            var key = path.Skip(1).ToArray().Append(name2).ToArray(); // CPL_OBJ/_LOO/_ARR oder CPL_OBJ/_LOO/_PID
+            var key = path.Skip(1).ToArray().Append(libName).ToArray(); // CPL_OBJ/_LOO/_ARR oder CPL_OBJ/_LOO/_PID
 
             var newOne = default(Ename);
             Main.dictXRec(ref newOne, key, add: true);
@@ -276,13 +276,13 @@ namespace RalvoNor.Model.Libs
 
         internal static Ename CopyNode(Ename sourceNodeId, Ename targetNodeId, string name)
         {
-            string name2 = Main.strLib("FOLDER", name);
+            string libName = Main.strLib("FOLDER", name);
 
             Ename newOne;
             // An empty target puts the new folder directly under CPL_OBJ.
             if (Ename.isNullOrEmpty(targetNodeId))
             {
-                string[] path = new string[] { "CPL_OBJ", name2 };
+                string[] path = new string[] { "CPL_OBJ", libName };
                 newOne = Main.dictObj(path, add: true);
                 if (Ename.isNullOrEmpty(newOne))
                 {
@@ -297,7 +297,7 @@ namespace RalvoNor.Model.Libs
                     return null;
                 }
 
-                var key = path.Skip(1).ToArray().Append(name2).ToArray(); // CPL_OBJ/_LOO/_ARR oder CPL_OBJ/_LOO/_PID
+                var key = path.Skip(1).ToArray().Append(libName).ToArray(); // CPL_OBJ/_LOO/_ARR oder CPL_OBJ/_LOO/_PID
 
                 newOne = Main.dictObj(key, add: true);
                 if (Ename.isNullOrEmpty(newOne))
