@@ -209,20 +209,20 @@ namespace RalvoNor.Model.Libs
 			PL.ViewType esheetVm = viewMode;
 			if (objectType == "ESHEET")
 			{
-				DataItem parameters0 = GetDefaultParameters("ESHEET", objectType, definitionData, viewDir);
+				DataItem parameters = GetDefaultParameters("ESHEET", objectType, definitionData, viewDir);
 				// Unwind replaces the direction-based VIEW value, so the chosen direction has no
 				// effect in this mode.
 				if (esheetVm == PL.ViewType.Unwind)
-					parameters0.set("VIEW", "UNWIND");
+					parameters.set("VIEW", "UNWIND");
 
 				// The esheet renderer is fed the library key, not the definition data; only Ename
 				// and string keys are accepted.
 				switch (objKey)
 				{
-					case Ename key0:
-						return ConvertToGdx(Main.gdx_image_esheet(key0, parameters0));
+					case Ename ename:
+						return ConvertToGdx(Main.gdx_image_esheet(ename, parameters));
 					case string name:
-						return ConvertToGdx(Main.gdx_image_esheet(name, parameters0));
+						return ConvertToGdx(Main.gdx_image_esheet(name, parameters));
 					default:
 						throw new NotImplementedException("unknown library key");
 				}
@@ -251,25 +251,25 @@ namespace RalvoNor.Model.Libs
 			{
 				if (viewMode == PL.ViewType.Raster)
 				{
-					var parm0 = new string[] { "*RASTER_PARM*", "OBJ" };
-					var parm1 = new string[] { "*RASTER_PARM*", "PARM" };
-					DataItem objVal = Main.cfgGet(parm0);
-					DataItem parVal = Main.cfgGet(parm1);
+					var objPath = new string[] { "*RASTER_PARM*", "OBJ" };
+					var parmPath = new string[] { "*RASTER_PARM*", "PARM" };
+					DataItem objVal = Main.cfgGet(objPath);
+					DataItem parVal = Main.cfgGet(parmPath);
 
 					// The raster renderer reads its object and parameters from the global config
 					// slots, so they are swapped in for this call and restored in finally, even if
 					// rendering throws.
 					try
 					{
-						Main.cfgSet(parm0, definitionData);
-						Main.cfgSet(parm1, null);
+						Main.cfgSet(objPath, definitionData);
+						Main.cfgSet(parmPath, null);
 
 						return ConvertToGdx(Main.gdx_image_raster());
 					}
 					finally
 					{
-						Main.cfgSet(parm0, objVal);
-						Main.cfgSet(parm1, parVal);
+						Main.cfgSet(objPath, objVal);
+						Main.cfgSet(parmPath, parVal);
 					}
 				}
 				else
@@ -358,10 +358,10 @@ namespace RalvoNor.Model.Libs
 
 			// Any type not handled above goes to the generic renderer with parameters chosen by
 			// its own type name.
-			var prm0 = GetDefaultParameters(libType: objectType, objectType, definitionData, viewDir);
+			var defaultParameters = GetDefaultParameters(libType: objectType, objectType, definitionData, viewDir);
 
 			using (var srcDta = DtaFilePointer.open(DtaType.CSM_STAIR, DtaFilePointer.kReadWrite, definitionData))
-			using (var prmDta = DtaFilePointer.open(DtaType.CSM_STAIR, DtaFilePointer.kReadWrite, prm0))
+			using (var prmDta = DtaFilePointer.open(DtaType.CSM_STAIR, DtaFilePointer.kReadWrite, defaultParameters))
 			{
 				GdxInterface gdx = Main.gdx_image_by_type(objectType, srcDta, prmDta);
 				return ConvertToGdx(gdx);
@@ -549,12 +549,12 @@ namespace RalvoNor.Model.Libs
 
 		private static Gdx GenerateAssemblyPreview(object bgrData, DtaType dataType, DataItem definitionData, string libType, ViewDirection viewDir, PL.ViewType viewMode)
 		{
-			DataItem prm0 = GetDefaultParameters(libType, libType, definitionData, viewDir);
+			DataItem parameters = GetDefaultParameters(libType, libType, definitionData, viewDir);
 			if (viewMode == PL.ViewType.FullModel)
-				prm0.set("FULL", true);
+				parameters.set("FULL", true);
 
 			using (var bgrPtr = DtaFilePointer.open(dataType, DtaFilePointer.kReadWrite, bgrData))
-			using (var prmPtr = DtaFilePointer.open(DtaType.CSM_STAIR, DtaFilePointer.kReadWrite, prm0))
+			using (var prmPtr = DtaFilePointer.open(DtaType.CSM_STAIR, DtaFilePointer.kReadWrite, parameters))
 			{
 				GdxInterface gdx = Main.gdx_image_by_type("BGR", bgrPtr, prmPtr);
 				return ConvertToGdx(gdx);
