@@ -427,8 +427,7 @@ namespace RalvoNor.Model.Libs {
       // A null or blank name keeps the original name, which is what the recursive folder copy
       // relies on.
       var name = string.IsNullOrWhiteSpace(newName) ? definition.Name : newName;
-      var newId = cplLibTree.CopyLeaf(sourceId, targetNodeId, name);
-      return newId;
+      return cplLibTree.CopyLeaf(sourceId, targetNodeId, name);
     }
 
     public LibraryFolder Copy(LibraryFolder folder, LibraryFolder target, string newName, ISet<LibraryObjectType> objectFilter) {

@@ -174,11 +174,9 @@ namespace RalvoNor.Model.Libs
 			{
 				var gdx = new Gdx();
 
-				var genSrc = definitionData.get("GEN");
-				if (genSrc == null)
+				var gen = definitionData.get("GEN");
+				if (gen == null)
 					return null;
-
-				var gen = genSrc;
 
 				// gen is the same DataItem held under "GEN" in definitionData, not a copy, so
 				// these sets also change the definition data passed in.
@@ -204,15 +202,12 @@ namespace RalvoNor.Model.Libs
 				return gdx;
 			}
 
-			// Kept under its own name because the "BGR" branch further down passes the view mode
-			// through unchanged.
-			PL.ViewType esheetVm = viewMode;
 			if (objectType == "ESHEET")
 			{
 				DataItem parameters = GetDefaultParameters("ESHEET", objectType, definitionData, viewDir);
 				// Unwind replaces the direction-based VIEW value, so the chosen direction has no
 				// effect in this mode.
-				if (esheetVm == PL.ViewType.Unwind)
+				if (viewMode == PL.ViewType.Unwind)
 					parameters.set("VIEW", "UNWIND");
 
 				// The esheet renderer is fed the library key, not the definition data; only Ename
@@ -243,8 +238,7 @@ namespace RalvoNor.Model.Libs
 						break;
 				}
 
-				var gdx = GenerateAssemblyPreview(objectType, definitionData, viewDir, pathToObjId);
-				return gdx;
+				return GenerateAssemblyPreview(objectType, definitionData, viewDir, pathToObjId);
 			}
 
 			if (objectType == "RASTER")
@@ -275,18 +269,15 @@ namespace RalvoNor.Model.Libs
 				else
 				{
 					var gPath = new DataKey("BGR");
-					var gdx = GenerateAssemblyPreview(objectType, definitionData, viewDir, gPath);
-					return gdx;
+					return GenerateAssemblyPreview(objectType, definitionData, viewDir, gPath);
 				}
 			}
 
 			if (objectType == "LEADER")
 			{
-				DataItem genSrc = definitionData.get("GEN");
-				if (genSrc == null)
+				DataItem gen = definitionData.get("GEN");
+				if (gen == null)
 					return null;
-
-				var gen = genSrc;
 
 				string type = null;
 				gen.get("TYPE", ref type);
@@ -323,11 +314,9 @@ namespace RalvoNor.Model.Libs
 
 			if (objectType == "WORK")
 			{
-				DataItem genSrc = definitionData.get("GEN");
-				if (genSrc == null)
+				DataItem gen = definitionData.get("GEN");
+				if (gen == null)
 					return null;
-
-				var gen = genSrc;
 
 				string typeNam = null;
 				gen.get("TYPE", ref typeNam);
@@ -353,7 +342,7 @@ namespace RalvoNor.Model.Libs
 			}
 			if (objectType == "BGR")
 			{
-				return GenerateAssemblyPreview(definitionData, viewDir, esheetVm);
+				return GenerateAssemblyPreview(definitionData, viewDir, viewMode);
 			}
 
 			// Any type not handled above goes to the generic renderer with parameters chosen by
