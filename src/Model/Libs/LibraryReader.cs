@@ -556,7 +556,7 @@ namespace RalvoNor.Model.Libs
             {
                 // Queued references are imported in another pass. The recursion ends when a pass
                 // queues nothing new.
-                ImportFrom((ICollection<LibObjectDefinition>)pendingDefinitions, dataProvider, defProvider,
+                ImportFrom(pendingDefinitions, dataProvider, defProvider,
                    parentWindow, overwriteExisting, importedDefinitions);
             }
         }
