@@ -13,7 +13,7 @@ namespace RalvoNor.Helpers
             try
             {
                 ResultBuffer result = Autodesk.AutoCAD.ApplicationServices.Core.Application.Invoke(args);
-                rc = 5100;
+                rc = (int)Cpl_Net.RTYPE.RTNORM;
                 return result;
             }
             catch (System.Exception)
