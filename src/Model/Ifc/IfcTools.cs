@@ -14,7 +14,7 @@ namespace RalvoNor.Model.Ifc
         /// ResetTempDictionaries must run between exports or a point from an earlier model is
         /// handed back.
         /// </summary>
-        static System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint>> _ptsCartesinaPointsDictionary = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint>>();
+        static System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint>> _ptsCartesianPoints = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint>>();
 
         internal static IfcCartesianPoint GetCartesianPoint(IModel model, Point3d cplPt)
         {
@@ -31,7 +31,7 @@ namespace RalvoNor.Model.Ifc
             IfcCartesianPoint result = null;
 
             // ищем есть ли уже такая вершина
-            if (!_ptsCartesinaPointsDictionary.Exists((System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint> p) => p.Key == pt))
+            if (!_ptsCartesianPoints.Exists((System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint> p) => p.Key == pt))
             {
                 // если вершины не существует - создаем новую
                 result = model.New<IfcCartesianPoint>(cartesianPoint =>
@@ -41,12 +41,12 @@ namespace RalvoNor.Model.Ifc
                     cartesianPoint.Z = z;
                 });
                 // сохраняем
-                _ptsCartesinaPointsDictionary.Add(new System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint>(pt, result));
+                _ptsCartesianPoints.Add(new System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint>(pt, result));
             }
             else
             {
 
-                result = _ptsCartesinaPointsDictionary.Find((System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint> p) => p.Key == pt).Value;
+                result = _ptsCartesianPoints.Find((System.Collections.Generic.KeyValuePair<Pt3d, IfcCartesianPoint> p) => p.Key == pt).Value;
 
             }
 
@@ -58,9 +58,9 @@ namespace RalvoNor.Model.Ifc
         /// </summary>
         internal static void ResetTempDictionaries()
         {
-            if (_ptsCartesinaPointsDictionary != null)
+            if (_ptsCartesianPoints != null)
             {
-                _ptsCartesinaPointsDictionary.Clear();
+                _ptsCartesianPoints.Clear();
             }
         }
 
