@@ -71,25 +71,25 @@ namespace RalvoNor.Model.Libs
             // at least one entity for it; keys with an empty entity array are ignored.
             if (checkDwgObjectRefs)
             {
-                string[] sPath = new string[] { "CPL_LOBJ", "REF" };
-                Ename en = null;
-                DataItem dta = null;
-                if (Main.dictXRec(ref en, sPath))
+                string[] refKeys = new string[] { "CPL_LOBJ", "REF" };
+                Ename refEname = null;
+                DataItem refData = null;
+                if (Main.dictXRec(ref refEname, refKeys))
                 {
                     using (DtaFilePointer fp = DtaFilePointer.open(
-                        DtaType.dictionary, DtaFilePointer.kReadWrite, en))
+                        DtaType.dictionary, DtaFilePointer.kReadWrite, refEname))
                     {
-                        dta = fp.get(null);
+                        refData = fp.get(null);
                     }
                 }
                 object[] keyArray = null;
-                if (dta != null && dta.getKeyList(ref keyArray, null))
+                if (refData != null && refData.getKeyList(ref keyArray, null))
                 {
                     // Keys that are not of the Leaf type are skipped by OfType.
                     foreach (Leaf def in keyArray.OfType<Leaf>())
                     {
                         Ename[] enames = null;
-                        if (dta.get(def, ref enames)
+                        if (refData.get(def, ref enames)
                             && enames.Length > 0)
                         {
                             _UsedDefinitions.Add(def);
