@@ -30,7 +30,7 @@ namespace RalvoNor.Model.Ifc
 		{
 			ObjType = objType;
 			Attributes = attributes;
-			SolidAndColorIndexList = solidsAndColors;
+			SolidsAndColors = solidsAndColors;
 			Name = objName;
 			BgrMatrix = matrix;
 		}
@@ -43,7 +43,7 @@ namespace RalvoNor.Model.Ifc
 		internal Dictionary<string, string> Attributes { get; }
 		internal string Name { get; }
 		internal List<Matrix3d> BgrMatrix { get; }
-		internal List<KeyValuePair<Color, Ename>> SolidAndColorIndexList { get; }
+		internal List<KeyValuePair<Color, Ename>> SolidsAndColors { get; }
 		internal string AssemblyName { get; set; }
 		internal List<ExportObject> SubItems
 		{

@@ -518,10 +518,10 @@ namespace RalvoNor.Model.Ifc
         private IfcProductDefinitionShape CreateShape(ExportObject obj)
         {
             List<PersistIfcEntity> items = new List<PersistIfcEntity>();
-            if (obj.SolidAndColorIndexList != null)
+            if (obj.SolidsAndColors != null)
             {
                 List<Matrix3d> matrices = obj.BgrMatrix != null && obj.BgrMatrix.Count > 0 ? obj.BgrMatrix : new List<Matrix3d> { null };
-                foreach (KeyValuePair<Color, Ename> solidAndColor in obj.SolidAndColorIndexList)
+                foreach (KeyValuePair<Color, Ename> solidAndColor in obj.SolidsAndColors)
                 {
                     List<List<List<AcGe.Point3d>>> faces = ReadSolidFaces(solidAndColor.Value);
                     if (faces == null || faces.Count == 0)
